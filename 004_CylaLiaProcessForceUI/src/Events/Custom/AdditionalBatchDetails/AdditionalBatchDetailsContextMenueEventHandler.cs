@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     {
                         SAPbouiCOM.Form form = menuEvent.CurrentForm;
                         CylaLia.ProcessForce.API.Documents.AdditionalBatchDetails.IAdditionalBatchDetails header = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails);
-                        (header as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                        header.LoadFromForm(form);
                         // The activity is linked to this record through its batch number, code and
                         // item code.
                         AcctivityAssigner.AssignActivity("DORBEFEN_AdditonalBatch", header.U_DistNumber, header.Code, header.U_ItemCode, "");
@@ -90,7 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     {
                         SAPbouiCOM.Form form = menuEvent.CurrentForm;
                         CylaLia.ProcessForce.API.Documents.AdditionalBatchDetails.IAdditionalBatchDetails header = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails);
-                        (header as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                        header.LoadFromForm(form);
                         string distNumber = header.U_DistNumber;
                         string itemCode = header.U_ItemCode;
                         // Both the batch number and the item code must be present; if either is
@@ -132,7 +132,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     {
                         SAPbouiCOM.Form form = menuEvent.CurrentForm;
                         CylaLia.ProcessForce.API.Documents.AdditionalBatchDetails.IAdditionalBatchDetails header = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails);
-                        (header as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                        header.LoadFromForm(form);
                         string distNumber = header.U_DistNumber;
                         string itemCode = header.U_ItemCode;
                         if (!String.IsNullOrEmpty(distNumber) && !String.IsNullOrEmpty(itemCode))
@@ -168,7 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                 {
                     SAPbouiCOM.Form form = menuEvent.CurrentForm;
                     CylaLia.ProcessForce.API.Documents.AdditionalBatchDetails.IAdditionalBatchDetails header = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails);
-                    (header as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    header.LoadFromForm(form);
                     CylaLia.ProcessForce.API.UI.FormOpener.OpenBatchNumberTransactionReport(header.U_ItemCode, header.U_DistNumber);
                 }
             }
@@ -182,7 +182,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
         {
             ActivityReportForm.DocType = "DORBEFEN_AdditonalBatch";
             CylaLia.ProcessForce.API.Documents.AdditionalBatchDetails.IAdditionalBatchDetails document = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails);
-            (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+            document.LoadFromForm(form);
             ActivityReportForm.DocEntry = document.Code;
             FormDispatcher.Dispatch("DORBEFEN_ActivRpt").LoadForm(null);
 

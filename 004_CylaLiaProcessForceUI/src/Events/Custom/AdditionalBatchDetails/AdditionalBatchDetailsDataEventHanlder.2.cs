@@ -38,9 +38,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     // A new object is built for each add, so no state carries over between events.
                     udo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails;
 
-                    (udo as API.Core.UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
 
-                    if (!(udo as API.Core.UIUDOBean).LoadToFormBeforeAdd(form))
+                    if (!udo.LoadToFormBeforeAdd(form))
                     {
                         // Setting the bubble flag to false stops the add and shows the object's
                         // error description.
@@ -87,11 +87,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     // preceding update-before would find it unset.
                     udo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails;
 
-                    (udo as API.Core.UIUDOBean).LoadFromForm(form, true);
+                    udo.LoadFromForm(form, true);
 
                     // An update is cancelled with the object's own error text when the pre-update
                     // check fails.
-                    if (!(udo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(form))
+                    if (!udo.LoadToFormBeforeUpdate(form))
                     {
                         this.SetBubbleEvent(false, udo.ErrorDescription);
                     }
@@ -132,7 +132,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                 {
                     form.Freeze(true);
                     (udo as API.Core.UDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
-                    (udo as API.Core.UIUDOBean).LoadToForm(form);
+                    udo.LoadToForm(form);
                     // The item code and batch number are copied before the freeze ends, for the
                     // returns reload that runs outside this block.
                     itemCode = udo.U_ItemCode;
@@ -181,7 +181,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                 try
                 {
                     form.Freeze(true);
-                    (udo as API.Core.UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
 
                     // Only a refusal cancels the delete. On success the bubble flag is left as it
                     // was.
@@ -220,8 +220,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     form.Freeze(true);
                     udo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails;
 
-                    (udo as API.Core.UIUDOBean).LoadFromForm(form);
-                    (udo as API.Core.UIUDOBean).LoadToFormAfterLoad(form);
+                    udo.LoadFromForm(form);
+                    udo.LoadToFormAfterLoad(form);
 
                     // The quality report loader takes the form's data tables, while the other
                     // three loaders take the whole form. All four are keyed by the same item code

@@ -140,7 +140,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         {
                             form.Freeze(true);
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(form);
+                            _doc.LoadFromForm(form);
                             var cflcst = form.ChooseFromLists.Item("CFL_CreateQualityControlTest");
                             var conditions = GetTestProtocolConditions(_doc.U_ItemCode, _doc.U_Revision);
                             // With no protocols the list is cancelled and an error is shown. The
@@ -167,7 +167,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         {
                             form.Freeze(true);
                             var adbDoc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (adbDoc as UIUDOBean).LoadFromForm(form);
+                            adbDoc.LoadFromForm(form);
                             // Row is 1-based in the matrix and the property lines are 0-based, so
                             // line Row - 1 is used.
                             adbDoc.Properties.SetCurrentLine(itemEvent.Row - 1);
@@ -241,8 +241,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                             // that depend on the combo value are refreshed on screen.
                             form.Freeze(true);
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(form, true);
-                            (_doc as UIUDOBean).LoadToForm(form);
+                            _doc.LoadFromForm(form, true);
+                            _doc.LoadToForm(form);
                         }
                         finally
                         {
@@ -274,9 +274,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         {
                             form.Freeze(true);
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(form, true);
+                            _doc.LoadFromForm(form, true);
                             _doc.U_Origin = cfl.SelectedObjects.GetValue("Code", 0).ToString();
-                            (_doc as UIUDOBean).LoadToForm(form);
+                            _doc.LoadToForm(form);
                         }
                         finally
                         {
@@ -290,12 +290,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         {
                             form.Freeze(true);
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(form, true);
+                            _doc.LoadFromForm(form, true);
                             // Attachment lines are 0-based while itemEvent.Row is 1-based.
                             _doc.Attachments.SetCurrentLine(itemEvent.Row - 1);
                             _doc.Attachments.U_BPCode = cfl.SelectedObjects.GetValue("CardCode", 0).ToString();
                             _doc.Attachments.U_BPName = cfl.SelectedObjects.GetValue("CardName", 0).ToString();
-                            (_doc as UIUDOBean).LoadToForm(form);
+                            _doc.LoadToForm(form);
                         }
                         finally
                         {
@@ -309,7 +309,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         {
                             form.Freeze(true);
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(form, true);
+                            _doc.LoadFromForm(form, true);
                             // Each selected property fills one line. The first goes into the
                             // clicked row (itemEvent.Row is 1-based, so row 3 is line 2), and each
                             // Add() opens a new line for the next one.
@@ -324,9 +324,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                                 (_doc.Properties as API.Documents.AdditionalBatchDetails.AdditionalBatchDetailsProperties).DS_PrpUoM = cfl.SelectedObjects.GetValue("U_UoM", i);
                                 (_doc.Properties as API.Documents.AdditionalBatchDetails.AdditionalBatchDetailsProperties).DS_PrpAddDate = cfl.SelectedObjects.GetValue("CreateDate", i) != null ? cfl.SelectedObjects.GetValue("CreateDate", i).ToString("yyyyMMdd") : "";
                                 (_doc.Properties as API.Documents.AdditionalBatchDetails.AdditionalBatchDetailsProperties).DS_PrpUpdateDate = cfl.SelectedObjects.GetValue("UpdateDate", i) != null ? cfl.SelectedObjects.GetValue("UpdateDate", i).ToString("yyyyMMdd") : "";
-                                (_doc.Properties as IUDOChildBean).Add();
+                                _doc.Properties.Add();
                             }
-                            (_doc as UIUDOBean).LoadToForm(form);
+                            _doc.LoadToForm(form);
                         }
                         finally
                         {
@@ -341,11 +341,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         {
                             form.Freeze(true);
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(form, true);
+                            _doc.LoadFromForm(form, true);
                             _doc.Properties.SetCurrentLine(itemEvent.Row - 1);
                             _doc.Properties.U_WordCode = cfl.SelectedObjects.GetValue("U_WordCode", 0);
                             (_doc.Properties as API.Documents.AdditionalBatchDetails.AdditionalBatchDetailsProperties).DS_WordName = cfl.SelectedObjects.GetValue("U_WordName", 0);
-                            (_doc as UIUDOBean).LoadToForm(form);
+                            _doc.LoadToForm(form);
                         }
                         finally
                         {
@@ -360,11 +360,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         {
                             form.Freeze(true);
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(form, true);
+                            _doc.LoadFromForm(form, true);
                             _doc.Properties.SetCurrentLine(itemEvent.Row - 1);
                             _doc.Properties.U_ActualWordValue = cfl.SelectedObjects.GetValue("U_WordCode", 0);
                             (_doc.Properties as API.Documents.AdditionalBatchDetails.AdditionalBatchDetailsProperties).DS_ActiveWordName = cfl.SelectedObjects.GetValue("U_WordName", 0);
-                            (_doc as UIUDOBean).LoadToForm(form);
+                            _doc.LoadToForm(form);
                         }
                         finally
                         {
@@ -376,7 +376,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     {
                         var dto = cfl.SelectedObjects.GetValue("U_TestPrclCode", 0).ToString();
                         var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                        (_doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                        _doc.LoadFromForm(itemEvent.CurrentForm, true);
 
                         // Opens a new quality control test form and fills it from this batch.
                         var testForm = FormDispatcher.Dispatch("DORBEFEN_OQCT").LoadForm();
@@ -386,12 +386,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                             (testForm.Items.Item("TrsTypCmb").Specific as ComboBox).Select(6, BoSearchKey.psk_Index);
 
                             var aux = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest) as IQualityControlTest2);
-                            (aux as UIUDOBean).LoadFromForm(testForm, true);
-                            var doc = (aux as IQualityControlTest2);
+                            aux.LoadFromForm(testForm, true);
+                            var doc = aux;
                             doc.U_TestProtocolNo = dto;
                             aux.U_TransType = "BT";
                             aux.Batches.U_Batch = _doc.U_DistNumber;
-                            (aux as UIUDOBean).LoadToForm(testForm);
+                            aux.LoadToForm(testForm);
 
                             (testForm.Items.Item("MnfSerCmb").Specific as ComboBox).ValidValues.LoadSeries("DORBEFEN_ManufacOrd", BoSeriesMode.sf_View);
                         }
@@ -443,7 +443,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     try
                     {
                         var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                        (_doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                        _doc.LoadFromForm(itemEvent.CurrentForm);
                         _doc.Properties.SetCurrentLine(itemEvent.Row - 1);
                         API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_33", API.Tools.ItemUtils.ItemDetails.GetItemDetailPropertyCode("", _doc.Properties.U_PrpCode));
                     }
@@ -654,7 +654,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     {
 
                         var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                        (_doc as UIUDOBean).LoadFromForm(form);
+                        _doc.LoadFromForm(form);
                         string code = API.Tools.ItemUtils.ItemDetails.GetItemDetailCode(string.Empty, _doc.U_ItemCode);
                         API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_1", code);
                     }
@@ -726,7 +726,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
             if (itemEvent.ItemUID == "RevCLnk")
             {
                 var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                (_doc as UIUDOBean).LoadFromForm(form);
+                _doc.LoadFromForm(form);
                 string code = API.Tools.ItemUtils.ItemDetails.GetItemDetailCode(string.Empty, _doc.U_ItemCode);
                 API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_1", code);
                 SetBubbleEvent(false);
@@ -734,7 +734,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
             if (itemEvent.ItemUID.Equals("idtItCLnk"))
             {
                 var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                (_doc as UIUDOBean).LoadFromForm(form);
+                _doc.LoadFromForm(form);
                 // Opens the item's BOM for this revision when one exists. Otherwise the item form
                 // opens with the item code and the search is run by clicking "1".
                 var bomCode = API.Tools.ItemUtils.Technology.GetBomCode(string.Empty, _doc.U_ItemCode, _doc.U_Revision);
@@ -808,18 +808,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
             {
                 var _form = itemEvent.CurrentForm;
                 var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                (_doc as UIUDOBean).LoadFromForm(_form);
+                _doc.LoadFromForm(_form);
                 var mtx = _form.Items.Item("attMtx").Specific as Matrix;
                 // Focuses the file path cell of the row after the last attachment (matrix rows are
                 // 1-based) and double-clicks it, which starts the file choice for a new line.
                 mtx.SetCellFocus(_doc.Attachments.Count, 5);
-                (mtx.Columns.Item(5).Cells.Item(_doc.Attachments.Count) as Cell).Click(BoCellClickType.ct_Double);
+                mtx.Columns.Item(5).Cells.Item(_doc.Attachments.Count).Click(BoCellClickType.ct_Double);
             }
             else if (itemEvent.ItemUID == "AttDspBtn")
             {
                 var _form = itemEvent.CurrentForm;
                 var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                (_doc as UIUDOBean).LoadFromForm(_form);
+                _doc.LoadFromForm(_form);
                 int index = GetSelectedRow(_form, "attMtx");
                 // GetSelectedRow is 1-based and gives -1 when no row is selected. Only selected
                 // rows that map to an existing attachment are used.
@@ -829,7 +829,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     if (!string.IsNullOrEmpty(_doc.Attachments.U_FullPath))
                     {
                         var mtx = _form.Items.Item("attMtx").Specific as Matrix;
-                        (mtx.Columns.Item(5).Cells.Item(index) as Cell).Click();
+                        mtx.Columns.Item(5).Cells.Item(index).Click();
                     }
                 }
             }
@@ -840,7 +840,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                 {
                     _form.Freeze(true);
                     var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                    (_doc as UIUDOBean).LoadFromForm(_form);
+                    _doc.LoadFromForm(_form);
                     int index = GetSelectedRow(_form, "attMtx");
                     if (index != -1 && index - 1 < _doc.Attachments.Count)
                     {
@@ -848,8 +848,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         // Only rows that have a path are removed.
                         if (!string.IsNullOrEmpty(_doc.Attachments.U_FullPath))
                         {
-                            (_doc.Attachments as IUDOChildBean).DelRowAtPos(index - 1);
-                            (_doc as UIUDOBean).LoadToForm(_form);
+                            _doc.Attachments.DelRowAtPos(index - 1);
+                            _doc.LoadToForm(_form);
                         }
                     }
                     // The form is set to update mode even when nothing was deleted.
@@ -873,7 +873,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     {
                         _form.Freeze(true);
                         var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                        (_doc as UIUDOBean).LoadFromForm(_form);
+                        _doc.LoadFromForm(_form);
                         if (itemEvent.Row < 1 || itemEvent.Row - 1 >= _doc.Attachments.Count)
                         {
                             return;
@@ -884,7 +884,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         // was opened.
                         if (!string.IsNullOrEmpty(_doc.Attachments.U_FullPath))
                         {
-                            (_doc as UIUDOBean).LoadToForm(_form);
+                            _doc.LoadToForm(_form);
                             return;
                         }
                         AddtitionalBatchDetailsForm.IsFileDialogDisplayed = true;
@@ -907,7 +907,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     {
                         _form.Freeze(true);
                         var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                        (_doc as UIUDOBean).LoadFromForm(_form);
+                        _doc.LoadFromForm(_form);
                         if (itemEvent.Row < 1 || itemEvent.Row - 1 >= _doc.Attachments.Count)
                         {
                             return;
@@ -933,7 +933,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                         {
                             _doc.Attachments.SetCurrentLine(itemEvent.Row - 1);
                         }
-                        (_doc as UIUDOBean).LoadToForm(_form);
+                        _doc.LoadToForm(_form);
                     }
                     finally
                     {
@@ -964,7 +964,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
         private static string GetItemCodeValue(Form form)
         {
             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-            (_doc as UIUDOBean).LoadFromForm(form);
+            _doc.LoadFromForm(form);
             return _doc.U_ItemCode;
         }
         public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)
@@ -1184,11 +1184,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.AdditionalBatchDetails
                     {
                         case "CFL_RevCode":
                             var _doc = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.AdditionalBatchDetails) as IAdditionalBatchDetails);
-                            (_doc as UIUDOBean).LoadFromForm(_form, true);
+                            _doc.LoadFromForm(_form, true);
                             // Single selection is used, so only the first returned row is read.
                             _doc.U_Revision = evargs.Values.First().Value["U_Code"].ToString();
                             _doc.U_RevisionDesc = evargs.Values.First().Value["U_Description"].ToString();
-                            (_doc as UIUDOBean).LoadToForm(_form);
+                            _doc.LoadToForm(_form);
                             
                             // Picking a revision is an edit, so an unchanged form is moved to
                             // update mode.

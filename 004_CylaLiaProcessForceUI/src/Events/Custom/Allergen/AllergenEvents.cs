@@ -26,12 +26,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Allergen
             {
                 form.Freeze(true);
                 var udo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_Allergen) as IAllergen;
-                (udo as API.Core.UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
                 // A false result vetoes the add and the object's error text is shown under the
                 // add-error message.
-                if (!(udo as API.Core.UIUDOBean).LoadToFormBeforeAdd(form))
+                if (!udo.LoadToFormBeforeAdd(form))
                 {
-                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", (udo as API.Core.IUDOBean).ErrorDescription);
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription);
                     SetBubbleEvent(false);
                 }
             }
@@ -59,10 +59,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Allergen
                 // Kept in fields so the after-update handler can reach the same form and object.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_Allergen) as IAllergen;
-                (tempUdo as API.Core.UIUDOBean).LoadFromForm(tempForm);
-                if (!(tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                tempUdo.LoadFromForm(tempForm);
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
-                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", (tempUdo as API.Core.IUDOBean).ErrorDescription);
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
                 }
             }
@@ -87,7 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Allergen
             }
             try
             {
-                (tempUdo as API.Core.UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 // Unfreezes on success and on failure, since this handler has no finally block.
                 tempForm.Freeze(false);
             }
@@ -115,10 +115,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Allergen
             {
                 form.Freeze(true);
                 var udo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_Allergen) as IAllergen;
-                (udo as API.Core.UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
                 if (!udo.CanDelete())
                 {
-                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", (udo as API.Core.IUDOBean).ErrorDescription);
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", udo.ErrorDescription);
                     SetBubbleEvent(false);
                 }
             }
@@ -149,8 +149,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Allergen
             {
                 form.Freeze(true);
                 var udo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_Allergen) as IAllergen;
-                (udo as API.Core.UIUDOBean).LoadFromForm(form);
-                (udo as API.Core.UIUDOBean).LoadToForm(form);
+                udo.LoadFromForm(form);
+                udo.LoadToForm(form);
 
                 // After reloading, the form is put back to OK mode so the refresh does not count
                 // as an edit, but view mode is kept.
@@ -226,8 +226,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Allergen
                 try
                 {
                     form.Freeze(true);
-                    (udo as API.Core.UIUDOBean).LoadFromForm(form);
-                    (udo as API.Core.UIUDOBean).LoadToForm(form);
+                    udo.LoadFromForm(form);
+                    udo.LoadToForm(form);
                 }
                 catch (Exception Ex)
                 {

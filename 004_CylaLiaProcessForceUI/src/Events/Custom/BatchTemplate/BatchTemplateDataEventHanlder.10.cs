@@ -29,11 +29,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
 
                     var udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_BatchTemplate) as IBatchTemplate;
 
-                    ((UIUDOBean)udo).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     // The form values must be read into the object first, because the add check
                     // runs against what the user entered. A false result blocks the add and shows
                     // the object's error text.
-                    if (!((UIUDOBean)udo).LoadToFormBeforeAdd(form))
+                    if (!udo.LoadToFormBeforeAdd(form))
                         SetBubbleEvent(false, udo.ErrorDescription);
                     else
                         SetBubbleEvent(true);
@@ -69,10 +69,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
                     // update is done.
                     udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_BatchTemplate) as IBatchTemplate;
 
-                    ((UIUDOBean)udo).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     // This is the same check as for add, but it uses the update rule. A false
                     // result blocks the update.
-                    if (!((UIUDOBean)udo).LoadToFormBeforeUpdate(form))
+                    if (!udo.LoadToFormBeforeUpdate(form))
                         SetBubbleEvent(false, udo.ErrorDescription);
                     else
                         SetBubbleEvent(true);
@@ -101,7 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
                 {
                     form.Freeze(true);
 
-                    ((UIUDOBean)udo).LoadToForm(form);
+                    udo.LoadToForm(form);
                     try
                     {
                         // Item throws when the form has no "Load" user data source yet. The catch
@@ -139,7 +139,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
                 try
                 {
                     form.Freeze(true);
-                    ((UIUDOBean)udo).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     // The deletion is vetoed only when CanDelete fails. Otherwise the event is
                     // left to proceed.
                     if (!udo.CanDelete())
@@ -176,8 +176,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTemplate
                     // so the form is refreshed from its own record.
                     var udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_BatchTemplate) as IBatchTemplate;
 
-                    ((UIUDOBean)udo).LoadFromForm(form);
-                    ((UIUDOBean)udo).LoadToForm(form);
+                    udo.LoadFromForm(form);
+                    udo.LoadToForm(form);
                 }
                 catch (Exception e)
                 {

@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                
                     try
                     {
-                        ((uiUdo as UIUDOBean)).LoadFromForm(form);
+                        uiUdo.LoadFromForm(form);
                         // The print layout is keyed by the document's internal entry number read
                         // from the form, not by its displayed code.
                         eventInfo.LayoutKey = uiUdo.DocEntry.ToString() ;

@@ -162,7 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             // works on the data shown in that form and not on the object that was
                             // added.
                             ICostsComparison costsComparison = UdoFactoryClass.CreateDocument(String.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.dOCMP);
-                            (costsComparison as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(frmCostsComparison);
+                            costsComparison.LoadFromForm(frmCostsComparison);
                             CostsComparisonDataEventHandler.SetBatchSizeMatrix(frmCostsComparison, costsComparison);
                             return;
                         }
@@ -173,7 +173,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 
                     frmCostsComparison = FormOpener.OpenMasterDataForm("DORBEFEN_OCMP", code, CylaLia.ProcessForce.API.Core.ObjectTypes.dOCMP, false);
                     ICostsComparison costsComparison1 = UdoFactoryClass.CreateDocument(String.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.dOCMP);
-                    (costsComparison1 as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(frmCostsComparison);
+                    costsComparison1.LoadFromForm(frmCostsComparison);
                     CostsComparisonDataEventHandler.SetBatchSizeMatrix(frmCostsComparison, costsComparison1);
                 }
                 finally
@@ -202,7 +202,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         return;
 
                     IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.dOBOM);
-                    (bom as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(frm);
+                    bom.LoadFromForm(frm);
                     Tuple<string, int> parameters = BillOfMaterialsContextMenuInitializer.SubstitutesRowNumbers[frm.UniqueID];
                     string matrixUID = parameters.Item1;
                     int rowNo = parameters.Item2;
@@ -420,7 +420,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         return;
 
                     IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.dOBOM);
-                    (bom as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(frm);
+                    bom.LoadFromForm(frm);
                     Tuple<string, int> parameters = BillOfMaterialsContextMenuInitializer.SubstitutesRowNumbers[frm.UniqueID];
                     string matrixUID = parameters.Item1;
                     int rowNo = parameters.Item2;

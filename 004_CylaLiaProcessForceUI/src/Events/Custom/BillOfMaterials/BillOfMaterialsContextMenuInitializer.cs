@@ -119,7 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             // unsaved edits to the rows are taken into account.
             IBillOfMaterial documentBean = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.BillOfMaterial);
 
-            (documentBean as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+            documentBean.LoadFromForm(form);
 
             // The event row is 1-based; rows at or below zero give a negative index and leave the
             // entry disabled.

@@ -39,10 +39,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             try
             {
                 form.Freeze(true);
-                (this.bomUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                this.bomUDO.LoadFromForm(form, true);
                 // LoadToFormBeforeAdd writes validated values back onto the form; a false result
                 // cancels the add with the document's own error text.
-                if (!(this.bomUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(form))
+                if (!this.bomUDO.LoadToFormBeforeAdd(form))
                 {
                     SetBubbleEvent(false, this.bomUDO.ErrorDescription);
                 }
@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
         {
             // AfterAdd runs whether or not the add succeeded; the success flag is passed through
             // so the document can react to either outcome.
-            try { (this.bomUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).AfterAdd(businessObjectInfo.ActionSuccess); }
+            try { this.bomUDO.AfterAdd(businessObjectInfo.ActionSuccess); }
             catch (Exception ex) { ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex); }
 
             // The item-name data source may not exist on every form instance, so a failure here is
@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             try
             {
                 form.Freeze(true);
-                (this.bomUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                this.bomUDO.LoadFromForm(form, true);
                 // Issue-type rules are checked before LoadToFormBeforeUpdate, so a rejected change
                 // never reaches the form write-back.
                 string invalidItemCode = CheckIfInvalidIssueTypeAndReturnItemCode(bomUDO);
@@ -110,7 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     form.Freeze(false);
                     return;
                 }
-                if (!(this.bomUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(form))
+                if (!this.bomUDO.LoadToFormBeforeUpdate(form))
                 {
                     string errorDescription = this.bomUDO.ErrorDescription;
                     SetBubbleEvent(false, errorDescription);
@@ -169,7 +169,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
         {
             try
             {
-                (this.bomUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                this.bomUDO.AfterUpdate(businessObjectInfo.ActionSuccess);
             }
             catch (Exception ex)
             {
@@ -184,7 +184,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             {
                 if (businessObjectInfo.ActionSuccess)
                 {
-                    (this.bomUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                    this.bomUDO.LoadToForm(form);
                     form.Mode = BoFormMode.fm_OK_MODE;
 
                     try
@@ -246,7 +246,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
         public override void OnFormDataDeleteAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
             // AfterDelete is called on the instance stored in OnFormDataDeleteBefore.
-            try { (this.bomUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).AfterDelete(businessObjectInfo.ActionSuccess); }
+            try { this.bomUDO.AfterDelete(businessObjectInfo.ActionSuccess); }
             catch (Exception ex) { ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex); }
         }
 
@@ -267,7 +267,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             try
             {
                 form.Freeze(true);
-                (objectDocument as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                objectDocument.LoadFromForm(form);
 
                 // Sequence numbers are keyed by the form's unique ID, so several open BOM forms
                 // keep separate values.
@@ -311,7 +311,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     FormTools.SetPropertiesForMatrixCells(matrix, properties);
                 }
 
-                (objectDocument as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormAfterLoad(form);
+                objectDocument.LoadToFormAfterLoad(form);
             }
             catch
             {

@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
         public override void OnChooseFromListBefore(string FormUID, ref PItemEvent itemEvent)
         {
             form = itemEvent.CurrentForm;
-            ChooseFromListEvent chooseFromListEvent = ((ChooseFromListEvent)(itemEvent.CFL_Event));
+            ChooseFromListEvent chooseFromListEvent = itemEvent.CFL_Event;
             string cflUID = chooseFromListEvent.ChooseFromListUID;
             switch (cflUID)
             {
@@ -237,7 +237,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         if (form.Mode == BoFormMode.fm_OK_MODE)
                         {
                             IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.BillOfMaterials) as IBillOfMaterial;
-                            (bom as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            bom.LoadFromForm(form);
                             string itemCode = bom.U_ItemCode;
 
                             // A bill of materials for a phantom item is rejected before any
@@ -387,8 +387,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 
                     try
                     {
-                        (billOfMaterial as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(theform);
-                        (billOfMaterial as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(theform);
+                        billOfMaterial.LoadFromForm(theform);
+                        billOfMaterial.LoadToForm(theform);
                     }
                     catch (Exception)
                     {
@@ -429,7 +429,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             // Reloads the bill of materials from the form, so a changed issue type
                             // is already in the item list when the lock state is rebuilt.
                             IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.BillOfMaterials) as IBillOfMaterial;
-                            (bom as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            bom.LoadFromForm(form);
 
                             Dictionary<int, Dictionary<int, List<Tuple<string, object>>>> matrixItemProperties = new Dictionary<int, Dictionary<int, List<Tuple<string, object>>>>();
 

@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             if(itemEvent.ItemUID.Equals("59") ){
                 SAPbouiCOM.Form form = itemEvent.CurrentForm;
                 IBillOfMaterial currBOM = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.BOM) as IBillOfMaterial;
-                ((API.Core.UIUDOBean)currBOM).LoadFromForm(form, "header");
+                currBOM.LoadFromForm(form, "header");
                 string itemCode = currBOM.U_ItemCode;
 
                 // Without an item in the header there are no revisions to list, so the selector is
@@ -90,7 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     // fails.
                     itemEvent.CurrentForm.Freeze(true);
                     IBillOfMaterial currBOM = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.BOM) as IBillOfMaterial;
-                    ((API.Core.UIUDOBean)currBOM).LoadFromForm(itemEvent.CurrentForm);
+                    currBOM.LoadFromForm(itemEvent.CurrentForm);
                     // Matrix rows are 1-based while the bean lines are 0-based, so row 1 maps to
                     // line 0.
                     currBOM.Items.SetCurrentLine(itemEvent.Row - 1);
@@ -101,7 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         // though the stored value ends up the same.
                         currBOM.Items.U_SubRecepitItem = API.Enumerators.YesNoType.Yes;
                         }
-                    ((API.Core.UIUDOBean)currBOM).LoadToForm(itemEvent.CurrentForm);
+                    currBOM.LoadToForm(itemEvent.CurrentForm);
                 }
                 finally
                 {
@@ -132,11 +132,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 
                         IBillOfMaterial currBOM = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.BOM) as IBillOfMaterial;
                         openendForm.Freeze(true);
-                        ((API.Core.UIUDOBean)currBOM).LoadFromForm(openendForm);
+                        currBOM.LoadFromForm(openendForm);
                         // The selected row's code is stored as the BOM revision; the description
                         // is read but not written to the form.
                         currBOM.U_Revision = itemCode;
-                        ((API.Core.UIUDOBean)currBOM).LoadToForm(openendForm);
+                        currBOM.LoadToForm(openendForm);
                         openendForm.Freeze(false);
                         DataSelectorForm.Dispose();
                         DataSelectorHolder.Dispose();
@@ -161,7 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     form.Freeze(true);
 
                     IBillOfMaterial currBOM = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.BOM) as IBillOfMaterial;
-                    ((API.Core.UIUDOBean)currBOM).LoadFromForm(form);
+                    currBOM.LoadFromForm(form);
                     // The file-dialog flag is consumed here and reset at once, so only the first
                     // double-click after the dialog reapplies the path; later double-clicks just
                     // move the current line.
@@ -184,7 +184,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     {
                         currBOM.Attachments.SetCurrentLine(itemEvent.Row - 1);
                     }
-                    ((API.Core.UIUDOBean)currBOM).LoadToForm(form);
+                    currBOM.LoadToForm(form);
                 }
                 finally
                 {
@@ -259,7 +259,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 {
                     SAPbouiCOM.Form form = itemEvent.CurrentForm;
                     IBillOfMaterial currBOM = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.BOM) as IBillOfMaterial;
-                    ((API.Core.UIUDOBean)currBOM).LoadFromForm(form);
+                    currBOM.LoadFromForm(form);
 
                     string itemCode = string.Empty;
                     if (ItemUID.Equals("Items"))
@@ -327,7 +327,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     if (itemEvent.ItemUID == "7")
                     {
                         IBillOfMaterial currBOM = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.BOM) as IBillOfMaterial;
-                        ((API.Core.UIUDOBean)currBOM).LoadFromForm(itemEvent.CurrentForm);
+                        currBOM.LoadFromForm(itemEvent.CurrentForm);
                         (currBOM as BillOfMaterial).FillAllUserDataSource(itemEvent.CurrentForm);
                         if (!string.IsNullOrEmpty(((SAPbouiCOM.EditText)(itemEvent.CurrentForm.Items.Item("7").Specific)).Value))
                         {

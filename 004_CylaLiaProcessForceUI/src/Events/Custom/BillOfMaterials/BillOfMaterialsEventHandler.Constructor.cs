@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
             {
                 Form form = itemEvent.CurrentForm;
                 var billOfMaterial = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.BillOfMaterial) as API.Documents.BillOfMaterials.IBillOfMaterial;
-                (billOfMaterial as API.Core.UIUDOBean).LoadFromForm(form, new[] { "header" });
+                billOfMaterial.LoadFromForm(form, new[] { "header" });
                 String ItemCode = billOfMaterial.U_ItemCode;
                 // The code found for the item becomes the key of the revision form that is opened.
                 String Code = GetCodeForItemCode(ItemCode);
@@ -103,7 +103,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                 itemEvent.CurrentForm.DataSources.UserDataSources.Item("ChildForm").Value = formyield.UniqueID;
 
                 var billOfMaterial = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.BillOfMaterial) as API.Documents.BillOfMaterials.IBillOfMaterial;
-                (billOfMaterial as API.Core.UIUDOBean).LoadFromForm(form);
+                billOfMaterial.LoadFromForm(form);
                 // The document is stored under the dialog's UID so the dialog can read the full
                 // bill of materials.
                 FormDataHolder.SetResource(formyield.UniqueID, "UDO", billOfMaterial);

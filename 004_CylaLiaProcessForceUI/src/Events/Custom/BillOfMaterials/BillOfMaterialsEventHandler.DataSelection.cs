@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                     return;
                                 }
 
-                                ((UIUDOBean)bomUDO).LoadFromForm(form, new string[] { "Items" });
+                                bomUDO.LoadFromForm(form, new string[] { "Items" });
 
                                 // The lookup reports a 1-based matrix row while the line
                                 // collection is 0-based, so row 1 maps to line 0.
@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                 bomUDO.Items.U_Revision = revision;
                                 (bomUDO.Items as BillOfMaterialItems).RevisionName = evargs.Values.First().Value["U_Description"].ToString();
 
-                                ((UIUDOBean)bomUDO).LoadToForm(form, new string[] { "Items" });
+                                bomUDO.LoadToForm(form, new string[] { "Items" });
 
                                 ((Matrix)form.Items.Item(evargs.ItemUID).Specific).SetCellFocus(evargs.Row, 8);
 
@@ -100,12 +100,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 
                             {
                                 string revision = evargs.Values.First().Value["U_Code"].ToString();
-                                ((UIUDOBean)bomUDO).LoadFromForm(form, new string[] { "Scraps" });
+                                bomUDO.LoadFromForm(form, new string[] { "Scraps" });
                                 bomUDO.Scraps.SetCurrentLine(evargs.Row - 1);
                                 bomUDO.Scraps.U_Revision = revision;
                                 (bomUDO.Scraps as BillOfMaterialScraps).RevisionName = evargs.Values.First().Value["U_Description"].ToString();
 
-                                ((UIUDOBean)bomUDO).LoadToForm(form, new string[] { "Scraps" });
+                                bomUDO.LoadToForm(form, new string[] { "Scraps" });
 
                                 ((Matrix)form.Items.Item(evargs.ItemUID).Specific).SetCellFocus(evargs.Row, 8);
 
@@ -114,12 +114,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         case "CFL_CopRev":
                             {
                                 string revision = evargs.Values.First().Value["U_Code"].ToString();
-                                ((UIUDOBean)bomUDO).LoadFromForm(form, new string[] { "CoProducts" });
+                                bomUDO.LoadFromForm(form, new string[] { "CoProducts" });
                                 bomUDO.CoProducts.SetCurrentLine(evargs.Row - 1);
                                 bomUDO.CoProducts.U_Revision = revision;
                                 (bomUDO.CoProducts as BillOfMaterialCoProducts).RevisionName = evargs.Values.First().Value["U_Description"].ToString();
 
-                                ((UIUDOBean)bomUDO).LoadToForm(form, new string[] { "CoProducts" });
+                                bomUDO.LoadToForm(form, new string[] { "CoProducts" });
 
                                 ((Matrix)form.Items.Item(evargs.ItemUID).Specific).SetCellFocus(evargs.Row, 8);
 
@@ -128,12 +128,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         case "CFL_PhaRev":
                             {
                                 string revision = evargs.Values.First().Value["U_Code"].ToString();
-                                ((UIUDOBean)bomUDO).LoadFromForm(form);
+                                bomUDO.LoadFromForm(form);
                                 bomUDO.Phantoms.SetCurrentLine(evargs.Row - 1);
                                 bomUDO.Phantoms.U_Revision = revision;
                                 bomUDO.Phantoms.RevisionName = evargs.Values.First().Value["U_Description"].ToString();
 
-                                ((UIUDOBean)bomUDO).LoadToForm(form);
+                                bomUDO.LoadToForm(form);
 
                                 ((Matrix)form.Items.Item(evargs.ItemUID).Specific).SetCellFocus(evargs.Row, 7);
 
@@ -146,11 +146,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             // left as it was.
                             try
                             {
-                                ((UIUDOBean)bomUDO).LoadFromForm(form);
+                                bomUDO.LoadFromForm(form);
                                 bomUDO.Items.SetCurrentLine(evargs.Row - 1);
                                 bomUDO.Items.U_BinCode = evargs.Values.First().Value["BinCode"].ToString();
 
-                                ((UIUDOBean)bomUDO).LoadToForm(form);
+                                bomUDO.LoadToForm(form);
                             }
                             catch (Exception ex)
                             {

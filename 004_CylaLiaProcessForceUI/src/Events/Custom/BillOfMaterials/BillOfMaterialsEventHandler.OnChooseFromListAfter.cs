@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {
             Form currentForm = itemEvent.CurrentForm;
-            IChooseFromListEvent provider = ((IChooseFromListEvent)itemEvent.CFL_Event);
+            IChooseFromListEvent provider = itemEvent.CFL_Event;
             // A fresh bill bean is created on every pick. Each branch fills only the sections it
             // needs from the form and writes them back.
             IBillOfMaterial bomUDO = (IBillOfMaterial)CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial);
@@ -49,9 +49,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             // the form is released even when loading fails. Because of that, the
                             // outer freeze is no longer active after any branch has run.
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "header");
+                            bomUDO.LoadFromForm(currentForm, "header");
                             bomUDO.U_Project = Convert.ToString(provider.SelectedObjects.GetValue("PrjCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "header");
+                            bomUDO.LoadToForm(currentForm, "header");
                         }
                         finally
                         {
@@ -62,9 +62,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "header");
+                            bomUDO.LoadFromForm(currentForm, "header");
                             bomUDO.U_BpCode = Convert.ToString(provider.SelectedObjects.GetValue("CardCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "header");
+                            bomUDO.LoadToForm(currentForm, "header");
                         }
                         finally
                         {
@@ -79,9 +79,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             try
                             {
                                 currentForm.Freeze(true);
-                                (bomUDO as UIUDOBean).LoadFromForm(currentForm, "header");
+                                bomUDO.LoadFromForm(currentForm, "header");
                                 bomUDO.U_OcrCode = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                                (bomUDO as UIUDOBean).LoadToForm(currentForm, "header");
+                                bomUDO.LoadToForm(currentForm, "header");
                             }
                             finally
                             {
@@ -93,12 +93,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Items");
+                            bomUDO.LoadFromForm(currentForm, "Items");
                             // Row-level picks go to the row the event came from. The grid row is
                             // one-based and the bean line is zero-based.
                             bomUDO.Items.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.Items.U_OcrCode = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "Items");
+                            bomUDO.LoadToForm(currentForm, "Items");
                         }
                         finally
                         {
@@ -109,10 +109,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Items");
+                            bomUDO.LoadFromForm(currentForm, "Items");
                             bomUDO.Items.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.Items.U_OcrCode2 = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "Items");
+                            bomUDO.LoadToForm(currentForm, "Items");
                         }
                         finally
                         {
@@ -123,10 +123,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Items");
+                            bomUDO.LoadFromForm(currentForm, "Items");
                             bomUDO.Items.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.Items.U_OcrCode3 = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "Items");
+                            bomUDO.LoadToForm(currentForm, "Items");
                         }
                         finally
                         {
@@ -137,10 +137,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Items");
+                            bomUDO.LoadFromForm(currentForm, "Items");
                             bomUDO.Items.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.Items.U_OcrCode4 = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "Items");
+                            bomUDO.LoadToForm(currentForm, "Items");
                         }
                         finally
                         {
@@ -151,10 +151,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Items");
+                            bomUDO.LoadFromForm(currentForm, "Items");
                             bomUDO.Items.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.Items.U_OcrCode5 = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "Items");
+                            bomUDO.LoadToForm(currentForm, "Items");
                         }
                         finally
                         {
@@ -165,10 +165,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Items");
+                            bomUDO.LoadFromForm(currentForm, "Items");
                             bomUDO.Items.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.Items.U_Project = Convert.ToString(provider.SelectedObjects.GetValue("PrjCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "Items");
+                            bomUDO.LoadToForm(currentForm, "Items");
                         }
                         finally
                         {
@@ -179,10 +179,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Items");
+                            bomUDO.LoadFromForm(currentForm, "Items");
                             bomUDO.Items.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.Items.U_BinCode = Convert.ToString(provider.SelectedObjects.GetValue("BinCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "Items");
+                            bomUDO.LoadToForm(currentForm, "Items");
                         }
                         finally
                         {
@@ -193,10 +193,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "CoProducts");
+                            bomUDO.LoadFromForm(currentForm, "CoProducts");
                             bomUDO.CoProducts.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.CoProducts.U_OcrCode = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "CoProducts");
+                            bomUDO.LoadToForm(currentForm, "CoProducts");
                         }
                         finally
                         {
@@ -207,10 +207,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "CoProducts");
+                            bomUDO.LoadFromForm(currentForm, "CoProducts");
                             bomUDO.CoProducts.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.CoProducts.U_OcrCode2 = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "CoProducts");
+                            bomUDO.LoadToForm(currentForm, "CoProducts");
                         }
                         finally
                         {
@@ -221,10 +221,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "CoProducts");
+                            bomUDO.LoadFromForm(currentForm, "CoProducts");
                             bomUDO.CoProducts.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.CoProducts.U_OcrCode3 = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "CoProducts");
+                            bomUDO.LoadToForm(currentForm, "CoProducts");
                         }
                         finally
                         {
@@ -235,10 +235,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "CoProducts");
+                            bomUDO.LoadFromForm(currentForm, "CoProducts");
                             bomUDO.CoProducts.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.CoProducts.U_OcrCode4 = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "CoProducts");
+                            bomUDO.LoadToForm(currentForm, "CoProducts");
                         }
                         finally
                         {
@@ -249,10 +249,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "CoProducts");
+                            bomUDO.LoadFromForm(currentForm, "CoProducts");
                             bomUDO.CoProducts.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.CoProducts.U_OcrCode5 = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "CoProducts");
+                            bomUDO.LoadToForm(currentForm, "CoProducts");
                         }
                         finally
                         {
@@ -263,10 +263,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "CoProducts");
+                            bomUDO.LoadFromForm(currentForm, "CoProducts");
                             bomUDO.CoProducts.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.CoProducts.U_Project = Convert.ToString(provider.SelectedObjects.GetValue("PrjCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "CoProducts");
+                            bomUDO.LoadToForm(currentForm, "CoProducts");
                         }
                         finally
                         {
@@ -277,10 +277,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Scraps");
+                            bomUDO.LoadFromForm(currentForm, "Scraps");
                             bomUDO.Scraps.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.Scraps.U_OcrCode = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "Scraps");
+                            bomUDO.LoadToForm(currentForm, "Scraps");
                         }
                         finally
                         {
@@ -291,10 +291,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Scraps");
+                            bomUDO.LoadFromForm(currentForm, "Scraps");
                             bomUDO.Scraps.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.Scraps.U_OcrCode2 = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "Scraps");
+                            bomUDO.LoadToForm(currentForm, "Scraps");
                         }
                         finally
                         {
@@ -305,10 +305,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Scraps");
+                            bomUDO.LoadFromForm(currentForm, "Scraps");
                             bomUDO.Scraps.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.Scraps.U_OcrCode3 = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "Scraps");
+                            bomUDO.LoadToForm(currentForm, "Scraps");
                         }
                         finally
                         {
@@ -319,10 +319,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Scraps");
+                            bomUDO.LoadFromForm(currentForm, "Scraps");
                             bomUDO.Scraps.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.Scraps.U_OcrCode4 = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "Scraps");
+                            bomUDO.LoadToForm(currentForm, "Scraps");
                         }
                         finally
                         {
@@ -333,10 +333,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Scraps");
+                            bomUDO.LoadFromForm(currentForm, "Scraps");
                             bomUDO.Scraps.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.Scraps.U_OcrCode5 = Convert.ToString(provider.SelectedObjects.GetValue("OcrCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "Scraps");
+                            bomUDO.LoadToForm(currentForm, "Scraps");
                         }
                         finally
                         {
@@ -347,10 +347,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             currentForm.Freeze(true);
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Scraps");
+                            bomUDO.LoadFromForm(currentForm, "Scraps");
                             bomUDO.Scraps.SetCurrentLine(itemEvent.Row - 1);
                             bomUDO.Scraps.U_Project = Convert.ToString(provider.SelectedObjects.GetValue("PrjCode", 0));
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm, "Scraps");
+                            bomUDO.LoadToForm(currentForm, "Scraps");
                         }
                         finally
                         {
@@ -368,12 +368,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                 var itemCode = Convert.ToString(provider.SelectedObjects.GetValue("U_Code", 0));
                                 var itemDescription = Convert.ToString(provider.SelectedObjects.GetValue("U_Description", 0));
                                 currentForm.Freeze(true);
-                                (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Items");
+                                bomUDO.LoadFromForm(currentForm, "Items");
                                 bomUDO.Items.SetCurrentLine(itemEvent.Row - 1);
                                 bomUDO.Items.U_Revision = itemCode;
                                 var bomItem = bomUDO.Items as BillOfMaterialItems;
                                 bomItem.RevisionName = itemDescription;
-                                (bomUDO as UIUDOBean).LoadToForm(currentForm, "Items");
+                                bomUDO.LoadToForm(currentForm, "Items");
                             }
 
                             finally
@@ -390,12 +390,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                 var itemCode = Convert.ToString(provider.SelectedObjects.GetValue("U_Code", 0));
                                 var itemDescription = Convert.ToString(provider.SelectedObjects.GetValue("U_Description", 0));
                                 currentForm.Freeze(true);
-                                (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Scraps");
+                                bomUDO.LoadFromForm(currentForm, "Scraps");
                                 bomUDO.Scraps.SetCurrentLine(itemEvent.Row - 1);
                                 bomUDO.Scraps.U_Revision = itemCode;
                                 var bomItem = bomUDO.Scraps as BillOfMaterialScraps;
                                 bomItem.RevisionName = itemDescription;
-                                (bomUDO as UIUDOBean).LoadToForm(currentForm, "Scraps");
+                                bomUDO.LoadToForm(currentForm, "Scraps");
                             }
 
                             finally
@@ -412,12 +412,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                 var itemCode = Convert.ToString(provider.SelectedObjects.GetValue("U_Code", 0));
                                 var itemDescription = Convert.ToString(provider.SelectedObjects.GetValue("U_Description", 0));
                                 currentForm.Freeze(true);
-                                (bomUDO as UIUDOBean).LoadFromForm(currentForm, "CoProducts");
+                                bomUDO.LoadFromForm(currentForm, "CoProducts");
                                 bomUDO.CoProducts.SetCurrentLine(itemEvent.Row - 1);
                                 bomUDO.CoProducts.U_Revision = itemCode;
                                 var bomItem = (bomUDO.CoProducts as BillOfMaterialCoProducts);
                                 bomItem.RevisionName = itemDescription;
-                                (bomUDO as UIUDOBean).LoadToForm(currentForm, "CoProducts");
+                                bomUDO.LoadToForm(currentForm, "CoProducts");
                             }
 
                             finally
@@ -434,12 +434,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                 var itemCode = Convert.ToString(provider.SelectedObjects.GetValue("U_Code", 0));
                                 var itemDescription = Convert.ToString(provider.SelectedObjects.GetValue("U_Description", 0));
                                 currentForm.Freeze(true);
-                                (bomUDO as UIUDOBean).LoadFromForm(currentForm, "Phantoms");
+                                bomUDO.LoadFromForm(currentForm, "Phantoms");
                                 bomUDO.Phantoms.SetCurrentLine(itemEvent.Row - 1);
                                 bomUDO.Phantoms.U_Revision = itemCode;
                                 var bomItem = (bomUDO.Phantoms as BillOfMaterialPhantoms);
                                 bomItem.RevisionName = itemDescription;
-                                (bomUDO as UIUDOBean).LoadToForm(currentForm, "Phantoms");
+                                bomUDO.LoadToForm(currentForm, "Phantoms");
                             }
 
                             finally
@@ -459,7 +459,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             var itemCode = Convert.ToString(provider.SelectedObjects.GetValue("ItemCode", 0));
-                            (bomUDO as UIUDOBean).LoadFromForm(currentForm);
+                            bomUDO.LoadFromForm(currentForm);
                             // The header item code is cleared before the new one is written, so
                             // picking the same code again still counts as a change.
                             bomUDO.U_ItemCode = string.Empty;
@@ -467,11 +467,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             // Sequence numbers are stored for this form after the item code is set
                             // and before the bean is written back.
                             BillOfMaterialsSequenceManager.StoreSequenceNumbers(currentForm.UniqueID, bomUDO);
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm);
+                            bomUDO.LoadToForm(currentForm);
                         }
                         catch (Exception ex)
                         {
-                            (bomUDO as UIUDOBean).LoadToForm(currentForm);
+                            bomUDO.LoadToForm(currentForm);
                             CylaLia.Core.Connection.ConnectionHolder.Application.SetStatusBarMessage(ex.Message, BoMessageTime.bmt_Medium, true);
                         }
                         break;
@@ -479,17 +479,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         // The warehouse code is read from the first column of the first selected
                         // row, not by column name.
                         var headerWarehouseCode = Convert.ToString(provider.SelectedObjects.GetValue(0, 0));
-                        (bomUDO as UIUDOBean).LoadFromForm(currentForm, "header");
+                        bomUDO.LoadFromForm(currentForm, "header");
                         bomUDO.U_WhsCode = headerWarehouseCode;
-                        (bomUDO as UIUDOBean).LoadToForm(currentForm, "header");
+                        bomUDO.LoadToForm(currentForm, "header");
                         break;
                     case "190":
                         // The distribution rule code is read from the first column of the first
                         // selected row and stored in the header.
                         var distributionRuleCode = Convert.ToString(provider.SelectedObjects.GetValue(0, 0));
-                        (bomUDO as UIUDOBean).LoadFromForm(currentForm, "header");
+                        bomUDO.LoadFromForm(currentForm, "header");
                         bomUDO.U_OccrCode = distributionRuleCode;
-                        (bomUDO as UIUDOBean).LoadToForm(currentForm, "header");
+                        bomUDO.LoadToForm(currentForm, "header");
                         break;
                     case "602":
                         var resourceCode = Convert.ToString(provider.SelectedObjects.GetValue("U_ResCode", 0));
@@ -508,7 +508,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                 case "col_122":
                                 case "col_1":
                                 case "col_2":
-                                    (bomUDO as UIUDOBean).LoadFromForm(currentForm, "header", "Items", "Scraps", "Phantoms", "CoProducts");
+                                    bomUDO.LoadFromForm(currentForm, "header", "Items", "Scraps", "Phantoms", "CoProducts");
                                     {
                                         int nLastRow = bomUDO.Items.Count();
                                         // The row the pick was made on counts as inside the filled
@@ -665,7 +665,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                 case "col_2":
                                 case "col_122":
 
-                                    (bomUDO as UIUDOBean).LoadFromForm(currentForm, "header", "Items", "Scraps", "Phantoms", "CoProducts");
+                                    bomUDO.LoadFromForm(currentForm, "header", "Items", "Scraps", "Phantoms", "CoProducts");
                                     {
                                         int nLastRow = bomUDO.CoProducts.Count();
                                         // This uses the same in-place-or-append rule as the item
@@ -749,7 +749,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                 {
                                     case "col_1":
                                     case "col_2":
-                                        (bomUDO as UIUDOBean).LoadFromForm(currentForm, "header", "Items", "Scraps", "Phantoms", "CoProducts");
+                                        bomUDO.LoadFromForm(currentForm, "header", "Items", "Scraps", "Phantoms", "CoProducts");
                                         {
                                             int nLastRow = bomUDO.Phantoms.Count();
                                             // This uses the same in-place-or-append rule as the
@@ -814,7 +814,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                                 case "col_1":
                                 case "col_2":
 
-                                    (bomUDO as UIUDOBean).LoadFromForm(currentForm, "header", "Items", "Scraps", "Phantoms", "CoProducts");
+                                    bomUDO.LoadFromForm(currentForm, "header", "Items", "Scraps", "Phantoms", "CoProducts");
                                     {
                                         int nLastRow = bomUDO.Scraps.Count();
                                         // This uses the same in-place-or-append rule as the item

@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             // columns skip the load and recalculation entirely.
                             if (!string.IsNullOrEmpty(column.DataBind.TableName) && !string.IsNullOrEmpty(column.DataBind.Alias))
                             {
-                                (bom as UIUDOBean).LoadFromForm(frm);
+                                bom.LoadFromForm(frm);
                                 // Matrix rows are 1-based and document lines are 0-based, so UI
                                 // row 3 becomes line index 2.
                                 recalcRequired = ((IExtendedUDO)bom).RecalcRequired(column.DataBind.TableName, column.DataBind.Alias, itemEvent.Row - 1);
@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             EditText editText = item.Specific as EditText;
                             if (!string.IsNullOrEmpty(editText.DataBind.TableName) && !string.IsNullOrEmpty(editText.DataBind.Alias))
                             {
-                                (bom as UIUDOBean).LoadFromForm(frm);
+                                bom.LoadFromForm(frm);
                                 // The same Row - 1 conversion is applied for header edit fields.
                                 recalcRequired = ((IExtendedUDO)bom).RecalcRequired(editText.DataBind.TableName, editText.DataBind.Alias, itemEvent.Row - 1);
                             }
@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         if (recalcRequired)
                         {
                             ((IExtendedUDO)bom).RecalcFormulasNew();
-                            (bom as UIUDOBean).LoadToForm(frm);
+                            bom.LoadToForm(frm);
                         }
                     }
                     finally
@@ -114,7 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     if (itemEvent.ItemChanged && itemEvent.ItemUID == "yield" && itemEvent.ActionSuccess)
                     {
                         var order = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otBillOfMaterial) as IBillOfMaterial;
-                        (order as UIUDOBean).LoadFromForm(frm);
+                        order.LoadFromForm(frm);
                         Form newForm = FormDispatcher.Dispatch("DORBEFEN_UpdateYield").LoadForm();
                         // The child form's UID is stored on this form so OnFormActivateAfter can
                         // bring the dialog back to the front.
@@ -154,7 +154,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         try
                         {
                             frm.Freeze(true);
-                            ((bom as UIUDOBean)).LoadFromForm(frm);
+                            bom.LoadFromForm(frm);
 
                             // The form is reloaded only when renumbering changed something. Only
                             // the header and the four line sections are written back.
@@ -607,7 +607,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     // load OCR COde into Child Form
                     List<string> existingOcrCodes = new List<string>();
                     var bo = UdoFactoryClass.CreateDocument("", ObjectTypes.otBillOfMaterial) as IBillOfMaterial;
-                    (bo as UIUDOBean).LoadFromForm(ConnectionHolder.Application.Forms.Item(ParentForm));
+                    bo.LoadFromForm(ConnectionHolder.Application.Forms.Item(ParentForm));
                     // The CFL UID selects header or line level. For lines, the current line is set
                     // to row - 1, and all five dimension codes are collected.
                     switch (cflUID)
@@ -622,7 +622,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             break;
                         case "CFLOcrCodeI":
                             opennedForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.BOMItem.ToString();
-                            ((IUDOChildBean)bo.Items).SetCurrentLine(row - 1);
+                            bo.Items.SetCurrentLine(row - 1);
                             existingOcrCodes.Add(bo.Items.U_OcrCode);
                             existingOcrCodes.Add(bo.Items.U_OcrCode2);
                             existingOcrCodes.Add(bo.Items.U_OcrCode3);
@@ -631,7 +631,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             break;
                         case "CFLOcrCodeC":
                             opennedForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.BOMCoProduct.ToString();
-                            ((IUDOChildBean)bo.CoProducts).SetCurrentLine(row - 1);
+                            bo.CoProducts.SetCurrentLine(row - 1);
                             existingOcrCodes.Add(bo.CoProducts.U_OcrCode);
                             existingOcrCodes.Add(bo.CoProducts.U_OcrCode2);
                             existingOcrCodes.Add(bo.CoProducts.U_OcrCode3);
@@ -640,7 +640,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                             break;
                         case "CFLOcrCodeS":
                             opennedForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.BOMScrap.ToString();
-                            ((IUDOChildBean)bo.Scraps).SetCurrentLine(row - 1);
+                            bo.Scraps.SetCurrentLine(row - 1);
                             existingOcrCodes.Add(bo.Scraps.U_OcrCode);
                             existingOcrCodes.Add(bo.Scraps.U_OcrCode2);
                             existingOcrCodes.Add(bo.Scraps.U_OcrCode3);

@@ -126,7 +126,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             // Must run before LoadFromForm so the bean sees edits still held only
                             // in the grid data tables.
                             BillOfMaterialsTechnologyEventHandler.SaveAllDataTablesToDbDataSource(form, true);
-                           ((UIUDOBean)((CylaLia.ProcessForce.API.Documents.BillOfMaterials.IUIBillOfMaterial)bom)).LoadFromForm(form);
+                           ((CylaLia.ProcessForce.API.Documents.BillOfMaterials.IUIBillOfMaterial)bom).LoadFromForm(form);
                             int editedRow = Convert.ToInt32(menuEvent.MenuUID.Replace("_BMRtgDel", ""));
                             // 1-based suffix, 0-based line: "_BMRtgDel1" deletes line index 0.
                             bom.Routings.DelRowAtPos(editedRow - 1);
@@ -136,7 +136,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             form.DataSources.UserDataSources.Item("OprGrdSR").Value = string.Empty;
                             form.DataSources.UserDataSources.Item("RoutingsSR").Value = string.Empty;
                             form.DataSources.UserDataSources.Item("OBOpGrdSR").Value = string.Empty;
-                            ((UIUDOBean)((CylaLia.ProcessForce.API.Documents.BillOfMaterials.IUIBillOfMaterial)bom)).LoadToForm(form);
+                            ((CylaLia.ProcessForce.API.Documents.BillOfMaterials.IUIBillOfMaterial)bom).LoadToForm(form);
 
                         }
                         finally
@@ -217,7 +217,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                         BillOfMaterialsTechnologyEventHandler.RefreshSelectedRouting(form, true);
                         CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations.Manager.RoutingOperationRelationManager routingOperationRelationManager = new CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations.Manager.RoutingOperationRelationManager();
 
-                        ((UIUDOBean)bom).LoadFromForm(menuEvent.CurrentForm, true);
+                        bom.LoadFromForm(menuEvent.CurrentForm, true);
 
 
                         string rowId = menuEvent.MenuUID.Replace("_BOMPERReL", "");
@@ -335,7 +335,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             
                             IBillOfMaterial billOfMaterial = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.BillOfMaterial);
 
-                            ((UIUDOBean)billOfMaterial).LoadFromForm(form);
+                            billOfMaterial.LoadFromForm(form);
 
                             decimal quantityForOneMOOperation = (decimal)billOfMaterial.GetFullQuantityOfMOComponent(ItemType, BaseLine);
                       // A zero total quantity cannot be split across operations, so the user gets
@@ -455,7 +455,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 rtgRsPrpDS.Value = rtgCode;
 
                 bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty,ObjectTypes.BillOfMaterial) as CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial;
-                ((UIUDOBean)bom).LoadFromForm(form);
+                bom.LoadFromForm(form);
                 for (int i = 0; i < bom.RoutingOperations.Count; i++)
                 {
                     bom.RoutingOperations.SetCurrentLine(i);
@@ -557,7 +557,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
                 bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty,ObjectTypes.BillOfMaterial) as CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial;
 
-                ((UIUDOBean)bom).LoadFromForm(form);
+                bom.LoadFromForm(form);
 
                 for (int i = 0; i < bom.RoutingOperations.Count; i++)
                 {
@@ -643,7 +643,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 int editedRow = int.Parse(menuEvent.MenuUID.Replace("_BMOperPrpAdd", ""));
                 IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial;
 
-                ((UIUDOBean)bom).LoadFromForm(form);
+                bom.LoadFromForm(form);
 
                 DataTable OperPrpDT = form.DataSources.DataTables.Item("OperPrpDT");
                 string rtgCode = OperPrpDT.GetValue("U_RtgCode", editedRow);
@@ -670,7 +670,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     }
 
                 }
-                ((UIUDOBean)bom).LoadToForm(form);
+                bom.LoadToForm(form);
 
                 DBDataSource dbDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM13");
                 Dictionary<string, string> filters = new Dictionary<string, string>();
@@ -702,7 +702,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 int editedRow = int.Parse(menuEvent.MenuUID.Replace("_BMOperPrpDel", ""));
                 IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial;
 
-                ((UIUDOBean)bom).LoadFromForm(form);
+                bom.LoadFromForm(form);
 
                 DataTable OperPrpDT = form.DataSources.DataTables.Item("OperPrpDT");
                 string rtgCode = OperPrpDT.GetValue("U_RtgCode", editedRow);
@@ -754,7 +754,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 int editedRow = int.Parse(menuEvent.MenuUID.Replace("_BMResPrpAdd", ""));
                 IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial;
 
-                ((UIUDOBean)bom).LoadFromForm(form);
+                bom.LoadFromForm(form);
 
                 DataTable ResPropDT = form.DataSources.DataTables.Item("ResPropDT");
                 string rtgCode = ResPropDT.GetValue("U_RtgCode", editedRow);
@@ -780,7 +780,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     }
 
                 }
-                ((UIUDOBean)bom).LoadToForm(form);
+                bom.LoadToForm(form);
 
                 DBDataSource dbDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM17");
                 Dictionary<string, string> filters = new Dictionary<string, string>();
@@ -812,7 +812,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 int editedRow = int.Parse(menuEvent.MenuUID.Replace("_BMResPrpDel", ""));
                 IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial;
 
-                ((UIUDOBean)bom).LoadFromForm(form);
+                bom.LoadFromForm(form);
 
                 DataTable ResPropDT = form.DataSources.DataTables.Item("ResPropDT");
                 string rtgCode = ResPropDT.GetValue("U_RtgCode", editedRow);
@@ -868,7 +868,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 int editedRow = int.Parse(menuEvent.MenuUID.Replace("_BMResAdd", ""));
                 IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial;
 
-                ((UIUDOBean)bom).LoadFromForm(form);
+                bom.LoadFromForm(form);
 
                 DataTable OprRscGrdDT = form.DataSources.DataTables.Item("OprRscGrdDT");
                 string rtgCode = OprRscGrdDT.GetValue("U_RtgCode", editedRow);
@@ -897,7 +897,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 // U_RtgOprRscCode is left unset, so the new line stays without a resource number
                 // until it is assigned elsewhere.
                 bom.RoutingOperationResources.U_RtgOprCode = rtgOprCode;
-                ((UIUDOBean)bom).LoadToForm(form);
+                bom.LoadToForm(form);
 
                 DBDataSource dbDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM16");
                 Dictionary<string, string> filters = new Dictionary<string, string>();
@@ -936,7 +936,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 int editedRow = int.Parse(menuEvent.MenuUID.Replace("_BMResDel", ""));
                 IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty,ObjectTypes.BillOfMaterial) as CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial;
 
-                ((UIUDOBean)bom).LoadFromForm(form);
+                bom.LoadFromForm(form);
 
                 DataTable OprRscGrdDT = form.DataSources.DataTables.Item("OprRscGrdDT");
                 string rtgCode = OprRscGrdDT.GetValue("U_RtgCode", editedRow);
@@ -955,7 +955,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
                 }
                 OprRscGrdDT.Rows.Clear();
-                ((UIUDOBean)bom).LoadToForm(form);
+                bom.LoadToForm(form);
 
                 DBDataSource dbDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_BOM16");
                 Dictionary<string, string> filters = new Dictionary<string, string>();
@@ -995,7 +995,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty,
                    CylaLia.ProcessForce.API.Core.ObjectTypes.BillOfMaterial) as CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial;
 
-                ((UIUDOBean)bom).LoadFromForm(form);
+                bom.LoadFromForm(form);
 
                 DataTable OprGrdDT = form.DataSources.DataTables.Item("OprGrdDT");
                 UserDataSource oprGrdSR = form.DataSources.UserDataSources.Item("OprGrdSR");
@@ -1033,7 +1033,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
 
                
-                ((UIUDOBean)bom).LoadToForm(form);
+                bom.LoadToForm(form);
                 // Rebuilds the operation grid for the current routing, since LoadToForm changes
                 // the underlying lines.
                 BillOfMaterialsTechnologyEventHandler.RefreshSelectedRouting(form, false);
@@ -1062,7 +1062,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 int editedRow = int.Parse(menuEvent.MenuUID.Replace("_BMOperDel", ""));
                 IBillOfMaterial bom = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty,ObjectTypes.BillOfMaterial) as CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial;
 
-                ((UIUDOBean)bom).LoadFromForm(form, true);
+                bom.LoadFromForm(form, true);
                 DataTable OprGrdDT = form.DataSources.DataTables.Item("OprGrdDT");
                 UserDataSource oprGrdSR = form.DataSources.UserDataSources.Item("OprGrdSR");
                 if (oprGrdSR.Value == editedRow.ToString())
@@ -1124,7 +1124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 // With no matching operation the document is not reloaded, so the form keeps what
                 // was just saved to it.
                 if(changesWereMade)
-                    ((UIUDOBean)bom).LoadToForm(form);
+                    bom.LoadToForm(form);
                
                 CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology.BillOfMaterialsTechnologyEventHandler.RefreshSelectedRouting(form, false);
                 if (form.Mode == BoFormMode.fm_OK_MODE) form.Mode = BoFormMode.fm_UPDATE_MODE;

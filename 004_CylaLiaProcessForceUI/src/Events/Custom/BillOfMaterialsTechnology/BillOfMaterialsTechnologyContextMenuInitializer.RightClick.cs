@@ -271,7 +271,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     // the grids count towards the match.
                     IBillOfMaterial _billOfMaterial = (IBillOfMaterial)UdoFactoryClass.CreateDocument("", ObjectTypes.BillOfMaterial);
 
-                    ((UIUDOBean)_billOfMaterial).LoadFromForm(form);
+                    _billOfMaterial.LoadFromForm(form);
 
                     // The entry is offered only when more than one input/output line of the loaded
                     // document shares this row's item type and base line, i.e. the component is

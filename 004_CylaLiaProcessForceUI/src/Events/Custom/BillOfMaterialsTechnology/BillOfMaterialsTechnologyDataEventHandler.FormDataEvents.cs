@@ -56,11 +56,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     BillOfMaterialsTechnologyEventHandler.SaveAllDataTablesToDbDataSource(frm, true);
                     BillOfMaterialsTechnologyEventHandler.SetTechInstructionsIntoUDS(frm);
                     
-                    ((udo as UIUDOBean)).LoadFromForm(frm);
+                    udo.LoadFromForm(frm);
 
                     // A false result blocks the add and shows the document's error description;
                     // any exception also blocks it, with the exception message.
-                    if (!(udo as UIUDOBean).LoadToFormBeforeAdd(frm))
+                    if (!udo.LoadToFormBeforeAdd(frm))
                     {
                         // Passing false to SetBubbleEvent cancels the pending form action.
                         SetBubbleEvent(false, udo.ErrorDescription);
@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             {
                 try
                 {
-                   (udo as UIUDOBean).AfterAdd(businessObjectInfo.ActionSuccess);
+                   udo.AfterAdd(businessObjectInfo.ActionSuccess);
                 }
                 catch (Exception ex)
                 {
@@ -158,11 +158,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     BillOfMaterialsTechnologyEventHandler.SaveAllDataTablesToDbDataSource(frm, false);
                     BillOfMaterialsTechnologyEventHandler.SetTechInstructionsIntoUDS(frm);
 
-                    (udo as UIUDOBean).LoadFromForm(frm, true);
+                    udo.LoadFromForm(frm, true);
                     (udo as BillOfMaterial).WithoutComBoBox = true;
                     // LoadFromForm is called with true and WithoutComBoBox is set before this
                     // check; a false result cancels the update.
-                    if (!(udo as UIUDOBean).LoadToFormBeforeUpdate(frm))
+                    if (!udo.LoadToFormBeforeUpdate(frm))
                     {
                         SetBubbleEvent(false, udo.ErrorDescription);
                     }
@@ -197,9 +197,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 try
                 {
                     frm.Freeze(true);
-                   (udo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                   udo.AfterUpdate(businessObjectInfo.ActionSuccess);
 
-                    (udo as UIUDOBean).LoadToForm(frm);
+                    udo.LoadToForm(frm);
 
                     try
                     {
@@ -280,7 +280,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 {
                     frm.Freeze(true);
 
-                    (udo as UIUDOBean).LoadFromForm(frm);
+                    udo.LoadFromForm(frm);
 
                     // Only a failed CanDelete or an exception blocks the delete; otherwise the
                     // bubble state is left as it is.
@@ -311,7 +311,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             {
                 try
                 {
-                    (udo as UIUDOBean).AfterDelete(businessObjectInfo.ActionSuccess);
+                    udo.AfterDelete(businessObjectInfo.ActionSuccess);
                 }
                 catch (Exception ex)
                 {
@@ -372,13 +372,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     // stays unchanged.
                     IBillOfMaterial oBom = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials) as IBillOfMaterial;
 
-                    (oBom as UIUDOBean).LoadFromForm(frm);
-                    (oBom as UIUDOBean).LoadToFormAfterLoad(frm);
+                    oBom.LoadFromForm(frm);
+                    oBom.LoadToFormAfterLoad(frm);
 
                     // Select first Operation in Routings Header
                     if (oBom.Routings.Count(p => !string.IsNullOrEmpty(p.U_RtgCode)) > 0)
                     {
-                        (((SAPbouiCOM.Matrix)frm.Items.Item("Routings").Specific).Columns.Item(0).Cells.Item(1) as SAPbouiCOM.Cell).Click(SAPbouiCOM.BoCellClickType.ct_Regular, 0);
+                        ((SAPbouiCOM.Matrix)frm.Items.Item("Routings").Specific).Columns.Item(0).Cells.Item(1).Click(SAPbouiCOM.BoCellClickType.ct_Regular, 0);
                         ((SAPbouiCOM.Grid)frm.Items.Item("OprGrd").Specific).Columns.Item("RowsHeader").Click(0, false, 0);
                     }
 

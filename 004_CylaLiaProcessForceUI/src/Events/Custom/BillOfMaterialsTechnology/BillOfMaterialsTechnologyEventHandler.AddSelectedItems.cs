@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 // block unfreezes it on every path, including the early returns and any exception.
                 form.Freeze(true);
                 Grid gridControl = (Grid)form.Items.Item("OBOutGrd").Specific;
-                UserDataSource RoutingOperationUDS = (UserDataSource)form.DataSources.UserDataSources.Item("RtgOprDS");
+                UserDataSource RoutingOperationUDS = form.DataSources.UserDataSources.Item("RtgOprDS");
                 if (string.IsNullOrEmpty(form.DataSources.UserDataSources.Item("OBRtgUDS").Value))
                 {
                     ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_BOM_SelectRoutingFirst"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     return;
                }
                 var bom = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials) as IBillOfMaterial;
-                (bom as UIUDOBean).LoadFromForm(form);
+                bom.LoadFromForm(form);
                 // The operation value is read as "routing;operation line", for example "R1; 20",
                 // which gives RtgCode "R1" and RtgOprCode 20. If there is no ';' then val[1]
                 // throws, and if the part after it is not numeric Convert.ToInt32 throws.
@@ -114,7 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     bom.RoutingsOperationInputOutput.Add();
                 }
 
-                var I_Bom = ((bom as IBillOfMaterial) as IUIBillOfMaterial);
+                var I_Bom = (bom as IUIBillOfMaterial);
                 // Pushes the changed document back to the form, including the @DORBEFEN_BOM14 data
                 // source that is copied from next. This has to happen before the copy, or the new
                 // lines would be missing from the table.
@@ -193,7 +193,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             {
                 form.Freeze(true);
                 Grid gridControl = (Grid)form.Items.Item("OBInptGrd").Specific;
-                UserDataSource RoutingOperationUDS = (UserDataSource)form.DataSources.UserDataSources.Item("RtgOprDS");
+                UserDataSource RoutingOperationUDS = form.DataSources.UserDataSources.Item("RtgOprDS");
                 if (string.IsNullOrEmpty(form.DataSources.UserDataSources.Item("OBRtgUDS").Value))
                 {
                     ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_BOM_SelectRoutingFirst"), BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
@@ -211,7 +211,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 }
 
                 var bom = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials) as IBillOfMaterial;
-                (bom as UIUDOBean).LoadFromForm(form);
+                bom.LoadFromForm(form);
                 // The operation value is read as "routing;operation line". If there is no ';' then
                 // val[1] throws, and if the second part is not numeric the conversion throws.
                 var val = RoutingOperationUDS.Value.Split(';');
@@ -265,7 +265,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     bom.RoutingsOperationInputOutput.Add();
                 }
 
-                var I_Bom = ((bom as IBillOfMaterial) as IUIBillOfMaterial);
+                var I_Bom = (bom as IUIBillOfMaterial);
                 // The form must be reloaded before @DORBEFEN_BOM14 is copied, so that the copy
                 // includes the lines just added.
                 I_Bom.LoadToFormWithourRefreshingComboBoxes(form);

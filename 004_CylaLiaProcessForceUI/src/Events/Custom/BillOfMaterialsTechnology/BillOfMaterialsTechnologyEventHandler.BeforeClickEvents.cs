@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 // A fresh document object is filled from the current form values, so the check
                 // sees unsaved edits rather than stored data.
                 IBillOfMaterial bom = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials);
-                (bom as UIUDOBean).LoadFromForm(form);
+                bom.LoadFromForm(form);
                 // Only filled rows are checked. Rows are grouped by item type text joined to the
                 // base line number, so each group holds every operation split for one component
                 // line.

@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             // current rows.
             SaveAllDataTablesToDbDataSource(form, false);
 
-            (bean as UIUDOBean).LoadFromForm(form);
+            bean.LoadFromForm(form);
 
             var rowIndex = itemEvent.Row;
             var dtOperationResourceDT = form.DataSources.DataTables.Item("OprRscGrdDT");
@@ -119,7 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             // The grid is cleared and rebuilt from @DORBEFEN_BOM16, keeping only the lines of this
             // routing operation, so newly added lines show up.
             dtOperationResourceDT.Rows.Clear();
-            (bean as UIUDOBean).LoadToForm(form);
+            bean.LoadToForm(form);
             var fillValues = new Dictionary<string, string>();
             fillValues.Add("U_RtgCode", RtgName);
             fillValues.Add("U_OprCode", OprCode);

@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 }
 
                 IBillOfMaterial bom = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PF_OBOM) as IBillOfMaterial;
-                (bom as UIUDOBean).LoadFromForm(form);
+                bom.LoadFromForm(form);
                 var dataTable = grid.DataTable;
                 // Only the first grid row supplies the routing, operation and routing operation
                 // keys; every row in this grid is assumed to belong to that same routing
@@ -214,7 +214,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 }
 
                 IBillOfMaterial bom = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PF_OBOM) as IBillOfMaterial;
-                (bom as UIUDOBean).LoadFromForm(form);
+                bom.LoadFromForm(form);
                 var dataTable = grid.DataTable;
                 // Keys come from the first selected row in selection order, translated to a data
                 // table index because sorting can make grid rows and table rows differ.

@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             {
                 form.Freeze(true);
                 IBillOfMaterial bom = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials);
-                ((UIUDOBean)bom).LoadFromForm(form, new string[] { itemEvent.ItemUID });
+                bom.LoadFromForm(form, new string[] { itemEvent.ItemUID });
 
                 for (int ix = 0; ix < bom.Routings.Count; ix++)
                 {
@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 bom.Routings.SetCurrentLine(itemEvent.Row - 1);
                 bom.Routings.U_IsRollUpDefault = "Y";
 
-                ((UIUDOBean)bom).LoadToForm(form, new string[] { itemEvent.ItemUID });
+                bom.LoadToForm(form, new string[] { itemEvent.ItemUID });
 
                 return false;
             }
@@ -104,7 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             if (bom == null)
             {
                 bom = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials) as IBillOfMaterial;
-                ((UIUDOBean)bom).LoadFromForm(form);
+                bom.LoadFromForm(form);
             }
             for (int ix = 0; ix < bom.RoutingsOperationInputOutput.Count; ix++)
             {
@@ -166,7 +166,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     return;
 
                 IBillOfMaterial bom = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials) as IBillOfMaterial;
-                ((UIUDOBean)bom).LoadFromForm(form);
+                bom.LoadFromForm(form);
 
                 var dt = oGrid.DataTable;
 

@@ -212,8 +212,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     // Saving the form into a document object and loading it straight back
                     // recomputes dependent values after a validated field changes.
                     var bom = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterialDocument) as CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial;
-                    (bom as UIUDOBean).LoadFromForm(frm);
-                    (bom as UIUDOBean).LoadToForm(frm);
+                    bom.LoadFromForm(frm);
+                    bom.LoadToForm(frm);
                 }
                 catch (Exception e)
                 {

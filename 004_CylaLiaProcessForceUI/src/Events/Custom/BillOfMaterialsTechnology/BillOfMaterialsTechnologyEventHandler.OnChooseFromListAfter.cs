@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             // rebuilt from the form, and in the grid's data table. The document is
                             // then loaded back into the form, so both copies stay in step.
                             var billOfMaterial = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as IBillOfMaterial;
-                            (billOfMaterial as UIUDOBean).LoadFromForm(form);
+                            billOfMaterial.LoadFromForm(form);
                             string wordCode = selectedObjects.GetValue("U_WordCode", 0).ToString();
                             string wordName = selectedObjects.GetValue("U_WordName", 0).ToString();
                             var dataTable = form.DataSources.DataTables.Item("ResPropDT");
@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             // Same steps as the resource word-code pick, but for operation
                             // properties and the OperPrpDT table.
                             var billOfMaterial = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as IBillOfMaterial;
-                            (billOfMaterial as UIUDOBean).LoadFromForm(form);
+                            billOfMaterial.LoadFromForm(form);
                             string wordCode = selectedObjects.GetValue("U_WordCode", 0).ToString();
                             string wordName = selectedObjects.GetValue("U_WordName", 0).ToString();
                             var dataTable = form.DataSources.DataTables.Item("OperPrpDT");
@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             // Same steps again, for input/output properties and the OBPprpDT
                             // table.
                             var billOfMaterial = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as IBillOfMaterial;
-                            (billOfMaterial as UIUDOBean).LoadFromForm(form);
+                            billOfMaterial.LoadFromForm(form);
                             string wordCode = selectedObjects.GetValue("U_WordCode", 0).ToString();
                             string wordName = selectedObjects.GetValue("U_WordName", 0).ToString();
                             var dataTable = form.DataSources.DataTables.Item("OBPprpDT");

@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
         {
             try
             {
-                SAPbouiCOM.ChooseFromListEvent cflEvent = (SAPbouiCOM.ChooseFromListEvent)itemEvent.CFL_Event;
+                SAPbouiCOM.ChooseFromListEvent cflEvent = itemEvent.CFL_Event;
 
                 // The operation overlay list is replaced by a custom form, so the standard list
                 // must be stopped from opening afterwards.

@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             // the change is applied to a copy and not to the database.
                             ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial BOM = ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials);
 
-                            (BOM as UIUDOBean).LoadFromForm(form);
+                            BOM.LoadFromForm(form);
                             // Finds the operation input or output row that matches the edited grid
                             // row by routing, routing operation, direction and operation code. The
                             // result is null when nothing matches.

@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 int currentSeq = dataTable.GetValue("U_OprSequence", grid.GetDataTableRowIndex(itemEvent.Row));
                 CylaLia.ProcessForce.API.Documents.BillOfMaterials.IBillOfMaterial bom =
                     CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.BillOfMaterials);
-                (bom as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                bom.LoadFromForm(form);
                 // Throws if no routing operation has this sequence, because First is used rather
                 // than FirstOrDefault.
                 var currentOper = bom.RoutingOperations.Where(e => e.U_OprSequence == currentSeq).First();

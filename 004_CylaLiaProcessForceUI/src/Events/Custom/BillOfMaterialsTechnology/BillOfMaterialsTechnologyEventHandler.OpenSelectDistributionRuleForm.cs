@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 var currentRowInGrid = oprResourcesGrd.GetDataTableRowIndex(row);
                 SAPbouiCOM.DataTable oprResourcesDataTable = oprResourcesGrd.DataTable;
                 IBillOfMaterial oldBOM = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials);
-                (oldBOM as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(OldBOMForm);
+                oldBOM.LoadFromForm(OldBOMForm);
                 var lineNum = oprResourcesDataTable.GetValue("U_LineNum", currentRowInGrid);
 
                 var rscs = oldBOM.RoutingOperationResources.FirstOrDefault(p => p.U_LineNum == lineNum);

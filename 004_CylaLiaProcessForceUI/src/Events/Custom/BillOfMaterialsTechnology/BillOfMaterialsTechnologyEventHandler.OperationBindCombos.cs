@@ -118,7 +118,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 				if (Cbxuds.Value != "0")
 				{
 					var bom = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials) as IBillOfMaterial;
-					(bom as UIUDOBean).LoadFromForm(form);
+					bom.LoadFromForm(form);
 
 					string opr = "";
 					int oprSequence = -1;
@@ -202,7 +202,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 				int.TryParse(val[1].Trim(), out oprSequence);
 
 				var bom = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials) as IBillOfMaterial;
-				(bom as UIUDOBean).LoadFromForm(frm);
+				bom.LoadFromForm(frm);
 
 				(bom as IUIBillOfMaterial).LoadInOutItems(frm, rtgCode, oprSequence);
 
@@ -246,7 +246,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 		private void FillSequenceValues(SAPbouiCOM.Form frm, DataTable SelOtpDT)
 		{
 			var bom = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials) as IBillOfMaterial;
-			(bom as UIUDOBean).LoadFromForm(frm);
+			bom.LoadFromForm(frm);
 			// Each row is matched back to its BOM line through U_BaseLine to get the sequence
 			// number and item name; rows with an item type other than CP, SC, PH or IT are left
 			// unchanged.
@@ -333,7 +333,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 			{
 				frm.Freeze(true);
 				var bom = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials) as IBillOfMaterial;
-				(bom as UIUDOBean).LoadFromForm(frm, itemEvent.ItemUID);
+				bom.LoadFromForm(frm, itemEvent.ItemUID);
 				for (int i = 0; i < bom.Routings.Count; i++)
 				{
 					bom.Routings.SetCurrentLine(i);
@@ -344,7 +344,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 				// 0; every other routing was reset to "N" first so exactly one stays default.
 				bom.Routings.SetCurrentLine(itemEvent.Row - 1);
 				bom.Routings.U_IsDefault = "Y";
-				(bom as UIUDOBean).LoadToForm(frm, itemEvent.ItemUID);
+				bom.LoadToForm(frm, itemEvent.ItemUID);
 				// Returning false lets the caller treat the event as handled without further
 				// default processing of the check box change.
 				return false;

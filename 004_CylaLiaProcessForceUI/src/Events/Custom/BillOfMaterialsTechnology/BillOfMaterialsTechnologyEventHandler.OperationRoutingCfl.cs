@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             // Pending grid edits are pushed into the DB data sources before the document is loaded
             // from the form, so they are not lost when the document is written back.
             SaveAllDataTablesToDbDataSource(frm, false);
-            (document as UIUDOBean).LoadFromForm(frm, true);
+            document.LoadFromForm(frm, true);
             string currentRoutingCode = dataTable.GetValue("U_RtgCode", rowIndex);
             string currentOperationCode = dataTable.GetValue("U_OprCode", rowIndex);
             // Routing code, sequence and operation code together pick out the edited line, so
@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     document.RoutingOperations.U_OprCode = dt.GetValue("U_OprCode", j);
                 }
             }
-            (document as UIUDOBean).LoadToForm(frm);
+            document.LoadToForm(frm);
             RefreshSelectedRouting(frm, false);
         }
 
@@ -80,7 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             // The grids are emptied once written back, so the lines of a routing replaced that they show are not
             // written back again when the selection is shown anew below.
             SaveAllDataTablesToDbDataSource(frm, true);
-            (document as UIUDOBean).LoadFromForm(frm, true);
+            document.LoadFromForm(frm, true);
             Matrix oMatrix = frm.Items.Item("Routings").Specific as Matrix;
             // The selected row is read before the form is reloaded, and the selection change is
             // raised again afterwards so its dependent data is rebuilt.
@@ -120,7 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 }
             }
 
-            (document as UIUDOBean).LoadToForm(frm);
+            document.LoadToForm(frm);
             int currentRow = nextSelectedRow;
             if (currentRow > 0)
             {
@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
                 string currentlySelectedRoutingCode = uRoutingCodeDataSource.Value.Trim();
                 IBillOfMaterial document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otBillOfMaterial) as IBillOfMaterial;
-                (document as UIUDOBean).LoadFromForm(frm);
+                document.LoadFromForm(frm);
 
                 var operationNames = this.GetOperationNames(document);
 

@@ -133,7 +133,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             // Only the routing input/output section is loaded from the form, which keeps this
             // check cheap enough to run on routing and operation changes.
             IBillOfMaterial bom = UdoFactoryClass.CreateDocument("", ObjectTypes.BillOfMaterial);
-            ((UIUDOBean)bom).LoadFromForm(frm, new string[] { "RtgOprInOut" });
+            bom.LoadFromForm(frm, new string[] { "RtgOprInOut" });
                 // Returns true when no filled input/output row of this routing operation has
                 // U_InTimeCalc set to Yes. Rows that are not filled are ignored, so blank grid
                 // lines do not lock the cell.
@@ -178,7 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             // LoadFromForm reads the current state and later reloading the form does not lose
             // them.
             SaveAllDataTablesToDbDataSource(frm, false);
-            ((UIUDOBean)bom).LoadFromForm(frm);
+            bom.LoadFromForm(frm);
             int row = cflEvent.Row;
             var frmDT = frm.DataSources.DataTables.Item("OBPprpDT");
             string rtgName = frmDT.GetValue("U_RtgCode", cflEvent.Row);
@@ -239,7 +239,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             // Grid edits must be saved before the bean is loaded, because the bean is written back
             // to the form afterwards and would otherwise replace unsaved values.
             SaveAllDataTablesToDbDataSource(frm, false);
-            ((UIUDOBean)bom).LoadFromForm(frm);
+            bom.LoadFromForm(frm);
 
             int row = cflEvent.Row;
             var frmDT = frm.DataSources.DataTables.Item("OprGrdDT");
@@ -262,7 +262,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     break;
                 }
             }
-            ((UIUDOBean)bom).LoadToForm(frm);
+            bom.LoadToForm(frm);
             // The selected routing is refreshed after the reload so that dependent grids show the
             // new overlap code.
             RefreshSelectedRouting(frm, false);
@@ -280,7 +280,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             string U_OprCode = OperPrpDT.GetValue("U_OprCode", cflEvent.Row);
             int U_RtgOprCode = (int)OperPrpDT.GetValue("U_RtgOprCode", cflEvent.Row);
 
-            (bean as API.Core.UIUDOBean).LoadFromForm(form);
+            bean.LoadFromForm(form);
 
             // Only the first pick may reuse an existing blank property line; every further pick
             // goes to the last line or a newly added one. If the list returns no rows, the bean is
@@ -367,7 +367,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
             // resources, each with its own properties.
             int U_RtOpRscCode = ResPropDT.GetValue("U_RtOpRscCode", cflEvent.Row);
 
-            (bean as API.Core.UIUDOBean).LoadFromForm(form);
+            bean.LoadFromForm(form);
 
             for (int i = 0; i < dt.Rows.Count; i++)
             {

@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                     return;
                 }
                 var BOM = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.BillOfMaterials) as API.Documents.BillOfMaterials.IBillOfMaterial;
-                (BOM as API.Core.UIUDOBean).LoadFromForm(form);
+                BOM.LoadFromForm(form);
 
                 var selInDT = grid.DataTable;
 

@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 // A bill of materials object is filled from the current form, so the drop-downs
                 // reflect unsaved edits as well as stored data.
                 var bom = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as IBillOfMaterial;
-                (bom as UIUDOBean).LoadFromForm(frm);
+                bom.LoadFromForm(frm);
                 var lbbOpNames = GetOperationNames(bom);
 
                 for (int i = 0; i < bom.RoutingOperations.Count; i++)
@@ -148,7 +148,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 rtgOprCode = oprRsUDS.Value.Trim();
 
                 var bom = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as IBillOfMaterial;
-                (bom as UIUDOBean).LoadFromForm(frm);
+                bom.LoadFromForm(frm);
                 var lbbRscNames = GetResourceNames(bom);
 
                 for (int i = 0; i < bom.RoutingOperationResources.Count; i++)
@@ -347,7 +347,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 DataSource dts = form.DataSources;
                 DataTables tables = dts.DataTables;
                 SAPbouiCOM.Items items = form.Items;
-                UserDataSource Cbxuds = (UserDataSource)dts.UserDataSources.Item("OBRtgUDS");
+                UserDataSource Cbxuds = dts.UserDataSources.Item("OBRtgUDS");
                 UITools.ClearComboBox((ComboBox)items.Item("OBItmCbx").Specific);
                 tables.Item("OBPprpDT").Rows.Clear();
                 ComboBox opObCbx = (ComboBox)items.Item("oprOBCbx").Specific;
@@ -358,7 +358,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                 if (Cbxuds.Value != "0")
                 {
                     var bom = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as IBillOfMaterial;
-                    (bom as UIUDOBean).LoadFromForm(form);
+                    bom.LoadFromForm(form);
                     var lbbOpNames = GetOperationNames(bom);
 
                     // The combined code "routing;routing operation" identifies an operation

@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
                 try
                 {
-                    (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     // The layout receives the bill of materials DocEntry as its key; if the form
                     // cannot be loaded, the print is cancelled instead of running with no key.
                     eventInfo.LayoutKey = udo.DocEntry.ToString();

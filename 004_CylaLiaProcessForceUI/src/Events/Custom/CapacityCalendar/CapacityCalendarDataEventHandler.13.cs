@@ -25,12 +25,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
 
             var currentForm = businessObjectInfo.CurrentForm;
             ICapacityCalendar capCalUDO = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CapacityCalendar_Object) as ICapacityCalendar;
-            (capCalUDO as UIUDOBean).LoadFromForm(currentForm);
+            capCalUDO.LoadFromForm(currentForm);
             try
             {
                 // The add proceeds only if the validation returns true. A thrown error also
                 // cancels it and shows a status message.
-                SetBubbleEvent((capCalUDO as UIUDOBean).LoadToFormBeforeAdd(currentForm));
+                SetBubbleEvent(capCalUDO.LoadToFormBeforeAdd(currentForm));
             }
             catch (Exception ex)
             {
@@ -51,11 +51,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
 
             tempForm = businessObjectInfo.CurrentForm;
             tempCapCalUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CapacityCalendar_Object) as ICapacityCalendar;
-            (tempCapCalUdo as UIUDOBean).LoadFromForm(tempForm);
+            tempCapCalUdo.LoadFromForm(tempForm);
             try
             {
                 // A false result or an exception cancels the update, the same way as add.
-                SetBubbleEvent((tempCapCalUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm));
+                SetBubbleEvent(tempCapCalUdo.LoadToFormBeforeUpdate(tempForm));
             }
             catch (Exception ex)
             {
@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
             // to make the add idempotent across repeated updates.
             try { tempForm.DataSources.UserDataSources.Add("Load", BoDataType.dt_SHORT_NUMBER, 1); }
             catch (Exception) { }
-            (tempCapCalUdo as UIUDOBean).LoadToForm(tempForm);
+            tempCapCalUdo.LoadToForm(tempForm);
             // Set after LoadToForm so the "Load" marker holds 2 once the refresh has finished.
             tempForm.DataSources.UserDataSources.Item("Load").Value = "2";
             #endregion
@@ -89,8 +89,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
 
             var currentForm = businessObjectInfo.CurrentForm;
             ICapacityCalendar capCalUDO = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CapacityCalendar_Object) as ICapacityCalendar;
-            (capCalUDO as UIUDOBean).LoadFromForm(currentForm);
-            (capCalUDO as UIUDOBean).LoadToForm(currentForm);
+            capCalUDO.LoadFromForm(currentForm);
+            capCalUDO.LoadToForm(currentForm);
             // Filling the form from the calendar can mark it modified, so OK mode is forced to
             // show the loaded record as unchanged.
             currentForm.Mode = BoFormMode.fm_OK_MODE;

@@ -88,7 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
             if (itemEvent.ColUID == "rscCodCol" || itemEvent.ColUID == "rscNamCol")
             {
                 ICapacityCalendar cc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CapacityCalendar) as ICapacityCalendar;
-                (cc as UIUDOBean).LoadFromForm(form);
+                cc.LoadFromForm(form);
 
                 SAPbouiCOM.Matrix mtx = form.Items.Item("cclRscMtx").Specific as SAPbouiCOM.Matrix;
                 SAPbouiCOM.Column oRscCodeCol = mtx.Columns.Item("rscCodCol");
@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
                         form.Freeze(true);
 
                         ICapacityCalendar cc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CapacityCalendar) as ICapacityCalendar;
-                        (cc as UIUDOBean).LoadFromForm(ConnectionHolder.Application.Forms.Item(FormUID));
+                        cc.LoadFromForm(ConnectionHolder.Application.Forms.Item(FormUID));
 
                         CapacityCalendarSorter ccs = new CapacityCalendarSorter(cc);
                         List<CapacityCalendarPeriod> periods = ccs.GetSortedPeriods();
@@ -300,8 +300,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
             {
                 Form form = itemEvent.CurrentForm;
                 ICapacityCalendar cc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CapacityCalendar) as ICapacityCalendar;
-                (cc as UIUDOBean).LoadFromForm(form, true);
-                (cc as UIUDOBean).LoadToForm(form);
+                cc.LoadFromForm(form, true);
+                cc.LoadToForm(form);
             }
         }
 
@@ -370,7 +370,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
 
                         if (!string.IsNullOrEmpty(rscCode))
                         {
-                            (cc as UIUDOBean).LoadFromForm(form, true);
+                            cc.LoadFromForm(form, true);
                             // Resources line indexes are zero-based while the matrix row is
                             // one-based, so the first selected object goes on the clicked row and
                             // each further one on the next line. For example, clicking row 3 and
@@ -378,7 +378,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
                             cc.Resources.SetCurrentLine(itemEvent.Row - 1 + i);
                             cc.Resources.U_CalCode = cc.U_CalCode;
                             cc.Resources.U_RscCode = rscCode;
-                            (cc as UIUDOBean).LoadToForm(form);
+                            cc.LoadToForm(form);
                         }
                     }
 
@@ -616,7 +616,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
                         if (daysSelection == DaysSelection.All && !createSeparately)
                         {
                             ICapacityCalendar cc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CapacityCalendar) as ICapacityCalendar;
-                            (cc as UIUDOBean).LoadFromForm(form, true);
+                            cc.LoadFromForm(form, true);
 
                             DateTimeRange period = new DateTimeRange(
                                 form.DataSources.UserDataSources.Item("StrDateDs").ValueEx,
@@ -637,7 +637,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
                             cc.Periods.U_Availability = Convert.ToDouble(form.DataSources.UserDataSources.Item("AvlDs").ValueEx, CultureInfo.InvariantCulture);
                             cc.Periods.Add();
 
-                            (cc as UIUDOBean).LoadToForm(form);
+                            cc.LoadToForm(form);
 
                             // Adding a line changes the document, so Update mode is set to make
                             // the user save it. The check for Add mode keeps a document that is
@@ -650,7 +650,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
                         else if (daysSelection == DaysSelection.Several || (daysSelection == DaysSelection.All && createSeparately))
                         {
                             ICapacityCalendar cc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CapacityCalendar) as ICapacityCalendar;
-                            (cc as UIUDOBean).LoadFromForm(form, true);
+                            cc.LoadFromForm(form, true);
 
                             DateTimeRange period = new DateTimeRange(
                                 form.DataSources.UserDataSources.Item("StrDateDs").ValueEx,
@@ -683,7 +683,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CapacityCalendar
                                 }
                             }
 
-                            (cc as UIUDOBean).LoadToForm(form);
+                            cc.LoadToForm(form);
 
                             if (form.Mode != BoFormMode.fm_ADD_MODE)
                             {

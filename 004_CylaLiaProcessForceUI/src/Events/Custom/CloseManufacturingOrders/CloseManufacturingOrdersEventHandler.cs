@@ -87,7 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
                         qm.SetSimpleWhereFields("U_BaseEntry");
                         qm.SetSimpleResultFields("U_BaseEntry");
                         qm.AddParameter("docEntries", QueryManager.GenerateSqlInStatment(formattedKeys));
-                        using (var recordset = (CTRecordset)qm.Execute(string.Empty))
+                        using (var recordset = qm.Execute(string.Empty))
                         {
                             for (int j = 0; j < recordset.RecordCount; j++)
                             {
@@ -144,7 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
                             if (entryType.Item1 == 1)
                             {
                                 //zamkniecie
-                                IManufacturingOrder manufacturingOrderDocument = (IManufacturingOrder)GetManufacturingOrderUdo();
+                                IManufacturingOrder manufacturingOrderDocument = GetManufacturingOrderUdo();
                                 // The grid row is mapped to its data table row before DocEntry is
                                 // read, so a sorted or filtered grid still loads the right order.
                                 GetConcreteManufacturingOrderEx(manufacturingOrderDocument, gridSource, rowNumber);
@@ -194,7 +194,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
                             // open-task prompt was answered "Yes" or never shown.
                             if (entryType.Item2 == 1 && wereSomePDCTaskDone == false)
                             {
-                                IManufacturingOrder manufacturingOrderDocument = (IManufacturingOrder)GetManufacturingOrderUdo();
+                                IManufacturingOrder manufacturingOrderDocument = GetManufacturingOrderUdo();
                                 GetConcreteManufacturingOrderEx(manufacturingOrderDocument, gridSource, rowNumber);
                                 manufacturingOrderDocument.U_Status = ManufacturingOrderStatus.Finished;
                                 manufacturingOrderDocument.Update();
@@ -517,7 +517,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
                 qm.SimpleTableName = "@DORBEFEN_OBOM";
                 qm.SetSimpleResultFields("Code");
                 qm.SetSimpleWhereFields("U_ItemCode");
-                recordset = (CTRecordset)qm.ExecuteSimpleParameters(string.Empty, itemCode);
+                recordset = qm.ExecuteSimpleParameters(string.Empty, itemCode);
 
                 if (recordset.RecordCount > 0)
                 {
@@ -546,7 +546,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
                 qm.SimpleTableName = "@DORBEFEN_OBOM";
                 qm.SetSimpleResultFields("Code");
                 qm.SetSimpleWhereFields("U_Revision");
-                recordset = (CTRecordset)qm.ExecuteSimpleParameters(string.Empty, route);
+                recordset = qm.ExecuteSimpleParameters(string.Empty, route);
                 return recordset.Fields.Item("Code").Value;
             }
             finally

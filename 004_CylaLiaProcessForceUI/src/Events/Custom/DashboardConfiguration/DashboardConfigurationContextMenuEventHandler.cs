@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DashboardConfiguration
                 try
                 {
                     form.Freeze(true);
-                    var dt = form.DataSources.DataTables.Item("dtConfig") as SAPbouiCOM.DataTable;                    
+                    var dt = form.DataSources.DataTables.Item("dtConfig");                    
                     dt.Rows.Add();
                     var rowNumber = form.DataSources.DataTables.Item("dtConfig").Rows.Count;
                     // colID is rewritten for every row so the numbers stay 1..n with no gaps, e.g.
@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DashboardConfiguration
                     try
                     {
                         form.Freeze(true);
-                        var dt = form.DataSources.DataTables.Item("dtConfig") as SAPbouiCOM.DataTable;
+                        var dt = form.DataSources.DataTables.Item("dtConfig");
                         dt.Rows.Remove(currentClickedRow - 1);
 
                         // After a delete the later rows shift up, so renumbering closes the gap:

@@ -69,12 +69,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                 UserDataSources userDataSources = businessObjectInfo.CurrentForm.DataSources.UserDataSources;
                 for (int i = 0; i < count; i++)
                 {
-                    userDataSources.Item((object)i).Value = "";
+                    userDataSources.Item(i).Value = "";
                 }
 
                 // The user data sources collection is a COM object and is released here once the
                 // loop has finished with it.
-                Core.DI.Tools.Memory.ReleaseComObject((object)userDataSources);
+                Core.DI.Tools.Memory.ReleaseComObject(userDataSources);
 
                 // This block uses tempUdo and tempForm as they were left by an earlier Before
                 // handler, so the fields must be set before any After event runs.
@@ -199,7 +199,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                     // whatever the outcome.
                     currentForm.Freeze(true);
                     IDownTime downTime = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_DownTime) as IDownTime;
-                    (downTime as UIUDOBean).LoadFromForm(currentForm);
+                    downTime.LoadFromForm(currentForm);
                     if (!downTime.CanDelete())
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", new object[]
@@ -240,8 +240,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                 {
                     currentForm.Freeze(true);
                     IDownTime downTime = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_DownTime) as IDownTime;
-                    (downTime as UIUDOBean).LoadFromForm(currentForm);
-                    (downTime as UIUDOBean).LoadToFormAfterLoad(currentForm);
+                    downTime.LoadFromForm(currentForm);
+                    downTime.LoadToFormAfterLoad(currentForm);
                     // View mode is left as it is. Any other mode is reset to OK mode, so values
                     // written by LoadToFormAfterLoad do not mark a freshly loaded record as
                     // changed.

@@ -38,20 +38,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                     case "Rsc":
                     case "Rsc1":
                         var dn = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                        (dn as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                        dn.LoadFromForm(itemEvent.CurrentForm, true);
                         dn.U_RscCode = ev.SelectedObjects.GetValue("U_RscCode", 0);
                         // The resource name is copied only when the event's form mode is not 0.
                         if (ev.FormMode != 0)
                         {
                             (dn as API.Documents.DownTime.DownTime).ResourceName = ev.SelectedObjects.GetValue("U_RscName", 0);
                         }
-                        (dn as API.Core.UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                        dn.LoadToForm(itemEvent.CurrentForm);
 
                         break;
                     case "DORBEFEN_Reason":
                     case "DORBEFEN_Reason.1":
                         var dnl = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                        (dnl as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                        dnl.LoadFromForm(itemEvent.CurrentForm, true);
                         // Row is 1-based in the UI event and the reasons collection is 0-based, so
                         // row 3 maps to line 2.
                         dnl.Reasons.SetCurrentLine(itemEvent.Row - 1);
@@ -66,32 +66,32 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                             dnl.Reasons.Add();
                         }
 
-                        (dnl as API.Core.UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                        dnl.LoadToForm(itemEvent.CurrentForm);
                         break;
                     case "EMPL":
                         var dt = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                        (dt as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                        dt.LoadFromForm(itemEvent.CurrentForm, true);
                         dt.U_TechnicID = ev.SelectedObjects.GetValue("empID", 0);
                         (dt as API.Documents.DownTime.DownTime).TechnicalNAmew = string.Format("{0} {1}", ev.SelectedObjects.GetValue("firstName", 0), ev.SelectedObjects.GetValue("lastName", 0));
-                        (dt as API.Core.UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                        dt.LoadToForm(itemEvent.CurrentForm);
                         break;
                     case "CB":
                         var dd = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                        (dd as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                        dd.LoadFromForm(itemEvent.CurrentForm, true);
                         dd.U_ClosedBy = ev.SelectedObjects.GetValue("empID", 0);
                         (dd as API.Documents.DownTime.DownTime).Createbyname = string.Format("{0} {1}", ev.SelectedObjects.GetValue("firstName", 0), ev.SelectedObjects.GetValue("lastName", 0));
-                        (dd as API.Core.UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                        dd.LoadToForm(itemEvent.CurrentForm);
                         break;
                     case "RI":
                         var dr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                        (dr as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                        dr.LoadFromForm(itemEvent.CurrentForm, true);
                         dr.U_ReporterID = ev.SelectedObjects.GetValue("empID", 0);
                         (dr as API.Documents.DownTime.DownTime).ReporeterName = string.Format("{0} {1}", ev.SelectedObjects.GetValue("firstName", 0), ev.SelectedObjects.GetValue("lastName", 0));
-                        (dr as API.Core.UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                        dr.LoadToForm(itemEvent.CurrentForm);
                         break;
                     case "MOR":
                         var doc = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                        (doc as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                        doc.LoadFromForm(itemEvent.CurrentForm);
                         // Picking an order does not write to the form directly; it opens a
                         // selector over that order's resource lines, and the chosen line is
                         // applied in OnDataSelectionAfter.
@@ -152,7 +152,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             {
                 var form = Core.Connection.ConnectionHolder.Application.Forms.Item(FormUID);
                 var dt = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                (dt as API.Core.UIUDOBean).LoadFromForm(form, true);
+                dt.LoadFromForm(form, true);
                 // DocEntry, DocNum, U_LineNum and U_OprCode must be columns of the selector query;
                 // a missing key throws here.
                 dt.U_MorDE = Convert.ToInt32(evargs.Values.First().Value["DocEntry"]);
@@ -161,7 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                 dt.U_OprCode = evargs.Values.First().Value["U_OprCode"].ToString();
 
                 (dt as API.Documents.DownTime.DownTime).MorDe = dt.U_MorDN.ToString();
-                (dt as API.Core.UIUDOBean).LoadToForm(form);
+                dt.LoadToForm(form);
             }
         }
         public override void OnItemPressedBefore(string FormUID, ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
@@ -169,7 +169,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             if (itemEvent.ItemUID == "lnkrscc")
             {
                 var dt = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                (dt as API.Core.UIUDOBean)
+                dt
                     .LoadFromForm(itemEvent.CurrentForm);
                 API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_12", API.Tools.ItemUtils.Technology.GetResourceCode("", dt.U_RscCode), API.Core.ObjectTypes.Document_WorkCenter);
                 // Each link opens its target from the value stored on the form and cancels the
@@ -179,7 +179,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             if (itemEvent.ItemUID == "lnkTransId")
             {
                 var dt = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                (dt as API.Core.UIUDOBean)
+                dt
                     .LoadFromForm(itemEvent.CurrentForm);
                 API.UI.FormOpener.OpenDocumentForm("DORBEFEN_6", dt.U_MorDE.ToString(), API.Core.ObjectTypes.Document_ProductionOrder);
                 SetBubbleEvent(false);
@@ -187,7 +187,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             if (itemEvent.ItemUID == "lnkopr")
             {
                 var dt = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                (dt as API.Core.UIUDOBean)
+                dt
                     .LoadFromForm(itemEvent.CurrentForm);
                 API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_14", API.Tools.ItemUtils.Technology.GetOperationCode("", dt.U_OprCode), API.Core.ObjectTypes.Document_Operation);
                 SetBubbleEvent(false);
@@ -195,7 +195,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             if (itemEvent.ItemUID == "lnkempl")
             {
                 var dt = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                (dt as API.Core.UIUDOBean)
+                dt
                     .LoadFromForm(itemEvent.CurrentForm);
                 Core.Connection.ConnectionHolder.Application.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_Employee, "", dt.U_TechnicID.ToString());
                 SetBubbleEvent(false);
@@ -203,7 +203,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             if (itemEvent.ItemUID == "lnkcb")
             {
                 var dt = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                (dt as API.Core.UIUDOBean)
+                dt
                     .LoadFromForm(itemEvent.CurrentForm);
                 Core.Connection.ConnectionHolder.Application.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_Employee, "", dt.U_ClosedBy.ToString());
                 SetBubbleEvent(false);
@@ -211,7 +211,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             if (itemEvent.ItemUID == "lnkri")
             {
                 var dt = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                (dt as API.Core.UIUDOBean)
+                dt
                     .LoadFromForm(itemEvent.CurrentForm);
                 Core.Connection.ConnectionHolder.Application.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_Employee, "", dt.U_ReporterID.ToString());
                 SetBubbleEvent(false);
@@ -225,7 +225,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                 if (itemEvent.ColUID == "rccol")
                 {
                     var dt = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                    (dt as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                    dt.LoadFromForm(itemEvent.CurrentForm);
                     // Convert the 1-based matrix row to the 0-based line before reading the reason
                     // code.
                     dt.Reasons.SetCurrentLine(itemEvent.Row - 1);
@@ -240,7 +240,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
             if (itemEvent.CFL_Event.ChooseFromListUID == "MOR")
             {
                 var dt = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
-                (dt as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                dt.LoadFromForm(itemEvent.CurrentForm);
 
                 // A resource must be chosen before an order can be picked, because the order query
                 // filters on it; without one, the list is blocked and an error is shown in the

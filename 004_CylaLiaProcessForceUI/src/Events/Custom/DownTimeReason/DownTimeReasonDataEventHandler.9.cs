@@ -30,8 +30,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTimeReason
                     // frozen.
                     currentForm.Freeze(true);
                     var doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DownTimeReason) as IDownTimeReason;
-                    (doc as UIUDOBean).LoadFromForm(currentForm);
-                    (doc as UIUDOBean).LoadToFormAfterLoad(currentForm);
+                    doc.LoadFromForm(currentForm);
+                    doc.LoadToFormAfterLoad(currentForm);
                 }
                 catch (System.Exception ex)
                 {

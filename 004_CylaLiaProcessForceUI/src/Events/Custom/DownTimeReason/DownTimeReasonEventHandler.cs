@@ -35,10 +35,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTimeReason
                 // The record is loaded from the form, changed, then written back, so the other
                 // fields on the form keep their values.
                 var downTimeReason = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_DTReasonCode) as IDownTimeReason;
-                (downTimeReason as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                downTimeReason.LoadFromForm(itemEvent.CurrentForm);
                 downTimeReason.U_ReasonGroup = code;
                 downTimeReason.GroupName = name;
-                (downTimeReason as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                downTimeReason.LoadToForm(itemEvent.CurrentForm);
                 // Only OK mode is switched to update mode, which marks the form as changed; add or
                 // find mode is left as it is.
                 if (itemEvent.CurrentForm.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)

@@ -50,10 +50,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ExpiryDateEvalTemplate
             {
                 frm.Freeze(true);
 
-                (bomUDO as UIUDOBean).LoadFromForm(frm, true);
+                bomUDO.LoadFromForm(frm, true);
 
                 // A false result stops the add and shows the document's error text.
-                if (!(bomUDO as UIUDOBean).LoadToFormBeforeAdd(frm))
+                if (!bomUDO.LoadToFormBeforeAdd(frm))
                 {
                     SetBubbleEvent(false, (bomUDO).ErrorDescription);
                 }
@@ -82,9 +82,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ExpiryDateEvalTemplate
             {
                 frm.Freeze(true);
 
-                (bomUDO as UIUDOBean).LoadFromForm(frm, true);
+                bomUDO.LoadFromForm(frm, true);
 
-                if (!(bomUDO as UIUDOBean).LoadToFormBeforeUpdate(frm))
+                if (!bomUDO.LoadToFormBeforeUpdate(frm))
                 {
                     SetBubbleEvent(false, (bomUDO).ErrorDescription);
                 }
@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ExpiryDateEvalTemplate
             {
                 if (businessObjectInfo.ActionSuccess)
                 {
-                    (bomUDO as UIUDOBean).LoadToForm(frm);
+                    bomUDO.LoadToForm(frm);
                     // After a successful update the form is set back to OK mode once the values
                     // are written back.
                     frm.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
@@ -143,8 +143,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ExpiryDateEvalTemplate
             {
                 frm.Freeze(true);
 
-                (bomUDO as UIUDOBean).LoadFromForm(frm);
-                (bomUDO as UIUDOBean).LoadToFormAfterLoad(frm);
+                bomUDO.LoadFromForm(frm);
+                bomUDO.LoadToFormAfterLoad(frm);
             }
             catch { throw; }
             finally

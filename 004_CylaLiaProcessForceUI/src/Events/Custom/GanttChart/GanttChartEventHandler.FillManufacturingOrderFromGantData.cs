@@ -159,7 +159,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                     // which holds LineNum for created resources.
                     if (!String.IsNullOrEmpty(rsc.BOMCode) && bom.Code != rsc.BOMCode)
                     {
-                        ((IUDOBean)bomToTake).GetByKey(rsc.BOMCode);
+                        bomToTake.GetByKey(rsc.BOMCode);
                         // This branch reloads the shared bom object under another code. The object
                         // stays in the cache list under that new code, and later resources of this
                         // order read from it.
@@ -343,7 +343,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
             }
 
             (mor as CylaLia.ProcessForce.API.Documents.ManufacturingOrder.ManufacturingOrder).UpdateSchedulingInfo();
-            ((IUDOBean)mor).Update();
+            mor.Update();
 
             // Normalization data is saved only after the order update, and only when there are
             // entries.

@@ -22,13 +22,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                 var item = form.Items.Item("gantt");
                 ActiveX axItem = item.Specific;
                 GantXControl gantControl = axItem.Object;
-                var resizeAction = (Action)(() =>
+                var resizeAction = () =>
                 {
                     // Gives the form and chart layout a short head start, so the redraw runs
                     // against the control's new size rather than the old one.
                     System.Threading.Thread.Sleep(50);
-                    gantControl.BeginInvoke((Action)gantControl.Refresh);
-                });
+                    gantControl.BeginInvoke(gantControl.Refresh);
+                };
                 // The wait runs on a background task and the redraw is posted to the control's thread, so the resize handler returns at once.
                 Task task = new Task(resizeAction);
                 task.Start();

@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                     // wait runs on a pool task and the refresh is posted to the control's thread,
                     // so the event handler never waits for it.
                     System.Threading.Thread.Sleep(100);
-                    gantt.BeginInvoke((Action)gantt.Refresh);
+                    gantt.BeginInvoke(gantt.Refresh);
                 });
                 t.Start();
             }
@@ -178,7 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                 }
 
                 CompanyService companyService = Connection.ConnectionHolder.GetCompany().GetCompanyService();
-                GeneralService oGeneralService = (GeneralService)companyService.GetGeneralService("DORBEFEN_USERSETT");
+                GeneralService oGeneralService = companyService.GetGeneralService("DORBEFEN_USERSETT");
                 try
                 {
                     GeneralData oGeneralData;
@@ -194,7 +194,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                     {
                         GeneralDataParams oGeneralParams = ((GeneralDataParams)(oGeneralService.GetDataInterface(GeneralServiceDataInterfaces.gsGeneralDataParams)));
                         oGeneralParams.SetProperty("Code", code);
-                        oGeneralData = (GeneralData)oGeneralService.GetByParams(oGeneralParams);
+                        oGeneralData = oGeneralService.GetByParams(oGeneralParams);
                     }
                     // Setting, user and value are written on both paths so an added row matches
                     // the lookup above on the next save.

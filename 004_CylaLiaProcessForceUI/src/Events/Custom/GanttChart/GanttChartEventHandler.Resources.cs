@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
             {
                 // Reacts only to the resource choose-from-list ("RscCFL"); the cast throws if
                 // Values is not a SortedList of row dictionaries.
-                if (evargs.Type == "RscCFL" && ((System.Collections.Generic.SortedList<int, System.Collections.Generic.Dictionary<string, object>>)(evargs.Values)) != null)
+                if (evargs.Type == "RscCFL" && evargs.Values != null)
                 {
                     // Without a stored item event there is no form to reach the chart control, so
                     // the selection is ignored.
@@ -105,7 +105,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                         package.Resources = new List<CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.EResource>();
                         // Each selected row must carry U_RscCode; a missing key throws and the
                         // whole selection is dropped.
-                        foreach (var row in (System.Collections.Generic.SortedList<int, System.Collections.Generic.Dictionary<string, object>>)evargs.Values)
+                        foreach (var row in evargs.Values)
                         {
                             package.Resources.Add(UI.Forms.Custom.GanttChart.GantDataPreparer.GetRessourceExcchangeByRscCode((string)row.Value["U_RscCode"]) );
                         }

@@ -169,7 +169,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTraceability.Details
             {
                 // The cell is converted through dynamic so that any stored type, numeric or text,
                 // reaches the caller as a string.
-                return (docTable.GetValue("DocType", rowNo) as dynamic).ToString();
+                return docTable.GetValue("DocType", rowNo).ToString();
             }
             return "";
         }
@@ -184,13 +184,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTraceability.Details
                 switch (colId)
                 {
                     case "DocEntry":
-                        return (docTable.GetValue("DocEntry", rowNo) as dynamic).ToString();
+                        return docTable.GetValue("DocEntry", rowNo).ToString();
 
                     case "CpDocEntry":
-                        return (docTable.GetValue("CpDocEntry", rowNo) as dynamic).ToString();
+                        return docTable.GetValue("CpDocEntry", rowNo).ToString();
 
                     case "MrDocEntry":
-                        return (docTable.GetValue("MrDocEntry", rowNo) as dynamic).ToString();
+                        return docTable.GetValue("MrDocEntry", rowNo).ToString();
                 }
             }
             return "";

@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTraceability.SelectionCrite
     {
         public override void OnChooseFromListBefore(string FormUID, ref PItemEvent itemEvent)
         {
-            ChooseFromListEvent cfl = (ChooseFromListEvent)itemEvent.CFL_Event;
+            ChooseFromListEvent cfl = itemEvent.CFL_Event;
             Form form = itemEvent.CurrentForm;
             try
             {
@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BatchTraceability.SelectionCrite
 
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {
-            ChooseFromListEvent cfl = (ChooseFromListEvent)itemEvent.CFL_Event;
+            ChooseFromListEvent cfl = itemEvent.CFL_Event;
             try
             {
                 if (cfl.SelectedObjects != null && cfl.SelectedObjects.Rows.Count > 0)

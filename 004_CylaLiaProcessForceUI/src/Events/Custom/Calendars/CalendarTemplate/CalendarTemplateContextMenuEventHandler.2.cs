@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                         // The current record is read into a bean first, because switching modes
                         // below clears the form.
                         ICalendarTemplate calendarTemplate = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.dorbefen_udo_CalTemplate);
-                        (calendarTemplate as UIUDOBean).LoadFromForm(currentForm);
+                        calendarTemplate.LoadFromForm(currentForm);
 
                         // Code and name are blanked so the copy is saved as a new template instead
                         // of clashing with the source.
@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                         currentForm.Mode = SAPbouiCOM.BoFormMode.fm_FIND_MODE;
                         currentForm.Mode = SAPbouiCOM.BoFormMode.fm_ADD_MODE;
 
-                        (calendarTemplate as UIUDOBean).LoadToForm(currentForm);
+                        calendarTemplate.LoadToForm(currentForm);
 
                     }
                     finally

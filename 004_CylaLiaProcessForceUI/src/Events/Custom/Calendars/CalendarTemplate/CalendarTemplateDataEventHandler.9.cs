@@ -32,11 +32,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate) as API.Documents.Calendars.CalendarTemplate.ICalendarTemplate;
 
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
 
                 // A false result vetoes the add: the error is shown and SetBubbleEvent(false)
                 // stops the data event, so nothing is saved.
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeAdd(tempForm))
+                if (!tempUdo.LoadToFormBeforeAdd(tempForm))
                 {
                     CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", tempUdo.ErrorDescription);
                     tempForm.Freeze(false);
@@ -71,10 +71,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate) as API.Documents.Calendars.CalendarTemplate.ICalendarTemplate;
 
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
 
                 // Mirrors the add check: a false result shows the error and cancels the update.
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     tempForm.Freeze(false);
@@ -112,8 +112,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
 
                 try
                 {
-                    (tempUdo as UIUDOBean).LoadFromForm(tempForm);
-                    (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                    tempUdo.LoadFromForm(tempForm);
+                    tempUdo.LoadToForm(tempForm);
                     // Unfreezes here and in the catch because this method never freezes the form
                     // and has no finally; a freeze left from the update-before step is released
                     // whether LoadToForm fails or not.
@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate) as API.Documents.Calendars.CalendarTemplate.ICalendarTemplate;
 
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
 
                 // Deletion is vetoed when the template reports it cannot be deleted;
                 // ErrorDescription holds the reason shown to the user.
@@ -218,8 +218,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                     // are refreshed from the template.
                     API.Documents.Calendars.CalendarTemplate.ICalendarTemplate tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate) as API.Documents.Calendars.CalendarTemplate.ICalendarTemplate;
 
-                    (tempUdo as UIUDOBean).LoadFromForm(tempForm);
-                    (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                    tempUdo.LoadFromForm(tempForm);
+                    tempUdo.LoadToForm(tempForm);
                     // After a load the form keeps view mode if it was in it; any other mode
                     // becomes OK mode, so the freshly loaded record does not count as changed.
                     if (tempForm.Mode != SAPbouiCOM.BoFormMode.fm_VIEW_MODE)

@@ -108,7 +108,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                         {
 
                             ICalendarTemplate udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate);
-                            (udo as UIUDOBean).LoadFromForm(form, true);
+                            udo.LoadFromForm(form, true);
                             // Rows are walked from the last index down so that deleting row i does
                             // not shift the rows still to be visited.
                             for (int i = udo.WorkingHoursExceptions.Count - 1; i >= 0; i--)
@@ -122,7 +122,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                                     udo.WorkingHoursExceptions.DelRowAtPos(i);
                                 }
                             }
-                            (udo as UIUDOBean).LoadToForm(form);
+                            udo.LoadToForm(form);
                         }
                         else if (btn.Selected.Value.Trim() == "CW")
                         {
@@ -153,7 +153,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                             try
                             {
                                 ICalendarTemplate udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate);
-                                (udo as UIUDOBean).LoadFromForm(form, true);
+                                udo.LoadFromForm(form, true);
                                 
 
                                 // The same template object is given to the constructor and to
@@ -162,7 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                                 var replicator = new WorkingDaysExceptionsReplicator(udo, toDate);
                                 replicator.Replicate(udo);
 
-                                (udo as UIUDOBean).LoadToForm(form);
+                                udo.LoadToForm(form);
 
                             }
                             catch (Exception e)
@@ -239,8 +239,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                         // Freezing stops the form from redrawing while data is written back to it;
                         // the finally block always unfreezes it, even when the refresh fails.
                         form.Freeze(true);
-                        (udo as UIUDOBean).LoadFromForm(form, true);
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadFromForm(form, true);
+                        udo.LoadToForm(form);
                     }
                     catch (Exception e)
                     {
@@ -310,9 +310,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                         if (data.Count > 0 && data[data.Keys[0]].Count > 0)
                         { 
                             ICalendarTemplate udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate);
-                            (udo as UIUDOBean).LoadFromForm(form, true);
+                            udo.LoadFromForm(form, true);
                             CopyHolidays((String)data[data.Keys[0]]["HldCode"], udo);
-                            (udo as UIUDOBean).LoadToForm(form);
+                            udo.LoadToForm(form);
                         }
                         
 

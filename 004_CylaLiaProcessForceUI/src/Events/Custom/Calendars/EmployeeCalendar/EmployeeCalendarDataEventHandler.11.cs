@@ -154,7 +154,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                 // Deletion is checked with CanDelete instead of the LoadToFormBefore... methods
                 // used for add and update. If the check fails, the delete is cancelled and the
                 // name fields keep their values.
-                if (!((IUDOBean)udo).CanDelete())
+                if (!udo.CanDelete())
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", udo.ErrorDescription);
                     SetBubbleEvent(false);

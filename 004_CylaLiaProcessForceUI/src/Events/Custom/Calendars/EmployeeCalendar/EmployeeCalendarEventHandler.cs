@@ -67,12 +67,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                     cfl.ChooseFromListUID == "CFL_EmployeeId")
                 {
                     IEmployeeCalendar udo = (IEmployeeCalendar)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.eEmployeeCalendar);
-                    ((UIUDOBean)udo).LoadFromForm(form, true);
+                    udo.LoadFromForm(form, true);
 
                     // The employee taken is from the first selected row only.
                     udo.U_EmployeeId = cfl.SelectedObjects.GetValue("empID", 0);
 
-                    ((UIUDOBean)udo).LoadToForm(form);
+                    udo.LoadToForm(form);
 
                     // The choose from list event does not change the form mode, so it is set to
                     // update by hand; add mode is left alone so a new record is not turned into an
@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                         {
                             IEmployeeCalendar udo = (IEmployeeCalendar)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.eEmployeeCalendar);
 
-                            ((UIUDOBean)udo).LoadFromForm(form, true);
+                            udo.LoadFromForm(form, true);
 
                             // Rows are walked from last to first so that deleting row i leaves the
                             // indexes of rows not yet visited unchanged.
@@ -158,7 +158,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                                 }
                             }
                             
-                            ((UIUDOBean)udo).LoadToForm(form);
+                            udo.LoadToForm(form);
                         }
                         else if (cbtn.Selected.Value.Trim() == "CW")
                         {
@@ -184,12 +184,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                             try
                             {
                                 IEmployeeCalendar udo = (IEmployeeCalendar)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.eEmployeeCalendar);
-                                ((UIUDOBean)udo).LoadFromForm(form, true);
+                                udo.LoadFromForm(form, true);
 
                                 var replicator = new WorkingDaysExceptionsReplicator(udo, to);
                                 replicator.Replicate(udo);
 
-                                ((UIUDOBean)udo).LoadToForm(form);
+                                udo.LoadToForm(form);
                             }
                             catch (Exception x)
                             {
@@ -257,8 +257,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                         // document; the finally block unfreezes it even when loading fails.
                         form.Freeze(true);
 
-                        ((UIUDOBean)udo).LoadFromForm(form, true);
-                        ((UIUDOBean)udo).LoadToForm(form);
+                        udo.LoadFromForm(form, true);
+                        udo.LoadToForm(form);
                     }
                     catch (Exception x)
                     {
@@ -318,11 +318,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendar
                         if (data.Count > 0 && data[data.Keys[0]].Count > 0)
                         {
                             IEmployeeCalendar udo = (IEmployeeCalendar)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.eEmployeeCalendar);
-                            ((UIUDOBean)udo).LoadFromForm(form, true);
+                            udo.LoadFromForm(form, true);
 
                             CopyHolidays((string)data[data.Keys[0]]["HldCode"], udo);
 
-                            ((UIUDOBean)udo).LoadToForm(form);
+                            udo.LoadToForm(form);
                         }
                     }
                     catch (Exception x)

@@ -160,7 +160,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.EmployeeCalendarTool
             try
             {
                 Form form = itemEvent.CurrentForm;
-                SAPbouiCOM.IChooseFromListEvent CFL_Event = ((SAPbouiCOM.IChooseFromListEvent)(itemEvent.CFL_Event));
+                SAPbouiCOM.IChooseFromListEvent CFL_Event = itemEvent.CFL_Event;
                 if (CFL_Event != null && CFL_Event.SelectedObjects != null && CFL_Event.SelectedObjects.Rows.Count > 0)
                 {
                     try

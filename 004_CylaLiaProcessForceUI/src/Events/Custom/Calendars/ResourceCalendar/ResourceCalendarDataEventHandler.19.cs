@@ -44,11 +44,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                     // event, so no state carries over between adds.
                     IResourceCalendar udo =CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("",ObjectTypes.ResourceCalendar)as IResourceCalendar; 
                     
-                    (udo as UIUDOBean).LoadFromForm(_form, true);
+                    udo.LoadFromForm(_form, true);
 
                     // LoadToFormBeforeAdd returning false blocks the add; setting the bubble event
                     // to false stops the data from reaching the database.
-                    if (!(udo as UIUDOBean).LoadToFormBeforeAdd(_form))
+                    if (!udo.LoadToFormBeforeAdd(_form))
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription);
                         _form.Freeze(false);
@@ -109,9 +109,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
                 tempUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ResourceCalendar) as IResourceCalendar;
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
 
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     // Unfreeze here because this handler has no finally block; on the success path
@@ -141,7 +141,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                 // set in OnFormDataUpdateBefore whether or not the reload fails.
                 try
                 {
-                    (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                    tempUdo.LoadToForm(tempForm);
                     tempForm.Freeze(false);
 
                 }
@@ -179,7 +179,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                     _form.Freeze(true);
                     IResourceCalendar udo =CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("",ObjectTypes.ResourceCalendar)as IResourceCalendar; 
                     
-                    (udo as UIUDOBean).LoadFromForm(_form);
+                    udo.LoadFromForm(_form);
 
                     // Deletion is blocked when CanDelete reports a reason, and that reason is
                     // shown to the user.
@@ -242,8 +242,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
                 {
                     _form.Freeze(true);
                     IResourceCalendar udo =CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("",ObjectTypes.ResourceCalendar)as IResourceCalendar; 
-                    (udo as UIUDOBean).LoadFromForm(_form);
-                    (udo as UIUDOBean).LoadToFormAfterLoad(_form);
+                    udo.LoadFromForm(_form);
+                    udo.LoadToFormAfterLoad(_form);
 
                     // After loading a record the form is put in OK mode so it is not seen as
                     // modified by the values written in LoadToFormAfterLoad; view mode is kept so

@@ -63,9 +63,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
 				if (charged.SelectedObjects != null && charged.SelectedObjects.Rows.Count > 0 && form.Mode != BoFormMode.fm_FIND_MODE && charged.ChooseFromListUID == "CFL_ResourceCode")
 				{
 					IResourceCalendar resourceCalendar = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCalendar);
-					(resourceCalendar as UIUDOBean).LoadFromForm(form, true);
+					resourceCalendar.LoadFromForm(form, true);
 					resourceCalendar.U_ResourceCode = charged.SelectedObjects.GetValue("U_RscCode", 0);
-					(resourceCalendar as UIUDOBean).LoadToForm(form);
+					resourceCalendar.LoadToForm(form);
 					// In add mode the form keeps its mode; otherwise it is switched to update so
 					// that the change gets saved.
 					if (form.Mode != BoFormMode.fm_ADD_MODE)
@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
 				{
 					Form form = itemEvent.CurrentForm;
 					IResourceCalendar resourceCalendar = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCalendar);
-					(resourceCalendar as UIUDOBean).LoadFromForm(form);
+					resourceCalendar.LoadFromForm(form);
 
 					if (!string.IsNullOrEmpty(resourceCalendar.DS_ResourceTableCode))
 					{
@@ -140,7 +140,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
 					else if (btn.Selected.Value.Trim() == "RE")
 					{
 						IResourceCalendar rscCalendar = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCalendar);
-						(rscCalendar as UIUDOBean).LoadFromForm(form, true);
+						rscCalendar.LoadFromForm(form, true);
 						// Rows are walked from the last index down so that DelRowAtPos does not
 						// shift the positions of rows still to be visited.
 						for (int i = rscCalendar.WorkingHoursExceptions.Count - 1; i >= 0; i--)
@@ -155,7 +155,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
 								rscCalendar.WorkingHoursExceptions.DelRowAtPos(i);
 							}
 						}
-						(rscCalendar as UIUDOBean).LoadToForm(form);
+						rscCalendar.LoadToForm(form);
 					}
 					else if (btn.Selected.Value.Trim() == "CW")
 					{
@@ -182,12 +182,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
 						try
 						{
 							IResourceCalendar rscCalendar = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCalendar);
-							(rscCalendar as UIUDOBean).LoadFromForm(form, true);
+							rscCalendar.LoadFromForm(form, true);
 
 							new WorkingDaysExceptionsReplicator(rscCalendar, untilDate)
 								.Replicate(rscCalendar);
 
-							(rscCalendar as UIUDOBean).LoadToForm(form);
+							rscCalendar.LoadToForm(form);
 						}
 						catch (Exception exc)
 						{
@@ -250,9 +250,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
 							// intermediate redraws. The finally block always unfreezes it, even
 							// when the reload fails.
 							form.Freeze(true);
-							(calendar as UIUDOBean).LoadFromForm(form, true);
+							calendar.LoadFromForm(form, true);
 
-                            (calendar as UIUDOBean).LoadToFormAfterLoad(form);
+                            calendar.LoadToFormAfterLoad(form);
 
                         }
 						catch (Exception ex)
@@ -314,9 +314,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendar
 						if ((data.Count > 0) && (data[data.Keys[0]].Count > 0))
 						{
                             IResourceCalendar calendar = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCalendar);
-                            (calendar as UIUDOBean).LoadFromForm(form, true);
+                            calendar.LoadFromForm(form, true);
                             CopyHolidays((string)data[data.Keys[0]]["HldCode"], calendar);
-							(calendar as UIUDOBean).LoadToForm(form);
+							calendar.LoadToForm(form);
 						}
 					}
 					catch (Exception exc)

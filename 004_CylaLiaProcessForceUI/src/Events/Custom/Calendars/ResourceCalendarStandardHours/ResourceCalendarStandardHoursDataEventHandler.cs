@@ -97,8 +97,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.ResourceCalendarStanda
                 try
                 {
                     form.Freeze(true);
-                    (udo as UIUDOBean).LoadFromForm(form);
-                    (udo as UIUDOBean).LoadToFormAfterLoad(form);
+                    udo.LoadFromForm(form);
+                    udo.LoadToFormAfterLoad(form);
                     // After a load, the form is set to OK mode so the loaded values are not
                     // treated as unsaved edits. View mode is left as it is.
                     if (form.Mode != SAPbouiCOM.BoFormMode.fm_VIEW_MODE)

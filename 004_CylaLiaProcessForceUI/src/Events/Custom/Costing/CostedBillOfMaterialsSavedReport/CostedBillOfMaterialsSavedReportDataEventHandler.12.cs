@@ -34,11 +34,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
                 // intermediate writes are not redrawn; the After handler unfreezes it.
                 temporaryForm.Freeze(true);
                 temporaryUdo = UdoFactoryClass.CreateDocument(documentType: ObjectTypes.CostedBillOfMaterials);
-                (temporaryUdo as UIUDOBean).LoadFromForm(temporaryForm, true);
+                temporaryUdo.LoadFromForm(temporaryForm, true);
                 // If the document cannot be written back before the update, the save is cancelled
                 // with the document's own error text, and the form is unfrozen because the After
                 // handler may not run.
-                if (!(temporaryUdo as UIUDOBean).LoadToFormBeforeUpdate(temporaryForm))
+                if (!temporaryUdo.LoadToFormBeforeUpdate(temporaryForm))
                 {
                     temporaryForm.Freeze(false);
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("SubstituteUpdateError", temporaryUdo.ErrorDescription));
@@ -57,8 +57,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
         {
             try
             {
-                (temporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
-                (temporaryUdo as UIUDOBean).LoadToForm(temporaryForm);
+                temporaryUdo.AfterUpdate(businessObjectInfo.ActionSuccess);
+                temporaryUdo.LoadToForm(temporaryForm);
                 try
                 {
                     var form_dataSource = temporaryForm.DataSources;
@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
             try
             {
                 temporaryForm.Freeze(true);
-                (temporaryUdo as UIUDOBean).LoadFromForm(temporaryForm);
+                temporaryUdo.LoadFromForm(temporaryForm);
                 // A document that reports it cannot be deleted cancels the delete with a message
                 // instead of an error.
                 if (!temporaryUdo.CanDelete())
@@ -141,7 +141,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
         {
             try
             {
-                (temporaryUdo as UIUDOBean).AfterDelete(businessObjectInfo.ActionSuccess);
+                temporaryUdo.AfterDelete(businessObjectInfo.ActionSuccess);
             }
             catch (Exception ex)
             {
@@ -162,8 +162,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
             try
             {
                 ICostedBillOfMaterials bomUdo = UdoFactoryClass.CreateDocument(documentType: ObjectTypes.CostedBillOfMaterials);
-                (bomUdo as UIUDOBean).LoadFromForm(form);
-                (bomUdo as UIUDOBean).LoadToFormAfterLoad(form);
+                bomUdo.LoadFromForm(form);
+                bomUdo.LoadToFormAfterLoad(form);
             }
             catch (Exception ex)
             {

@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterialsSav
           
                 try
                 {
-                    (costedBillOfMaterials as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    costedBillOfMaterials.LoadFromForm(form);
                     // The key is set only after the load succeeds, so a failed load never leaves a
                     // stale or partial key.
                     eventInfo.LayoutKey = costedBillOfMaterials.DocEntry.ToString();

@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostsComparison
             try
             {
                 ICostsComparison costsComparison = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.Cost_Comparison) as ICostsComparison;
-                ((costsComparison as UIUDOBean)).LoadFromForm(form);
+                costsComparison.LoadFromForm(form);
                 // Item, revision and cost category are all required before any row is checked.
                 if (String.IsNullOrEmpty(costsComparison.U_ItemCode) || string.IsNullOrEmpty(costsComparison.U_RevisionCode) ||
                        string.IsNullOrEmpty(costsComparison.U_CostCategoryCode))

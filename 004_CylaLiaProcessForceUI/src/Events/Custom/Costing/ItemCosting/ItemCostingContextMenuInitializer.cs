@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                             && (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE || form.Mode == SAPbouiCOM.BoFormMode.fm_UPDATE_MODE))
                         {
                             var itemCostingDocument = (API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ctItemCosting) as IItemCosting);
-                            (itemCostingDocument as UIUDOBean).LoadFromForm(form);
+                            itemCostingDocument.LoadFromForm(form);
                             itemCostingDocument.CostingDetails.SetCurrentLine(currentRow);
                             // The selection is stored under the same ID as the menu entry, so the
                             // menu handler can find which code, warehouse and overhead column were

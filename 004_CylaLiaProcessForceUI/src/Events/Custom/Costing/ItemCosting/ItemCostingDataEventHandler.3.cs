@@ -46,11 +46,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     //Set variables
                     IItemCosting udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemCosting) as IItemCosting;
 
-                    ((UIUDOBean)udo).LoadFromForm(form);
+                    udo.LoadFromForm(form);
 
                     // The document is rebuilt from the form and written back before add. A false
                     // result cancels the add and shows the document's own error text.
-                    if (!((UIUDOBean)udo).LoadToFormBeforeAdd(form))
+                    if (!udo.LoadToFormBeforeAdd(form))
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", new object[1] { udo.ErrorDescription });
                         SetBubbleEvent(false);
@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemCosting) as IItemCosting;
 
-                ((UIUDOBean)tempUdo).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
 
                 if (tempUdo.DS_IsBom)
                 {
@@ -142,7 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
 
                 // If writing back fails, the save is cancelled. The form is unfrozen here because
                 // this handler has no finally block.
-                if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[1] { tempUdo.ErrorDescription });
                     tempForm.Freeze(false);
@@ -280,7 +280,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
 
                 try
                 {
-                    ((UIUDOBean)tempUdo).LoadToForm(tempForm);
+                    tempUdo.LoadToForm(tempForm);
                     tempForm.Freeze(false);
                 }
                 catch (Exception ex)
@@ -310,7 +310,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     
                     IItemCosting udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemCosting) as IItemCosting;
                     
-                    ((UIUDOBean)udo).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     
                     // The document decides whether deletion is allowed. Refusal cancels the event
                     // through SetBubbleEvent(false).
@@ -371,7 +371,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
 
                     IItemCosting udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemCosting) as IItemCosting;
 
-                    ((UIUDOBean)udo).LoadFromForm(form);
+                    udo.LoadFromForm(form);
 
                     // The costing grids are set up only when the item has at least one warehouse
                     // row; otherwise only a message is shown and the grids are left as they are.
@@ -397,7 +397,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     else
                         form.Items.Item("UpdCstBtn").Visible = true;
 
-                    ((UIUDOBean)udo).LoadToForm(form);
+                    udo.LoadToForm(form);
 
                     // Loading fills the form, which can switch it out of OK mode. View mode is
                     // kept as it is.

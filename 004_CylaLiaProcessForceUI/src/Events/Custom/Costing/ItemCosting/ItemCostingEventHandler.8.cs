@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     try
                     {
                         IItemCosting itemCosting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProductCostingHeader);
-                        (itemCosting as UIUDOBean).LoadFromForm(form);
+                        itemCosting.LoadFromForm(form);
                         // The bubble is cancelled before the item code is checked. The default
                         // link action therefore never runs here, even when nothing is opened.
                         base.SetBubbleEvent(false);
@@ -76,7 +76,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     try
                     {
                         IItemCosting itemCosting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProductCostingHeader);
-                        (itemCosting as UIUDOBean).LoadFromForm(form);
+                        itemCosting.LoadFromForm(form);
                         base.SetBubbleEvent(false);
                         if (!string.IsNullOrEmpty(itemCosting.DS_CostCategoryTableCode))
                         {
@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     try
                     {
                         IItemCosting itemCosting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProductCostingHeader);
-                        (itemCosting as UIUDOBean).LoadFromForm(form);
+                        itemCosting.LoadFromForm(form);
                         // The bubble is cancelled only when a bill of materials code was found.
                         // When it is not found, the default link behaviour still runs.
                         if (!string.IsNullOrEmpty(itemCosting.U_ItemCode) && !string.IsNullOrEmpty(itemCosting.U_RevCode))
@@ -116,7 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     try
                     {
                         IItemCosting itemCosting = UdoFactoryClass.CreateDocument("", ObjectTypes.ProductCostingHeader);
-                        (itemCosting as UIUDOBean).LoadFromForm(form);
+                        itemCosting.LoadFromForm(form);
                         base.SetBubbleEvent(false);
                         // All four codes must be present, although only the BOM table code is
                         // passed to the form.
@@ -166,7 +166,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                 if (itemEvent.ItemUID == "UpdCstBtn")
                 {
                     IItemCosting itemCosting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProductCostingHeader);
-                    (itemCosting as UIUDOBean).LoadFromForm(form);
+                    itemCosting.LoadFromForm(form);
                     // Costing is not refreshed for standard-valuated items in cost category "000".
                     // The button then does nothing, and no message is shown.
                     if (!(itemCosting.DS_ItemValuationMethod == "S" && itemCosting.U_CostCategoryCode == "000"))
@@ -235,7 +235,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                             }
                             else
                             {
-                                (itemCosting as UIUDOBean).LoadToForm(form);
+                                itemCosting.LoadToForm(form);
                                 // After a successful refresh, the form is put in update mode so
                                 // the new costs can be saved.
                                 form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -274,7 +274,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                         string whsCode = "";
                         form.Freeze(true);
                         IItemCosting itemCosting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProductCostingHeader);
-                        (itemCosting as UIUDOBean).LoadFromForm(form);
+                        itemCosting.LoadFromForm(form);
                         itemCosting.CostingDetails.SetCurrentLine(itemEvent.Row - 1);
                         itemCosting.CostingDetails.U_PriceList = string.Empty;
                         itemCosting.CostingDetails.U_ItemCost = 0;
@@ -405,7 +405,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                                 }
                             }
                         }
-                        (itemCosting as UIUDOBean).LoadToForm(form);
+                        itemCosting.LoadToForm(form);
 
                     }
                 }
@@ -423,7 +423,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     {
                         form.Freeze(true);
                         IItemCosting itemCosting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProductCostingHeader);
-                        (itemCosting as UIUDOBean).LoadFromForm(form);
+                        itemCosting.LoadFromForm(form);
                         itemCosting.Coproducts.SetCurrentLine(itemEvent.Row - 1);
                         itemCosting.Coproducts.U_PriceList = string.Empty;
                         itemCosting.Coproducts.U_ItemCost = 0;
@@ -470,7 +470,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                             default:
                                 break;
                         }
-                        (itemCosting as UIUDOBean).LoadToForm(form);
+                        itemCosting.LoadToForm(form);
                     }
                 }
                 catch (Exception exce)
@@ -487,7 +487,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     {
                         form.Freeze(true);
                         IItemCosting itemCosting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProductCostingHeader);
-                        (itemCosting as UIUDOBean).LoadFromForm(form);
+                        itemCosting.LoadFromForm(form);
                         itemCosting.Scrap.SetCurrentLine(itemEvent.Row - 1);
                         itemCosting.Scrap.U_PriceList = string.Empty;
                         itemCosting.Scrap.U_ItemCost = 0;
@@ -531,7 +531,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                             default:
                                 break;
                         }
-                        (itemCosting as UIUDOBean).LoadToForm(form);
+                        itemCosting.LoadToForm(form);
                     }
                 }
                 catch (Exception exce)
@@ -551,11 +551,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     {
                         form.Freeze(true);
                         IItemCosting itemCosting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProductCostingHeader);
-                        (itemCosting as UIUDOBean).LoadFromForm(form);
+                        itemCosting.LoadFromForm(form);
                         itemCosting.CostingDetails.SetCurrentLine(itemEvent.Row - 1);
                         itemCosting.CostingDetails.U_ItemCost = ItemCostingTools.GetPrice(itemCosting.U_ItemCode, itemCosting.CostingDetails.U_PriceList);
                         itemCosting.CostingDetails.Recalculate();
-                        (itemCosting as UIUDOBean).LoadToForm(form);
+                        itemCosting.LoadToForm(form);
                     }
                 }
                 catch (Exception exce)
@@ -572,10 +572,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     {
                         form.Freeze(true);
                         IItemCosting itemCosting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProductCostingHeader);
-                        (itemCosting as UIUDOBean).LoadFromForm(form);
+                        itemCosting.LoadFromForm(form);
                         itemCosting.Coproducts.SetCurrentLine(itemEvent.Row - 1);
                         itemCosting.Coproducts.U_ItemCost = ItemCostingTools.GetPrice(itemCosting.Coproducts.U_ItemCode, itemCosting.Coproducts.U_PriceList);
-                        (itemCosting as UIUDOBean).LoadToForm(form);
+                        itemCosting.LoadToForm(form);
                     }
                 }
                 catch (Exception exce)
@@ -592,10 +592,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                     {
                         form.Freeze(true);
                         IItemCosting itemCosting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProductCostingHeader);
-                        (itemCosting as UIUDOBean).LoadFromForm(form);
+                        itemCosting.LoadFromForm(form);
                         itemCosting.Scrap.SetCurrentLine(itemEvent.Row - 1);
                         itemCosting.Scrap.U_ItemCost = ItemCostingTools.GetPrice(itemCosting.Scrap.U_ItemCode, itemCosting.Scrap.U_PriceList);
-                        (itemCosting as UIUDOBean).LoadToForm(form);
+                        itemCosting.LoadToForm(form);
                     }
                 }
                 catch (Exception exce)
@@ -631,7 +631,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                         try
                         {
                             form.Freeze(true);
-                            (itemCosting as UIUDOBean).LoadFromForm(form);
+                            itemCosting.LoadFromForm(form);
                             if (itemEvent.ItemUID == "CstDtsMtx")
                             {
                                 // Matrix rows start at 1 and detail lines start at 0, so the row
@@ -747,7 +747,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                                     }
                                 }
                             }
-                            (itemCosting as UIUDOBean).LoadToForm(form);
+                            itemCosting.LoadToForm(form);
                         }
                         catch (Exception exce)
                         {
@@ -805,7 +805,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting
                         try
                         {
                             IItemCosting itemCosting = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProductCostingHeader);
-                            (itemCosting as UIUDOBean).LoadFromForm(form);
+                            itemCosting.LoadFromForm(form);
                             if (!string.IsNullOrEmpty(itemCosting.DS_BomTableCode))
                             {
                                 FormOpener.OpenMasterDataForm("DORBEFEN_81", itemCosting.DS_BomTableCode, ObjectTypes.BillOfMaterials, false);

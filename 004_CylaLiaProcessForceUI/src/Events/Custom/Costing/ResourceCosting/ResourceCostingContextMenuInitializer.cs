@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                             )
                         {
                             IResourceCosting resourceCosting = UdoFactoryClass.CreateDocument(ObjectTypes.ProcessForce_ResourceCosting) as IResourceCosting;
-                            ((UIUDOBean)resourceCosting).LoadFromForm(form);
+                            resourceCosting.LoadFromForm(form);
                             resourceCosting.Costs.SetCurrentLine(lineIndex);
 
                             // The selection data is stored under the form's unique ID and the same

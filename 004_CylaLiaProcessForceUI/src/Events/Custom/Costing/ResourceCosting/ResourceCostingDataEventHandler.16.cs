@@ -37,11 +37,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                     tempForm.Freeze(true);
 
                     IResourceCosting tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCosting) as IResourceCosting;
-                    (tempUdo as UIUDOBean).LoadFromForm(tempForm);
+                    tempUdo.LoadFromForm(tempForm);
 
                     // LoadToFormBeforeAdd returns false when validation fails. The add is then
                     // cancelled and the document's ErrorDescription is shown.
-                    if (!(tempUdo as UIUDOBean).LoadToFormBeforeAdd(tempForm))
+                    if (!tempUdo.LoadToFormBeforeAdd(tempForm))
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", tempUdo.ErrorDescription);
                         SetBubbleEvent(false);
@@ -195,7 +195,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                 {
                     tempForm.Freeze(true);
                     IResourceCosting tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCosting) as IResourceCosting;
-                    (tempUdo as UIUDOBean).LoadFromForm(tempForm);
+                    tempUdo.LoadFromForm(tempForm);
                     // CanDelete decides whether deletion is allowed, and ErrorDescription gives
                     // the reason when it is not. The helper field is cleared only when the delete
                     // goes ahead.
@@ -263,9 +263,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                     tempForm.Freeze(true);
 
                     IResourceCosting tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCosting) as IResourceCosting;
-                    (tempUdo as UIUDOBean).LoadFromForm(tempForm);
+                    tempUdo.LoadFromForm(tempForm);
 
-                    (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                    tempUdo.LoadToForm(tempForm);
 
                     // The grid is only locked or unlocked outside view mode. In view mode nothing
                     // is editable anyway.

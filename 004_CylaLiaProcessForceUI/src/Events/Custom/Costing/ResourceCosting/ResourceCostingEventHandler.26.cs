@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                     {
                         var oForm = itemEvent.CurrentForm;
                         IResourceCosting udoObject = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCosting);
-                        (udoObject as UIUDOBean).LoadFromForm(oForm);
+                        udoObject.LoadFromForm(oForm);
                         // Bubbling is cancelled before the code is checked, so the default link
                         // behavior never runs. An empty resource code means the press does nothing
                         // at all.
@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                     {
                         var oForm = itemEvent.CurrentForm;
                         IResourceCosting udoObject = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCosting);
-                        (udoObject as UIUDOBean).LoadFromForm(oForm);
+                        udoObject.LoadFromForm(oForm);
                         // Same pattern as the resource link: the default behavior is always
                         // suppressed, and the cost category form opens only when a code is
                         // present.
@@ -198,8 +198,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         // load-then-write round trip. The finally block unfreezes it even when the
                         // refresh fails, so the form never stays frozen.
                         oForm.Freeze(true);
-                        (udoObject as UIUDOBean).LoadFromForm(oForm);
-                        (udoObject as UIUDOBean).LoadToForm(oForm);
+                        udoObject.LoadFromForm(oForm);
+                        udoObject.LoadToForm(oForm);
                     }
                     catch (Exception ex)
                     {
@@ -277,12 +277,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         {
                             var oForm = itemEvent.CurrentForm;
                             IResourceCosting udoObject = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCosting);
-                            (udoObject as UIUDOBean).LoadFromForm(oForm);
+                            udoObject.LoadFromForm(oForm);
                             // The picked value is written through the document object and then
                             // pushed back to the form, so any dependent fields it fills in are
                             // refreshed along with it.
                             udoObject.U_RscCode = cfl.SelectedObjects.GetValue("U_RscCode", 0);
-                            (udoObject as UIUDOBean).LoadToForm(oForm);
+                            udoObject.LoadToForm(oForm);
 
                             // Add mode is left as it is, because moving to update mode would turn
                             // a new, unsaved record into an update of an existing one.
@@ -295,9 +295,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
                         {
                             var oForm = itemEvent.CurrentForm;
                             IResourceCosting udoObject = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ResourceCosting);
-                            (udoObject as UIUDOBean).LoadFromForm(oForm);
+                            udoObject.LoadFromForm(oForm);
                             udoObject.U_CostCategoryCode = cfl.SelectedObjects.GetValue("U_CostCode", 0);
-                            (udoObject as UIUDOBean).LoadToForm(oForm);
+                            udoObject.LoadToForm(oForm);
 
                             if (oForm.Mode != BoFormMode.fm_ADD_MODE && oForm.Mode != BoFormMode.fm_FIND_MODE)
                             {
