@@ -33,8 +33,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
                 oForm.Freeze(true);
                 ObjectTypes objectCode = ObjectTypes.IngredientClassificationType;
                 IIngredientClassificationType udo = UdoFactoryClass.CreateDocument(string.Empty, objectCode) as IIngredientClassificationType;
-                (udo as global::CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(oForm);
-                if (!(udo as global::CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(oForm))
+                udo.LoadFromForm(oForm);
+                if (!udo.LoadToFormBeforeAdd(oForm))
 
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", new[] { udo.ErrorDescription });
@@ -72,10 +72,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
                 // event.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientClassificationType) as IIngredientClassificationType;
-                (tempUdo as global::CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
                 // A false result from the pre-update check cancels the update and shows the
                 // object's error description.
-                if (!(tempUdo as global::CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
 
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new[] { tempUdo.ErrorDescription });
@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
             // not leave it frozen.
             try
             {
-                (tempUdo as global::CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 tempForm.Freeze(false);
             }
             catch (System.Exception ex)
@@ -132,10 +132,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
                 oForm.Freeze(true);
                 ObjectTypes objectCode = ObjectTypes.IngredientClassificationType;
                 IIngredientClassificationType udo = UdoFactoryClass.CreateDocument(string.Empty, objectCode) as IIngredientClassificationType;
-                (udo as global::CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(oForm);
+                udo.LoadFromForm(oForm);
                 // The delete goes ahead only if the object allows it; otherwise the object's error
                 // is shown and the delete is cancelled.
-                if (!(udo as global::CylaLia.ProcessForce.API.Core.IUDOBean).CanDelete())
+                if (!udo.CanDelete())
 
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", new[] { udo.ErrorDescription });
@@ -175,8 +175,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.IngredientClassificationType
                 ObjectTypes objectCode = ObjectTypes.IngredientClassificationType;
                 IIngredientClassificationType udo = UdoFactoryClass.CreateDocument(string.Empty, objectCode) as IIngredientClassificationType;
 
-                (udo as global::CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(oForm);
-                (udo as global::CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(oForm);
+                udo.LoadFromForm(oForm);
+                udo.LoadToForm(oForm);
                 // The form is returned to OK mode after the refresh, except in view mode, which is
                 // kept.
                 if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_VIEW_MODE)

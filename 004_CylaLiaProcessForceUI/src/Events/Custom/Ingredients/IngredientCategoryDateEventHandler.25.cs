@@ -25,10 +25,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
                     form.Freeze(true);
 
                     var udo = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.IngredientCategory) as CylaLia.ProcessForce.API.Documents.Ingredients.IIngredientCategory);
-                    (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     // A false result means validation failed; cancelling the bubble stops the add
                     // from reaching the database, and the bean's error text is shown.
-                    if ((udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(form) == false)
+                    if (udo.LoadToFormBeforeAdd(form) == false)
                     {
                         CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription);
                         this.SetBubbleEvent(false);
@@ -149,7 +149,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
                     form.Freeze(true);
 
                     var udo = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.IngredientCategory) as CylaLia.ProcessForce.API.Documents.Ingredients.IIngredientCategory);
-                    (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     // Delete is blocked both when the bean refuses it and when the check throws.
                     if (udo.CanDelete() == false)
                     {
@@ -184,8 +184,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
                     form.Freeze(true);
 
                     var udo = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.IngredientCategory) as CylaLia.ProcessForce.API.Documents.Ingredients.IIngredientCategory);
-                    (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                    (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                    udo.LoadFromForm(form);
+                    udo.LoadToForm(form);
                     // After a load the form is put back in OK mode so that writing the data into
                     // the form does not leave it marked as changed. View mode is left untouched so
                     // a read-only form stays read-only.

@@ -236,7 +236,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
                         // Freezing stops the form repainting for each field written; the finally
                         // block must always unfreeze or the form stays frozen.
                         form.Freeze(true);
-                        (CoilLineDetails as UIUDOBean).LoadFromForm(form); (CoilLineDetails as UIUDOBean).LoadToForm(form);
+                        CoilLineDetails.LoadFromForm(form); CoilLineDetails.LoadToForm(form);
                     }
                     catch (Exception ex)
                     {

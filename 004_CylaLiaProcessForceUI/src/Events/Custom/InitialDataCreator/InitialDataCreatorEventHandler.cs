@@ -310,7 +310,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InitialDataCreator
             var form = itemEvent.CurrentForm;
             if (form.TypeEx == "DORBEFEN_IDCF")
             {
-                ChooseFromListEvent choosenItemCode = (ChooseFromListEvent)itemEvent.CFL_Event;
+                ChooseFromListEvent choosenItemCode = itemEvent.CFL_Event;
                 if (choosenItemCode.SelectedObjects == null)
                 {
                     return;

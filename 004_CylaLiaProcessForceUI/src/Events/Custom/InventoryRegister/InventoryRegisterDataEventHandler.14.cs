@@ -23,11 +23,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
             {
                 form.Freeze(true);
                 CylaLia.ProcessForce.API.Documents.InventoryRegister.IInventoryRegister reportPostingUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Type_InventoryRegister_CODE) as CylaLia.ProcessForce.API.Documents.InventoryRegister.IInventoryRegister;
-                (reportPostingUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                reportPostingUdo.LoadFromForm(form);
                 // LoadToFormBeforeAdd returns false when the document may not be added.
                 // SetBubbleEvent(false) then cancels the add, and ErrorDescription explains why in
                 // the status bar.
-                if (!(reportPostingUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(form))
+                if (!reportPostingUdo.LoadToFormBeforeAdd(form))
                 {
                     CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", new object[] { reportPostingUdo.ErrorDescription });
                     SetBubbleEvent(false);
@@ -64,10 +64,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("",
                                  CylaLia.ProcessForce.API.Core.ObjectTypes.Type_InventoryRegister_CODE) as CylaLia.ProcessForce.API.Documents.InventoryRegister.IInventoryRegister;
-                (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
                 // A false result cancels the update and leaves tempForm and tempUdo set for this
                 // attempt.
-                if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { tempUdo.ErrorDescription });
                     SetBubbleEvent(false);
@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
             catch { }
             try
             {
-                (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 // Freeze(false) is called on both the success and error paths, since this method
                 // has no finally block.
                 tempForm.Freeze(false);
@@ -124,7 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
                 CylaLia.ProcessForce.API.Documents.InventoryRegister.IInventoryRegister reportPostingUdo = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("",
                     CylaLia.ProcessForce.API.Core.ObjectTypes.Type_InventoryRegister_CODE) as CylaLia.ProcessForce.API.Documents.InventoryRegister.IInventoryRegister;
 
-                (reportPostingUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                reportPostingUdo.LoadFromForm(form);
                 // CanDelete decides whether the delete may go ahead; when it is false, bubbling is
                 // stopped so the record stays.
                 if (!reportPostingUdo.CanDelete())
@@ -154,8 +154,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
             {
                 form.Freeze(true);
                 var r = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Type_InventoryRegister_CODE) as CylaLia.ProcessForce.API.Documents.InventoryRegister.IInventoryRegister;
-                (r as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                (r as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                r.LoadFromForm(form);
+                r.LoadToForm(form);
 
                 // A closed register opens in view mode so it cannot be edited. Any other status
                 // opens in OK mode.

@@ -39,10 +39,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
                     form.Freeze(true);
 
                     IItemClassification reportVariantSettings = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemClassification) as IItemClassification;
-                    (reportVariantSettings as UIUDOBean).LoadFromForm(form);
+                    reportVariantSettings.LoadFromForm(form);
                     // LoadToFormBeforeAdd returning false vetoes the add with the bean's error
                     // text; any exception below also vetoes it.
-                    if (!(reportVariantSettings as UIUDOBean).LoadToFormBeforeAdd(form))
+                    if (!reportVariantSettings.LoadToFormBeforeAdd(form))
                     {
                         SetBubbleEvent(false, reportVariantSettings.ErrorDescription);
                     }
@@ -97,10 +97,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
                     form.Freeze(true);
 
                     IItemClassification reportVariantSettings = (Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemClassification) as IItemClassification);
-                    (reportVariantSettings as UIUDOBean).LoadFromForm(form);
+                    reportVariantSettings.LoadFromForm(form);
                     // Same validation as the add path, but through LoadToFormBeforeUpdate; false
                     // or an exception cancels the update.
-                    if (!(reportVariantSettings as UIUDOBean).LoadToFormBeforeUpdate(form))
+                    if (!reportVariantSettings.LoadToFormBeforeUpdate(form))
                     {
                         SetBubbleEvent(false, reportVariantSettings.ErrorDescription);
                     }
@@ -139,8 +139,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
                     form.Freeze(true);
 
                     IItemClassification reportVariantSettings = (Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemClassification) as IItemClassification);
-                    (reportVariantSettings as UIUDOBean).LoadFromForm(form);
-                    (reportVariantSettings as UIUDOBean).LoadToForm(form);
+                    reportVariantSettings.LoadFromForm(form);
+                    reportVariantSettings.LoadToForm(form);
 
                     try
                     {
@@ -178,7 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
                 {
                     form.Freeze(true);
 
-                    (reportVariantSettings as UIUDOBean).LoadFromForm(form);
+                    reportVariantSettings.LoadFromForm(form);
                     // Deletion is vetoed only when CanDelete fails; if it succeeds no
                     // SetBubbleEvent call is made, so the event bubbles by default.
                     if (!reportVariantSettings.CanDelete())
@@ -216,8 +216,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
                     // A fresh bean is read from the form and written straight back, refreshing the
                     // form after a record loads.
                     IItemClassification reportVariantSettings = (Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemClassification) as IItemClassification);
-                    (reportVariantSettings as UIUDOBean).LoadFromForm(form);
-                    (reportVariantSettings as UIUDOBean).LoadToForm(form);
+                    reportVariantSettings.LoadFromForm(form);
+                    reportVariantSettings.LoadToForm(form);
                 }
                 catch (Exception ex)
                 {

@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
                     {
                         Form currentForm = itemEvent.CurrentForm;
                         IItemClassification itemClassificationDocument = Factory.UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.DORBEFEN_TItemClassification) as IItemClassification;
-                        ((itemClassificationDocument as UIUDOBean)).LoadFromForm(currentForm);
+                        itemClassificationDocument.LoadFromForm(currentForm);
                         if (String.IsNullOrEmpty(itemClassificationDocument.U_GrpCode))
                             return;
 
@@ -163,8 +163,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
                     {
                         form.Freeze(true);
                         IItemClassification itemClassificationDocument = Factory.UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.DORBEFEN_TItemClassification) as IItemClassification;
-                        ((itemClassificationDocument as UIUDOBean)).LoadFromForm(form);
-                        ((itemClassificationDocument as UIUDOBean)).LoadToForm(form);
+                        itemClassificationDocument.LoadFromForm(form);
+                        itemClassificationDocument.LoadToForm(form);
 
                     }
                     catch (Exception ex)
@@ -268,10 +268,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
                 {
                     var form = itemEvent.CurrentForm;
                     IItemClassification itemClassificationDocument = Factory.UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.DORBEFEN_TItemClassification) as IItemClassification;
-                    ((itemClassificationDocument as UIUDOBean)).LoadFromForm(form);
+                    itemClassificationDocument.LoadFromForm(form);
                     itemClassificationDocument.U_GrpCode = eventInfo.SelectedObjects.GetValue("U_GrpCode", 0);
 
-                    ((itemClassificationDocument as UIUDOBean)).LoadToForm(form);
+                    itemClassificationDocument.LoadToForm(form);
                 }
             }
             catch (Exception)

@@ -38,10 +38,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassificationGroup
                     itemClassificationGroup = API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ItemClassificationGroup) as API.Documents.ItemClassificationGroup.IItemClassificationGroup;
 
                     //Loads form attributes to a object
-                    (itemClassificationGroup as API.Core.UIUDOBean).LoadFromForm(form);
+                    itemClassificationGroup.LoadFromForm(form);
 
                     //If validation returns false, event is braked
-                    if (!(itemClassificationGroup as API.Core.UIUDOBean).LoadToFormBeforeUpdate(form))
+                    if (!itemClassificationGroup.LoadToFormBeforeUpdate(form))
                     {
                         // Cancels the update and shows the error text set by the failed
                         // validation.
@@ -100,8 +100,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassificationGroup
                     API.Documents.ItemClassificationGroup.IItemClassificationGroup itemClassificationGroup = API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ItemClassificationGroup) as API.Documents.ItemClassificationGroup.IItemClassificationGroup;
 
                     //Loads form attributes to a object
-                    (itemClassificationGroup as API.Core.UIUDOBean).LoadFromForm(form);
-                    (itemClassificationGroup as API.Core.UIUDOBean).LoadToForm(form);
+                    itemClassificationGroup.LoadFromForm(form);
+                    itemClassificationGroup.LoadToForm(form);
                 }
                 catch (System.Exception exception)
                 {
@@ -144,10 +144,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassificationGroup
                     itemClassificationGroup = API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ItemClassificationGroup) as API.Documents.ItemClassificationGroup.IItemClassificationGroup;
 
                     //Loads form attributes to a object
-                    (itemClassificationGroup as API.Core.UIUDOBean).LoadFromForm(form);
+                    itemClassificationGroup.LoadFromForm(form);
 
                     //If validation returns false, event is braked
-                    if (!(itemClassificationGroup as API.Core.UIUDOBean).LoadToFormBeforeAdd(form))
+                    if (!itemClassificationGroup.LoadToFormBeforeAdd(form))
                     {
                         // Cancels the add and shows the validation error.
                         SetBubbleEvent(false, itemClassificationGroup.ErrorDescription);
@@ -199,11 +199,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassificationGroup
                     form.Freeze(true);
 
                     //Loads form attributes to a object
-                    (itemClassificationGroup as API.Core.UIUDOBean).LoadFromForm(form);
+                    itemClassificationGroup.LoadFromForm(form);
 
                     // Deletion is cancelled only when CanDelete returns false; otherwise the
                     // bubble event is left as it is.
-                    if (!(itemClassificationGroup as API.Core.IUDOBean).CanDelete())
+                    if (!itemClassificationGroup.CanDelete())
                         SetBubbleEvent(false, itemClassificationGroup.ErrorDescription);
 
                     return;

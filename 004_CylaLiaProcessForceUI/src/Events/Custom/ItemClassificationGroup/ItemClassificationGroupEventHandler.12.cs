@@ -89,8 +89,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassificationGroup
                         // The group is rebuilt by reading the form into a new document and writing
                         // it back. The reload refreshes any fields derived from the edited value.
                         IItemClassificationGroup itemClassificationGroup = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemClassificationGroup) as IItemClassificationGroup;
-                        (itemClassificationGroup as UIUDOBean).LoadFromForm(currentForm);
-                        (itemClassificationGroup as UIUDOBean).LoadToForm(currentForm);
+                        itemClassificationGroup.LoadFromForm(currentForm);
+                        itemClassificationGroup.LoadToForm(currentForm);
                     }
                     catch (Exception ex)
                     {

@@ -168,7 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
 
                                     var otherBean = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterials) as IBillOfMaterial;
 
-                                    (otherBean as UIUDOBean).LoadFromForm(otherForm);
+                                    otherBean.LoadFromForm(otherForm);
                                     otherBean.U_ItemCode = itemDetails.U_ItemCode;
                                     otherBean.U_Revision = itemDetails.Revisions.U_Code;
 
@@ -180,7 +180,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                                     // The mode is set before LoadToForm so the values land in a
                                     // form waiting for a new record.
                                     otherForm.Mode = BoFormMode.fm_ADD_MODE;
-                                    (otherBean as UIUDOBean).LoadToForm(otherForm);
+                                    otherBean.LoadToForm(otherForm);
                                 }
                                 catch (Exception exc)
                                 {

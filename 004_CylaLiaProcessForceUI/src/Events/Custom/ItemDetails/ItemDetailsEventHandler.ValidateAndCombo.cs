@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                         // Matrix rows are 1-based while child lines are 0-based, so row 3 maps to
                         // line 2.
                         ItemDetailsForm.IsFileDialogDisplayed = false;
-                        ((API.Core.IUDOChildBean)doc.Attachments).SetCurrentLine(itemEvent.Row - 1);
+                        doc.Attachments.SetCurrentLine(itemEvent.Row - 1);
 
                         // An empty path is left alone and the form mode is not changed.
                         if (!string.IsNullOrEmpty(doc.Attachments.U_FullPath))
@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                     }
                     else
                     {
-                        ((API.Core.IUDOChildBean)doc.Attachments).SetCurrentLine(itemEvent.Row - 1);
+                        doc.Attachments.SetCurrentLine(itemEvent.Row - 1);
                     }
 
                     (doc as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(cForm);

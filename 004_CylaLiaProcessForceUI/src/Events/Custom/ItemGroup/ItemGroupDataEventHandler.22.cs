@@ -32,11 +32,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroup
                                                                                                        ItemGroup) as
                             CylaLia.ProcessForce.API.Documents.ItemGroup.IItemGroup);
 
-                ((API.Core.UIUDOBean)itemGroup).LoadFromForm(form,true);
+                itemGroup.LoadFromForm(form,true);
                 // LoadFromForm must run first so the validation works on the values currently
                 // entered on the form; a false result stops the add and reports the document's
                 // error description.
-                if (!((API.Core.UIUDOBean) itemGroup).LoadToFormBeforeAdd(form))
+                if (!itemGroup.LoadToFormBeforeAdd(form))
                 {
                     SetBubbleEvent(false, itemGroup.ErrorDescription);
                     return;
@@ -87,10 +87,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroup
                                                                                                        ItemGroup) as
                             CylaLia.ProcessForce.API.Documents.ItemGroup.IItemGroup);
 
-                ((API.Core.UIUDOBean)itemGroup).LoadFromForm(form,true);
+                itemGroup.LoadFromForm(form,true);
                 // The same rule as before adding applies: the form data is loaded into the
                 // document first, and a failed check cancels the update.
-                if (!((API.Core.UIUDOBean) itemGroup).LoadToFormBeforeUpdate(form))
+                if (!itemGroup.LoadToFormBeforeUpdate(form))
                 {
                     SetBubbleEvent(false, itemGroup.ErrorDescription);
                     return;
@@ -130,10 +130,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroup
             try
             {
                 form.Freeze(true);
-                ((API.Core.UIUDOBean) itemGroup).LoadFromForm(form);
+                itemGroup.LoadFromForm(form);
                 // CanDelete is the only check here; when it returns true, nothing in this handler
                 // vetoes the delete.
-                if (!(((API.Core.IUDOBean)itemGroup).CanDelete()))
+                if (!itemGroup.CanDelete())
                 {
                     // The status bar message is shown before vetoing, so the user sees why the
                     // delete was refused along with the error description.
@@ -170,8 +170,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroup
                                                                                                        ObjectTypes.
                                                                                                        ItemGroup) as
                             CylaLia.ProcessForce.API.Documents.ItemGroup.IItemGroup);
-                ((API.Core.UIUDOBean) itemGroup).LoadFromForm(form);
-                ((API.Core.UIUDOBean) itemGroup).LoadToFormAfterLoad(form);
+                itemGroup.LoadFromForm(form);
+                itemGroup.LoadToFormAfterLoad(form);
 
             }
             catch (System.Exception e)

@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroup
                     CylaLia.ProcessForce.API.Documents.ItemGroup.IItemGroup ItemGroup;
                     ItemGroup = UdoFactoryClass.CreateDocument(string.Empty, ProcessForce.API.Core.ObjectTypes.ItemGroup) as CylaLia.ProcessForce.API.Documents.ItemGroup.IItemGroup;
 
-                    (ItemGroup as UIUDOBean).LoadFromForm(currentForm);
+                    ItemGroup.LoadFromForm(currentForm);
 
                     string prCode = ItemGroup.U_GGrpCode;
 
@@ -126,7 +126,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroup
 
                         CylaLia.ProcessForce.API.Core.UIUDOBean Item =
                             (UdoFactoryClass.CreateDocument(string.Empty,
-                            CylaLia.ProcessForce.API.Core.ObjectTypes.ItemGroup) as CylaLia.ProcessForce.API.Documents.ItemGroup.IItemGroup as CylaLia.ProcessForce.API.Core.UIUDOBean);
+                            CylaLia.ProcessForce.API.Core.ObjectTypes.ItemGroup) as CylaLia.ProcessForce.API.Documents.ItemGroup.IItemGroup);
 
                         // Reading the form into the bean and writing it straight back lets the
                         // bean recompute dependent fields from the changed value.
@@ -236,17 +236,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroup
                             currentForm.Freeze(true);
 
                             // Only the first selected row is used; extra selections are ignored.
-                            string Code = (dynamic)oCFLE.SelectedObjects.GetValue("U_GrpCode", 0);
-                            string Name = (dynamic)oCFLE.SelectedObjects.GetValue("U_GrpName", 0);
+                            string Code = oCFLE.SelectedObjects.GetValue("U_GrpCode", 0);
+                            string Name = oCFLE.SelectedObjects.GetValue("U_GrpName", 0);
                             CylaLia.ProcessForce.API.Documents.ItemGroup.IItemGroup ItemGroup
-                                = (dynamic)UdoFactoryClass.CreateDocument(string.Empty, ProcessForce.API.Core.ObjectTypes.ItemGroup);
+                                = UdoFactoryClass.CreateDocument(string.Empty, ProcessForce.API.Core.ObjectTypes.ItemGroup);
 
-                            (ItemGroup as UIUDOBean).LoadFromForm(currentForm);
+                            ItemGroup.LoadFromForm(currentForm);
                             // The form is loaded first so that the other fields keep their current
                             // values and only the group code changes.
                             ItemGroup.U_GGrpCode=Code;
 
-                            (ItemGroup as UIUDOBean).LoadToForm(currentForm);
+                            ItemGroup.LoadToForm(currentForm);
                             // The group name is held in a user data source, so it is set apart
                             // from the bean.
                             FormTools.SetUDSValue(currentForm, "GroupName", Name);

@@ -37,11 +37,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroupGroup
                     oForm.Freeze(true);
                     API.Documents.ItemGroupGroup.IItemGroupGroup oItemGroupGroup = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemGroupGroup) as API.Documents.ItemGroupGroup.IItemGroupGroup;
 
-                    (oItemGroupGroup as API.Core.UIUDOBean).LoadFromForm(oForm);
+                    oItemGroupGroup.LoadFromForm(oForm);
                     // The add goes ahead only if the checks pass; otherwise the add is cancelled
                     // and the bean's ErrorDescription is shown.
-                    if (!(oItemGroupGroup as API.Core.UIUDOBean).LoadToFormBeforeAdd(oForm))
-                        SetBubbleEvent(false, ((API.Core.IUDOBean)oItemGroupGroup).ErrorDescription);
+                    if (!oItemGroupGroup.LoadToFormBeforeAdd(oForm))
+                        SetBubbleEvent(false, oItemGroupGroup.ErrorDescription);
                     else
                         SetBubbleEvent(true);
                 }
@@ -85,10 +85,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroupGroup
                     oForm.Freeze(true);
                     API.Documents.ItemGroupGroup.IItemGroupGroup oItemGroupGroup = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemGroupGroup) as API.Documents.ItemGroupGroup.IItemGroupGroup;
 
-                    (oItemGroupGroup as API.Core.UIUDOBean).LoadFromForm(oForm);
+                    oItemGroupGroup.LoadFromForm(oForm);
                     // Same flow as the add, using LoadToFormBeforeUpdate as the check.
-                    if (!(oItemGroupGroup as API.Core.UIUDOBean).LoadToFormBeforeUpdate(oForm))
-                        SetBubbleEvent(false, ((API.Core.IUDOBean)oItemGroupGroup).ErrorDescription);
+                    if (!oItemGroupGroup.LoadToFormBeforeUpdate(oForm))
+                        SetBubbleEvent(false, oItemGroupGroup.ErrorDescription);
                     else
                         SetBubbleEvent(true);
                 }
@@ -119,8 +119,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroupGroup
                     oForm.Freeze(true);
 
                     API.Documents.ItemGroupGroup.IItemGroupGroup oItemGroupGroup = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemGroupGroup) as API.Documents.ItemGroupGroup.IItemGroupGroup;
-                    (oItemGroupGroup as API.Core.UIUDOBean).LoadFromForm(oForm);
-                    (oItemGroupGroup as API.Core.UIUDOBean).LoadToForm(oForm);
+                    oItemGroupGroup.LoadFromForm(oForm);
+                    oItemGroupGroup.LoadToForm(oForm);
 
                     try
                     {
@@ -159,11 +159,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroupGroup
                 {
                     oForm.Freeze(true);
 
-                    (oItemGroupGroup as API.Core.UIUDOBean).LoadFromForm(oForm);
+                    oItemGroupGroup.LoadFromForm(oForm);
                     // No SetBubbleEvent(true) here, so when the group may be deleted the bubble
                     // state is left as the base class keeps it.
-                    if (!((API.Core.IUDOBean)oItemGroupGroup).CanDelete())
-                        SetBubbleEvent(false, ((API.Core.IUDOBean)oItemGroupGroup).ErrorDescription);
+                    if (!oItemGroupGroup.CanDelete())
+                        SetBubbleEvent(false, oItemGroupGroup.ErrorDescription);
                 }
                 catch (Exception ex)
                 {
@@ -192,8 +192,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroupGroup
                     // rebuilt from the loaded record.
                     API.Documents.ItemGroupGroup.IItemGroupGroup oItemGroupGroup = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemGroupGroup) as API.Documents.ItemGroupGroup.IItemGroupGroup;
 
-                    (oItemGroupGroup as API.Core.UIUDOBean).LoadFromForm(oForm);
-                    (oItemGroupGroup as API.Core.UIUDOBean).LoadToForm(oForm);
+                    oItemGroupGroup.LoadFromForm(oForm);
+                    oItemGroupGroup.LoadToForm(oForm);
                 }
                 catch (Exception ex)
                 {

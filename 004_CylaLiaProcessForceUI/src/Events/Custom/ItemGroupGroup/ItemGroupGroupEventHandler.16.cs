@@ -80,8 +80,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemGroupGroup
                         // being thrown, and the finally block always unfreezes the form.
                         form.Freeze(true);
                         var doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemGroupGroup) as IItemGroupGroup;
-                        (doc as UIUDOBean).LoadFromForm(form);
-                        (doc as UIUDOBean).LoadToForm(form);
+                        doc.LoadFromForm(form);
+                        doc.LoadToForm(form);
                     }
                     catch (Exception e)
                     {

@@ -33,8 +33,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
                     // A fresh document is created and filled from the form's current values, so
                     // validation sees what the user entered.
                     IItemPhrase newDocument = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otItemPhrase) as IItemPhrase;
-                    (newDocument as UIUDOBean).LoadFromForm(form);
-                    if (!(newDocument as UIUDOBean).LoadToFormBeforeAdd(form))
+                    newDocument.LoadFromForm(form);
+                    if (!newDocument.LoadToFormBeforeAdd(form))
                     {
                         // Cancels the add and shows the document's error description. Nothing is
                         // written to the database.
@@ -98,8 +98,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
                 {
                     form.Freeze(true);
                     IItemPhrase newDocument = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otItemPhrase) as IItemPhrase;
-                    (newDocument as UIUDOBean).LoadFromForm(form);
-                    if (!(newDocument as UIUDOBean).LoadToFormBeforeUpdate(form))
+                    newDocument.LoadFromForm(form);
+                    if (!newDocument.LoadToFormBeforeUpdate(form))
                     {
                         SetBubbleEvent(false, newDocument.ErrorDescription);
                         return;
@@ -134,8 +134,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
                 {
                     form.Freeze(true);
                     IItemPhrase newDocument = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otItemPhrase) as IItemPhrase;
-                    (newDocument as UIUDOBean).LoadFromForm(form);
-                    (newDocument as UIUDOBean).LoadToForm(form);
+                    newDocument.LoadFromForm(form);
+                    newDocument.LoadToForm(form);
 
 
                     try
@@ -177,7 +177,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
                 try
                 {
                     form.Freeze(true);
-                    (currentDocument as UIUDOBean).LoadFromForm(form);
+                    currentDocument.LoadFromForm(form);
                     // Deletion is blocked while the phrase is still used by item details. The
                     // status bar shows the localized message and the event is cancelled with the
                     // document's own error.
@@ -219,8 +219,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
                     // Reads the loaded record from the form and writes it back, so fields derived
                     // by the document are refreshed.
                     IItemPhrase newDocument = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otItemPhrase) as IItemPhrase;
-                    (newDocument as UIUDOBean).LoadFromForm(form);
-                    (newDocument as UIUDOBean).LoadToForm(form);
+                    newDocument.LoadFromForm(form);
+                    newDocument.LoadToForm(form);
 
                 }
                 catch (Exception Ex)

@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
                     // Reads the group code from the form's current data before switching away,
                     // because the active form changes once the menu is activated.
                     IItemPhrase phrase = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemPhraseUDO) as IItemPhrase;
-                    (phrase as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    phrase.LoadFromForm(form);
                     string itemRef = phrase.U_GrpCode;
                     // Opens the group form, then searches it in find mode by the group code so the
                     // linked record is shown.
@@ -134,8 +134,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
                         // Loading from the form and writing back lets the phrase object recompute
                         // its dependent fields from the new code.
                         IItemPhrase phrase = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemPhraseUDO) as IItemPhrase;
-                        (phrase as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                        (phrase as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                        phrase.LoadFromForm(form);
+                        phrase.LoadToForm(form);
                     }
                     catch (Exception ex)
                     {
@@ -242,11 +242,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrases
                         // Takes the group code from the first selected row only.
                         string grp=CFL_Event.SelectedObjects.GetValue("U_GrpCode", 0);
                         IItemPhrase phrase = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemPhraseUDO) as IItemPhrase;
-                        (phrase as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                        phrase.LoadFromForm(form);
                         // The picked group replaces the one on the form, and the other phrase data
                         // is written back unchanged.
                         phrase.U_GrpCode = grp;
-                        (phrase as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                        phrase.LoadToForm(form);
                     }
                     finally
                     {

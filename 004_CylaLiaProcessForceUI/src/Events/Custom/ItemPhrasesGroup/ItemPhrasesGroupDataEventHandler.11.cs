@@ -30,10 +30,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrasesGroup
                     // finally block always unfreezes it, even when validation throws.
                     form.Freeze(true);
                     CylaLia.ProcessForce.API.Documents.ItemPhraseGroup.IItemPhraseGroup document = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemPhraseGroup) as CylaLia.ProcessForce.API.Documents.ItemPhraseGroup.IItemPhraseGroup;
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    document.LoadFromForm(form);
                     // The add goes ahead only when LoadToFormBeforeAdd returns true; otherwise the
                     // document's ErrorDescription is shown and the add is cancelled.
-                    if (!(document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(form))
+                    if (!document.LoadToFormBeforeAdd(form))
                     {
                         SetBubbleEvent(false, document.ErrorDescription);
                     }
@@ -69,10 +69,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrasesGroup
                 {
                     form.Freeze(true);
                     CylaLia.ProcessForce.API.Documents.ItemPhraseGroup.IItemPhraseGroup document = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemPhraseGroup) as CylaLia.ProcessForce.API.Documents.ItemPhraseGroup.IItemPhraseGroup;
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    document.LoadFromForm(form);
                     // Same rule as for add: the update proceeds only when LoadToFormBeforeUpdate
                     // succeeds.
-                    if (!(document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(form))
+                    if (!document.LoadToFormBeforeUpdate(form))
                     {
                         SetBubbleEvent(false, document.ErrorDescription);
                     }
@@ -109,8 +109,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrasesGroup
                 {
                     form.Freeze(true);
                     CylaLia.ProcessForce.API.Documents.ItemPhraseGroup.IItemPhraseGroup document = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemPhraseGroup) as CylaLia.ProcessForce.API.Documents.ItemPhraseGroup.IItemPhraseGroup;
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                    document.LoadFromForm(form);
+                    document.LoadToForm(form);
                     try
                     {
                         // The "Load" user data source may not exist yet; if setting it throws, it
@@ -148,7 +148,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrasesGroup
                 try
                 {
                     form.Freeze(true);
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    document.LoadFromForm(form);
                     // Delete is blocked only when CanDelete fails; on success no bubble result is
                     // set here, so the event's default bubbling decides.
                     if (!document.CanDelete())
@@ -181,8 +181,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrasesGroup
                 {
                     form.Freeze(true);
                     CylaLia.ProcessForce.API.Documents.ItemPhraseGroup.IItemPhraseGroup document = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemPhraseGroup) as CylaLia.ProcessForce.API.Documents.ItemPhraseGroup.IItemPhraseGroup;
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                    document.LoadFromForm(form);
+                    document.LoadToForm(form);
                 }
                 catch (Exception exception)
                 {

@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
                 if (menuEvent.MenuUID.StartsWith("DORBEFEN_BusinessPartnerRel"))
                 {
                     IItemProperty prp = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_OIPR) as IItemProperty;
-                    (prp as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                    prp.LoadFromForm(menuEvent.CurrentForm);
                     BusinessPartnerRelationsModel<IItemProperty, API.Documents.BusinessPartnerRelations.IBusinessPartnerRelations> manager =
                         new BusinessPartnerRelationsModel<IItemProperty, API.Documents.BusinessPartnerRelations.IBusinessPartnerRelations>(menuEvent.CurrentForm, API.Core.ObjectTypes.DORBEFEN_OIPR, prp.BusinessPartnerRelations);
                     manager.Initialize(new List<string> { "DORBEFEN_IPR2" }, null);

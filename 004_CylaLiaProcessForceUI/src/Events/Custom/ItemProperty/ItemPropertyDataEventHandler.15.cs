@@ -29,8 +29,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
                 // unfreezes it, even when the load throws.
                 form.Freeze(true);
                 IItemProperty document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemProperty) as IItemProperty;
-                ((API.Core.UIUDOBean)document).LoadFromForm(form);
-                if (!((API.Core.UIUDOBean)document).LoadToFormBeforeAdd(form))
+                document.LoadFromForm(form);
+                if (!document.LoadToFormBeforeAdd(form))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ItemProperty_AddError", document.ErrorDescription);
                     // Returning false from the before event cancels the add, so the record is not
@@ -80,8 +80,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
             {
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemProperty) as IItemProperty;
-                ((API.Core.UIUDOBean)tempUdo).LoadFromForm(tempForm);
-                if (!((API.Core.UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                tempUdo.LoadFromForm(tempForm);
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ItemProperty_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
@@ -105,7 +105,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
             catch (Exception)
             {
             }
-            ((API.Core.UIUDOBean)tempUdo).LoadToForm(tempForm);
+            tempUdo.LoadToForm(tempForm);
 
             // Set only after LoadToForm has refilled the form, so the flag marks that a reload
             // from the saved document has finished.
@@ -119,7 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
             {
                 form.Freeze(true);
                 IItemProperty document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemProperty) as IItemProperty;
-                ((API.Core.UIUDOBean)document).LoadFromForm(form);
+                document.LoadFromForm(form);
                 // Deletion is blocked while item details still use this property; the cancel keeps
                 // the record in place.
                 if (!document.CanDelete())
@@ -146,8 +146,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
             {
                 form.Freeze(true);
                 IItemProperty document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemProperty) as IItemProperty;
-                ((API.Core.UIUDOBean)document).LoadFromForm(form);
-                ((API.Core.UIUDOBean)document).LoadToForm(form);
+                document.LoadFromForm(form);
+                document.LoadToForm(form);
                 ItemPropertyTools.SetGroupValidValues(form.Items.Item("grpCodCmb").Specific as ComboBox);
                 // The subgroup list depends on the group, so it is only filled when a group code
                 // is present; otherwise it keeps whatever values it already has.

@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
                 var form = itemEvent.CurrentForm;
                 var document = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemProperty) as CylaLia.ProcessForce.API.Documents.ItemProperty.IItemProperty;
 
-                (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                document.LoadFromForm(form);
 
                 // With no group code the event is allowed to bubble, so the default link handling
                 // still runs.
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
                     var form = itemEvent.CurrentForm;
                     var document = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemProperty) as CylaLia.ProcessForce.API.Documents.ItemProperty.IItemProperty;
 
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    document.LoadFromForm(form);
                     // Matrix rows are 1-based while document lines are 0-based, so row 1 maps to
                     // line 0.
                     document.Words.SetCurrentLine(itemEvent.Row - 1);
@@ -138,14 +138,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
                         ItemPropertyTools.SetSubgroupValidValues(grpComboBox.Selected.Value, subLComboBox);
 
                         var document = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemProperty) as CylaLia.ProcessForce.API.Documents.ItemProperty.IItemProperty;
-                        (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                        document.LoadFromForm(form, true);
 
                         // Changing the group invalidates the chosen subgroup; resetting the line
                         // number to 0 before writing back stops a subgroup of the previous group
                         // from staying selected.
                         document.U_SubGrpLineNo = 0;
 
-                        (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                        document.LoadToForm(form);
                     }
                 }
                 catch (Exception e)
@@ -171,8 +171,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
                 try
                 {
                     form.Freeze(true);
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                    document.LoadFromForm(form, true);
+                    document.LoadToForm(form);
                 }
                 catch (Exception ex)
                 {
@@ -225,7 +225,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
             if (cllEvent.SelectedObjects != null)
             {
                 var curentDocument = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemProperty) as CylaLia.ProcessForce.API.Documents.ItemProperty.IItemProperty;
-                (curentDocument as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                curentDocument.LoadFromForm(form, true);
 
                 if (cllEvent.ChooseFromListUID == "CFL_WordCode")
                 {
@@ -248,7 +248,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
                         curentDocument.Words.U_WordCode = wordCode;
                     }
 
-                    (curentDocument as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                    curentDocument.LoadToForm(form);
 
                     // Picking words changes the data, so an existing record is switched to update
                     // mode; add mode is kept so a new record can still be added.

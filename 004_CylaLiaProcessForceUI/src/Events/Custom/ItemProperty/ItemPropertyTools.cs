@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemProperty
                 QueryManager qm = new QueryManager();
                 qm.SimpleTableName = "@DORBEFEN_OIPG";
                 qm.SetSimpleResultFields("Code", "U_GrpName");
-                using (CTRecordset rs = (CTRecordset)qm.ExecuteSimpleParameters(""))
+                using (CTRecordset rs = qm.ExecuteSimpleParameters(""))
                 {
                     // An empty table returns an empty dictionary, so the caller clears the list
                     // and adds nothing.

@@ -90,9 +90,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertyGroup {
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo) {
             Form form = businessObjectInfo.CurrentForm;
             API.Documents.ItemPropertyGroup.IItemPropertyGroup mItemPropertyGroup = UdoFactoryClass.CreateDocument("", ObjectTypes.ItemPropertyGroup) as API.Documents.ItemPropertyGroup.IItemPropertyGroup;
-            (mItemPropertyGroup as UIUDOBean).LoadFromForm(form);
+            mItemPropertyGroup.LoadFromForm(form);
             try {
-                SetBubbleEvent((mItemPropertyGroup as UIUDOBean).LoadToFormBeforeAdd(form));
+                SetBubbleEvent(mItemPropertyGroup.LoadToFormBeforeAdd(form));
             }
             catch (Exception ex) {
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_ItemPropertyGroup_AddError", ex.Message);
@@ -140,7 +140,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertyGroup {
             API.Documents.ItemPropertyGroup.IItemPropertyGroup mItemPropertyGroup = UdoFactoryClass.CreateDocument("", ObjectTypes.ItemPropertyGroup) as API.Documents.ItemPropertyGroup.IItemPropertyGroup;
             try {
                 form.Freeze(true);
-                (mItemPropertyGroup as UIUDOBean).LoadFromForm(form);
+                mItemPropertyGroup.LoadFromForm(form);
                 if (!mItemPropertyGroup.CanDelete()) {
                     this.SetBubbleEvent(false, mItemPropertyGroup.ErrorDescription);
                     return;
@@ -161,8 +161,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertyGroup {
             try {
                 form.Freeze(true);
                 API.Documents.ItemPropertyGroup.IItemPropertyGroup mItemPropertyGroup = UdoFactoryClass.CreateDocument("", ObjectTypes.ItemPropertyGroup) as API.Documents.ItemPropertyGroup.IItemPropertyGroup;
-                (mItemPropertyGroup as UIUDOBean).LoadFromForm(form);
-                (mItemPropertyGroup as UIUDOBean).LoadToForm(form);
+                mItemPropertyGroup.LoadFromForm(form);
+                mItemPropertyGroup.LoadToForm(form);
                 // After a load, the form shows as unchanged unless it is read-only.
                 if (form.Mode != BoFormMode.fm_VIEW_MODE) {
                     form.Mode = BoFormMode.fm_OK_MODE;
@@ -225,8 +225,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPropertyGroup {
                 API.Documents.ItemPropertyGroup.IItemPropertyGroup mItemPropertyGroup = UdoFactoryClass.CreateDocument("", ObjectTypes.ItemPropertyGroup) as API.Documents.ItemPropertyGroup.IItemPropertyGroup;
                 try {
                     form.Freeze(true);
-                    (mItemPropertyGroup as UIUDOBean).LoadFromForm(form, true);
-                    (mItemPropertyGroup as UIUDOBean).LoadToForm(form);
+                    mItemPropertyGroup.LoadFromForm(form, true);
+                    mItemPropertyGroup.LoadToForm(form);
                 }
                 catch (Exception ex) {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ItemPropertyGroup_FormRefreshError", ex.Message);

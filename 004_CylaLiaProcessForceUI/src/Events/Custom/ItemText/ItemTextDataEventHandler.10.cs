@@ -28,11 +28,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
                         // A fresh ItemText document is built from the current form values, so
                         // validation sees unsaved edits.
                         var itemText = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemText) as CylaLia.ProcessForce.API.Documents.ItemText.IItemText;
-                        (itemText as API.Core.UIUDOBean).LoadFromForm(formRef);
+                        itemText.LoadFromForm(formRef);
                         // A false result cancels the add and shows the document's
                         // ErrorDescription. Any exception also cancels it, using the exception
                         // message.
-                        if (!(itemText as API.Core.UIUDOBean).LoadToFormBeforeAdd(formRef))
+                        if (!itemText.LoadToFormBeforeAdd(formRef))
                         {
                             SetBubbleEvent(false, itemText.ErrorDescription);
                         }
@@ -83,10 +83,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
                     {
                         formRef.Freeze(true);
                         var itemText = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemText) as CylaLia.ProcessForce.API.Documents.ItemText.IItemText;
-                        (itemText as API.Core.UIUDOBean).LoadFromForm(formRef);
+                        itemText.LoadFromForm(formRef);
                         // Same rule as on add: a failed update validation or an exception stops
                         // the event from bubbling, so nothing is saved.
-                        if (!(itemText as API.Core.UIUDOBean).LoadToFormBeforeUpdate(formRef))
+                        if (!itemText.LoadToFormBeforeUpdate(formRef))
                         {
                             SetBubbleEvent(false, itemText.ErrorDescription);
                         }
@@ -124,8 +124,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
                     formRef.Freeze(true);
 
                     var itemText = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemText) as API.Documents.ItemText.IItemText;
-                    (itemText as API.Core.UIUDOBean).LoadFromForm(formRef);
-                    (itemText as API.Core.UIUDOBean).LoadToForm(formRef);
+                    itemText.LoadFromForm(formRef);
+                    itemText.LoadToForm(formRef);
 
                     try
                     {
@@ -163,7 +163,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
                     try
                     {
                         formRef.Freeze(true);
-                        (itemText as API.Core.UIUDOBean).LoadFromForm(formRef);
+                        itemText.LoadFromForm(formRef);
                         // Deletion is refused while the text is still used in item details. The
                         // status bar message is shown before the event is cancelled.
                         if (!itemText.CanDelete())
@@ -202,8 +202,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
                     // After a load, the form values are read into the document and written back,
                     // so fields derived by the document are filled in for display.
                     var itemText = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ItemText) as CylaLia.ProcessForce.API.Documents.ItemText.IItemText;
-                    (itemText as API.Core.UIUDOBean).LoadFromForm(formRef);
-                    (itemText as API.Core.UIUDOBean).LoadToForm(formRef);
+                    itemText.LoadFromForm(formRef);
+                    itemText.LoadToForm(formRef);
 
                 }
                 catch (Exception ex)

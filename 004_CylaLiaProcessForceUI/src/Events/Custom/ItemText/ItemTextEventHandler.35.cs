@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
 
                     IItemText vis = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemText);
 
-                    (vis as UIUDOBean).LoadFromForm(oForm);
+                    vis.LoadFromForm(oForm);
 
                     // With no group code there is nothing to open; the press is cancelled all the
                     // same so the default link action never runs.
@@ -140,8 +140,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
                         oForm.Freeze(true);
 
                         IItemText vis = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemText) as IItemText;
-                        (vis as UIUDOBean).LoadFromForm(oForm);
-                        (vis as UIUDOBean).LoadToForm(oForm);
+                        vis.LoadFromForm(oForm);
+                        vis.LoadToForm(oForm);
                     }
                     catch (System.Exception ex)
                     {
@@ -168,9 +168,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
                             oForm.Freeze(true);
 
                             IItemText vis = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemText) as IItemText;
-                            (vis as UIUDOBean).LoadFromForm(oForm);
+                            vis.LoadFromForm(oForm);
                             vis.U_GrpCode = "";
-                            (vis as UIUDOBean).LoadToForm(oForm);
+                            vis.LoadToForm(oForm);
                         }
                         catch (System.Exception ex)
                         {
@@ -273,11 +273,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemText
                     {
                         case "CFL_1":
                             IItemText vis = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemText);
-                            (vis as UIUDOBean).LoadFromForm(oForm);
+                            vis.LoadFromForm(oForm);
                             // Only the first selected row is used, so picking several rows keeps
                             // just one group.
                             vis.U_GrpCode = oCFLEvento.SelectedObjects.GetValue("Code", 0);
-                            (vis as UIUDOBean).LoadToForm(oForm);
+                            vis.LoadToForm(oForm);
                             //displayed only
                             oForm.DataSources.UserDataSources.Item("GroupName").ValueEx = oCFLEvento.SelectedObjects.GetValue("U_GrpName", 0);
 

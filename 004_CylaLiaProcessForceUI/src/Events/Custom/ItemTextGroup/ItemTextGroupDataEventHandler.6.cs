@@ -37,11 +37,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemTextGroup
                     // carries over between calls.
                     IItemTextGroup document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemTextGroup) as IItemTextGroup;
 
-                    ((document as UIUDOBean)).LoadFromForm(form);
+                    document.LoadFromForm(form);
 
                     // A false result cancels the add and shows the document's error description to
                     // the user.
-                    if (!(document as UIUDOBean).LoadToFormBeforeAdd(form))
+                    if (!document.LoadToFormBeforeAdd(form))
                     {
                         SetBubbleEvent(false, document.ErrorDescription);
                     }
@@ -92,11 +92,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemTextGroup
 
                     IItemTextGroup document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemTextGroup) as IItemTextGroup;
 
-                    ((document as UIUDOBean)).LoadFromForm(form);
+                    document.LoadFromForm(form);
 
                     // A false result cancels the update and shows the document's error
                     // description.
-                    if (!(document as UIUDOBean).LoadToFormBeforeUpdate(form))
+                    if (!document.LoadToFormBeforeUpdate(form))
                     {
                         SetBubbleEvent(false, document.ErrorDescription);
                     }
@@ -134,8 +134,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemTextGroup
                 {
                     form.Freeze(true);
                     IItemTextGroup document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemTextGroup) as IItemTextGroup;
-                    (document as UIUDOBean).LoadFromForm(form);
-                    (document as UIUDOBean).LoadToForm(form);
+                    document.LoadFromForm(form);
+                    document.LoadToForm(form);
 
                     try
                     {
@@ -177,7 +177,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemTextGroup
                 {
                     form.Freeze(true);
 
-                    ((document as UIUDOBean)).LoadFromForm(form);
+                    document.LoadFromForm(form);
 
                     // When CanDelete passes, no bubble event is set here, so the delete goes ahead
                     // unchanged; only a failed check or an exception cancels it.
@@ -215,8 +215,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemTextGroup
                     // Reads the loaded record from the form and writes it back so the document can
                     // refresh the derived fields after the load.
                     IItemTextGroup document = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemTextGroup) as IItemTextGroup;
-                    (document as UIUDOBean).LoadFromForm(form);
-                    (document as UIUDOBean).LoadToForm(form);
+                    document.LoadFromForm(form);
+                    document.LoadToForm(form);
 
                     
                 }

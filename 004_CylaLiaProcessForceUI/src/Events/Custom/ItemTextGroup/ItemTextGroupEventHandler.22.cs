@@ -88,8 +88,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemTextGroup
                             // Reading the form into the object and writing it straight back
                             // recalculates the form data after the watched field changes.
                             var udo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemTextGroup) as IItemTextGroup;
-                            (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(oForm);
-                            (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(oForm);
+                            udo.LoadFromForm(oForm);
+                            udo.LoadToForm(oForm);
                         }
                         catch (Exception ee)
                         {

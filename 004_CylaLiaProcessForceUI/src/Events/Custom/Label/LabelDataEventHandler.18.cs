@@ -37,13 +37,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Label
                 // block always unfreezes it, even if an exception is thrown.
                 sapForm.Freeze(true);
                 var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.udo_Label) as ILabel;
-                ((UIUDOBean) udo).LoadFromForm(sapForm);
+                udo.LoadFromForm(sapForm);
 
                 // The object is read from the form first, so this check sees the values the user
                 // entered.
-                if (!((UIUDOBean) udo).LoadToFormBeforeAdd(sapForm))
+                if (!udo.LoadToFormBeforeAdd(sapForm))
                 {
-                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", ((IUDOBean) udo).ErrorDescription);
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription);
                     // Cancels the add so the record is not saved while the check has failed.
                     SetBubbleEvent(false);
                 }
@@ -86,11 +86,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Label
             {
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.udo_Label) as ILabel;
-                ((UIUDOBean) tempUdo).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
 
-                if (!((UIUDOBean) tempUdo).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
-                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean) tempUdo).ErrorDescription);
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
                 }
             }
@@ -110,7 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Label
         {
             try
             {
-                ((UIUDOBean) tempUdo).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
             }
             catch (Exception ex)
             {
@@ -126,12 +126,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Label
             {
                 sapForm.Freeze(true);
                 var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.udo_Label) as ILabel;
-                ((UIUDOBean) udo).LoadFromForm(sapForm);
+                udo.LoadFromForm(sapForm);
                 // Deletion is blocked only when the label object reports it cannot be deleted; the
                 // reason comes from its ErrorDescription.
-                if (!((IUDOBean) udo).CanDelete())
+                if (!udo.CanDelete())
                 {
-                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", ((IUDOBean) udo).ErrorDescription);
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", udo.ErrorDescription);
                     SetBubbleEvent(false);
                     return;
                 }
@@ -158,8 +158,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Label
             {
                 sapForm.Freeze(true);
                 ILabel udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.udo_Label) as ILabel;
-                ((UIUDOBean) udo).LoadFromForm(sapForm);
-                ((UIUDOBean) udo).LoadToForm(sapForm);
+                udo.LoadFromForm(sapForm);
+                udo.LoadToForm(sapForm);
                 // Loading data can leave the form looking edited. Resetting to OK mode marks the
                 // loaded record as unchanged, but a form opened read-only stays in view mode.
                 if (sapForm.Mode != BoFormMode.fm_VIEW_MODE)

@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Label
                 {
                     var currentForm = itemEvent.CurrentForm;
                     var currentObject = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Label) as ILabel;
-                    (currentObject as API.Core.UIUDOBean).LoadFromForm(currentForm);
+                    currentObject.LoadFromForm(currentForm);
                     // A file is stored under the label code, so without a code there is no key to
                     // store it against.
                     if (string.IsNullOrEmpty(currentObject.Code))
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Label
                     if (!string.IsNullOrEmpty(blobFilePath))
                     {
                         BlobManager.LoadBlobFromFile(String.Empty, ConnectionHolder.Company, currentObject.Code, currentObject.UdoTableName, blobFilePath);
-                        (currentObject as API.Core.UIUDOBean).LoadToForm(currentForm);
+                        currentObject.LoadToForm(currentForm);
                     }
                 }
                 catch (Exception ex)
@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Label
                 {
                     var currentForm = itemEvent.CurrentForm;
                     var currentObject = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.Label) as ILabel;
-                    (currentObject as API.Core.UIUDOBean).LoadFromForm(currentForm);
+                    currentObject.LoadFromForm(currentForm);
                     // Without a stored file name there is nothing to export, and the folder dialog
                     // is not shown.
                     if (string.IsNullOrEmpty(currentObject.DS_FileName))

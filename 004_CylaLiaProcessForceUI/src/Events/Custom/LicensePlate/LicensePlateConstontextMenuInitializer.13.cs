@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LicensePlate
             // The document is created empty and then filled from the form, so the status tested
             // below reflects what the form currently shows.
             ILicencePlate licencePlate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ptLiecencePlate) as ILicencePlate;
-            (licencePlate as API.Core.UIUDOBean).LoadFromForm(UIForm);
+            licencePlate.LoadFromForm(UIForm);
             if (licencePlate.U_Status == API.Documents.LicencePlate.LicencePlateStatusConstants.RegisteredStatus)
             {
                 SAPbouiCOM.MenuCreationParams menuCreationParams = ((SAPbouiCOM.MenuCreationParams)(ConnectionHolder.Application.CreateObject(SAPbouiCOM.BoCreatableObjectType.cot_MenuCreationParams)));

@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LicensePlate
                     // The document is filled from what the form currently shows, so unsaved edits
                     // on the form are what the line lookup sees.
                     var licensePlate = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.LicencePlate) as ILicencePlate;
-                    (licensePlate as API.Core.UIUDOBean).LoadFromForm(form);
+                    licensePlate.LoadFromForm(form);
                     var currentRow = itemEvent.Row;
                     // Row 0 or below is a header click and carries no item line.
                     if (currentRow > 0)

@@ -29,19 +29,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LicesnePlate
                 // Kept in a field because OnFormDataAddAfter reports the add result to this same
                 // instance.
                 licplateobject = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otLicencePlate) as ILicencePlate;
-                (licplateobject as UIUDOBean).LoadFromForm(activeform);
+                licplateobject.LoadFromForm(activeform);
                 // The add goes ahead only when LoadToFormBeforeAdd returns true; false cancels it.
-                SetBubbleEvent((licplateobject as UIUDOBean).LoadToFormBeforeAdd(activeform));
+                SetBubbleEvent(licplateobject.LoadToFormBeforeAdd(activeform));
             }
             catch (UDOException ex)
             {
-                (licplateobject as UIUDOBean).AfterAdd(false);
+                licplateobject.AfterAdd(false);
                 // A UDOException cancels the add and shows its message to the user.
                 SetBubbleEvent(false, ex.Message);
             }
             catch (Exception ex)
             {
-                (licplateobject as UIUDOBean).AfterAdd(false);
+                licplateobject.AfterAdd(false);
                 SetBubbleEvent(false, ex.Message);
             }
         }
@@ -51,11 +51,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LicesnePlate
         {
             try
             {
-                (licplateobject as UIUDOBean).AfterAdd(businessObjectInfo.ActionSuccess);
+                licplateobject.AfterAdd(businessObjectInfo.ActionSuccess);
                 // After the add, a fresh empty plate is loaded, the warehouse field gets focus and
                 // the form returns to add mode, ready for the next plate.
                 SAPbouiCOM.Form activeform = ConnectionHolder.Application.Forms.ActiveForm;
-                (Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otLicencePlate) as ILicencePlate as UIUDOBean).LoadToForm(activeform);
+                (Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otLicencePlate) as ILicencePlate).LoadToForm(activeform);
                 (activeform.Items.Item("lplWhsCode").Specific as SAPbouiCOM.EditText).Active = true;
                 activeform.Mode = SAPbouiCOM.BoFormMode.fm_ADD_MODE;
             }
@@ -80,7 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LicesnePlate
                 {
                     SAPbouiCOM.Form activeForm = businessObjectInfo.CurrentForm;
                     ILicencePlate licPlate = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otLicencePlate) as ILicencePlate;
-                    (licPlate as UIUDOBean).LoadFromForm(activeForm);
+                    licPlate.LoadFromForm(activeForm);
                     // The original code is passed with false and the current code with true, in
                     // that order, before the update goes ahead.
                     licPlate.ChangeWarehouseCode(LicensePlateJournalEventStorage.WarehouseOriginalCode[businessObjectInfo.FormUID], false);
@@ -133,7 +133,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LicesnePlate
                 if (activeform.Mode != SAPbouiCOM.BoFormMode.fm_OK_MODE)
                 {
                     ILicencePlate licPlate = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otLicencePlate) as ILicencePlate;
-                    (licPlate as UIUDOBean).LoadFromForm(activeform);
+                    licPlate.LoadFromForm(activeform);
                     // ContainsKey avoids the duplicate-key exception Add would throw when the same
                     // form loads again.
                     if (LicensePlateJournalEventStorage.WarehouseOriginalCode.ContainsKey(activeform.UniqueID))
@@ -145,7 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.LicesnePlate
                         LicensePlateJournalEventStorage.WarehouseCurrentCode[activeform.UniqueID] = licPlate.U_WhsCode;
                     else
                         LicensePlateJournalEventStorage.WarehouseCurrentCode.Add(activeform.UniqueID, licPlate.U_WhsCode);
-                    (licPlate as UIUDOBean).LoadToForm(activeform);
+                    licPlate.LoadToForm(activeform);
                 }
             }
             catch (Exception ex)

@@ -127,11 +127,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         childMor.CalculateScheduleResultAdditionalFields();
 
                         childMorInterface.U_RequiredDate = selectedMOR.U_RequiredDate;
-                        ((API.Documents.ManufacturingOrder.IManufacturingOrder)childMorInterface).U_RequiredTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_RequiredTime;
+                        childMorInterface.U_RequiredTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_RequiredTime;
                         childMorInterface.U_PlannedEndDate = selectedMOR.U_PlannedEndDate;
-                        ((API.Documents.ManufacturingOrder.IManufacturingOrder)childMorInterface).U_PlannedEndTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedEndTime;
+                        childMorInterface.U_PlannedEndTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedEndTime;
                         childMorInterface.U_PlannedStartDate = selectedMOR.U_PlannedStartDate;
-                        ((API.Documents.ManufacturingOrder.IManufacturingOrder)childMorInterface).U_PlannedStartTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedStartTime;
+                        childMorInterface.U_PlannedStartTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedStartTime;
                     }
 
                     // Finds the insertion point. It moves past the rows right after the selected
@@ -252,11 +252,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         childMor.CalculateScheduleResultAdditionalFields();
 
                         childMorInterface.U_RequiredDate = selectedMOR.U_RequiredDate;
-                        ((API.Documents.ManufacturingOrder.IManufacturingOrder)childMorInterface).U_RequiredTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_RequiredTime;
+                        childMorInterface.U_RequiredTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_RequiredTime;
                         childMorInterface.U_PlannedEndDate = selectedMOR.U_PlannedEndDate;
-                        ((API.Documents.ManufacturingOrder.IManufacturingOrder)childMorInterface).U_PlannedEndTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedEndTime;
+                        childMorInterface.U_PlannedEndTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedEndTime;
                         childMorInterface.U_PlannedStartDate = selectedMOR.U_PlannedStartDate;
-                        ((API.Documents.ManufacturingOrder.IManufacturingOrder)childMorInterface).U_PlannedStartTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedStartTime;
+                        childMorInterface.U_PlannedStartTime = ((API.Documents.ManufacturingOrder.IManufacturingOrder)selectedMOR).U_PlannedStartTime;
                     }
 
                     int nextInd = selectedIndex + 1;

@@ -256,7 +256,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MORScheduleResults
                         // stored values.
                         foreach (var singleDocEntry in newOrdersDocEntries)
                         {
-                            ((CylaLia.ProcessForce.API.Core.IUDOBean)model.Results.Results.Where(p => p.DocEntry == singleDocEntry).FirstOrDefault()).GetByKey(singleDocEntry.ToString());
+                            model.Results.Results.Where(p => p.DocEntry == singleDocEntry).FirstOrDefault().GetByKey(singleDocEntry.ToString());
                         }
                         // Parent links are rebuilt and the list re-sorted after the reload, before
                         // the grid is filled again.

@@ -159,7 +159,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 // The form is frozen while the document is loaded into it. The finally block
                 // unfreezes it even if loading fails.
                 otrForm.Freeze(true);
-                ((API.Core.UIUDOBean)OTR).LoadToForm(otrForm);
+                OTR.LoadToForm(otrForm);
             }
             finally
             {

@@ -232,7 +232,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 // The form is frozen while it is filled so it redraws once at the end. The finally
                 // block always unfreezes it, even if loading fails.
                 formOtr.Freeze(true);
-                (otr as API.Core.UIUDOBean).LoadToForm(formOtr);
+                otr.LoadToForm(formOtr);
             }
             finally
             {

@@ -511,14 +511,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         var atpStockEnquiryForm = ConnectionHolder.Application.Forms.ActiveForm;
                         (atpStockEnquiryForm.Items.Item("9").Specific as EditText).Value = itemCode;
                         (atpStockEnquiryForm.Items.Item("11").Specific as EditText).Value = itemCode;
-                        ((atpStockEnquiryForm.Items.Item("1") as Item)).Click();
+                        atpStockEnquiryForm.Items.Item("1").Click();
                         // The three forms are unfrozen only after ControlReplaceManager has
                         // finished its changes.
                         atpStockEnquiryForm.Freeze(true);
                         var selectAWerhouseForm = ConnectionHolder.Application.Forms.ActiveForm;
                         selectAWerhouseForm.Freeze(true);
                         ((selectAWerhouseForm.Items.Item("10000053").Specific as SAPbouiCOM.ComboBox)).Select("7", BoSearchKey.psk_ByValue);
-                        ((selectAWerhouseForm.Items.Item("6").Specific as Matrix).Columns.Item("1").Cells.Item(1) as Cell).Click(BoCellClickType.ct_Double, 0);
+                        (selectAWerhouseForm.Items.Item("6").Specific as Matrix).Columns.Item("1").Cells.Item(1).Click(BoCellClickType.ct_Double, 0);
                         var warehouseForm = ConnectionHolder.Application.Forms.ActiveForm;
                         // The revision is stored under the warehouse form's UniqueID, so logic
                         // running later on that form can find it.

@@ -150,7 +150,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 // The attachments count is used as the matrix row, so with 2 attachments row 2
                 // column 5 receives the double click that opens the browse dialog.
                 matrix.SetCellFocus(UDO.Attachments.Count, 5);
-                ((Column)matrix.Columns.Item(5)).Cells.Item(UDO.Attachments.Count).Click(BoCellClickType.ct_Double);
+                matrix.Columns.Item(5).Cells.Item(UDO.Attachments.Count).Click(BoCellClickType.ct_Double);
             }
             else if (itemEvent.ItemUID == "AttDspBtn")
             {
@@ -170,7 +170,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                         // Setting the flag before the simulated click keeps the Attchmts press
                         // from being cancelled at the top of this handler.
                         isDisplayAttachment = true;
-                        ((Column)matrix.Columns.Item(5)).Cells.Item(row).Click(BoCellClickType.ct_Regular);
+                        matrix.Columns.Item(5).Cells.Item(row).Click(BoCellClickType.ct_Regular);
                     }
                 }
             }

@@ -87,7 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             orderUpdateHandled = true;
                             // The default save is cancelled here; the document object saves the
                             // form data inside its own transaction instead.
-                            var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>() as IManufacturingOrder;
+                            var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>();
                             (mOrder as UIUDOBean).LoadFromForm(form, true);
                             try
                             {
@@ -137,7 +137,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     if (!orderUpdateHandled && relationModel.IsSomethingToBeUpdated())
                     {
                         SetBubbleEvent(false);
-                        var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>() as IManufacturingOrder;
+                        var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>();
                         (mOrder as UIUDOBean).LoadFromForm(form, true);
                         UDOLogManager.GetLastLogEntry(mOrder as UDOBean, mOrder.DocEntry.ToString());
                         mOrder.Update();
@@ -214,7 +214,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 try
                 {
                     itemEvent.CurrentForm.Freeze(true);
-                    var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>() as IManufacturingOrder;
+                    var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>();
                     (mOrder as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
                     mOrder.Items.SetCurrentLine(itemEvent.Row - 1);
                     // Rows marked as sub-receipt items return without any further check, so the
@@ -278,7 +278,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     {
 
                         form.Freeze(true);
-                        var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>(string.Empty) as IManufacturingOrder;
+                        var mOrder = UdoFactoryClass.CreateDocument<IManufacturingOrder>(string.Empty);
                         (mOrder as UIUDOBean).LoadFromForm(form);
                         // The clicked row is 1-based, so it is shifted by one to match the 0-based
                         // attachment line.

@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
                         if (!string.IsNullOrEmpty((string)ocrCode2))
                         {
-                            if (!string.IsNullOrEmpty((string)OcrCodeDS))
+                            if (!string.IsNullOrEmpty(OcrCodeDS))
                                 OcrCodeDS += "; " + ocrCode2;
                             else
                                 OcrCodeDS += ocrCode2;
@@ -102,7 +102,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
                         if (!string.IsNullOrEmpty((string)ocrCode3))
                         {
-                            if (!string.IsNullOrEmpty((string)OcrCodeDS))
+                            if (!string.IsNullOrEmpty(OcrCodeDS))
                                 OcrCodeDS += "; " + ocrCode3;
                             else
                                 OcrCodeDS += ocrCode3;
@@ -112,7 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
                         if (!string.IsNullOrEmpty((string)ocrCode4))
                         {
-                            if (!string.IsNullOrEmpty((string)OcrCodeDS))
+                            if (!string.IsNullOrEmpty(OcrCodeDS))
                                 OcrCodeDS += "; " + ocrCode4;
                             else
                                 OcrCodeDS += ocrCode4;
@@ -122,7 +122,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
                         if (!string.IsNullOrEmpty((string)ocrCode5))
                         {
-                            if (!string.IsNullOrEmpty((string)OcrCodeDS))
+                            if (!string.IsNullOrEmpty(OcrCodeDS))
                                 OcrCodeDS += "; " + ocrCode5;
                             else
                                 OcrCodeDS += ocrCode5;

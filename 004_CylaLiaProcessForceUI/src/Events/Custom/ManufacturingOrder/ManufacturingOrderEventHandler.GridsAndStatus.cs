@@ -415,7 +415,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             // Matrix rows are numbered from 1 while DBDataSource offsets start at 0, so matrix row
             // 3 reads offset 2. The early return on row 0 or less keeps this offset from going
             // negative.
-            var mor = (string)operationDBDataSource.GetValue("DocEntry", itemEvent.Row - 1).Trim();
+            var mor = operationDBDataSource.GetValue("DocEntry", itemEvent.Row - 1).Trim();
             // A line with no DocEntry has not been saved yet, so nothing can be looked up and
             // every operation status is offered, the same as in add mode.
             if (string.IsNullOrEmpty(mor))
@@ -426,8 +426,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                 comboBox.ValidValues.Add("FI", Translation.GetTranslatedMessage("DORBEFEN_MOR_OprStatusFI"));
                 return;
             }
-            var lineNum = (string)operationDBDataSource.GetValue("U_LineNum", itemEvent.Row - 1).Trim();
-            var operFromCode = (string)operationDBDataSource.GetValue("U_OprCode", itemEvent.Row - 1).Trim();
+            var lineNum = operationDBDataSource.GetValue("U_LineNum", itemEvent.Row - 1).Trim();
+            var operFromCode = operationDBDataSource.GetValue("U_OprCode", itemEvent.Row - 1).Trim();
             var queryManager = new QueryManager();
             queryManager.SimpleTableName = "@DORBEFEN_MOR12";
             queryManager.SetSimpleResultFields("U_Status");

@@ -699,7 +699,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
             }
             else if (Cfl.ChooseFromListUID == "RscMflC")
             {
-                ((DataTable)form.DataSources.DataTables.Item("Machines")).Rows.Clear();
+                form.DataSources.DataTables.Item("Machines").Rows.Clear();
 
                 DataTable dt = form.DataSources.DataTables.Item("OprRscGrdDT");
 
@@ -735,16 +735,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
                     dynamic varName = dt.GetValue("RresourceName", i).Trim();
                     dynamic varLineNum = dt.GetValue("U_LineNum", i);
-                    ((DataRows)((DataTable)form.DataSources.DataTables.Item("Machines")).Rows).Add(1);
-                    ((DataTable)form.DataSources.DataTables.Item("Machines")).SetValue("U_RscCode", j, varRscCode);
-                    ((DataTable)form.DataSources.DataTables.Item("Machines")).SetValue("U_LineNum", j, varLineNum);
-                    ((DataTable)form.DataSources.DataTables.Item("Machines")).SetValue("LineNum", j, lineID);
-                    ((DataTable)form.DataSources.DataTables.Item("Machines")).SetValue("Position", j, j + 1);
-                    ((DataTable)form.DataSources.DataTables.Item("Machines")).SetValue("RscName", j, varName);
+                    form.DataSources.DataTables.Item("Machines").Rows.Add(1);
+                    form.DataSources.DataTables.Item("Machines").SetValue("U_RscCode", j, varRscCode);
+                    form.DataSources.DataTables.Item("Machines").SetValue("U_LineNum", j, varLineNum);
+                    form.DataSources.DataTables.Item("Machines").SetValue("LineNum", j, lineID);
+                    form.DataSources.DataTables.Item("Machines").SetValue("Position", j, j + 1);
+                    form.DataSources.DataTables.Item("Machines").SetValue("RscName", j, varName);
                     j++;
                 }
                 DataSelectorForm.FormUid = itemEvent.FormUID;
-                DataSelectorForm.DataTable = ((DataTable)form.DataSources.DataTables.Item("Machines"));
+                DataSelectorForm.DataTable = form.DataSources.DataTables.Item("Machines");
                 DataSelectorForm.MultipleSelection = false;
                 DataSelectorForm.Title = Translation.GetTranslatedMessage("DORBEFEN_RESOURCEMACHINE_CFL_Title");
                 // The last two of the five columns (source line number and position) stay hidden,

@@ -113,7 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             break;
                         case "CFLOcrCodeI":
                             activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.ManufacturingOrderInputItem.ToString();
-                            (manufacturingOrder.Items as IUDOChildBean).SetCurrentLine(row - 1);
+                            manufacturingOrder.Items.SetCurrentLine(row - 1);
                             OrderedOcrCodes.Add(manufacturingOrder.Items.U_OcrCode);
                             OrderedOcrCodes.Add(manufacturingOrder.Items.U_OcrCode2);
                             OrderedOcrCodes.Add(manufacturingOrder.Items.U_OcrCode3);
@@ -122,7 +122,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             break;
                         case "CFLOcrCodeC":
                             activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.ManufacturingOrderCoItem.ToString();
-                            (manufacturingOrder.Coproducts as IUDOChildBean).SetCurrentLine(row - 1);
+                            manufacturingOrder.Coproducts.SetCurrentLine(row - 1);
                             OrderedOcrCodes.Add(manufacturingOrder.Coproducts.U_OcrCode);
                             OrderedOcrCodes.Add(manufacturingOrder.Coproducts.U_OcrCode2);
                             OrderedOcrCodes.Add(manufacturingOrder.Coproducts.U_OcrCode3);
@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                             break;
                         case "CFLOcrCodeS":
                             activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.ManufacturingOrderScrap.ToString();
-                            (manufacturingOrder.Scraps as IUDOChildBean).SetCurrentLine(row - 1);
+                            manufacturingOrder.Scraps.SetCurrentLine(row - 1);
                             OrderedOcrCodes.Add(manufacturingOrder.Scraps.U_OcrCode);
                             OrderedOcrCodes.Add(manufacturingOrder.Scraps.U_OcrCode2);
                             OrderedOcrCodes.Add(manufacturingOrder.Scraps.U_OcrCode3);

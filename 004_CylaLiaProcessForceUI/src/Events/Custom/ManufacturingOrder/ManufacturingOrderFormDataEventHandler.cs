@@ -743,7 +743,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     {
                         // A failed load reports the UDO's error description and cancels the
                         // update, but the "Load" flag below is still set.
-                        StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)udo).ErrorDescription);
+                        StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", udo.ErrorDescription);
                         SetBubbleEvent(false);
                     }
 
@@ -876,9 +876,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
                     // Deletion is cancelled with the UDO's own reason whenever CanDelete refuses
                     // it.
-                    if (!((IUDOBean)udo).CanDelete())
+                    if (!udo.CanDelete())
                     {
-                        SetBubbleEvent(false, ((IUDOBean)udo).ErrorDescription);
+                        SetBubbleEvent(false, udo.ErrorDescription);
                     }
                 }
                 catch (Exception ex)

@@ -284,7 +284,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
         public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent)
         {
             Form form = itemEvent.CurrentForm;
-            Item item = (Item)form.Items.Item(itemEvent.ItemUID);
+            Item item = form.Items.Item(itemEvent.ItemUID);
 
             if (itemEvent.ItemUID == "OBPprpGrp" && itemEvent.ColUID == "U_WordCode")
             {
@@ -322,7 +322,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
         public override void OnChooseFromListBefore(string FormUID, ref PItemEvent itemEvent)
         { 
             Form form = itemEvent.CurrentForm;
-            SAPbouiCOM.ChooseFromListEvent oCFLEvento = ((SAPbouiCOM.ChooseFromListEvent)(itemEvent.CFL_Event));
+            SAPbouiCOM.ChooseFromListEvent oCFLEvento = itemEvent.CFL_Event;
             String cflName = oCFLEvento.ChooseFromListUID;
 
             if (cflName == "MOR_OPR_BND_PRP_WRD_CODE_CFL")

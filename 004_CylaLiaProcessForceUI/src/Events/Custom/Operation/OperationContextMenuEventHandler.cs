@@ -85,13 +85,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                     API.Documents.Operation.IOperation objekt = UdoFactoryClass
                         .CreateDocument(string.Empty, ObjectTypes.Operation);
 
-                    (objekt as UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                    objekt.LoadFromForm(menuEvent.CurrentForm);
                     menuEvent.CurrentForm.Mode = BoFormMode.fm_OK_MODE;
                     // Copies the form into a fresh bean while it is still in OK mode, then
                     // activates menu "1282" to switch the form to a new document, and writes the
                     // bean back so the copy fills the empty form.
                     ConnectionHolder.Application.Menus.Item("1282").Activate();
-                    (objekt as UIUDOBean).LoadToForm(menuEvent.CurrentForm);
+                    objekt.LoadToForm(menuEvent.CurrentForm);
                 }
                 finally
                 {

@@ -90,7 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                         // Matrix rows are 1-based and child-bean lines are 0-based, so row 1 maps
                         // to line 0. The same Row - 1 shift is used in every matrix branch below.
                         IOperation obj = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Operation) as IOperation;
-                        (obj as UIUDOBean).LoadFromForm(form);
+                        obj.LoadFromForm(form);
                         obj.OperationProperties.SetCurrentLine(itemEvent.Row - 1);
 
                         string code = GetCodeFor("@DORBEFEN_OPRO", "U_OprPrpCode", obj.OperationProperties.U_PrpCode);
@@ -104,7 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                     else if (itemEvent.ColUID == "WordCodCol")
                     {
                         IOperation obj = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Operation) as IOperation;
-                        (obj as UIUDOBean).LoadFromForm(form);
+                        obj.LoadFromForm(form);
                         obj.OperationProperties.SetCurrentLine(itemEvent.Row - 1);
                         string code = GetCodeFor("@DORBEFEN_OWRD", "U_WordCode", obj.OperationProperties.U_WordCode);
 
@@ -117,7 +117,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                     if (itemEvent.ColUID == "ResCodCol")
                     {
                         IOperation obj = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Operation) as IOperation;
-                        (obj as UIUDOBean).LoadFromForm(form);
+                        obj.LoadFromForm(form);
                         obj.OperationResources.SetCurrentLine(itemEvent.Row - 1);
                         string code = GetCodeFor("@DORBEFEN_ORSC", "U_RscCode", obj.OperationResources.U_RscCode);
 
@@ -129,7 +129,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                     else if (itemEvent.ColUID == "MacCodCol")
                     {
                         IOperation obj = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Operation) as IOperation;
-                        (obj as UIUDOBean).LoadFromForm(form);
+                        obj.LoadFromForm(form);
                         obj.OperationResources.SetCurrentLine(itemEvent.Row - 1);
                         // The machine column holds a resource code, so it is looked up in the
                         // resource table and opens the resource form.
@@ -214,7 +214,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
 
                     {
                         IOperation obj = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Operation) as IOperation;
-                        (obj as UIUDOBean).LoadFromForm(frm);
+                        obj.LoadFromForm(frm);
                         obj.OperationProperties.SetCurrentLine(itemEvent.Row - 1);
                         var resProp = obj.OperationProperties.U_PrpCode;
 
@@ -435,7 +435,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                     OpenedForm.DataSources.UserDataSources.Item("BaseRowDS").ValueEx = row.ToString();
                     List<string> SelectedOcrCodes = new List<string>();
                     IOperation baseObj = UdoFactoryClass.CreateDocument("", ObjectTypes.Operation);
-                    (baseObj as UIUDOBean).LoadFromForm(ConnectionHolder.Application.Forms.Item(ParentForm));
+                    baseObj.LoadFromForm(ConnectionHolder.Application.Forms.Item(ParentForm));
                     OpenedForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Convert.ToString(Objects.Resources);
                     // Matrix row to line index, as in the link handlers.
                     baseObj.OperationResources.SetCurrentLine(row - 1);
@@ -473,7 +473,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                 {
                     var frm = itemEvent.CurrentForm;
                     IOperation obj = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Operation) as IOperation;
-                    (obj as UIUDOBean).LoadFromForm(frm);
+                    obj.LoadFromForm(frm);
                     // The default action is cancelled before the lookup, so it stays cancelled
                     // even when no protocol is found and nothing opens.
                     this.SetBubbleEvent(false);
@@ -703,8 +703,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                 {
                     this.frm = itemEvent.CurrentForm;
                     IOperation obj = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Operation) as IOperation;
-                    (obj as UIUDOBean).LoadFromForm(frm, true);
-                    (obj as UIUDOBean).LoadToForm(frm);
+                    obj.LoadFromForm(frm, true);
+                    obj.LoadToForm(frm);
 
                 }
                 if (itemEvent.ItemChanged && itemEvent.ItemUID.Equals("Resources"))
@@ -799,7 +799,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                 DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbsc,
                     new List<string> { "U_OprRscCode" }, new List<string> { "U_LineNum" });
                 IOperation obj = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Operation) as IOperation;
-                (obj as UIUDOBean).LoadFromForm(frm, true);
+                obj.LoadFromForm(frm, true);
                 switch (cfl.ChooseFromListUID)
                 {
                     case "CFL_WordCode":
@@ -810,7 +810,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                             string value = cflres.GetValue("U_WordCode", 0).ToString();
                             obj.OperationProperties.SetCurrentLine(itemEvent.Row - 1);
                             obj.OperationProperties.U_WordCode = value;
-                            (obj as UIUDOBean).LoadToForm(frm);
+                            obj.LoadToForm(frm);
                             // Any edit in a saved record switches the form to update mode so the
                             // change can be saved. Add mode is kept as it is.
                             if (frm.Mode != BoFormMode.fm_ADD_MODE)
@@ -846,7 +846,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                             }
                             dt3.SetValue("U_WordCode", dtRow, value);
                             dt3.SetValue("U_WordName", dtRow, valueName);
-                            (obj as UIUDOBean).LoadToForm(frm);
+                            obj.LoadToForm(frm);
                             if (frm.Mode != BoFormMode.fm_ADD_MODE)
                             {
                                 frm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -934,13 +934,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                                     obj.OperationResources.U_RscCode = string.Empty;
                                 }
                             }
-                            (obj as UIUDOBean).LoadToForm(frm);
+                            obj.LoadToForm(frm);
 
                             // After the reload, every row from the edited row up to the one before
                             // the last whose HCycCol is unchecked gets its capacity cell locked.
                             // Editability is per cell and is not stored in the data.
                             int rows = matrix.RowCount;
-                            var oCol = (Column)matrix.Columns.Item("HCycCol");
+                            var oCol = matrix.Columns.Item("HCycCol");
                             var cycCapacityCol = GetCycleCapacityColumnNumber(matrix);
                             for (int i = row; i < rows; i++)
                             {
@@ -1042,7 +1042,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
 
                 }
                 if (isFormUpdateNeeded)
-                    (obj as UIUDOBean).LoadToForm(frm);
+                    obj.LoadToForm(frm);
 
                 // Also moves OK mode to update mode for cases that did not set it themselves.
                 if (frm.Mode == BoFormMode.fm_OK_MODE)

@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationAttributes
                         // data sources must share the same field layout for the same table.
                         for (int row = 0; row < outds.Fields.Count; row++)
                         {
-                            string ittmm = (string)inds.GetValue(row, keyValue.Key).Trim();
+                            string ittmm = inds.GetValue(row, keyValue.Key).Trim();
                             outds.SetValue(row, i, ittmm);
                         }
 

@@ -31,13 +31,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             {
                 form = businessObjectInfo.CurrentForm;
                 oop = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.AssemblyResult_oop) as IOperationInOutProperty;
-                (oop as API.Core.UIUDOBean).LoadFromForm(form);
+                oop.LoadFromForm(form);
                 
                 try
                 {
                     // The result of LoadToFormBeforeAdd becomes the bubble flag, so a false return
                     // cancels the add before the record is written.
-                    this.SetBubbleEvent((oop as API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
+                    this.SetBubbleEvent(oop.LoadToFormBeforeAdd(form));
                 }
                 catch(System.Exception ex)
                 {
@@ -84,12 +84,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             {
                 form = businessObjectInfo.CurrentForm;
                 oop = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.AssemblyResult_oop) as IOperationInOutProperty;
-                (oop as API.Core.UIUDOBean).LoadFromForm(form);
+                oop.LoadFromForm(form);
                 try
                 {
                     // As with add, a false result from LoadToFormBeforeUpdate or an exception
                     // cancels the update.
-                    this.SetBubbleEvent((oop as API.Core.UIUDOBean).LoadToFormBeforeUpdate(form));
+                    this.SetBubbleEvent(oop.LoadToFormBeforeUpdate(form));
                 }
                 catch (System.Exception ex)
                 {
@@ -140,7 +140,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                     // The form is frozen while the record is loaded from it. The finally block
                     // always unfreezes it, even when loading or CanDelete throws.
                     form.Freeze(true);
-                    (oop as API.Core.UIUDOBean).LoadFromForm(form);
+                    oop.LoadFromForm(form);
                     // A record that is still in use cannot be deleted, so the delete is cancelled
                     // and ErrorDescription is shown as the reason.
                     if (!oop.CanDelete())
@@ -178,8 +178,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             {
                 form = businessObjectInfo.CurrentForm;
                 oop = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.AssemblyResult_oop) as IOperationInOutProperty;
-                (oop as API.Core.UIUDOBean).LoadFromForm(form);
-                (oop as API.Core.UIUDOBean).LoadToForm(form);
+                oop.LoadFromForm(form);
+                oop.LoadToForm(form);
                 // The mode is left alone in view mode. In any other mode the freshly loaded record
                 // is put into OK mode, meaning it has no unsaved changes.
                 if (form.Mode != BoFormMode.fm_VIEW_MODE)

@@ -27,8 +27,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                 // Reads the form into a fresh document bean and writes it back, so the fields
                 // dependent on the validated operation code are refreshed.
                 IOperationInOutProperty operation = global::CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, global::CylaLia.ProcessForce.API.Core.ObjectTypes.IOperationInOutProperty) as global::CylaLia.ProcessForce.API.Documents.OperationInOutProperty.IOperationInOutProperty;
-                (operation as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
-                (operation as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                operation.LoadFromForm(itemEvent.CurrentForm, true);
+                operation.LoadToForm(itemEvent.CurrentForm);
             }
 
         }
@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             if(itemEvent.ItemUID == "iprWrdMtx" && itemEvent.ColUID == "wrdCodCol")
             {
                 IOperationInOutProperty operation = global::CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, global::CylaLia.ProcessForce.API.Core.ObjectTypes.IOperationInOutProperty) as global::CylaLia.ProcessForce.API.Documents.OperationInOutProperty.IOperationInOutProperty;
-                (operation as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                operation.LoadFromForm(itemEvent.CurrentForm);
                 // Matrix rows are 1-based in the event while the bean's line index is 0-based, so
                 // row 1 maps to line 0.
                 operation.Words.SetCurrentLine(itemEvent.Row - 1);
@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
             if (itemEvent.CFL_Event.ChooseFromListUID == "CFL_WordCode")
             {
                 IOperationInOutProperty IOprOperation = global::CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IOperationInOutProperty) as global::CylaLia.ProcessForce.API.Documents.OperationInOutProperty.IOperationInOutProperty;
-                (IOprOperation as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                IOprOperation.LoadFromForm(itemEvent.CurrentForm, true);
                 for (int i = 0; i < cfl.SelectedObjects.Rows.Count; i++)
                 {
                     string wordCode = cfl.SelectedObjects.GetValue("U_WordCode", i);
@@ -87,7 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
                         itemEvent.CurrentForm.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                     }
                 }
-                (IOprOperation as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                IOprOperation.LoadToForm(itemEvent.CurrentForm);
             }
         }
     }

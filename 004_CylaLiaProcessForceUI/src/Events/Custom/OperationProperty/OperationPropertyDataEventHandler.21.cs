@@ -21,12 +21,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             {
                 Form form = businessObjectInfo.CurrentForm;
                 var loop = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.OperationProperty) as IOperationProperty;
-                (loop as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                loop.LoadFromForm(form);
                 try
                 {
                     // The bubble flag comes from the document's own pre-add validation; false
                     // cancels the add.
-                    this.SetBubbleEvent((loop as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(form));
+                    this.SetBubbleEvent(loop.LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
                 {
@@ -60,12 +60,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             {
                 Form form = businessObjectInfo.CurrentForm;
                 var loop = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.OperationProperty) as IOperationProperty;
-                (loop as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                loop.LoadFromForm(form);
                 try
                 {
                     // Same as on add: the document's pre-update validation decides whether the
                     // update goes ahead.
-                    this.SetBubbleEvent((loop as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(form));
+                    this.SetBubbleEvent(loop.LoadToFormBeforeUpdate(form));
                 }
                 catch (Exception ex)
                 {
@@ -108,7 +108,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                     // Freezing stops the form from repainting while its fields are read; the
                     // finally block always unfreezes it, even when loading or the check throws.
                     form.Freeze(true);
-                    (doc as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    doc.LoadFromForm(form);
                     // A property still in use cannot be deleted; cancelling the event keeps SAP
                     // from removing the record and shows the document's reason.
                     if (!doc.CanDelete())
@@ -140,8 +140,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             {
                 Form form = businessObjectInfo.CurrentForm;
                 var loop = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.OperationProperty) as IOperationProperty;
-                (loop as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                (loop as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                loop.LoadFromForm(form);
+                loop.LoadToForm(form);
                 // View mode is left alone; in any other mode the loaded record is put in OK mode
                 // so it does not count as changed.
                 if (form.Mode != BoFormMode.fm_VIEW_MODE)

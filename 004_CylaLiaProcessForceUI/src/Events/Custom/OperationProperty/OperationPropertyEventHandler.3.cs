@@ -47,8 +47,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                     // after the operation code is checked.
                     var opr1 = UdoFactoryClass.CreateDocument("",ObjectTypes.PF_OperationProperty_UDO) as IOperationProperty;
 
-                    (opr1 as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
-                    (opr1 as API.Core.UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                    opr1.LoadFromForm(itemEvent.CurrentForm, true);
+                    opr1.LoadToForm(itemEvent.CurrentForm);
                     break;
             }
         }
@@ -65,7 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                             var opr2 = UdoFactoryClass.CreateDocument("",
                                     ObjectTypes.PF_OperationProperty_UDO) as IOperationProperty;
 
-                            (opr2 as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                            opr2.LoadFromForm(itemEvent.CurrentForm);
                             // Matrix rows are 1-based and the Words collection is 0-based, so
                             // clicked row 3 is line 2.
                             opr2.Words.SetCurrentLine(itemEvent.Row - 1);
@@ -101,7 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
             if (itemEvent.CFL_Event.ChooseFromListUID == "CFL_WordCode")
             {
                 var opr3 = UdoFactoryClass.CreateDocument("",ObjectTypes.PF_OperationProperty_UDO) as IOperationProperty;
-                (opr3 as API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                opr3.LoadFromForm(itemEvent.CurrentForm, true);
                 for (var i = 0; i < oCFLEvent.SelectedObjects.Rows.Count; i++)
                 {
                     string val = oCFLEvent.SelectedObjects.GetValue(keyCol, i);
@@ -119,7 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationProperty
                     if (itemEvent.CurrentForm.Mode == BoFormMode.fm_OK_MODE)
                         itemEvent.CurrentForm.Mode = BoFormMode.fm_UPDATE_MODE;
                 }
-                (opr3 as API.Core.UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                opr3.LoadToForm(itemEvent.CurrentForm);
             }
         }
     }

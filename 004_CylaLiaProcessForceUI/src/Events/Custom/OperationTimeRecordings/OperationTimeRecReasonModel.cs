@@ -88,7 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 
         internal void Save()
         {
-            (this.Udo as API.Core.UIUDOBean).LoadToForm(this.ParentForm);
+            this.Udo.LoadToForm(this.ParentForm);
             this.ReasonForm.Close();
         }
     }

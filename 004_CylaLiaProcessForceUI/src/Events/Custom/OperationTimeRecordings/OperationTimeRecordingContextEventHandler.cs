@@ -50,9 +50,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 {
                     menuEvent.CurrentForm.Freeze(true);
                     IOperationTimeRecording tempObject = (IOperationTimeRecording)UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.OperationTimeRecording);
-                    ((UIUDOBean)tempObject).LoadFromForm(menuEvent.CurrentForm);
+                    tempObject.LoadFromForm(menuEvent.CurrentForm);
                     IOperationTimeRecording sourceObject = (IOperationTimeRecording)UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.OperationTimeRecording);
-                    ((UIUDOBean)sourceObject).LoadFromForm(menuEvent.CurrentForm);
+                    sourceObject.LoadFromForm(menuEvent.CurrentForm);
                     SAPbouiCOM.Matrix matrix = (SAPbouiCOM.Matrix)menuEvent.CurrentForm.Items.Item("lines").Specific;
                     int currentRow = 0;
                     // GetNextSelectedRow returns a value below 1 when no further row is selected.
@@ -101,7 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 
                         currentRow = matrix.GetNextSelectedRow(currentRow, BoOrderType.ot_SelectionOrder);
                     }
-                    ((UIUDOBean)tempObject).LoadToForm(menuEvent.CurrentForm);
+                    tempObject.LoadToForm(menuEvent.CurrentForm);
                 }
                 finally
                 {
@@ -132,7 +132,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     menuEvent.CurrentForm.Freeze(true);
 
                     IOperationTimeRecording tempObject = (IOperationTimeRecording)UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.OperationTimeRecording);
-                    (tempObject as UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                    tempObject.LoadFromForm(menuEvent.CurrentForm);
                     // The form is set back to OK mode before menu 1282 is activated, so the add
                     // command starts from a stable state. The document read just before is then
                     // written onto the new form as a copy.
@@ -149,7 +149,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     {
                         (tempObject as OperationTimeRecording).DocNum = nextNumber;
                     }
-                    (tempObject as UIUDOBean).LoadToForm(menuEvent.CurrentForm);
+                    tempObject.LoadToForm(menuEvent.CurrentForm);
                 }
                 finally
                 {
@@ -172,7 +172,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
         private static void OpenReaonsForm(SAPbouiCOM.Form ParentForm)
         {
             IOperationTimeRecording obj = (IOperationTimeRecording)UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.OperationTimeRecording);
-            (obj as UIUDOBean).LoadFromForm(ParentForm);
+            obj.LoadFromForm(ParentForm);
 
             SAPbouiCOM.Matrix matrix = (SAPbouiCOM.Matrix)ParentForm.Items.Item("lines").Specific;
             int currentRow = 0;
@@ -199,7 +199,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 parentForm.DataSources.UserDataSources.Item("ChildFrmID").ValueEx = childForm.UniqueID;
 
                 IOperationTimeRecording obj = (IOperationTimeRecording)UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.OperationTimeRecording);
-                (obj as UIUDOBean).LoadFromForm(parentForm);
+                obj.LoadFromForm(parentForm);
 
                 // The full parent document is stored under the child form's ID. The child form
                 // receives only a copy of the employee time records for the selected line.
@@ -216,7 +216,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 // before they are shown.
                 emptyOtr.EmployeeTimeRecords.U_DateFrom = DateTime.MinValue;
                 emptyOtr.EmployeeTimeRecords.U_DateTo = DateTime.MinValue;
-                (emptyOtr as UIUDOBean).LoadToForm(childForm);
+                emptyOtr.LoadToForm(childForm);
                 childForm.DataSources.UserDataSources.Item("udsOwnFrm").ValueEx = parentForm.UniqueID;
                 childForm.DataSources.UserDataSources.Item("BaseLine").ValueEx = (obj.Lines.U_LineNum).ToString();
                 childForm.DataSources.UserDataSources.Item("ResCode").ValueEx = obj.Lines.U_RscCode;

@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                         // than the database, so unsaved lines typed in add mode are checked as
                         // they stand on screen.
                         var otr = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecording) as IOperationTimeRecording;
-                        (otr as UIUDOBean).LoadFromForm(form);
+                        otr.LoadFromForm(form);
                         // The matrix row from GetNextSelectedRow is 1-based while the loaded lines
                         // collection is 0-based, so row 3 maps to line index 2; without the minus
                         // one the check would read the next line or run past the last one.
@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     if (selectedRow > 0)
                     {
                         var otr = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecording) as IOperationTimeRecording;
-                        (otr as UIUDOBean).LoadFromForm(form);
+                        otr.LoadFromForm(form);
                         otr.Lines.SetCurrentLine(selectedRow - 1);
                         if (!string.IsNullOrEmpty(otr.Lines.U_RscCode))
                             return true;
@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 if (selectedRow > 0)
                 {
                     var otr = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecording) as IOperationTimeRecording;
-                    (otr as UIUDOBean).LoadFromForm(form);
+                    otr.LoadFromForm(form);
                     otr.Lines.SetCurrentLine(selectedRow - 1);
                     if (!string.IsNullOrEmpty(otr.Lines.U_RscCode))
                     {
@@ -147,7 +147,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     if (selectedRow > 0)
                     {
                         var otr = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecording) as IOperationTimeRecording;
-                        (otr as UIUDOBean).LoadFromForm(form);
+                        otr.LoadFromForm(form);
                         otr.Lines.SetCurrentLine(selectedRow - 1);
                         if (!string.IsNullOrEmpty(otr.Lines.U_RscCode))
                             return true;

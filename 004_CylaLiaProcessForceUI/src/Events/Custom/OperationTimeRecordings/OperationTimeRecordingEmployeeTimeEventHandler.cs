@@ -99,7 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
             {
                 var udoTarget = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecording) as CylaLia.ProcessForce.API.Documents.OperationTimeRecording.IOperationTimeRecording;
                 var udoSource = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecording) as CylaLia.ProcessForce.API.Documents.OperationTimeRecording.IOperationTimeRecording;
-                (udoSource as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                udoSource.LoadFromForm(form);
 
                 // The freshly created target is replaced by the document held for the parent form,
                 // so the edits land on the parent's in-memory copy rather than a new document.
@@ -173,7 +173,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 
                 var ownForm = Core.Connection.ConnectionHolder.Application.Forms.Item(ownKey);
 
-                (udoTarget as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(ownForm);
+                udoTarget.LoadToForm(ownForm);
 
                 form.Close();
                 return;
@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 try
                 {
                     var udo = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecording) as CylaLia.ProcessForce.API.Documents.OperationTimeRecording.IOperationTimeRecording;
-                    (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
 
                     // Recalc always writes the document back to the form, even when totals could
                     // not be computed and an error is shown.
@@ -195,7 +195,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                                 BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_Error);
                     }
 
-                    (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                    udo.LoadToForm(form);
                 }
                 finally
                 {
@@ -271,10 +271,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
             {
                 form.Freeze(true);
                 var udo = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecording) as CylaLia.ProcessForce.API.Documents.OperationTimeRecording.IOperationTimeRecording;
-                (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
                 CalcHeaderTimes(form, udo);
 
-                (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                udo.LoadToForm(form);
             }
             catch (Exception exc)
             {
@@ -291,7 +291,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
         {
             var form = itemEvent.CurrentForm;
             var udo = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecording) as CylaLia.ProcessForce.API.Documents.OperationTimeRecording.IOperationTimeRecording;
-            (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+            udo.LoadFromForm(form);
             CalcHeaderTimes(form, udo);
         }
         public override void OnFormResizeAfter(string FormUID, ref PItemEvent itemEvent)
@@ -319,7 +319,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     if (cfl.SelectedObjects != null && cfl.SelectedObjects.Rows.Count > 0)
                     {
                         var udo = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecording) as CylaLia.ProcessForce.API.Documents.OperationTimeRecording.IOperationTimeRecording;
-                        (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                        udo.LoadFromForm(form);
 
                         // Every selected employee is written to the same event row; with several
                         // selections each one overwrites the previous.
@@ -337,7 +337,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                         }
 
                         CalcHeaderTimes(form, udo);
-                        (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
                     }
                 }
                 // For a team the chargehand is written to the last row first, then each member
@@ -350,7 +350,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                         team.GetByKey(cfl.SelectedObjects.GetValue("Code", 0) as string);
 
                         var udo = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecording) as CylaLia.ProcessForce.API.Documents.OperationTimeRecording.IOperationTimeRecording;
-                        (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                        udo.LoadFromForm(form);
                         form.DataSources.UserDataSources.Item("udsTeamCde").ValueEx = team.U_TeamCode;
 
                         udo.EmployeeTimeRecords.SetCurrentLine(udo.EmployeeTimeRecords.Count - 1);
@@ -375,7 +375,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 
                         CalcHeaderTimes(form, udo);
 
-                        (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
                     }
                 }
             }

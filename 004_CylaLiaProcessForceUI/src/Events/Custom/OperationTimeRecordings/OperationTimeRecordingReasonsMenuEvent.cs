@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
             if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) == MatrixContextMenuManager.ContextMenuEventType.Add)
             {
                 var row = MatrixContextMenuManager.GetMatrixRowNo(menuEvent);
-                OperationTimeRecReasonModel Model = (dynamic)FormDataHolder.GetResource(menuEvent.CurrentForm.UniqueID, "Model");
+                OperationTimeRecReasonModel Model = FormDataHolder.GetResource(menuEvent.CurrentForm.UniqueID, "Model");
                 try
                 {
                     // Freezing keeps the form from repainting during the reload; the finally block
@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
             else if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) == MatrixContextMenuManager.ContextMenuEventType.Delete)
             {
                 var row = MatrixContextMenuManager.GetMatrixRowNo(menuEvent);
-                OperationTimeRecReasonModel Model = (dynamic)FormDataHolder.GetResource(menuEvent.CurrentForm.UniqueID, "Model");
+                OperationTimeRecReasonModel Model = FormDataHolder.GetResource(menuEvent.CurrentForm.UniqueID, "Model");
                 try
                 {
                     Model.ReasonForm.Freeze(true);

@@ -60,10 +60,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 // finally block always unfreezes it, even when loading throws.
                 form.Freeze(true);
                 IOperationTimeRecording operationTimeRecording = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.fms_OperationTimeRecording) as IOperationTimeRecording;
-                (operationTimeRecording as UIUDOBean).LoadFromForm(form);
+                operationTimeRecording.LoadFromForm(form);
                 // A false result vetoes the update and surfaces the object's own error description
                 // to the user.
-                if (!(operationTimeRecording as UIUDOBean).LoadToFormBeforeUpdate(form))
+                if (!operationTimeRecording.LoadToFormBeforeUpdate(form))
                 {
                     SetBubbleEvent(false, operationTimeRecording.ErrorDescription);
                 }
@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 IOperationTimeRecording operationTimeRecording = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.fms_OperationTimeRecording) as IOperationTimeRecording;
                 (operationTimeRecording as UDOBean).LoadFromForm(form);
                 (operationTimeRecording as UDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
-                (operationTimeRecording as UIUDOBean).LoadToForm(form);
+                operationTimeRecording.LoadToForm(form);
 
                 try
                 {
@@ -124,7 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
             try
             {
                 form.Freeze(true);
-                (operationTimeRecording as UIUDOBean).LoadFromForm(form);
+                operationTimeRecording.LoadFromForm(form);
                 // Deletion is blocked when the loaded record reports it cannot be deleted, using
                 // its error description as the message.
                 if (!operationTimeRecording.CanDelete())
@@ -149,8 +149,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 // Reloading after load rewrites the form from the object, so displayed values come
                 // from the object rather than raw database values.
                 IOperationTimeRecording operationTimeRecording = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.fms_OperationTimeRecording) as IOperationTimeRecording;
-                (operationTimeRecording as UIUDOBean).LoadFromForm(form);
-                (operationTimeRecording as UIUDOBean).LoadToForm(form);
+                operationTimeRecording.LoadFromForm(form);
+                operationTimeRecording.LoadToForm(form);
             }
             catch (Exception e)
             {

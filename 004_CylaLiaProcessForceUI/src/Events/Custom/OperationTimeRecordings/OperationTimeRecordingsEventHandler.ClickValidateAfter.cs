@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
         {
             if (itemEvent.ItemUID == "porDatBox" && itemEvent.ItemChanged)
             {
-                Form activeForm = (Form)itemEvent.CurrentForm;
+                Form activeForm = itemEvent.CurrentForm;
 
                 try
                 {
@@ -40,8 +40,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     // back, so every dependent field is refreshed in one pass while the form is
                     // frozen.
                     IOperationTimeRecording operationTimeRecording = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otOperationTimeRecording) as IOperationTimeRecording;
-                    (operationTimeRecording as UIUDOBean).LoadFromForm(activeForm);
-                    (operationTimeRecording as UIUDOBean).LoadToForm(activeForm);
+                    operationTimeRecording.LoadFromForm(activeForm);
+                    operationTimeRecording.LoadToForm(activeForm);
 
                 }
                 catch (Exception ex)
@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 }
                 finally
                 {
-                    ((Form)activeForm).Freeze(false);
+                    activeForm.Freeze(false);
                 }
             }
 
@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 {
                     form.Freeze(true);
                     IOperationTimeRecording operationTimeRecording = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otOperationTimeRecording) as IOperationTimeRecording;
-                    (operationTimeRecording as UIUDOBean).LoadFromForm(form);
+                    operationTimeRecording.LoadFromForm(form);
                     // Matrix rows are 1-based in the form, while document lines are 0-based, so
                     // row 1 selects line 0.
                     operationTimeRecording.Lines.SetCurrentLine(itemEvent.Row - 1);
@@ -104,7 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                         }
                     }
 
-                    (operationTimeRecording as UIUDOBean).LoadToForm(form);
+                    operationTimeRecording.LoadToForm(form);
                 }
                 catch (Exception ex)
                 {
@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     // The data source COM objects are released even when recalculation fails, and
                     // the form is unfrozen after that.
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(blockCalcUDS, resCalendarBaseOnTimeUDS, uDs, dataSources);
-                    ((Form)form).Freeze(false);
+                    form.Freeze(false);
                 }
             }
 
@@ -142,14 +142,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 try
                 {
                     IOperationTimeRecording operationTimeRecording = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otOperationTimeRecording) as IOperationTimeRecording;
-                    (operationTimeRecording as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                    operationTimeRecording.LoadFromForm(itemEvent.CurrentForm);
 
                     // Rows are 1-based on the form and lines 0-based in the document. There is no
                     // catch here, so an error from CheckClosed propagates after the form is
                     // unfrozen.
                     operationTimeRecording.Lines.SetCurrentLine(itemEvent.Row - 1);
                     (operationTimeRecording.Lines as OperationTimeRecordingLines).CheckClosed();
-                    (operationTimeRecording as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                    operationTimeRecording.LoadToForm(itemEvent.CurrentForm);
                 }
                 finally
                 {

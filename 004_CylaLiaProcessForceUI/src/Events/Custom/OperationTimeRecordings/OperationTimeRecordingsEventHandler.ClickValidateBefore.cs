@@ -88,7 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
             // The adjustment is only loaded into a new form, not added here; the user finishes it
             // there.
             Form frmAdt = CylaLia.Core.UI.Forms.FormDispatcher.Dispatch("DORBEFEN_87").LoadForm();
-            (oUDO as UIUDOBean).LoadToForm(frmAdt);
+            oUDO.LoadToForm(frmAdt);
 
         }
 
@@ -170,12 +170,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                             // via U_WorkingHours instead of the raw cell text, then the whole form
                             // is reloaded from it.
                             IOperationTimeRecording oUDO = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.OT_OperationTimeRecording);
-                            (oUDO as UIUDOBean).LoadFromForm(frm);
-                            (oUDO.Lines as IUDOChildBean).SetCurrentLine((itemEvent.Row - 1));
+                            oUDO.LoadFromForm(frm);
+                            oUDO.Lines.SetCurrentLine(itemEvent.Row - 1);
                             // Matrix rows count from 1 and object lines from 0, so row 3 maps to
                             // line index 2.
                             oUDO.Lines.U_WorkingHours = hours.Value;
-                            (oUDO as UIUDOBean).LoadToForm(frm);
+                            oUDO.LoadToForm(frm);
                         }
                         finally
                         {

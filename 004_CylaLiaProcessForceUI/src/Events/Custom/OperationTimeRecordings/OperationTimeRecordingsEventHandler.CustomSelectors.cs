@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 IOperationTimeRecording operationTimeRecording =
                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecording);
 
-                (operationTimeRecording as UIUDOBean).LoadFromForm(form);
+                operationTimeRecording.LoadFromForm(form);
 
                 int rowOffset = 0;
                 foreach (KeyValuePair<int, Dictionary<string, object>> pair in evargs.Values)
@@ -202,7 +202,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 (operationTimeRecording as OperationTimeRecording)
                     .UpdateJournalReferences();
 
-                (operationTimeRecording as UIUDOBean).LoadToForm(form);
+                operationTimeRecording.LoadToForm(form);
             }
             finally
             {
@@ -350,7 +350,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     selectDistributionRuleForm.DataSources.UserDataSources.Item("BaseRowDS").ValueEx = row.ToString();
                     List<string> dimensions = new List<string>();
                     IOperationTimeRecording operationTimeRecording = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecording);
-                    (operationTimeRecording as UIUDOBean).LoadFromForm(ConnectionHolder.Application.Forms.Item(ParentForm));
+                    operationTimeRecording.LoadFromForm(ConnectionHolder.Application.Forms.Item(ParentForm));
 
                     selectDistributionRuleForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx =
                       Objects.OperationTimeRecording.ToString();

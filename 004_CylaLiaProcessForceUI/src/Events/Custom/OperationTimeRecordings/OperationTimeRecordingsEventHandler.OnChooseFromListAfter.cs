@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                         // The document is filled from the form first, so the values already on
                         // screen are carried back by LoadToForm together with the chosen code.
                         var operationTimeRecording = UdoFactoryClass.CreateDocument("", ObjectTypes.OperationTimeRecording) as IOperationTimeRecording;
-                        (operationTimeRecording as UIUDOBean).LoadFromForm(form);
+                        operationTimeRecording.LoadFromForm(form);
 
                         // This check stands apart from the else-if chain that follows, so it is
                         // tested whatever the other branches decide.
@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                             operationTimeRecording.Lines.U_OcrCode5 = dt.GetValue("OcrCode", 0).ToString();
                         }
 
-                        (operationTimeRecording as UIUDOBean).LoadToForm(form);
+                        operationTimeRecording.LoadToForm(form);
                     }
                     finally
                     {

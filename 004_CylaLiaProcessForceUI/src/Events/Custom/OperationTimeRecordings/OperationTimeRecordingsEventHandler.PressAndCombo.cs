@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 
                         string.Empty, ObjectTypes.DORBEFEN_TReq_LinesModel) as IOperationTimeRecording;
 
-                    (doc as UIUDOBean).LoadFromForm(currForm);
+                    doc.LoadFromForm(currForm);
 
 
 
@@ -205,7 +205,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
 
                         string.Empty, ObjectTypes.DORBEFEN_TReq_LinesModel) as IOperationTimeRecording;
 
-                    (doc as UIUDOBean).LoadFromForm(form);
+                    doc.LoadFromForm(form);
 
 
 

@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                             if (form.Mode == BoFormMode.fm_ADD_MODE)
                             {
                                 IOperationTimeRecording udo = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.OperationTimeRecording) as IOperationTimeRecording;
-                                (udo as UIUDOBean).LoadFromForm(form);
+                                udo.LoadFromForm(form);
                                 // "Y" in any case selects the resource calendar; every other
                                 // value, empty included, uses plain times.
                                 if (useRscUDS.Value.Equals("Y", StringComparison.InvariantCultureIgnoreCase))
@@ -108,7 +108,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                                         line.CalculateDuration();
                                     }
                                 }
-                                (udo as UIUDOBean).LoadToForm(form);
+                                udo.LoadToForm(form);
                             }
                         }
                         break;

@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
         /// </summary>
         internal void Save()
         {
-            (Udo as API.Core.UIUDOBean).LoadToForm(ParentForm);
+            Udo.LoadToForm(ParentForm);
             ReasonForm.Close();
         }
         public SAPbouiCOM.Form ReasonForm { get; set; }
@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
             // the earlier enumeration does not include the new row.
             if (udo_reasons.Count(p => !(p as API.Documents.OperationTimeRecordingAdjustment.OperationTimeRecordingAdjustmentReasons).IsRowFilled()) == 0)
             {
-                ((API.Core.IUDOChildBean)Udo.Reasons).Add();
+                Udo.Reasons.Add();
                 // Add leaves the new row as the current one, so setting U_BaseLine here ties that
                 // row to the shown line.
                 Udo.Reasons.U_BaseLine = LineNum;
@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
             foreach (IOperationTimeRecordingAdjustmentReasons reason in udo_reasons)
             {
                 dt.Rows.Add();
-                dt.SetValue("U_LineNum", i, ((API.Core.IUDOChildBean)reason).U_LineNum);
+                dt.SetValue("U_LineNum", i, reason.U_LineNum);
                 dt.SetValue("U_BaseLine", i, LineNum);
                 dt.SetValue("U_Qty", i, reason.U_Qty);
                 dt.SetValue("U_ReasonType", i, reason.U_ReasonType);
@@ -55,9 +55,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 dt.SetValue("ReasonName", i, reason.U_ReasonCode);
                 dt.SetValue("U_Remarks", i, reason.U_Remarks);
 
-                foreach (string item in ((API.Core.IUDOChildBean)reason).UDFItems.getUDFNames())
+                foreach (string item in reason.UDFItems.getUDFNames())
                 {
-                    dt.SetValue(item, i, ((API.Core.IUDOChildBean)reason).UDFItems.Item(item).Value);
+                    dt.SetValue(item, i, reason.UDFItems.Item(item).Value);
                 }
                 i++;
             }
@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 int ln = dt.GetValue("U_LineNum", i);
                 // Grid rows are matched back to reasons by U_LineNum, the same value LoadToForm
                 // wrote; a grid row with no matching reason is skipped without error.
-                var reason = Udo.Reasons.FirstOrDefault(p => ((API.Core.IUDOChildBean)p).U_LineNum == ln);
+                var reason = Udo.Reasons.FirstOrDefault(p => p.U_LineNum == ln);
                 if (reason != null)
                 {
                     reason.U_BaseLine = dt.GetValue("U_BaseLine", i);
@@ -82,9 +82,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
 
                     // Every UDF name of the reason is read from the grid, so the data table needs
                     // a column for each one, as LoadToForm fills.
-                    foreach (string item in ((API.Core.IUDOChildBean)reason).UDFItems.getUDFNames())
+                    foreach (string item in reason.UDFItems.getUDFNames())
                     {
-                        ((API.Core.IUDOChildBean)reason).UDFItems.Item(item).Value = dt.GetValue(item, i);
+                        reason.UDFItems.Item(item).Value = dt.GetValue(item, i);
                     }
                 }
 

@@ -82,7 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
         private static void OpenReaonsForm(SAPbouiCOM.Form ParentForm)
         {
             IOperationTimeRecordingAdjustment parentUDO = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperTRecAdj);
-            (parentUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(ParentForm);
+            parentUDO.LoadFromForm(ParentForm);
             SAPbouiCOM.Matrix oMatrix = ParentForm.Items.Item("lines").Specific;
             // Matrix rows are 1-based and the lines collection is 0-based, so row 1 maps to index
             // 0. With no selection the row is -1 and the index becomes -2.
@@ -116,7 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 parentForm.DataSources.UserDataSources.Item("ChildFrmID").ValueEx = ownerForm.UniqueID;
 
                 IOperationTimeRecordingAdjustment parentUDO = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperTRecAdj);
-                (parentUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(parentForm);
+                parentUDO.LoadFromForm(parentForm);
 
                 // The parent document is kept under the child's ID, so the child can reach it
                 // without reloading the parent form.
@@ -135,7 +135,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 targetUDO.EmployeeTimeRecords.U_DateFrom = DateTime.MinValue;
                 targetUDO.EmployeeTimeRecords.U_DateTo = DateTime.MinValue;
 
-                (targetUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(ownerForm);
+                targetUDO.LoadToForm(ownerForm);
                 ownerForm.DataSources.UserDataSources.Item("udsOwnFrm").ValueEx = parentForm.UniqueID;
                 ownerForm.DataSources.UserDataSources.Item("BaseLine").ValueEx = parentUDO.Lines.U_LineNum.ToString();
                 ownerForm.DataSources.UserDataSources.Item("ResCode").ValueEx = parentUDO.Lines.U_RscCode;

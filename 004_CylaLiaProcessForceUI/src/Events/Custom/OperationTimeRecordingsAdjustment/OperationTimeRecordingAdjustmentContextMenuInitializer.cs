@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                     // The document is rebuilt from the form on every check so the selected line's
                     // resource code and time type reflect unsaved edits shown in the matrix.
                     var oORTDocument = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.trORTDocument) as IOperationTimeRecordingAdjustment;
-                    (oORTDocument as UIUDOBean).LoadFromForm(form);
+                    oORTDocument.LoadFromForm(form);
                     // Matrix rows from GetNextSelectedRow are 1-based and 0 or less means no
                     // selection, while document lines are 0-based, so row 3 maps to line index 2.
                     oORTDocument.Lines.SetCurrentLine(row - 1);
@@ -150,7 +150,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 if (row > 0)
                 {
                     var oORTDocument = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.trORTDocument) as IOperationTimeRecordingAdjustment;
-                    (oORTDocument as UIUDOBean).LoadFromForm(form);
+                    oORTDocument.LoadFromForm(form);
                     oORTDocument.Lines.SetCurrentLine(row - 1);
                     if (!string.IsNullOrEmpty(oORTDocument.Lines.U_RscCode))
                     {
@@ -178,7 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 if (row > 0)
                 {
                     var oORTDocument = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.trORTDocument) as IOperationTimeRecordingAdjustment;
-                    (oORTDocument as UIUDOBean).LoadFromForm(form);
+                    oORTDocument.LoadFromForm(form);
                     oORTDocument.Lines.SetCurrentLine(row - 1);
                     if (!string.IsNullOrEmpty(oORTDocument.Lines.U_RscCode))
                     {

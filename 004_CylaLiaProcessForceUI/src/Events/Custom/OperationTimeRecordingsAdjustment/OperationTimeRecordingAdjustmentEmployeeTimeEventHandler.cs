@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
             {
                 var parentEmployeeRecording = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecordingAdjustment) as IOperationTimeRecordingAdjustment;
                 var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecordingAdjustment) as IOperationTimeRecordingAdjustment;
-                (udo as API.Core.UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
 
                 parentEmployeeRecording = FormDataHolder.GetResource(form.UniqueID, "ParentFormUdoKey") as IOperationTimeRecordingAdjustment;
                 // The dialog edits one operation line of the parent; BaseLine is that line's
@@ -152,7 +152,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 var ownerFormUID = form.DataSources.UserDataSources.Item("udsOwnFrm").ValueEx;
                 SAPbouiCOM.Form parentForm = ConnectionHolder.Application.Forms.Item(ownerFormUID);
 
-                (parentEmployeeRecording as API.Core.UIUDOBean).LoadToForm(parentForm);
+                parentEmployeeRecording.LoadToForm(parentForm);
 
                 form.Close();
             }
@@ -162,7 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 try
                 {
                     var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecordingAdjustment) as IOperationTimeRecordingAdjustment;
-                    (udo as API.Core.UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     // A false result means no employee row has both a start and an end yet; the
                     // form is still reloaded from the object so edits made so far are kept.
                     if (!CalcHeaderTimes(form, udo))
@@ -171,7 +171,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                                                                    BoMessageTime.bmt_Medium,
                                                                    BoStatusBarMessageType.smt_Error);
                     }
-                    (udo as API.Core.UIUDOBean).LoadToForm(form);
+                    udo.LoadToForm(form);
                 }
                 finally
                 {
@@ -237,9 +237,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
             {
                 form.Freeze(true);
                 IOperationTimeRecordingAdjustment udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecordingAdjustment) as IOperationTimeRecordingAdjustment;
-                (udo as API.Core.UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
                 CalcHeaderTimes(form, udo);
-                (udo as API.Core.UIUDOBean).LoadToForm(form);
+                udo.LoadToForm(form);
             }
             catch (Exception ex)
             {
@@ -260,7 +260,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
         {
             SAPbouiCOM.Form form = itemEvent.CurrentForm;
             IOperationTimeRecordingAdjustment udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecordingAdjustment) as IOperationTimeRecordingAdjustment;
-            (udo as API.Core.UIUDOBean).LoadFromForm(form);
+            udo.LoadFromForm(form);
             CalcHeaderTimes(form, udo);
         }
         public override void OnFormResizeAfter(string FormUID, ref PItemEvent itemEvent)
@@ -285,7 +285,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                     if (cfl.SelectedObjects != null && cfl.SelectedObjects.Rows.Count > 0)
                     {
                         var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecordingAdjustment) as IOperationTimeRecordingAdjustment;
-                        (udo as API.Core.UIUDOBean).LoadFromForm(form);
+                        udo.LoadFromForm(form);
                         // The matrix row from the event is one-based; the row collection is
                         // zero-based.
                         Int32 emplId = (Int32)cfl.SelectedObjects.GetValue("empID", 0);
@@ -295,7 +295,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                         udo.EmployeeTimeRecords.SetCurrentLine(currentRow - 1);
                         SetEmployeeData(udo, emplId, parentBaseLine);
                         CalcHeaderTimes(form, udo);
-                        (udo as API.Core.UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
                     }
                 }
                 if (cfl.ChooseFromListUID == "cflTeam")
@@ -306,7 +306,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                         team.GetByKey(cfl.SelectedObjects.GetValue("Code", 0) as string);
 
                         var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecordingAdjustment) as IOperationTimeRecordingAdjustment;
-                        (udo as API.Core.UIUDOBean).LoadFromForm(form);
+                        udo.LoadFromForm(form);
                         form.DataSources.UserDataSources.Item("udsTeamCde").ValueEx = team.U_TeamCode;
                         // Team members are written from the last row onward, which is the blank
                         // row kept at the end, so existing rows are left untouched.
@@ -324,7 +324,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                             }
                         }
                         CalcHeaderTimes(form, udo);
-                        (udo as API.Core.UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
                     }
                 }
             }

@@ -41,11 +41,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
             {
                 form.Freeze(true);
                 IOperationTimeRecordingAdjustment oOperationTimeRecording = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecordingAdjustment);
-                (oOperationTimeRecording as UIUDOBean).LoadFromForm(form);
+                oOperationTimeRecording.LoadFromForm(form);
                 // LoadToFormBeforeUpdate returning false cancels the update, and the document's
                 // ErrorDescription is shown as the reason.
-                if (!(oOperationTimeRecording as UIUDOBean).LoadToFormBeforeUpdate(form))
-                    SetBubbleEvent(false, (oOperationTimeRecording as CylaLia.ProcessForce.API.Core.IUDOBean).ErrorDescription);
+                if (!oOperationTimeRecording.LoadToFormBeforeUpdate(form))
+                    SetBubbleEvent(false, oOperationTimeRecording.ErrorDescription);
                 else
                     SetBubbleEvent(true);
             }
@@ -76,7 +76,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 var oOperationTimeRecording = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecordingAdjustment) as IOperationTimeRecordingAdjustment;
                 (oOperationTimeRecording as UDOBean).LoadFromForm(form);
                 (oOperationTimeRecording as UDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
-                (oOperationTimeRecording as UIUDOBean).LoadToForm(form);
+                oOperationTimeRecording.LoadToForm(form);
 
                 try
                 {
@@ -110,11 +110,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
             {
                 form.Freeze(true);
 
-                (oOperationTimeRecording as UIUDOBean).LoadFromForm(form);
+                oOperationTimeRecording.LoadFromForm(form);
                 // Deletion continues only when CanDelete returns true; otherwise it is cancelled
                 // with the document's error text.
-                if (!(oOperationTimeRecording as CylaLia.ProcessForce.API.Core.IUDOBean).CanDelete())
-                    SetBubbleEvent(false, (oOperationTimeRecording as CylaLia.ProcessForce.API.Core.IUDOBean).ErrorDescription);
+                if (!oOperationTimeRecording.CanDelete())
+                    SetBubbleEvent(false, oOperationTimeRecording.ErrorDescription);
             }
             catch (Exception e)
             {
@@ -136,8 +136,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 // Each event builds a fresh document from the form, so no state is kept between
                 // events.
                 IOperationTimeRecordingAdjustment oOperationTimeRecording = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecordingAdjustment);
-                (oOperationTimeRecording as UIUDOBean).LoadFromForm(form);
-                (oOperationTimeRecording as UIUDOBean).LoadToForm(form);
+                oOperationTimeRecording.LoadFromForm(form);
+                oOperationTimeRecording.LoadToForm(form);
             }
             catch (Exception e)
             {

@@ -73,7 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 {
                     frm.Freeze(true);
                     IOperationTimeRecordingAdjustment newAdjustment = (UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecordingsAdjustment) as IOperationTimeRecordingAdjustment);
-                    (newAdjustment as API.Core.UIUDOBean).LoadFromForm(frm);
+                    newAdjustment.LoadFromForm(frm);
                     if (newAdjustment.Add() == 0)
                     {
                         ConnectionHolder.Application.StatusBar.SetText("Operation completed successfully.", SAPbouiCOM.BoMessageTime.bmt_Short, SAPbouiCOM.BoStatusBarMessageType.smt_Success);
@@ -132,12 +132,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                     {
                         frm.Freeze(true);
                         IOperationTimeRecordingAdjustment newAdjustment = (UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecordingsAdjustment) as IOperationTimeRecordingAdjustment);
-                        (newAdjustment as API.Core.UIUDOBean).LoadFromForm(frm);
+                        newAdjustment.LoadFromForm(frm);
                         // Form matrix rows are one-based and document lines zero-based, so row 1
                         // maps to line 0.
                         newAdjustment.Lines.SetCurrentLine(itemEvent.Row - 1);
                         newAdjustment.Lines.U_WorkingHours = TimeFromStr.Value;
-                        (newAdjustment as API.Core.UIUDOBean).LoadToForm(frm);
+                        newAdjustment.LoadToForm(frm);
                     }
                     finally
                     {
@@ -162,7 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                     try
                     {
                         IOperationTimeRecordingAdjustment newAdjustment = (UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecordingsAdjustment) as IOperationTimeRecordingAdjustment);
-                        (newAdjustment as API.Core.UIUDOBean).LoadFromForm(frm);
+                        newAdjustment.LoadFromForm(frm);
 
                         bool shouldRecalculate = true;
                         // Only changes to start or end date and time ask before recalculating;
@@ -195,7 +195,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                                 newAdjustment.Lines.CalculateDuration();
                         }
 
-                        (newAdjustment as API.Core.UIUDOBean).LoadToForm(frm);
+                        newAdjustment.LoadToForm(frm);
                         return;
                     }
                     catch (Exception ex)
@@ -303,7 +303,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 if (Type == "TOADT")
                 {
                     IOperationTimeRecordingAdjustment baseAdjustment = (UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecordingsAdjustment) as IOperationTimeRecordingAdjustment);
-                    (baseAdjustment as API.Core.UIUDOBean).LoadFromForm(frm);
+                    baseAdjustment.LoadFromForm(frm);
                     // Copying is refused while any filled line has fewer than one resource; an
                     // unsaved document (DocEntry zero) is silently not copied.
                     if (baseAdjustment.Lines.Where(l => (l as OperationTimeRecordingAdjustmentLines).IsRowFilled() && l.U_NrOfResources < 1).Count() == 0)
@@ -401,7 +401,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
             (newAdjustment as OperationTimeRecordingAdjustment).DocNum = DocNum;
             var script = FormDispatcher.Dispatch("DORBEFEN_87");
             SAPbouiCOM.Form newFrm = script.LoadForm();
-            (newAdjustment as API.Core.UIUDOBean).LoadToForm(newFrm);
+            newAdjustment.LoadToForm(newFrm);
         }
 
         public override void OnChooseFromListBefore(string FormUID, ref PItemEvent itemEvent)
@@ -458,7 +458,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
 
                     List<string> ocrCodes = new List<string>();
                     IOperationTimeRecordingAdjustment oprRecAdjusted = (UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecordingsAdjustment) as IOperationTimeRecordingAdjustment);
-                    (oprRecAdjusted as API.Core.UIUDOBean).LoadFromForm(ConnectionHolder.Application.Forms.Item(ParentForm));
+                    oprRecAdjusted.LoadFromForm(ConnectionHolder.Application.Forms.Item(ParentForm));
                     frm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = CylaLia.ProcessForce.API.Documents.SelectDistributionRule.Objects.OperationTimeRecordingAdjustment.ToString();
                     // The five dimension codes are passed in order, dimension 1 to 5, so the
                     // picker can preselect the current rule for each.
@@ -485,7 +485,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
             if (cflEvent.SelectedObjects == null) return;
             SAPbouiCOM.Form frm = itemEvent.CurrentForm;
             IOperationTimeRecordingAdjustment newAdjustment = (UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecordingsAdjustment) as IOperationTimeRecordingAdjustment);
-            (newAdjustment as API.Core.UIUDOBean).LoadFromForm(frm);
+            newAdjustment.LoadFromForm(frm);
             try
             {
                 frm.Freeze(true);
@@ -556,7 +556,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                         newAdjustment.Lines.U_OcrCode5 = Convert.ToString(cflEvent.SelectedObjects.GetValue("OcrCode", 0)).Trim();
                         break;
                 }
-                (newAdjustment as API.Core.UIUDOBean).LoadToForm(frm);
+                newAdjustment.LoadToForm(frm);
             }
             finally { frm.Freeze(false); }
         }
@@ -606,7 +606,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
 
                 var baseAdjustment = (UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationTimeRecordingsAdjustment) as IOperationTimeRecordingAdjustment);
 
-                (baseAdjustment as API.Core.UIUDOBean).LoadFromForm(form);
+                baseAdjustment.LoadFromForm(form);
 
                 baseAdjustment.CreateAdjustmentFromOperationTimeRecordingsAdjustment(baseDocEntry);
                 if ((baseAdjustment.Lines.Any(l => (l as OperationTimeRecordingAdjustmentLines).ManOrderStatus.Equals(Translation.GetTranslatedMessage("DORBEFEN_MORC_STATUS_FI"), StringComparison.InvariantCultureIgnoreCase))))
@@ -622,7 +622,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                         ConnectionHolder.Application.StatusBar.SetText(string.Format(Translation.GetTranslatedMessage("DORBEFEN_ManOrdersInFinStatusWrng"), msg), SAPbouiCOM.BoMessageTime.bmt_Medium, SAPbouiCOM.BoStatusBarMessageType.smt_Warning);
                     }
                 }
-                (baseAdjustment as API.Core.UIUDOBean).LoadToForm(form);
+                baseAdjustment.LoadToForm(form);
             }
             finally
             {

@@ -31,8 +31,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionDocument {
                 var doc = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OrderlessProductionDocument) as IOrderlessProductionDocument;
                 doc.Clean();
 
-                (doc as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                (doc as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormAfterLoad(form);
+                doc.LoadFromForm(form);
+                doc.LoadToFormAfterLoad(form);
             } finally {
                 // Runs even when the reload throws, so the form is never left frozen and
                 // unresponsive.

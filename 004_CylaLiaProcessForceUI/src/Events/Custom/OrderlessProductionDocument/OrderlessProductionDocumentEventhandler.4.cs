@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionDocument
                     IOrderlessProductionDocument documennt =
                             (IOrderlessProductionDocument)UdoFactoryClass.CreateDocument
                             (String.Empty, ObjectTypes.OrderlessProduction);
-                    ((UIUDOBean)documennt).LoadFromForm(itemEvent.CurrentForm);
+                    documennt.LoadFromForm(itemEvent.CurrentForm);
                     // The template link opens the template master record for the code currently on
                     // the form, bypassing the default link behaviour.
                     FormOpener.OpenMasterDataForm("DORBEFEN_OlProdTepl", documennt.U_TemplateCode
@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionDocument
             try
             {
                 Form form = itemEvent.CurrentForm;
-                SAPbouiCOM.ChooseFromListEvent cflevent = (SAPbouiCOM.ChooseFromListEvent)itemEvent.CFL_Event;
+                SAPbouiCOM.ChooseFromListEvent cflevent = itemEvent.CFL_Event;
                 // Lookups are ignored in find mode and when the lookup was closed without a
                 // selection.
                 if (cflevent.SelectedObjects == null || form.Mode == BoFormMode.fm_FIND_MODE)
@@ -118,7 +118,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionDocument
 
                     if (cflevent.ChooseFromListUID == "DORBEFEN_OBOM")
                     {
-                        ((UIUDOBean)doc).LoadFromForm(form);
+                        doc.LoadFromForm(form);
                         // The row clicked in the matrix is one-based while document lines are
                         // zero-based, so row 1 maps to line 0.
                         doc.Lines.SetCurrentLine(itemEvent.Row - 1);
@@ -146,15 +146,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionDocument
                             doc.Lines.Add();
                         }
 
-                        ((UIUDOBean)doc).LoadToForm(form);
+                        doc.LoadToForm(form);
                         return;
                     }
 
                     if (cflevent.ChooseFromListUID == "CFL_TMPL")
                     {
-                        ((UIUDOBean)doc).LoadFromForm(form);
+                        doc.LoadFromForm(form);
                         doc.U_TemplateCode = cflevent.SelectedObjects.GetValue("Code", 0);
-                        ((UIUDOBean)doc).LoadToForm(form);
+                        doc.LoadToForm(form);
                     }
                 }
                 finally
@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionDocument
                 IOrderlessProductionDocument documennt =
                     (IOrderlessProductionDocument)UdoFactoryClass.CreateDocument
                     (String.Empty, ObjectTypes.OrderlessProduction);
-                ((UIUDOBean)documennt).LoadFromForm(itemEvent.CurrentForm);
+                documennt.LoadFromForm(itemEvent.CurrentForm);
                 documennt.Lines.SetCurrentLine(itemEvent.Row - 1);
 
                 switch (itemEvent.ColUID)
@@ -252,7 +252,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionDocument
                     try
                     {
                         f.Freeze(true);
-                        ((UIUDOBean)doc).LoadFromForm(f, true);
+                        doc.LoadFromForm(f, true);
                         ConnectionHolder.Application.StatusBar.SetText(Translation.GetTranslatedMessage("DORBEFEN_OrderlessCreating"),
                             BoMessageTime.bmt_Medium, BoStatusBarMessageType.smt_None);
                         doc.Add();

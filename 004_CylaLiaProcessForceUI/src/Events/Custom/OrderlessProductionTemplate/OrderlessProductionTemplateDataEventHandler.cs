@@ -28,10 +28,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionTemplate
 				try
 				{
 					form.Freeze(true);
-					(bomUDO as UIUDOBean).LoadFromForm(form, true);
-					if (!(bomUDO as UIUDOBean).LoadToFormBeforeAdd(form))
+					bomUDO.LoadFromForm(form, true);
+					if (!bomUDO.LoadToFormBeforeAdd(form))
 					{
-						SetBubbleEvent(false, (bomUDO as IUDOBean).ErrorDescription);
+						SetBubbleEvent(false, bomUDO.ErrorDescription);
 					}
 				}
 				catch (Exception e)
@@ -58,12 +58,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionTemplate
 				try
 				{
 					form.Freeze(true);
-					(bomUDO as UIUDOBean).LoadFromForm(form, true);
+					bomUDO.LoadFromForm(form, true);
 					// A false result vetoes the update and the error text comes from the
 					// document's ErrorDescription.
-					if (!(bomUDO as UIUDOBean).LoadToFormBeforeUpdate(form))
+					if (!bomUDO.LoadToFormBeforeUpdate(form))
 					{
-						string errorMsg = (bomUDO as IUDOBean).ErrorDescription;						
+						string errorMsg = bomUDO.ErrorDescription;						
 						SetBubbleEvent(false, errorMsg);
 						// Unlike the add path, an update failure is also registered with the
 						// exception handler.
@@ -93,12 +93,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionTemplate
 					form.Freeze(true);
 
 					IOrderlessProductionTemplate currentBom = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otOrderlessProductionTemplate) as IOrderlessProductionTemplate;
-					(currentBom as IUDOBean).Clean();
+					currentBom.Clean();
 
-					(currentBom as UIUDOBean).LoadFromForm(form);
+					currentBom.LoadFromForm(form);
 
 
-					(currentBom as UIUDOBean).LoadToFormAfterLoad(form);
+					currentBom.LoadToFormAfterLoad(form);
 				}
 				finally
 				{
@@ -119,7 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionTemplate
 				 // A failure in AfterUpdate is shown to the user but does not stop the form
 				 // refresh below.
 				 try 
-				{ (bomUDO as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess); } 
+				{ bomUDO.AfterUpdate(businessObjectInfo.ActionSuccess); } 
 				 catch (Exception ex) 
 				{
 				  CylaLia.Core.Exceptions.ExceptionHandler.RegisterErrorAndDisplay(ex.Message, true, ex);
@@ -134,7 +134,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OrderlessProductionTemplate
 
 					if (businessObjectInfo.ActionSuccess)
 					{
-						(bomUDO as UIUDOBean).LoadToForm(form);
+						bomUDO.LoadToForm(form);
 						form.Mode = BoFormMode.fm_OK_MODE;
 
 

@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
                 menuEvent.CurrentForm.Freeze(true);
                 API.Documents.Ingredients.IIngredientDailyValueMasterData iIdgDailyValMasterData = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.udoIdgDV)
                     as API.Documents.Ingredients.IIngredientDailyValueMasterData;
-                (iIdgDailyValMasterData as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                iIdgDailyValMasterData.LoadFromForm(menuEvent.CurrentForm);
 
                 // The form is read before switching to add mode, so the copy holds the record
                 // shown when the command was clicked.
@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
                 // record in add mode.
                 iIdgDailyValMasterData.Clone();
 
-                (iIdgDailyValMasterData as API.Core.UIUDOBean).LoadToForm(menuEvent.CurrentForm);
+                iIdgDailyValMasterData.LoadToForm(menuEvent.CurrentForm);
 
                 menuEvent.CurrentForm.Freeze(false);
             }

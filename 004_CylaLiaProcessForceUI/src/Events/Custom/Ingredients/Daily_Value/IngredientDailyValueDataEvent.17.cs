@@ -34,11 +34,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
                     // The data object is created empty and filled from the form, so the checks run
                     // on the values the user entered, not on stored data.
                     var master = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientDailyValue) as IIngredientDailyValueMasterData;
-                    (master as UIUDOBean).LoadFromForm(form);
+                    master.LoadFromForm(form);
 
                     // A false result blocks the add: the error description is shown and
                     // SetBubbleEvent(false) cancels the save.
-                    if (!(master as UIUDOBean).LoadToFormBeforeAdd(form))
+                    if (!master.LoadToFormBeforeAdd(form))
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", master.ErrorDescription);
                         SetBubbleEvent(false);
@@ -88,11 +88,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
                 {
                     tempForm = businessObjectInfo.CurrentForm;
                     tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientDailyValue) as IIngredientDailyValueMasterData;
-                    (tempUdo as UIUDOBean).LoadFromForm(tempForm);
+                    tempUdo.LoadFromForm(tempForm);
 
                     // A false result means the check failed; the error description is shown and
                     // bubbling is stopped so the update is not saved.
-                    if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                    if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                         SetBubbleEvent(false);
@@ -135,7 +135,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
                 try
                 {
 
-                    (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                    tempUdo.LoadToForm(tempForm);
                     // Update-before never freezes the form, so this unfreeze is not paired with a
                     // freeze in this class; it runs on both paths so the form is never left
                     // frozen.
@@ -180,7 +180,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
                 {
                     form.Freeze(true);
                     var master = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientDailyValue) as IIngredientDailyValueMasterData;
-                    (master as UIUDOBean).LoadFromForm(form);
+                    master.LoadFromForm(form);
 
                     // Deletion is refused when CanDelete fails, and the object's error description
                     // explains why.
@@ -221,9 +221,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
                     form.Freeze(true);
                     var master = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientDailyValue) as IIngredientDailyValueMasterData;
 
-                    (master as UIUDOBean).LoadFromForm(form);
+                    master.LoadFromForm(form);
 
-                    (master as UIUDOBean).LoadToForm(form);
+                    master.LoadToForm(form);
 
                     // Loading values can move the form out of OK mode, so it is reset here to keep
                     // the record from showing as changed; view mode is left alone so a read-only

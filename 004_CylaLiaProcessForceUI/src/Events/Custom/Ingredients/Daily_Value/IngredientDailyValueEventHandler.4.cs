@@ -111,8 +111,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
                         // the form and back in. The finally block always unfreezes it, even when
                         // the reload fails.
                         currentForm.Freeze(true);
-                        (bean as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(currentForm, true);
-                        (bean as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(currentForm);
+                        bean.LoadFromForm(currentForm, true);
+                        bean.LoadToForm(currentForm);
                     }
                     catch (Exception ex)
                     {
@@ -183,7 +183,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
                         var form = itemEvent.CurrentForm;
                         var bean = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_IDGDV)
                                as IIngredientDailyValueMasterData;
-                        (bean as API.Core.UIUDOBean).LoadFromForm(form, true);
+                        bean.LoadFromForm(form, true);
                         // Grid rows in the event are 1-based and the bean's lines are 0-based, so
                         // row 1 maps to line 0; the same offset is used when reading the data
                         // source on link press.
@@ -197,7 +197,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Daily_Value
                             bean.Ingredients.U_IdgCode = ingreidentDailyValueCode;
                             bean.Ingredients.U_Uom = uom;
                         }
-                        (bean as API.Core.UIUDOBean).LoadToForm(form);
+                        bean.LoadToForm(form);
 
                         // A form in add mode stays in add mode; any other mode is switched to
                         // update so the changed line can be saved.

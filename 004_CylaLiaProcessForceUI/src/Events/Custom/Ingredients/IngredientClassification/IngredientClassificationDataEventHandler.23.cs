@@ -22,11 +22,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.IngredientClassifica
                 tempForm.Freeze(true);
 
                 IIngredientClassification tempUdo = ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.pfIngredientClassification) as IIngredientClassification;
-                (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
                 
                 // A false result cancels the add via SetBubbleEvent(false) and shows the bean's
                 // ErrorDescription in the translated add error.
-                if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(tempForm))
+                if (!tempUdo.LoadToFormBeforeAdd(tempForm))
                 {
                     CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", new object[] { tempUdo.ErrorDescription });
                     SetBubbleEvent(false);
@@ -68,11 +68,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.IngredientClassifica
             {
                 tempForm = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(businessObjectInfo.FormUID);
                 tempUdo = ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.pfIngredientClassification) as IIngredientClassification;
-                (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
 
                 // A false result cancels the update; the form is not frozen here, unlike add and
                 // delete.
-                if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[] { tempUdo.ErrorDescription });
                     SetBubbleEvent(false);
@@ -106,7 +106,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.IngredientClassifica
             }
             try
             {
-             (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(tempForm);
+             tempUdo.LoadToForm(tempForm);
              // Unfreezes even though this handler never freezes; it runs on both success and
              // failure paths.
              tempForm.Freeze(false);
@@ -135,7 +135,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.IngredientClassifica
             {
                 tempForm.Freeze(true);
                 IIngredientClassification tempUdo = ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.pfIngredientClassification) as IIngredientClassification;
-                (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
                 
                 // Deletion proceeds only when CanDelete returns true; otherwise it is cancelled
                 // with the bean's reason.
@@ -166,8 +166,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.IngredientClassifica
             {
                 tempForm.Freeze(true);
                 IIngredientClassification tempUdo = ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.pfIngredientClassification) as IIngredientClassification;
-                (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tempForm);
-                (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 // Only an editable form is moved to OK mode; view mode is kept so a read-only form
                 // stays read-only after loading.
                 if (tempForm.Mode != BoFormMode.fm_VIEW_MODE)

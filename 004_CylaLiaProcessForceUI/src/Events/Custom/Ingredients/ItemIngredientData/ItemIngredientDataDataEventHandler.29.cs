@@ -60,13 +60,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                                 return;
                             }
 
-                            (ItemIngredientData as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(Form);
+                            ItemIngredientData.LoadFromForm(Form);
                             // Saved rows are removed from the document by their line id, not their
                             // grid position, then the grid row is dropped and the form is rebuilt
                             // from the document.
                             ItemIngredientData.Certificates.DelRowAtPos(id);
                             dt.Rows.Remove(rowNo);
-                            (ItemIngredientData as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(Form);
+                            ItemIngredientData.LoadToForm(Form);
 
                             // Flags the record as changed so the user must update to persist the
                             // deletion.
@@ -139,10 +139,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
             {
                 Form.Freeze(true);
                 var ItemIngredientData = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemIngredientData) as API.Documents.Ingredients.IItemIngredientData;
-                (ItemIngredientData as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(Form);
+                ItemIngredientData.LoadFromForm(Form);
                 // Validation runs after the form data is copied into the document; a false result
                 // cancels the add, with the document's error text shown.
-                if (!(ItemIngredientData as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(Form))
+                if (!ItemIngredientData.LoadToFormBeforeAdd(Form))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", ItemIngredientData.ErrorDescription);
                     // Cancelling the event stops the client from adding the record.
@@ -176,8 +176,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                 // is unfrozen here only when the update is cancelled.
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemIngredientData) as API.Documents.Ingredients.IItemIngredientData;
-                (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tempForm);
-                if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                tempUdo.LoadFromForm(tempForm);
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
@@ -207,7 +207,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
 
             try
             {
-                (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 tempForm.Freeze(false);
             }
             catch (Exception e)
@@ -236,7 +236,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
             {
                 Form.Freeze(true);
                 var ItemIngredientData = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemIngredientData) as API.Documents.Ingredients.IItemIngredientData;
-                (ItemIngredientData as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(Form);
+                ItemIngredientData.LoadFromForm(Form);
 
                 // A failed CanDelete check cancels the delete and shows the document's reason.
                 if (!ItemIngredientData.CanDelete())
@@ -266,8 +266,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                 Form.Freeze(true);
                 var ItemIngredientData = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ItemIngredientData) as API.Documents.Ingredients.IItemIngredientData;
 
-                (ItemIngredientData as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(Form);
-                (ItemIngredientData as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(Form);
+                ItemIngredientData.LoadFromForm(Form);
+                ItemIngredientData.LoadToForm(Form);
                 // Certificate rows are cleared after the form is rebuilt from the loaded record.
                 ItemIngredientDataFormHelper.ClearCertificates(businessObjectInfo.CurrentForm);
 
@@ -326,8 +326,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                 var udss = Form.DataSources;
                 var userDataSources = udss.UserDataSources;
 
-                SAPbouiCOM.UserDataSource uItmNme = userDataSources.Item("ItmNme") as SAPbouiCOM.UserDataSource;
-                SAPbouiCOM.UserDataSource uitmUom = userDataSources.Item("ItmUom") as SAPbouiCOM.UserDataSource;
+                SAPbouiCOM.UserDataSource uItmNme = userDataSources.Item("ItmNme");
+                SAPbouiCOM.UserDataSource uitmUom = userDataSources.Item("ItmUom");
 
                 uItmNme.ValueEx = "";
                 uitmUom.ValueEx = "";

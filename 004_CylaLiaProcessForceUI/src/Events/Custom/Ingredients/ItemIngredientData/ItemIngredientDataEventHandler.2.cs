@@ -95,13 +95,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                     var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
                     try
                     {
-                        (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                        doc.LoadFromForm(itemEvent.CurrentForm, true);
                         if (doc.Rollup())
                         {
                             // Freezing starts only on success, but the finally block unfreezes in
                             // every case.
                             itemEvent.CurrentForm.Freeze(true);
-                            (doc as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                            doc.LoadToForm(itemEvent.CurrentForm);
                             // Add mode must be kept, otherwise a new record would be treated as an
                             // existing one; any other mode becomes update so the change can be
                             // saved.
@@ -198,7 +198,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                         try
                         {
                             itemEvent.CurrentForm.Freeze(true);
-                            (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                            doc.LoadFromForm(itemEvent.CurrentForm, true);
                             // Positioning on the clicked line (1-based row to 0-based line) means
                             // the first selected code lands there; each code is then written to
                             // the current line before Add, so a multi-select yields one line per
@@ -210,7 +210,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                                 doc.Ingredients.U_IgdCode = igdCode;
                                 doc.Ingredients.Add();
                             }
-                            (doc as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                            doc.LoadToForm(itemEvent.CurrentForm);
                             if (itemEvent.CurrentForm.Mode != BoFormMode.fm_ADD_MODE)
                                 itemEvent.CurrentForm.Mode = BoFormMode.fm_UPDATE_MODE;
                         }
@@ -231,7 +231,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                         try
                         {
                             itemEvent.CurrentForm.Freeze(true);
-                            (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                            doc.LoadFromForm(itemEvent.CurrentForm, true);
                             // Same pattern as ingredients: start at the clicked line and add one
                             // line per selected allergen.
                             doc.Allergens.SetCurrentLine(cfl_event.Row - 1);
@@ -241,7 +241,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                                 doc.Allergens.U_AlgCode = algCode;
                                 doc.Allergens.Add();
                             }
-                            (doc as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                            doc.LoadToForm(itemEvent.CurrentForm);
                             if (itemEvent.CurrentForm.Mode != BoFormMode.fm_ADD_MODE)
                                 itemEvent.CurrentForm.Mode = BoFormMode.fm_UPDATE_MODE;
                         }
@@ -262,7 +262,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                         try
                         {
                             itemEvent.CurrentForm.Freeze(true);
-                            (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                            doc.LoadFromForm(itemEvent.CurrentForm, true);
                             // Same pattern as ingredients: start at the clicked line and add one
                             // line per selected nutrient.
                             doc.Nutrients.SetCurrentLine(cfl_event.Row - 1);
@@ -272,7 +272,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                                 doc.Nutrients.U_NutCode = nutCode;
                                 doc.Nutrients.Add();
                             }
-                            (doc as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                            doc.LoadToForm(itemEvent.CurrentForm);
                             if (itemEvent.CurrentForm.Mode != BoFormMode.fm_ADD_MODE)
                                 itemEvent.CurrentForm.Mode = BoFormMode.fm_UPDATE_MODE;
                         }
@@ -291,7 +291,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                     {
                         var form = itemEvent.CurrentForm;
                         var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                        (doc as UIUDOBean).LoadFromForm(form, true);
+                        doc.LoadFromForm(form, true);
                         // Same pattern as ingredients: one specification line per selected
                         // business partner, starting at the clicked line.
                         doc.Specifications.SetCurrentLine(cfl_event.Row - 1);
@@ -301,7 +301,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                             doc.Specifications.U_BPCode = bpCode;
                             doc.Specifications.Add();
                         }
-                        (doc as UIUDOBean).LoadToForm(form);
+                        doc.LoadToForm(form);
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
 
@@ -315,7 +315,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                             var selectedRows = itemEvent.CFL_Event.SelectedObjects.Rows.Count;
                             form.Freeze(true);
                             var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                            (doc as UIUDOBean).LoadFromForm(form, true);
+                            doc.LoadFromForm(form, true);
                             for (int i = 0; i < selectedRows; i++)
                             {
                                 // The first selected code overwrites the row the list was opened
@@ -340,7 +340,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                                 doc.Classifications.U_ClassCode = itemEvent.CFL_Event.SelectedObjects.GetValue("U_Code", i);
                             }
 
-                            (doc as UIUDOBean).LoadToForm(form);
+                            doc.LoadToForm(form);
                             // Certificates are loaded for the classification line the event came
                             // from, after the document has been written back so the grid matches
                             // the new lines.
@@ -381,11 +381,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                             var igdTemplate = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdTmpl) as IIngredientTemplate;
                             igdTemplate.GetByTmplCode(igdTemplateCode);
                             var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                            (doc as UIUDOBean).LoadFromForm(form, true);
+                            doc.LoadFromForm(form, true);
                             // The template code is set through the document so its own logic runs
                             // when it is written back to the form.
                             doc.U_IgdTmpl = igdTemplateCode;
-                            (doc as UIUDOBean).LoadToForm(form);
+                            doc.LoadToForm(form);
                             if (form.Mode != BoFormMode.fm_ADD_MODE)
                                 form.Mode = BoFormMode.fm_UPDATE_MODE;
                             if (form.Mode != BoFormMode.fm_ADD_MODE)
@@ -453,8 +453,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
             try
             {
                 form.Freeze(true);
-                (doc as UIUDOBean).LoadFromForm(form, true);
-                (doc as UIUDOBean).LoadToForm(form);
+                doc.LoadFromForm(form, true);
+                doc.LoadToForm(form);
             }
             catch (Exception ex)
             {
@@ -540,7 +540,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                 if (itemEvent.ColUID == "colIgdCode")
                 {
                     var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                    (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                    doc.LoadFromForm(itemEvent.CurrentForm);
                     // Event rows are 1-based, document lines 0-based.
                     doc.Ingredients.SetCurrentLine(itemEvent.Row - 1);
                     if (!string.IsNullOrEmpty(doc.Ingredients.U_IgdCode))
@@ -553,7 +553,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                 if (itemEvent.ColUID == "colAlgCde")
                 {
                     var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                    (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                    doc.LoadFromForm(itemEvent.CurrentForm);
                     doc.Allergens.SetCurrentLine(itemEvent.Row - 1);
                     if (!string.IsNullOrEmpty(doc.Allergens.U_AlgCode))
                     {
@@ -565,7 +565,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                 if (itemEvent.ColUID == "colNutCde")
                 {
                     var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                    (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                    doc.LoadFromForm(itemEvent.CurrentForm);
                     doc.Nutrients.SetCurrentLine(itemEvent.Row - 1);
                     if (!string.IsNullOrEmpty(doc.Nutrients.U_NutCode))
                     {
@@ -577,7 +577,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                 if (itemEvent.ColUID == "colClsCde")
                 {
                     var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                    (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                    doc.LoadFromForm(itemEvent.CurrentForm);
                     doc.Classifications.SetCurrentLine(itemEvent.Row - 1);
                     if (!string.IsNullOrEmpty(doc.Classifications.U_ClassCode))
                     {
@@ -604,9 +604,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                     try
                     {
                         itemEvent.CurrentForm.Freeze(true);
-                        (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                        doc.LoadFromForm(itemEvent.CurrentForm, true);
 
-                        (doc as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                        doc.LoadToForm(itemEvent.CurrentForm);
                     }
                     catch (Exception ex)
                     {
@@ -701,14 +701,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                     {
                         itemEvent.CurrentForm.Freeze(true);
                         var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                        (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                        doc.LoadFromForm(itemEvent.CurrentForm, true);
                         // Certificates shown for the previously selected classification line are
                         // saved into the document before the grid is reloaded for the newly
                         // pressed row, so edits are not lost when switching lines. Row 0 is the
                         // matrix header and is ignored by the check above.
                         ItemIngredientDataFormHelper.SaveCertificates(doc, itemEvent.CurrentForm, false);
                         ItemIngredientDataFormHelper.LoadCertificatesForSelectedLines(doc, itemEvent.CurrentForm, itemEvent.Row - 1);
-                        (doc as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                        doc.LoadToForm(itemEvent.CurrentForm);
                     }
                     finally
                     {
@@ -724,12 +724,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                         {
                             itemEvent.CurrentForm.Freeze(true);
                             var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                            (doc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                            doc.LoadFromForm(itemEvent.CurrentForm, true);
                             // Certificates are saved into the document before the standard button
                             // runs, so they are part of what gets added or updated; the flag
                             // differs from the line-switch case above.
                             ItemIngredientDataFormHelper.SaveCertificates(doc, itemEvent.CurrentForm, true);
-                            (doc as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                            doc.LoadToForm(itemEvent.CurrentForm);
                         }
                         finally
                         {
@@ -742,7 +742,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                 {
                     var form = itemEvent.CurrentForm;
                     var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                    (doc as UIUDOBean).LoadFromForm(form, new string[] { "header" });
+                    doc.LoadFromForm(form, new string[] { "header" });
                     var itemCode = doc.U_ItemCode;
                     var revision = doc.U_Revision;
                     // The bill of materials opens only when an item code is set and a bill exists
@@ -759,7 +759,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                 {
                     var form = itemEvent.CurrentForm;
                     var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                    (doc as UIUDOBean).LoadFromForm(form, new string[] { "header" });
+                    doc.LoadFromForm(form, new string[] { "header" });
                     var itemCode = doc.U_ItemCode;
                     if (!(string.IsNullOrEmpty(itemCode)))
                     {
@@ -777,7 +777,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                 {
                     var form = itemEvent.CurrentForm;
                     var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                    (doc as UIUDOBean).LoadFromForm(form, new string[] { "header" });
+                    doc.LoadFromForm(form, new string[] { "header" });
                     var igdTemplateCode = doc.U_IgdTmpl;
                     if (!(string.IsNullOrEmpty(igdTemplateCode)))
                     {
@@ -794,7 +794,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                 {
                     var form = itemEvent.CurrentForm;
                     var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.IgdData) as IItemIngredientData;
-                    (doc as UIUDOBean).LoadFromForm(form, new string[] { "header" });
+                    doc.LoadFromForm(form, new string[] { "header" });
                     var igdCategoryCode = doc.U_Category;
                     if (!(string.IsNullOrEmpty(igdCategoryCode)))
                     {

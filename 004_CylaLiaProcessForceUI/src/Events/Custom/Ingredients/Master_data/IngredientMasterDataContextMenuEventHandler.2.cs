@@ -70,14 +70,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                             }
                             else
                             {
-                                (udo as API.Core.UIUDOBean).LoadFromForm(form);
+                                udo.LoadFromForm(form);
                                 // Saved certificates are deleted from the document by line number
                                 // first, then from the table, and then the document is written
                                 // back to the form.
                                 udo.Certificates.DelRowAtPos(certId);
                                 dt.Rows.Remove(rowNo);
 
-                                (udo as API.Core.UIUDOBean).LoadToForm(form);
+                                udo.LoadToForm(form);
                                 // Only OK mode moves to update mode, so a form already in add or
                                 // update mode keeps that mode after the delete.
                                 if (menuEvent.CurrentForm.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
@@ -152,10 +152,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
             {
                 form.Freeze(true);
                 var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.IngredientMasterData) as API.Documents.Ingredients.IIngredientMasterData;
-                (udo as API.Core.UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
                 // LoadToFormBeforeAdd returning false cancels the add and shows the document's own
                 // error text.
-                if (!((udo as API.Core.UIUDOBean).LoadToFormBeforeAdd(form)))
+                if (!udo.LoadToFormBeforeAdd(form))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription);
                     SetBubbleEvent(false);
@@ -195,8 +195,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
                 tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.IngredientMasterData) as API.Documents.Ingredients.IIngredientMasterData;
-                (tempUdo as API.Core.UIUDOBean).LoadFromForm(tempForm);
-                if (!((tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm)))
+                tempUdo.LoadFromForm(tempForm);
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
@@ -231,7 +231,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
 
             try
             {
-                (tempUdo as API.Core.UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -250,7 +250,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
             {
                 form.Freeze(true);
                 var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.IngredientMasterData) as API.Documents.Ingredients.IIngredientMasterData;
-                (udo as API.Core.UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
                 // CanDelete returning false or throwing cancels the delete.
                 if (!(udo.CanDelete()))
                 {
@@ -277,8 +277,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
             {
                 form.Freeze(true);
                 var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.IngredientMasterData) as API.Documents.Ingredients.IIngredientMasterData;
-                (udo as API.Core.UIUDOBean).LoadFromForm(form);
-                (udo as API.Core.UIUDOBean).LoadToForm(form);
+                udo.LoadFromForm(form);
+                udo.LoadToForm(form);
                 Forms.Custom.Ingredients.IngredientMasterDataFormHelper.ClearCertificates(form);
                 // After a load, a form in view mode keeps that mode; any other form is set to OK
                 // mode so the reload does not count as an edit.

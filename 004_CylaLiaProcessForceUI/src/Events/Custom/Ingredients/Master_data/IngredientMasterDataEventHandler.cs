@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                     var form = itemEvent.CurrentForm;
                     IIngredientMasterData masterData =
                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otIngredientMasterData);
-                    (masterData as UIUDOBean).LoadFromForm(form);
+                    masterData.LoadFromForm(form);
                     // The category form is opened only when a category is set; otherwise pressing
                     // the link does nothing extra.
                     if (!string.IsNullOrEmpty(masterData.U_Category))
@@ -114,7 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                     var form = itemEvent.CurrentForm;
                     IIngredientMasterData masterData =
                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otIngredientMasterData);
-                    (masterData as UIUDOBean).LoadFromForm(form);
+                    masterData.LoadFromForm(form);
                     masterData.Allergens.SetCurrentLine((itemEvent.Row - 1));
                     if (!string.IsNullOrEmpty(masterData.Allergens.U_AlgCode))
                     {
@@ -132,7 +132,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                     var form = itemEvent.CurrentForm;
                     IIngredientMasterData masterData =
                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otIngredientMasterData);
-                    (masterData as UIUDOBean).LoadFromForm(form);
+                    masterData.LoadFromForm(form);
                     masterData.Classifications.SetCurrentLine((itemEvent.Row - 1));
                     if (!string.IsNullOrEmpty(masterData.Classifications.U_ClassCode))
                     {
@@ -202,8 +202,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                     try
                     {
                         form.Freeze(true);
-                        (masterData as UIUDOBean).LoadFromForm(form, true);
-                        (masterData as UIUDOBean).LoadToForm(form);
+                        masterData.LoadFromForm(form, true);
+                        masterData.LoadToForm(form);
                     }
                     catch (Exception ex)
                     {
@@ -298,11 +298,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                             IIngredientMasterData masterData =
                             UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otIngredientMasterData) as
                             IIngredientMasterData;
-                            (masterData as UIUDOBean).LoadFromForm(form);
+                            masterData.LoadFromForm(form);
                             // The list row is 1-based while specification lines are 0-based.
                             masterData.Specifications.SetCurrentLine(cflEvent.Row - 1);
                             masterData.Specifications.U_BPCode = supplier;
-                            (masterData as UIUDOBean).LoadToForm(form);
+                            masterData.LoadToForm(form);
                             if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                 form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                         }
@@ -314,7 +314,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                         IIngredientMasterData masterData =
                         UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otIngredientMasterData) as
                         IIngredientMasterData;
-                        (masterData as UIUDOBean).LoadFromForm(form);
+                        masterData.LoadFromForm(form);
                         masterData.Allergens.SetCurrentLine(cflEvent.Row - 1);
                         // Each selected allergen is written to the current line and then Add() is
                         // called, so picking three codes starting on row 1 fills rows 1, 2 and 3
@@ -325,7 +325,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                             masterData.Allergens.U_AlgCode = algCode;
                             masterData.Allergens.Add();
                         }
-                        (masterData as UIUDOBean).LoadToForm(form);
+                        masterData.LoadToForm(form);
                         if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                             form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                     }
@@ -337,7 +337,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                         IIngredientMasterData masterData =
                         UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otIngredientMasterData) as
                         IIngredientMasterData;
-                        (masterData as UIUDOBean).LoadFromForm(form);
+                        masterData.LoadFromForm(form);
                         // The first picked code goes into the clicked row; every later code
                         // targets the last line, which is only appended to when it already holds a
                         // code, so an empty trailing row is reused rather than left blank.
@@ -362,7 +362,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                                 masterData.Classifications.U_ClassCode = clsCode;
                             }
                         }
-                        (masterData as UIUDOBean).LoadToForm(form);
+                        masterData.LoadToForm(form);
                         // Certificates are reloaded for the row the list was opened from, so the
                         // certificate grid follows the first classification written by the loop
                         // above.

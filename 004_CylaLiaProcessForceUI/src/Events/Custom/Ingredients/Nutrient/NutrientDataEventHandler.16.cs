@@ -25,11 +25,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Nutrient
                     // A fresh nutrient object is built on every event and filled from the form's
                     // current contents, so no state is kept between add attempts.
                     API.Documents.Ingredients.INutrient udo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_Nutrient) as API.Documents.Ingredients.INutrient;
-                    (udo as UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     // A false result means the business checks failed. The message comes from
                     // ErrorDescription, and SetBubbleEvent(false) stops the client from saving the
                     // record.
-                    if (!(udo as UIUDOBean).LoadToFormBeforeAdd(form))
+                    if (!udo.LoadToFormBeforeAdd(form))
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription);
                         SetBubbleEvent(false);
@@ -152,7 +152,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Nutrient
                 {
                     form.Freeze(true);
                     API.Documents.Ingredients.INutrient udo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_Nutrient) as API.Documents.Ingredients.INutrient;
-                    (udo as UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     // A false result from CanDelete keeps the record and shows the object's
                     // ErrorDescription in the status bar.
                     if (!udo.CanDelete())
@@ -191,8 +191,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Nutrient
                 {
                     form.Freeze(true);
                     var udo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_Nutrient) as API.Documents.Ingredients.INutrient;
-                    (udo as UIUDOBean).LoadFromForm(form);
-                    (udo as UIUDOBean).LoadToForm(form);
+                    udo.LoadFromForm(form);
+                    udo.LoadToForm(form);
                     // Writing back changes the fields, which would leave the form in an edited
                     // state. Setting OK mode clears that, while view-mode forms keep their
                     // read-only mode.

@@ -31,11 +31,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                 {
                     tempForm.Freeze(true);
                     IIngredientTemplate udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.udt_ProductionIngredientGroup) as IIngredientTemplate;
-                    (udo as UIUDOBean).LoadFromForm(tempForm);
+                    udo.LoadFromForm(tempForm);
                     // When the check fails, the add is cancelled and the form is unfrozen here. On
                     // success the form stays frozen until OnFormDataAddAfter unfreezes it, so the
                     // freeze deliberately spans the save.
-                    if(!(udo as UIUDOBean).LoadToFormBeforeAdd(tempForm))
+                    if(!udo.LoadToFormBeforeAdd(tempForm))
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription);
                         // Setting the bubble event to false cancels the add, so the record is not
@@ -154,7 +154,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                 {
                     form.Freeze(true);
                     IIngredientTemplate udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.udt_ProductionIngredientGroup) as IIngredientTemplate;
-                    (udo as UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
 
                     // Deletion is blocked whenever CanDelete reports false, and ErrorDescription
                     // gives the reason shown in the status bar.
@@ -192,8 +192,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                 {
                     form.Freeze(true);
                     IIngredientTemplate udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.udt_ProductionIngredientGroup) as IIngredientTemplate;
-                    (udo as UIUDOBean).LoadFromForm(form);
-                    (udo as UIUDOBean).LoadToForm(form);
+                    udo.LoadFromForm(form);
+                    udo.LoadToForm(form);
 
                     // Moves the form to OK mode after the refresh, but leaves view mode alone so a
                     // read-only form stays read-only.

@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     // The document is rebuilt from the form's current contents, so unsaved edits
                     // in the grid are used to find the clicked line.
                     IIngredientTemplate doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.IngredientTemplate) as IIngredientTemplate;
-                    (doc as API.Core.UIUDOBean).LoadFromForm(Form);
+                    doc.LoadFromForm(Form);
 
                     if (itemEvent.ColUID == "colIgdCode")
                     {
@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                 if (itemEvent.ItemUID == "mtxNut")
                 {
                     IIngredientTemplate doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.IngredientTemplate) as IIngredientTemplate;
-                    (doc as API.Core.UIUDOBean).LoadFromForm(Form);
+                    doc.LoadFromForm(Form);
 
                     if (itemEvent.ColUID == "colNutCat")
                     {
@@ -179,8 +179,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                         // finally block always unfreezes it, even when the reload fails.
                         Form.Freeze(true);
 
-                        (IgdTemplateItem as API.Core.UIUDOBean).LoadFromForm(Form, true);
-                        (IgdTemplateItem as API.Core.UIUDOBean).LoadToForm(Form);
+                        IgdTemplateItem.LoadFromForm(Form, true);
+                        IgdTemplateItem.LoadToForm(Form);
 
                     }
                     catch (Exception exc)
@@ -253,7 +253,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
 
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {
-            SAPbouiCOM.ChooseFromListEvent oCFLEvento = (SAPbouiCOM.ChooseFromListEvent)itemEvent.CFL_Event;
+            SAPbouiCOM.ChooseFromListEvent oCFLEvento = itemEvent.CFL_Event;
             SAPbouiCOM.DataTable oDataTable = null;
             oDataTable = oCFLEvento.SelectedObjects;
             // A cancelled selection gives no data table, so nothing is added.
@@ -267,7 +267,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     {
                         Form.Freeze(true);
                         IIngredientTemplate Doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.IngredientTemplate) as IIngredientTemplate;
-                        (Doc as API.Core.UIUDOBean).LoadFromForm(Form, true);
+                        Doc.LoadFromForm(Form, true);
                         // Lines are added from the row where the list was opened, so row 1 starts
                         // at line index 0. Each selected code is written to the current line, and
                         // Add then moves on, so picking three ingredients fills three consecutive
@@ -279,7 +279,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                             Doc.Ingredients.U_IgdCode = IgdCode;
                             Doc.Ingredients.Add();
                         }
-                        (Doc as API.Core.UIUDOBean).LoadToForm(Form);
+                        Doc.LoadToForm(Form);
                         // Add mode is kept for new records. Otherwise the form is switched to
                         // update mode so that the added lines can be saved.
                         if (Form.Mode != BoFormMode.fm_ADD_MODE)
@@ -298,7 +298,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                     {
                         Form.Freeze(true);
                         IIngredientTemplate Doc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.IngredientTemplate) as IIngredientTemplate;
-                        (Doc as API.Core.UIUDOBean).LoadFromForm(Form, true);
+                        Doc.LoadFromForm(Form, true);
                         // This works the same way as the ingredient branch, filling the nutrient
                         // lines from the clicked row onward.
                         Doc.Nutrients.SetCurrentLine(oCFLEvento.Row - 1);
@@ -308,7 +308,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Template
                             Doc.Nutrients.U_NutCode = NutCode;
                             Doc.Nutrients.Add();
                         }
-                        (Doc as API.Core.UIUDOBean).LoadToForm(Form);
+                        Doc.LoadToForm(Form);
                         if (Form.Mode != BoFormMode.fm_ADD_MODE)
                             Form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }

@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         form.Freeze(true);
 
                         IForecast newForm = UdoFactoryClass.CreateDocument("", ObjectTypes.otForecast);
-                        ((UIUDOBean)newForm).LoadFromForm(form);
+                        newForm.LoadFromForm(form);
                         var currentDate = DateTime.Today;
                         // The view is set to day and then to month, so the value always changes
                         // even when the loaded record is already in month view. Removing the first
@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         // written to the form, and the grid is loaded only after that.
                         var dataManager = new ForecastDataManager("");
                         dataManager.Initialize(newForm);
-                        ((UIUDOBean)newForm).LoadToForm(form);
+                        newForm.LoadToForm(form);
                         dataManager.LoadData(form, true, true);
                         ForecastDataManager.ResetPercentage(form);
                         return;
@@ -277,14 +277,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     // The source document is read from the open form before a new form is created.
                     IForecast currentOriginal = UdoFactoryClass.CreateDocument("", ObjectTypes.otForecast);
 
-                    ((UIUDOBean)currentOriginal).LoadFromForm(form);
+                    currentOriginal.LoadFromForm(form);
                     var newForm = FormDispatcher.Dispatch("DORBEFEN_Forecast").LoadForm();
                     try
                     {
                         newForm.Freeze(true);
                         newForm.Mode = BoFormMode.fm_ADD_MODE;
                         IForecast currentForm = UdoFactoryClass.CreateDocument("", ObjectTypes.otForecast);
-                        ((UIUDOBean)currentForm).LoadFromForm(newForm);
+                        currentForm.LoadFromForm(newForm);
                         // The code is cleared so the new document gets its own code when it is
                         // added, and is not saved as a copy of the original.
                         currentForm.U_ForecastCode = "";
@@ -319,7 +319,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 
                         dataManager.Initialize(currentForm);
                         dataManager.UpdateRangeAndView(currentForm);
-                        ((UIUDOBean)currentForm).LoadToForm(newForm);
+                        currentForm.LoadToForm(newForm);
 
                         // Takes grid data from the source form into the new form after the header
                         // and rows have been loaded into the new form.

@@ -484,11 +484,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                 try
                 {
                     form.Freeze(true);
-                    (temporarUDO as API.Core.UIUDOBean).LoadFromForm(form);
+                    temporarUDO.LoadFromForm(form);
                     // The code is taken from the form before LoadToFormAfterLoad and is used to
                     // reload the grid.
                     var DocumentCode = temporarUDO.Code;
-                    (temporarUDO as API.Core.UIUDOBean).LoadToFormAfterLoad(form);
+                    temporarUDO.LoadToFormAfterLoad(form);
 
                     ForecastDataManager Manager = new ForecastDataManager("");
                     Manager.Initialize(DocumentCode);

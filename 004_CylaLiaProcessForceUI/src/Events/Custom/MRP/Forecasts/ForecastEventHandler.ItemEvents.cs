@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         ForecastDataManager.IncreasePercentage(form);
 
                         IForecast forecast = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OFCT);
-                        (forecast as UIUDOBean).LoadFromForm(form);
+                        forecast.LoadFromForm(form);
 
                         var manager = new ForecastDataManager("");
                         manager.Initialize(forecast);
@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         ForecastDataManager.DecreasePercentage(form);
 
                         IForecast forecast = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OFCT);
-                        (forecast as UIUDOBean).LoadFromForm(form);
+                        forecast.LoadFromForm(form);
 
                         var manager = new ForecastDataManager("");
                         manager.Initialize(forecast);
@@ -302,7 +302,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         {
                             case "CFL_Owners":
                                 IForecast forecast = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OFCT);
-                                (forecast as UIUDOBean).LoadFromForm(form);
+                                forecast.LoadFromForm(form);
 
                                 var val = cflData.GetValue("USER_CODE", 0);
 
@@ -313,7 +313,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
 
                                 forecast.U_OwnerCode = value;
 
-                                (forecast as UIUDOBean).LoadToForm(form);
+                                forecast.LoadToForm(form);
                                 if (form.Mode == BoFormMode.fm_OK_MODE)
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 break;
@@ -419,7 +419,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     SetBubbleEvent(false);
 
                     IForecast forecast = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OFCT);
-                    (forecast as UIUDOBean).LoadFromForm(form);
+                    forecast.LoadFromForm(form);
 
                     // Nothing opens when no owner is set or when the code matches no user.
                     if (string.IsNullOrEmpty(forecast.U_OwnerCode)) return;
@@ -520,7 +520,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         // The forecast read here is the one that gets snapped, so the date fixes
                         // below reach both the manager and the form.
                         IForecast forecast = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OFCT);
-                        (forecast as UIUDOBean).LoadFromForm(form);
+                        forecast.LoadFromForm(form);
 
                         if (forecast.U_View == ViewType.Weekly)
                         {
@@ -543,7 +543,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         var manager = new ForecastDataManager("");
                         manager.Initialize(forecast);
 
-                        (forecast as UIUDOBean).LoadToForm(form);
+                        forecast.LoadToForm(form);
                         manager.UpdateRangeAndView(forecast);
                         manager.LoadData(form, true, true);
                     }
@@ -675,7 +675,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                     form.Freeze(true);
 
                     IForecast forecast = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OFCT);
-                    (forecast as UIUDOBean).LoadFromForm(form);
+                    forecast.LoadFromForm(form);
 
                     // Only a date change rebuilds the matrix. The other listed fields just write
                     // the round-tripped forecast back.
@@ -715,13 +715,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
                         var manager = new ForecastDataManager("");
                         manager.Initialize(forecast);
 
-                        (forecast as UIUDOBean).LoadToForm(form);
+                        forecast.LoadToForm(form);
                         manager.UpdateRangeAndView(forecast);
                         manager.LoadData(form, true, true);
                     }
                     else
                     {
-                        (forecast as UIUDOBean).LoadToForm(form);
+                        forecast.LoadToForm(form);
                     }
                 }
                 catch (Exception e)

@@ -404,7 +404,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.GenerateForecasts
                         // The forecast is read from the parent form's current values, not from the
                         // database, so unsaved header fields are used when loading the rows.
                         IForecast forecast = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Forecast);
-                        (forecast as UIUDOBean).LoadFromForm(parentForm);
+                        forecast.LoadFromForm(parentForm);
                         var dataManager = new ForecastDataManager("");
                         dataManager.Initialize(forecast);
                         dataManager.LoadGeneratedForecastData(forecast.U_ForecastCode, parentForm, data);

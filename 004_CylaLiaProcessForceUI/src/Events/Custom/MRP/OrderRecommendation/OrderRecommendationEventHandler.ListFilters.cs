@@ -23,7 +23,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
         public override void OnChooseFromListBefore(string FormUID, ref PItemEvent itemEvent)
         {
             Form oForm0 = itemEvent.CurrentForm;
-            ChooseFromListEvent oCFLEvento = (ChooseFromListEvent)(itemEvent.CFL_Event);
+            ChooseFromListEvent oCFLEvento = itemEvent.CFL_Event;
             if (oCFLEvento.ChooseFromListUID == "4")
             {
                 ChooseFromList _ChooseFromList = oForm0.ChooseFromLists.Item("4");

@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                 // none match, col stays 0.
                 for (var i = 0; i < matrix.Columns.Count; i++)
                 {
-                    if (matrix.Columns.Item((object)i).UniqueID == "DueTime")
+                    if (matrix.Columns.Item(i).UniqueID == "DueTime")
                     {
                         col = i;
                     }

@@ -191,7 +191,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingTimeQuantityRegistr
 
                         try
                         {
-                            switch ((BoFormMode)form.Mode)
+                            switch (form.Mode)
                             {
                                 case BoFormMode.fm_FIND_MODE:
                                     // Focus moves to a hidden helper field first, so the value
@@ -206,13 +206,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingTimeQuantityRegistr
                                     // The form goes to OK mode only when LoadDataToForm reports
                                     // that data was loaded. Otherwise it stays in Find mode so the
                                     // user can change the search.
-                                    form.Mode = (SAPbouiCOM.BoFormMode)(Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.LoadDataToForm(form) ? BoFormMode.fm_OK_MODE : BoFormMode.fm_FIND_MODE);
+                                    form.Mode = (Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.LoadDataToForm(form) ? BoFormMode.fm_OK_MODE : BoFormMode.fm_FIND_MODE);
                                     Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.UpdateOKButtonCaption(form);
                                     // RefreshFind is set when a single-row data selection filled
                                     // in every search key. Clicking OK again runs a second Find
                                     // with those keys. The flag is cleared before the click so the
                                     // nested handler does not click again.
-                                    if ((BoFormMode)form.Mode == BoFormMode.fm_FIND_MODE && Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.RefreshFind)
+                                    if (form.Mode == BoFormMode.fm_FIND_MODE && Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.RefreshFind)
                                     {
                                         Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.RefreshFind = false;
                                         form.Items.Item("buttonOK").Click();
@@ -610,7 +610,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingTimeQuantityRegistr
                                 }
                                 else
                                 {
-                                    frm.Mode = (SAPbouiCOM.BoFormMode)(Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.LoadDataToForm(frm) ? BoFormMode.fm_OK_MODE : BoFormMode.fm_FIND_MODE);
+                                    frm.Mode = (Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.LoadDataToForm(frm) ? BoFormMode.fm_OK_MODE : BoFormMode.fm_FIND_MODE);
                                     Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.UpdateOKButtonCaption(frm);
                                 }
                                 // Bubbling is cancelled only when operation and resource are both
@@ -636,7 +636,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingTimeQuantityRegistr
                                 }
                                 else
                                 {
-                                    frm.Mode = (SAPbouiCOM.BoFormMode)(Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.LoadDataToForm(frm) ? BoFormMode.fm_OK_MODE : BoFormMode.fm_FIND_MODE);
+                                    frm.Mode = (Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.LoadDataToForm(frm) ? BoFormMode.fm_OK_MODE : BoFormMode.fm_FIND_MODE);
                                     Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.UpdateOKButtonCaption(frm);
                                 }
                                 SetBubbleEvent(false);
@@ -650,7 +650,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingTimeQuantityRegistr
                                 Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.RefreshFind = true;
                             else
                             {
-                                frm.Mode = (SAPbouiCOM.BoFormMode)(Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.LoadDataToForm(frm) ? BoFormMode.fm_OK_MODE : BoFormMode.fm_FIND_MODE);
+                                frm.Mode = (Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.LoadDataToForm(frm) ? BoFormMode.fm_OK_MODE : BoFormMode.fm_FIND_MODE);
                                 Forms.Custom.ManufacturingTimeQuantityRegistration.ManufacturingTimeQuantityRegistrationTools.UpdateOKButtonCaption(frm);
                             }
                             SetBubbleEvent(false);
