@@ -27,8 +27,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
                 // Each event builds a fresh document from the form, so no state is kept between
                 // events.
                 IPDCSettings pDCSettings = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PDCSettings) as IPDCSettings);
-                (pDCSettings as UIUDOBean).LoadFromForm(form, true);
-                (pDCSettings as UIUDOBean).LoadToFormAfterLoad(form);
+                pDCSettings.LoadFromForm(form, true);
+                pDCSettings.LoadToFormAfterLoad(form);
             }
             catch (Exception ex)
             {
@@ -42,13 +42,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
             {
                 Form form = businessObjectInfo.CurrentForm;
                 IPDCSettings pDCSettings = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PDCSettings) as IPDCSettings);
-                (pDCSettings as UIUDOBean).LoadFromForm(form, true);
+                pDCSettings.LoadFromForm(form, true);
                 try
                 {
                     // LoadToFormBeforeAdd's result decides whether the add goes ahead; false
                     // cancels the add, so any other return here would change which records get
                     // saved.
-                    SetBubbleEvent((pDCSettings as UIUDOBean).LoadToFormBeforeAdd(form));
+                    SetBubbleEvent(pDCSettings.LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
                 {

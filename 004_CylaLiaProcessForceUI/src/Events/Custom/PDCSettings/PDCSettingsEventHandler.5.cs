@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
         {
             try
             {
-                SAPbouiCOM.Form form = itemEvent.CurrentForm as SAPbouiCOM.Form;
+                SAPbouiCOM.Form form = itemEvent.CurrentForm;
                 // A form that is not shown yet is skipped, since its items may not be laid out.
                 if (form.Visible)
                     formresizer.Resize(ref form);
@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
             {
                 if (itemEvent.ItemUID == "dftSchCbx")
                 {
-                    SAPbouiCOM.Form form = itemEvent.CurrentForm as SAPbouiCOM.Form;
+                    SAPbouiCOM.Form form = itemEvent.CurrentForm;
                     SAPbouiCOM.Item itemComboBox = form.Items.Item("dftSchCbx");
                     SAPbouiCOM.ComboBox combobox = itemComboBox.Specific as SAPbouiCOM.ComboBox;
                     SAPbouiCOM.Item itemEditText = form.Items.Item("rscCodeTxB");
@@ -116,7 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
                                     // back in full, so other fields on the form keep the values
                                     // the user has typed.
                                     API.Documents.PDCSettings.IPDCSettings UDO = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.bo_PDCSettings) as API.Documents.PDCSettings.IPDCSettings;
-                                    (UDO as UIUDOBean).LoadFromForm(form);
+                                    UDO.LoadFromForm(form);
                                     if (isempty)
                                     {
                                         UDO.U_TaskListID = -1;
@@ -130,7 +130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
                                         UDO.U_TaskListID = (int)evargs.Values.First().Value["IntrnalKey"];
                                         UDO.QueryName = (string)evargs.Values.First().Value["QName"];
                                     }
-                                    (UDO as UIUDOBean).LoadToForm(form);
+                                    UDO.LoadToForm(form);
                                 }
                                 catch (Exception e)
                                 {
@@ -157,9 +157,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
                                             form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                                         }
                                         API.Documents.PDCSettings.IPDCSettings UDO = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.bo_PDCSettings) as API.Documents.PDCSettings.IPDCSettings;
-                                        (UDO as UIUDOBean).LoadFromForm(form);
+                                        UDO.LoadFromForm(form);
                                         UDO.U_MultipleResourcesView = (string)evargs.Values.First().Value["Code"];
-                                        (UDO as UIUDOBean).LoadToForm(form);
+                                        UDO.LoadToForm(form);
                                     }
                                     catch (Exception e)
                                     {
@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
         {
             try
             {
-                SAPbouiCOM.ChooseFromListEvent oCFLEvento = itemEvent.CFL_Event as SAPbouiCOM.ChooseFromListEvent;
+                SAPbouiCOM.ChooseFromListEvent oCFLEvento = itemEvent.CFL_Event;
                 switch (oCFLEvento.ChooseFromListUID)
                 {
                     case "IC":
@@ -222,7 +222,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
                                 // The view table is queried once before the selector opens, so a
                                 // failure shows up here and is reported with the
                                 // plugin-not-installed message.
-                                using (CTRecordset recordSet = new QueryManager() { CommandText = query }.Execute(string.Empty) as CTRecordset) { }
+                                using (CTRecordset recordSet = new QueryManager() { CommandText = query }.Execute(string.Empty)) { }
                                 UI.Forms.Custom.DataSelector.DataSelectorForm.DataTable = query;
                                 UI.Forms.Custom.DataSelector.DataSelectorForm.MultipleSelection = false;
                                 UI.Forms.Custom.DataSelector.DataSelectorForm.InfoMessage = string.Empty;
@@ -261,10 +261,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
                 if (itemEvent.ItemChanged && itemEvent.ItemUID == "tsklst" && string.IsNullOrEmpty((itemEvent.CurrentForm.Items.Item(itemEvent.ItemUID).Specific as SAPbouiCOM.EditText).Value))
                 {
                     API.Documents.PDCSettings.IPDCSettings UDO = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.bo_PDCSettings) as API.Documents.PDCSettings.IPDCSettings;
-                    (UDO as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                    UDO.LoadFromForm(itemEvent.CurrentForm);
                     UDO.U_TaskListID = -1;
                     UDO.QueryName = "";
-                    (UDO as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                    UDO.LoadToForm(itemEvent.CurrentForm);
                 }
             }
             catch (Exception e)
@@ -276,7 +276,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
         {
             try
             {
-                SAPbouiCOM.ChooseFromListEvent SelectedData = itemEvent.CFL_Event as SAPbouiCOM.ChooseFromListEvent;
+                SAPbouiCOM.ChooseFromListEvent SelectedData = itemEvent.CFL_Event;
                 // A cancelled or empty choose-from-list returns no rows, and then nothing on the
                 // form is changed.
                 if (SelectedData.SelectedObjects != null && SelectedData.SelectedObjects.Rows.Count > 0)
@@ -290,7 +290,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
                                     itemEvent.CurrentForm.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                                 }
                                 API.Documents.PDCSettings.IPDCSettings UDO = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.bo_PDCSettings) as API.Documents.PDCSettings.IPDCSettings;
-                                (UDO as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                                UDO.LoadFromForm(itemEvent.CurrentForm);
                                 try
                                 {
                                     // If the selected row has no U_RscCode value the read throws,
@@ -302,7 +302,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PDCSettings
                                     UDO.U_RscCode = string.Empty;
                                 }
 
-                                (UDO as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                                UDO.LoadToForm(itemEvent.CurrentForm);
                             }
                             break;
                         default:

@@ -43,7 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     // Reads the form into a fresh pick order object so the state of the untouched
                     // header and line can be inspected without reading form items one by one.
                     IPickOrder porder = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OPOR) as IPickOrder;
-                    ((UIUDOBean) porder).LoadFromForm(menuEvent.CurrentForm);
+                    porder.LoadFromForm(menuEvent.CurrentForm);
                     // One line and a default date mean the user has not filled the header yet.
                     // DateTime.Parse of this text gives DateTime.MinValue, which is the value of
                     // an unset date.
@@ -116,7 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                             matrix.SetCellFocus(c.rowIndex - 1, c.ColumnIndex);
                         }
                     }
-                ((UIUDOBean)porder).LoadFromForm(menuEvent.CurrentForm,true);
+                porder.LoadFromForm(menuEvent.CurrentForm,true);
                 // LastIndexOf is used so that only the text after the final separator is parsed as
                 // the row. A UID with no separator or a non-numeric tail does nothing.
                 int index = menuEvent.MenuUID.LastIndexOf('|');
@@ -144,7 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 try
                 {
                     IPickOrder porder = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OPOR);
-                    ((UIUDOBean)porder).LoadFromForm(parentForm);
+                    porder.LoadFromForm(parentForm);
                     porder.RequiredItems.SetCurrentLine(rowIndex - 1);
                 
                     // A line that has already had quantity issued cannot be swapped for a
@@ -249,7 +249,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 {
                     IPickOrder porder = UdoFactoryClass.CreateDocument(string.Empty,ObjectTypes.DORBEFEN_OPOR);
 
-                    ((UIUDOBean)porder).LoadFromForm(menuEvent.CurrentForm);
+                    porder.LoadFromForm(menuEvent.CurrentForm);
 
                     foreach (var rawType in ((IUIPickOrder)porder).GetOutputDocumentTypes())
                     {
@@ -268,7 +268,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     IPickOrder porder = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OPOR) as IPickOrder;
                     if (porder != null)
                     {
-                        ((UIUDOBean)porder).LoadFromForm(menuEvent.CurrentForm);
+                        porder.LoadFromForm(menuEvent.CurrentForm);
 
                         foreach (var rawType in ((IUIPickOrder)porder).GetOutputDocumentTypes())
                         {

@@ -75,7 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     // Freeze keeps the form from redrawing while the bean reads its values;
                     // finally unfreezes it even when loading throws.
                     form.Freeze(true);
-                    ((API.Core.UIUDOBean)porder).LoadFromForm(form);
+                    porder.LoadFromForm(form);
                     return porder.GetOutputDocumentTypes().Contains("15");
                 }
                 finally
@@ -100,7 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 try
                 {
                     form.Freeze(true);
-                    ((API.Core.UIUDOBean)porder).LoadFromForm(form);
+                    porder.LoadFromForm(form);
                     var outputs = porder.GetOutputDocumentTypes();
                     return outputs.Contains("11111111111") ||
                     outputs.Contains("11111113333");
@@ -124,7 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
             if (form.Mode == BoFormMode.fm_ADD_MODE)
             {
                 IPickOrder porder = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
-                (porder as API.Core.UIUDOBean).LoadFromForm(form);
+                porder.LoadFromForm(form);
                 // Only line 0 is checked for an item code; an empty first line disables the item
                 // even when later lines are filled.
                 porder.RequiredItems.SetCurrentLine(0);

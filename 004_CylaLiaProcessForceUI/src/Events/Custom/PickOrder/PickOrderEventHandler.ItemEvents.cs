@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 var frm = itemEvent.CurrentForm;
                 var udo = Factory.UdoFactoryClass
                     .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
-                (udo as UIUDOBean).LoadFromForm(frm);
+                udo.LoadFromForm(frm);
                 udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                 FormOpener.OpenItemDetails(udo.RequiredItems.U_ItemCode);
                 SetBubbleEvent(false);
@@ -112,7 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 var frm = itemEvent.CurrentForm;
                 var udo = Factory.UdoFactoryClass
                     .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
-                (udo as UIUDOBean).LoadFromForm(frm);
+                udo.LoadFromForm(frm);
                 if (!ConfigureBaseDocumentEntryColumn(frm, udo, itemEvent.Row - 1))
                     ConnectionHolder.Application.StatusBar.SetText(
                         Translation.GetTranslatedMessage("DORBEFEN_PickOrder_InvalidDocumentTypeForDisplayingError"),
@@ -128,7 +128,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     var udo = Factory.UdoFactoryClass
                         .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
                     var frm = itemEvent.CurrentForm;
-                    (udo as UIUDOBean).LoadFromForm(frm, true);
+                    udo.LoadFromForm(frm, true);
                     udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                     var type = ItemUtils.GetItemManageType(string.Empty, udo.RequiredItems.U_ItemCode);
 
@@ -161,7 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                     var udo = Factory.UdoFactoryClass
                         .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
                     var frm = itemEvent.CurrentForm;
-                    (udo as UIUDOBean).LoadFromForm(frm, true);
+                    udo.LoadFromForm(frm, true);
                     udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                     // Lines with no operation code do nothing, but the event is still consumed
                     // below.
@@ -183,7 +183,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 {
                     var udo = Factory.UdoFactoryClass
                         .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
-                    (udo as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                    udo.LoadFromForm(itemEvent.CurrentForm);
                     udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                     var code = API.Tools.ItemUtils.Technology.GetBomCode("", udo.RequiredItems.U_ItemCode,
                         udo.RequiredItems.U_Revision);
@@ -270,13 +270,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
             // the form is read. Without this click, the value being typed would be missing from
             // the document.
             var matrix = frm.Items.Item("porRqIMtx").Specific as Matrix;
-            (matrix.Columns.Item("rqIPlQCol").Cells.Item(matrix.RowCount) as Cell)
+            matrix.Columns.Item("rqIPlQCol").Cells.Item(matrix.RowCount)
                 .Click(BoCellClickType.ct_Regular);
 
             try
             {
                 frm.Freeze(true);
-                (udo as UIUDOBean).LoadFromForm(frm, true);
+                udo.LoadFromForm(frm, true);
                 // Auto-posting happens only if at least one filled line has a picked quantity
                 // above 0. Otherwise the event bubbles and the normal Add/Update runs.
                 if (udo.RequiredItems.Any(p => (p as ChildBeans).IsRowFilled() && p.U_PickedQty > 0))
@@ -517,8 +517,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         docEBox.Value = udo.DocEntry.ToString();
                     }
 
-                    (udo as UIUDOBean).LoadFromForm(frm, true);
-                    (udo as UIUDOBean).LoadToForm(frm);
+                    udo.LoadFromForm(frm, true);
+                    udo.LoadToForm(frm);
                 }
                 catch (global::System.Exception ex)
                 {
@@ -541,12 +541,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 itemEvent.Modifiers == BoModifiersEnum.mt_CTRL)
             {
                 var matrix = itemEvent.CurrentForm.Items.Item("porRqIMtx").Specific as Matrix;
-                (matrix.Columns.Item("rqIUoMCol").Cells.Item(itemEvent.Row) as Cell)
+                matrix.Columns.Item("rqIUoMCol").Cells.Item(itemEvent.Row)
                     .Click(BoCellClickType.ct_Regular);
 
                 var udo = Factory.UdoFactoryClass
                     .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
-                (udo as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                udo.LoadFromForm(itemEvent.CurrentForm, true);
                 udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                 // Items of management type "N" have neither batches nor serials, so no selector is
                 // opened.
@@ -576,7 +576,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 {
                     frm.Freeze(true);
 
-                    (udo as UIUDOBean).LoadFromForm(frm, true);
+                    udo.LoadFromForm(frm, true);
                     if (itemEvent.ColUID == "rqIPiQCol")
                     {
                         // Writing -1 first and then restoring the original value forces the setter
@@ -595,7 +595,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         CleanOcrCodesMatrix(ObjectTypes.PickOrder, "porRqIMtx", itemEvent.Row, parentForm);
                     }
 
-                    (udo as UIUDOBean).LoadToForm(frm);
+                    udo.LoadToForm(frm);
                 }
                 catch (global::System.Exception ex)
                 {
@@ -695,7 +695,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 {
                     IPickOrder udoPO =
                         Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.PickOrder) as IPickOrder;
-                    (udoPO as UIUDOBean).LoadFromForm(form);
+                    udoPO.LoadFromForm(form);
                     udoPO.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
 
                     if (udoPO.RequiredItems.U_IssuedQty > 0)
@@ -757,7 +757,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
         {
             try
             {
-                var frm = (base.application.Forms.Item(ParentForm) as Form);
+                var frm = base.application.Forms.Item(ParentForm);
                 // Distribution codes already typed in the matrix row are tried first. The select
                 // form opens only when there are none or they could not be applied.
                 var sOcr = GetInsertedOcrCodesFromMatrix(itemEvent);
@@ -783,7 +783,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 
                         var udo = Factory.UdoFactoryClass
                             .CreateDocument("", ObjectTypes.PickOrder) as IPickOrder;
-                        (udo as UIUDOBean).LoadFromForm(Core.Connection.ConnectionHolder.Application.Forms.Item(ParentForm));
+                        udo.LoadFromForm(Core.Connection.ConnectionHolder.Application.Forms.Item(ParentForm));
                         frmSDR.DataSources.UserDataSources.Item("BaseObjDS").ValueEx =
                             Objects.PickOrderDefinedRow.ToString();
                         // The row here is one-based, so it is shifted to a line index. The five
@@ -829,14 +829,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                 {
                     var udo = Factory.UdoFactoryClass
                         .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
-                    (udo as UIUDOBean).LoadFromForm(form, true);
+                    udo.LoadFromForm(form, true);
 
                     if (cfl_Event.ChooseFromListUID == "CFL_BP_Code")
                     {
                         string value = cfl_Event.SelectedObjects.GetValue("CardCode", 0);
                         udo.RequiredItems.SetCurrentLine(cfl_Event.Row - 1);
                         udo.RequiredItems.U_BPCode = value;
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -846,7 +846,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         string ocr = cfl_Event.SelectedObjects.GetValue("OcrCode", 0);
                         udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                         udo.RequiredItems.U_OcrCode = ocr;
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -856,7 +856,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         string ocr = cfl_Event.SelectedObjects.GetValue("OcrCode", 0);
                         udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                         udo.RequiredItems.U_OcrCode2 = ocr;
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -866,7 +866,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         string ocr = cfl_Event.SelectedObjects.GetValue("OcrCode", 0);
                         udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                         udo.RequiredItems.U_OcrCode3 = ocr;
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -876,7 +876,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         string ocr = cfl_Event.SelectedObjects.GetValue("OcrCode", 0);
                         udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                         udo.RequiredItems.U_OcrCode4 = ocr;
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -886,7 +886,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         string ocr = cfl_Event.SelectedObjects.GetValue("OcrCode", 0);
                         udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                         udo.RequiredItems.U_OcrCode5 = ocr;
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -904,7 +904,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                                 ItemUtils.GetBranchName(string.Empty, value);
                         }
 
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -915,7 +915,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         udo.RequiredItems.SetCurrentLine(cfl_Event.Row - 1);
                         udo.RequiredItems.U_DstWhsCode = value;
 
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -925,7 +925,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         string value = cfl_Event.SelectedObjects.GetValue("PrjCode", 0);
                         udo.RequiredItems.SetCurrentLine(cfl_Event.Row - 1);
                         udo.RequiredItems.U_Project = value;
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -935,7 +935,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         string ocr = cfl_Event.SelectedObjects.GetValue("OcrCode", 0);
                         udo.RequiredItems.SetCurrentLine(cfl_Event.Row - 1);
                         udo.RequiredItems.U_OcrCode = ocr;
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -946,7 +946,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                         string value = cfl_Event.SelectedObjects.GetValue("AcctCode", 0);
                         udo.RequiredItems.SetCurrentLine(cfl_Event.Row - 1);
                         udo.RequiredItems.U_AccCode = value;
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -1000,7 +1000,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
                                     BoStatusBarMessageType.smt_Error);
                             }
 
-                            (udo2 as UIUDOBean).LoadToForm(form);
+                            udo2.LoadToForm(form);
                         }
                         else
                         {
@@ -1044,7 +1044,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 
                                 UpdateSeries(udo, form);
                                 
-                                (udo as UIUDOBean).LoadToForm(form);
+                                udo.LoadToForm(form);
                                 break;
                             case "MOR":
                                 addPOFromMOR.Return_type = OutputType.PickOrder;
@@ -1061,7 +1061,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 
                                 UpdateSeries(udo, form);
 
-                                (udo as UIUDOBean).LoadToForm(form);
+                                udo.LoadToForm(form);
                                 break;
                             case "MORItm":
                                 var docentrysItems = new List<int>();
@@ -1252,7 +1252,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                 var udo = Factory.UdoFactoryClass
                     .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
                 var frm = ConnectionHolder.Application.Forms.Item(FormUID);
-                (udo as UIUDOBean).LoadFromForm(frm, true);
+                udo.LoadFromForm(frm, true);
                 udo.RequiredItems.SetCurrentLine(evargs.Row - 1);
                 // An empty selection leaves the line unchanged. The first selected revision is the
                 // one applied.
@@ -1267,7 +1267,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
 
                 udo.RequiredItems.U_Revision = revCode;
 
-                (udo as UIUDOBean).LoadToForm(frm);
+                udo.LoadToForm(frm);
                 Core.DI.Tools.Memory.ReleaseComObject(frm);
             }
 
@@ -1279,7 +1279,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                 var udo = Factory.UdoFactoryClass
                     .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
                 var frm = ConnectionHolder.Application.Forms.Item(FormUID);
-                (udo as UIUDOBean).LoadFromForm(frm, true);
+                udo.LoadFromForm(frm, true);
 
                 Dictionary<int, List<int>> docentrysItems = new Dictionary<int, List<int>>();
 
@@ -1305,7 +1305,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
 
                 UpdateSeries(udo, frm);
 
-                (udo as UIUDOBean).LoadToForm(frm);
+                udo.LoadToForm(frm);
                 Core.DI.Tools.Memory.ReleaseComObject(frm);
             }
 
@@ -1317,7 +1317,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                 var udo = Factory.UdoFactoryClass
                     .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
                 var frm = ConnectionHolder.Application.Forms.Item(FormUID);
-                (udo as UIUDOBean).LoadFromForm(frm, true);
+                udo.LoadFromForm(frm, true);
 
                 Dictionary<int, List<int>> docentrysOpr1ds = new Dictionary<int, List<int>>();
                 foreach (var val in evargs.Values)
@@ -1358,7 +1358,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
 
                 UpdateSeries(udo, frm);
                 
-                (udo as UIUDOBean).LoadToForm(frm);
+                udo.LoadToForm(frm);
                 Core.DI.Tools.Memory.ReleaseComObject(frm);
             }
 
@@ -1382,7 +1382,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                     var baseRowNo = SubstituteRowNo[FormUID];
 
                     var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
-                    (udo as UIUDOBean).LoadFromForm(form, true);
+                    udo.LoadFromForm(form, true);
                     udo.RequiredItems.SetCurrentLine(baseRowNo);
 
                     foreach (var substitution in substitutes.Values)
@@ -1425,7 +1425,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
 
                     if (hasDataBeenAdded)
                     {
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
@@ -1456,7 +1456,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
                     var baseRowNo = activeMatrixRowNo - 1;
 
                     var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
-                    (udo as UIUDOBean).LoadFromForm(form, true);
+                    udo.LoadFromForm(form, true);
                     udo.RequiredItems.SetCurrentLine(baseRowNo);
 
                     foreach (var substitution in substitutes.Values)
@@ -1481,7 +1481,7 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
 
                     if (hasDataBeenAdded)
                     {
-                        (udo as UIUDOBean).LoadToForm(form);
+                        udo.LoadToForm(form);
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
@@ -1570,8 +1570,8 @@ group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U
 
                     var udo = Factory.UdoFactoryClass
                         .CreateDocument(string.Empty, ObjectTypes.PickOrder) as IPickOrder;
-                    (udo as UIUDOBean).LoadFromForm(frm);
-                    (udo as UIUDOBean).LoadToForm(frm);
+                    udo.LoadFromForm(frm);
+                    udo.LoadToForm(frm);
                 }
                 catch (global::System.Exception ex)
                 {

@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                 if (menuEvent.CurrentForm.Mode == BoFormMode.fm_ADD_MODE)
                 {
                     IPickReceipt pPorder = UdoFactoryClass.CreateDocument(string.Empty, ProcessForce.API.Core.ObjectTypes.doPickReceipt) as IPickReceipt;
-                    (pPorder as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                    pPorder.LoadFromForm(menuEvent.CurrentForm);
                     // An add-mode form counts as untouched only when it has exactly one required
                     // line and the header date is still DateTime's minimum value. Such a form is
                     // switched to OK mode below so browsing does not raise the unsaved-changes
@@ -118,7 +118,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
             {
                 var pPorder = UdoFactoryClass.CreateDocument(string.Empty, ProcessForce.API.Core.ObjectTypes.doPickReceipt) as IPickReceipt;
 
-                (pPorder as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm, true);
+                pPorder.LoadFromForm(menuEvent.CurrentForm, true);
 
                 var nr = menuEvent.MenuUID.LastIndexOf('|');
                 if (nr != -1)
@@ -209,7 +209,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
             {
                 var pPorder = UdoFactoryClass.CreateDocument(string.Empty, ProcessForce.API.Core.ObjectTypes.doPickReceipt) as IPickReceipt;
 
-                (pPorder as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                pPorder.LoadFromForm(menuEvent.CurrentForm);
                 // The loaded pick receipt is passed to the shortage form through FormDataHolder
                 // under this key. The form must be dispatched after the resource is set.
                 FormDataHolder.SetResource("DORBEFEN_PickReceipt", "pickReceipt", pPorder);
@@ -224,7 +224,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                     // runs. The finally block unfreezes it even when an exception is thrown.
                     menuEvent.CurrentForm.Freeze(true);
                     var pPorder = UdoFactoryClass.CreateDocument(string.Empty, ProcessForce.API.Core.ObjectTypes.doPickReceipt) as IPickReceipt;
-                    (pPorder as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                    pPorder.LoadFromForm(menuEvent.CurrentForm);
                     foreach (var defOtDoc in (pPorder as IUIPickReceipt).GetOutputDocumentTypes())
                     {
                         // A goods receipt for production is only offered when the document's
@@ -491,7 +491,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
             {
                 var pPorder = UdoFactoryClass.CreateDocument(string.Empty, ProcessForce.API.Core.ObjectTypes.doPickReceipt) as IPickReceipt;
                 form.Freeze(true);
-                (pPorder as API.Core.UIUDOBean).LoadFromForm(form);
+                pPorder.LoadFromForm(form);
                 foreach (var requiredItem in pPorder.RequiredItems)
                 {
                     if (!string.IsNullOrEmpty(requiredItem.U_ItemCode))
@@ -520,7 +520,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
         /// </summary>
         public string getDefSeries(string docType)
         {
-            var company = (SAPbobsCOM.Company)ConnectionHolder.Company;
+            var company = ConnectionHolder.Company;
             SeriesService seriesService = (SeriesService)company.GetCompanyService().GetBusinessService(ServiceTypes.SeriesService);
             DocumentTypeParams seriesParameter = (DocumentTypeParams)seriesService.GetDataInterface(SeriesServiceDataInterfaces.ssdiDocumentTypeParams);
             seriesParameter.Document = docType;
@@ -534,7 +534,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
         {
 
             var series = new Dictionary<string, string>();
-            var company = (SAPbobsCOM.Company)ConnectionHolder.Company;
+            var company = ConnectionHolder.Company;
             SAPbobsCOM.SeriesService seriesService = (SAPbobsCOM.SeriesService)company.GetCompanyService().GetBusinessService(SAPbobsCOM.ServiceTypes.SeriesService);
             SAPbobsCOM.DocumentTypeParams seriesParameter = (SAPbobsCOM.DocumentTypeParams)seriesService.GetDataInterface(SAPbobsCOM.SeriesServiceDataInterfaces.ssdiDocumentTypeParams);
             seriesParameter.Document = docType;

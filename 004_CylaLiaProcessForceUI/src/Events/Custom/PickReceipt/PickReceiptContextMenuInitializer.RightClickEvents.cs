@@ -141,7 +141,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                     // Freezing stops the form from repainting while its data is read; the finally
                     // block always unfreezes it, including on the early return.
                     form.Freeze(true);
-                    ((UIUDOBean) (pickReceipt as IUIPickReceipt)).LoadFromForm(form);
+                    (pickReceipt as IUIPickReceipt).LoadFromForm(form);
 
                     if ((pickReceipt as IUIPickReceipt).GetOutputDocumentTypes().Contains("11111112222"))
                     {
@@ -363,7 +363,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
             {
                 IPickReceipt udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otDocumentPickReceipt);
                 form.Freeze(true);
-                ((UIUDOBean) (udo as IUIPickReceipt)).LoadFromForm(form);
+                (udo as IUIPickReceipt).LoadFromForm(form);
                 foreach (IPickReceiptRequiredItems requiredItem in udo.RequiredItems)
                 {
                     if (!string.IsNullOrEmpty(requiredItem.U_ItemCode))

@@ -76,10 +76,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                 // form; the finally block always unfreezes it, even when the add is cancelled.
                 form.Freeze(true);
                 udo.Clean();
-                (udo as UIUDOBean).LoadFromForm(form, loadUpdate: true);
+                udo.LoadFromForm(form, loadUpdate: true);
 
                 // A false result cancels the add and shows the document's own error description.
-                if (!(udo as UIUDOBean).LoadToFormBeforeAdd(form))
+                if (!udo.LoadToFormBeforeAdd(form))
                 {
                     SetBubbleEvent(false, udo.ErrorDescription);
                 }
@@ -122,7 +122,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
         public override void OnFormDataAddAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
             var form = businessObjectInfo.CurrentForm;
-            (udo as UIUDOBean).AfterAdd(businessObjectInfo.ActionSuccess);
+            udo.AfterAdd(businessObjectInfo.ActionSuccess);
 
             try
             {
@@ -142,14 +142,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
             try
             {
                 udo.Clean();
-                (udo as UIUDOBean).LoadFromForm(form, loadUpdate: true);
+                udo.LoadFromForm(form, loadUpdate: true);
 
                 // Pick items are regenerated and quantities validated before the form is
                 // refreshed, so a mismatch exception is raised before any inventory limit check
                 // runs.
                 var dataChanged = PickReceiptHelper.GeneratePickItemsForAllLines(form, udo, true);
                 (udo as API.Documents.PickReceipt.PickReceipt).ValidatePickedItemsQuantity();
-                (udo as UIUDOBean).LoadToForm(form);
+                udo.LoadToForm(form);
                 // When no pick items were generated or changed, the update is cancelled with no
                 // message, after the recalculated values have already been written back to the
                 // form.
@@ -167,7 +167,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                     return;
                 }
 
-                if (!(udo as UIUDOBean).LoadToFormBeforeUpdate(form))
+                if (!udo.LoadToFormBeforeUpdate(form))
                 {
                     SetBubbleEvent(false, udo.ErrorDescription);
                 }
@@ -204,8 +204,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
             var form = businessObjectInfo.CurrentForm;
             try
             {
-                (udo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
-                (udo as UIUDOBean).LoadToForm(form);
+                udo.AfterUpdate(businessObjectInfo.ActionSuccess);
+                udo.LoadToForm(form);
                 // Item throws when the "Load" user data source does not exist yet, so the catch
                 // creates it on first use and then sets the flag.
                 try
@@ -233,7 +233,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
             {
                 form.Freeze(true);
                 udo.Clean();
-                (udo as UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
                 // Deletion is blocked with the document's error description when CanDelete refuses
                 // it.
                 if (!udo.CanDelete())
@@ -262,9 +262,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
             {
                 form.Freeze(true);
                 udo.Clean();
-                (udo as UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
 
-                (udo as UIUDOBean).LoadToFormAfterLoad(form);
+                udo.LoadToFormAfterLoad(form);
             }
             catch (Exception ex)
             {

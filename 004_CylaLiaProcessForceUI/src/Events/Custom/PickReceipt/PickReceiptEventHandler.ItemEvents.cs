@@ -90,7 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                     // The document is loaded from the form, changed in memory and written back
                     // with LoadToForm at the end, so the form shows every change at once.
                     var pickReceipt = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PickReceipt) as IPickReceipt;
-                    ((UIUDOBean)pickReceipt).LoadFromForm(form, true);
+                    pickReceipt.LoadFromForm(form, true);
                     // Matrix rows are 1-based and bean lines 0-based, so Row 1 maps to line 0.
                     pickReceipt.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                     string itemType = ItemUtils.GetItemManageType(string.Empty, pickReceipt.RequiredItems.U_ItemCode);
@@ -238,7 +238,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                     (pickReceipt.RequiredItems as PickReceiptRequiredItems).SetBinAllocations();
                     (pickReceipt.RequiredItems as PickReceiptRequiredItems).UpdateReciptPrice();
 
-                    ((UIUDOBean)pickReceipt).LoadToForm(form);
+                    pickReceipt.LoadToForm(form);
                 }
                 catch (Exception ex)
                 {
@@ -320,7 +320,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                 string colUid = itemEvent.ColUID;
                 int row = itemEvent.Row;
                 var pickReceipt = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PickReceipt) as IPickReceipt;
-                ((UIUDOBean)pickReceipt).LoadFromForm(form);
+                pickReceipt.LoadFromForm(form);
                 if (colUid.Equals("rqIItCCol"))
                 {
                     // Row is made 0-based here by the pre-decrement.
@@ -340,7 +340,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                 else if (itemEvent.ColUID == "oprCdCol")
                 {
                     pickReceipt = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PickReceipt) as IPickReceipt;
-                    ((UIUDOBean)pickReceipt).LoadFromForm(form, true);
+                    pickReceipt.LoadFromForm(form, true);
                     pickReceipt.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                     if (!string.IsNullOrEmpty(pickReceipt.RequiredItems.U_OprCode))
                     {
@@ -378,12 +378,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                     try
                     {
                         pickReceipt = Factory.UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.PickReceipt) as IPickReceipt;
-                        ((UIUDOBean)pickReceipt).LoadFromForm(form, true);
+                        pickReceipt.LoadFromForm(form, true);
                         // Picked items for all lines are generated first; if that fails, nothing
                         // is opened.
                         if (PickReceiptHelper.GeneratePickItemsForAllLines(itemEvent.CurrentForm, pickReceipt, false))
                         {
-                            ((UIUDOBean)pickReceipt).LoadToForm(itemEvent.CurrentForm);
+                            pickReceipt.LoadToForm(itemEvent.CurrentForm);
                         }
                         else
                         {
@@ -510,7 +510,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                 try
                 {
                     IPickReceipt udo = Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.PickReceipt);
-                    (udo as UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
 
                     udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
 
@@ -603,7 +603,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                     List<string> oldOcrCodeList = new List<string>();
 
                     IPickReceipt udo = Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.PickReceipt);
-                    ((UIUDOBean)udo).LoadFromForm(Connection.ConnectionHolder.Application.Forms.Item(ParentForm));
+                    udo.LoadFromForm(Connection.ConnectionHolder.Application.Forms.Item(ParentForm));
 
                     activeForm.DataSources.UserDataSources.Item("BaseObjDS").ValueEx = Objects.PickReceipt.ToString();
 
@@ -681,7 +681,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 
                                 int rowNum = SubstituteRowNo[FormUID];
                                 IPickReceipt udo = Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.PickReceipt);
-                                (udo as UIUDOBean).LoadFromForm(form, true);
+                                udo.LoadFromForm(form, true);
                                 udo.RequiredItems.SetCurrentLine(rowNum);
 
                                 // The first selection replaces the stored line; each later one is
@@ -721,7 +721,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 
                                 if (rowChanged)
                                 {
-                                    (udo as UIUDOBean).LoadToForm(form);
+                                    udo.LoadToForm(form);
                                     // In add mode the form stays in add mode; otherwise it
                                     // switches to update so the change can be saved.
                                     if (form.Mode != BoFormMode.fm_ADD_MODE)
@@ -760,7 +760,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 
                             IPickReceipt pickReceipt = Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.PickReceipt);
 
-                            ((UIUDOBean)pickReceipt).LoadFromForm(frm, true);
+                            pickReceipt.LoadFromForm(frm, true);
                             pickReceipt.RequiredItems.SetCurrentLine(rowNum);
 
                             // Unlike the item-code path, every selection here adds a new line and
@@ -786,7 +786,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 
                             if (rowChanged)
                             {
-                                ((UIUDOBean)pickReceipt).LoadToForm(frm);
+                                pickReceipt.LoadToForm(frm);
                                 if (frm.Mode != BoFormMode.fm_ADD_MODE)
                                 {
                                     frm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -825,11 +825,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                             CurrentForm.Select();
                             CurrentForm.Freeze(true);
                             IPickReceipt udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PickReceipt);
-                            (udo as UIUDOBean).LoadFromForm(CurrentForm, true);
+                            udo.LoadFromForm(CurrentForm, true);
 
                             ICreatePickReceiptForProductionReceiptInternal action = Factory.UdoFactoryClass.CreateAction(string.Empty, API.Core.ActionType.CreatePickReceipt);
 
-                            foreach (KeyValuePair<int, Dictionary<string, object>> selectedItemCode in (SortedList<int, Dictionary<string, object>>)evargs.Values)
+                            foreach (KeyValuePair<int, Dictionary<string, object>> selectedItemCode in evargs.Values)
                             {
                                 // DocEntry must be boxed as an int for this cast to work.
                                 action.AddManufacturingOrderDocEntry((int)selectedItemCode.Value["DocEntry"]);
@@ -838,7 +838,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                             action.DoAction(ref udo);
 
                             (udo as API.Documents.PickReceipt.PickReceipt).FillAllUserDataSource(CurrentForm);
-                            (udo as UIUDOBean).LoadToForm(CurrentForm);
+                            udo.LoadToForm(CurrentForm);
                             // Only OK mode moves to update; add mode is kept.
                             if (CurrentForm.Mode == BoFormMode.fm_OK_MODE)
                             {
@@ -964,11 +964,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
             ICreatePickReceiptForProductionReceiptInternal action = Factory.UdoFactoryClass.CreateAction(string.Empty, API.Core.ActionType.CreatePickReceipt);
             var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PickReceipt) as IPickReceipt;
             var CurrentForm = Connection.ConnectionHolder.Application.Forms.Item(FormUID);
-            (udo as UIUDOBean).LoadFromForm(CurrentForm);
+            udo.LoadFromForm(CurrentForm);
 
             var docentry_operations = new Dictionary<int, List<int>>();
 
-            foreach (KeyValuePair<int, Dictionary<string, object>> selectedItemCode in (SortedList<int, Dictionary<string, object>>)evargs.Values)
+            foreach (KeyValuePair<int, Dictionary<string, object>> selectedItemCode in evargs.Values)
             {
                 int docEntry = (int)selectedItemCode.Value["DocEntry"];
                 if (!docentry_operations.ContainsKey(docEntry))
@@ -1037,7 +1037,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
             action.DoAction(ref udo, docentry_operationsWithExcludeMateriaer, docentry_operationsWithIncludeMateriaer);
 
             (udo as API.Documents.PickReceipt.PickReceipt).FillAllUserDataSource(CurrentForm);
-            (udo as UIUDOBean).LoadToForm(CurrentForm);
+            udo.LoadToForm(CurrentForm);
         }
 
         /// <summary>
@@ -1053,7 +1053,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                     {
                         var form = itemEvent.CurrentForm;
                         IPickReceipt udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PickReceipt);
-                        (udo as UIUDOBean).LoadFromForm(form);
+                        udo.LoadFromForm(form);
                         if (udo.U_Status == PickStatus.Closed)
                         {
                             (udo as API.Core.UDOBean).AfterLoadToFormAltefDataLoad(form);
@@ -1250,8 +1250,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                 {
                     form.Freeze(true);
                     var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PickReceipt) as IPickReceipt;
-                    ((UIUDOBean)udo).LoadFromForm(form, true);
-                    ((UIUDOBean)udo).LoadToForm(form);
+                    udo.LoadFromForm(form, true);
+                    udo.LoadToForm(form);
                 }
                 catch (Exception ex)
                 {
@@ -1309,7 +1309,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
             {
                 ((Matrix)itemEvent.CurrentForm.Items.Item("preRqIMtx").Specific).Columns.Item("rqIUoMCol").Cells.Item(itemEvent.Row).Click();
                 var udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PickReceipt) as IPickReceipt;
-                (udo as UIUDOBean).LoadFromForm(itemEvent.CurrentForm, true);
+                udo.LoadFromForm(itemEvent.CurrentForm, true);
                 udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                 var itemType = ItemUtils.GetItemManageType(string.Empty, udo.RequiredItems.U_ItemCode);
                 if (itemType == "N")
@@ -1373,7 +1373,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         var autoReceipt = QueryManager.ExecuteSimpleQuery<string>(String.Empty, "@DORBEFEN_CONFIG", "U_AutoReceipt");
                         if (autoReceipt.Equals("Y", StringComparison.CurrentCultureIgnoreCase))
                         {
-                            ((UIUDOBean)udo).LoadFromForm(f, true);
+                            udo.LoadFromForm(f, true);
                             // Auto-receipt runs only when some filled line has a picked quantity;
                             // otherwise the standard save goes on.
                             if (udo.RequiredItems.Any(p => (p as ChildBeans).IsRowFilled() && p.U_PickedQty > 0))
@@ -1381,7 +1381,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                                 var allLinesProccesed = PickReceiptHelper.GeneratePickItemsForAllLines(itemEvent.CurrentForm, udo, true);
                                 (udo as API.Documents.PickReceipt.PickReceipt).ValidatePickedItemsQuantity();
 
-                                ((UIUDOBean)udo).LoadToForm(itemEvent.CurrentForm);
+                                udo.LoadToForm(itemEvent.CurrentForm);
                                 // The form is refreshed even when a line failed, so the user sees
                                 // what was generated.
                                 if (!allLinesProccesed)
@@ -1519,7 +1519,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                 if (chf.SelectedObjects != null)
                 {
                     IPickReceipt udo = Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PickReceipt);
-                    (udo as UIUDOBean).LoadFromForm(frm, true);
+                    udo.LoadFromForm(frm, true);
 
                     if (chf.ChooseFromListUID == "CFL_BP_Code")
                     {
@@ -1528,7 +1528,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         udo.RequiredItems.SetCurrentLine(chf.Row - 1);
                         udo.RequiredItems.U_BPCode = value;
 
-                        (udo as UIUDOBean).LoadToForm(frm);
+                        udo.LoadToForm(frm);
                         if (frm.Mode != BoFormMode.fm_ADD_MODE)
                         {
                             frm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -1541,7 +1541,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                         udo.RequiredItems.U_OcrCode = value;
 
-                        (udo as UIUDOBean).LoadToForm(frm);
+                        udo.LoadToForm(frm);
                         if (frm.Mode != BoFormMode.fm_ADD_MODE)
                         {
                             frm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -1554,7 +1554,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                         udo.RequiredItems.U_OcrCode2 = value;
 
-                        (udo as UIUDOBean).LoadToForm(frm);
+                        udo.LoadToForm(frm);
                         if (frm.Mode != BoFormMode.fm_ADD_MODE)
                         {
                             frm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -1567,7 +1567,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                         udo.RequiredItems.U_OcrCode3 = value;
 
-                        (udo as UIUDOBean).LoadToForm(frm);
+                        udo.LoadToForm(frm);
                         if (frm.Mode != BoFormMode.fm_ADD_MODE)
                         {
                             frm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -1580,7 +1580,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                         udo.RequiredItems.U_OcrCode4 = value;
 
-                        (udo as UIUDOBean).LoadToForm(frm);
+                        udo.LoadToForm(frm);
                         if (frm.Mode != BoFormMode.fm_ADD_MODE)
                         {
                             frm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -1593,7 +1593,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         udo.RequiredItems.SetCurrentLine(itemEvent.Row - 1);
                         udo.RequiredItems.U_OcrCode5 = value;
 
-                        (udo as UIUDOBean).LoadToForm(frm);
+                        udo.LoadToForm(frm);
                         if (frm.Mode != BoFormMode.fm_ADD_MODE)
                         {
                             frm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -1606,7 +1606,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         udo.RequiredItems.SetCurrentLine(chf.Row - 1);
                         udo.RequiredItems.U_Project = value;
 
-                        (udo as UIUDOBean).LoadToForm(frm);
+                        udo.LoadToForm(frm);
                         if (frm.Mode != BoFormMode.fm_ADD_MODE)
                         {
                             frm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -1628,7 +1628,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                             string value = chf.SelectedObjects.GetValue("ItemCode", selectedItemsRowsIndex);
                             if (!string.IsNullOrEmpty(value))
                             {
-                                ((UIUDOBean)udo).LoadFromForm(frm, true);
+                                udo.LoadFromForm(frm, true);
                                 udo.RequiredItems.SetCurrentLine(chf.Row - 1);
 
                                 // A change of item clears planned, receipted and picked
@@ -1642,7 +1642,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                                 }
 
                                 //to refresh matrix
-                                (udo as UIUDOBean).LoadToForm(frm);
+                                udo.LoadToForm(frm);
                                 if (frm.Mode != BoFormMode.fm_ADD_MODE)
                                 {
                                     frm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -1657,7 +1657,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         udo.RequiredItems.SetCurrentLine(chf.Row - 1);
                         udo.RequiredItems.U_SrcWhsCode = value;
 
-                        (udo as UIUDOBean).LoadToForm(frm);
+                        udo.LoadToForm(frm);
                         if (frm.Mode != BoFormMode.fm_ADD_MODE)
                         {
                             frm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -1688,7 +1688,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                             (udo.RequiredItems as PickReceiptRequiredItems).Branch = ItemUtils.GetBranchName(string.Empty, value);
                         }
 
-                        (udo as UIUDOBean).LoadToForm(frm);
+                        udo.LoadToForm(frm);
 
                         // Copies the destination warehouse cell colour onto the bin allocation
                         // cell of the same row; the index search runs on each call.
@@ -1716,7 +1716,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         udo.RequiredItems.SetCurrentLine(chf.Row - 1);
                         udo.RequiredItems.U_OcrCode = value;
 
-                        (udo as UIUDOBean).LoadToForm(frm);
+                        udo.LoadToForm(frm);
                         if (frm.Mode != BoFormMode.fm_ADD_MODE)
                         {
                             frm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -1729,7 +1729,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         udo.RequiredItems.SetCurrentLine(chf.Row - 1);
                         udo.RequiredItems.U_AccCode = value;
 
-                        (udo as UIUDOBean).LoadToForm(frm);
+                        udo.LoadToForm(frm);
                         if (frm.Mode != BoFormMode.fm_ADD_MODE)
                         {
                             frm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -1783,7 +1783,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                         action.DoAction(ref udo);
 
                         (udo as API.Documents.PickReceipt.PickReceipt).FillAllUserDataSource(frm);
-                        (udo as UIUDOBean).LoadToForm(frm);
+                        udo.LoadToForm(frm);
                         if (frm.Mode == BoFormMode.fm_OK_MODE)
                         {
                             frm.Mode = BoFormMode.fm_UPDATE_MODE;

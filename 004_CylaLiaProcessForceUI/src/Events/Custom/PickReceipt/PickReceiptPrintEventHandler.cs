@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                 // An empty key creates a blank document; LoadFromForm then fills it from the open
                 // form's fields.
                 IPickReceipt pr = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Document_PickReceipt) as IPickReceipt;
-                (pr as API.Core.UIUDOBean).LoadFromForm(form);
+                pr.LoadFromForm(form);
 
                 // The layout key is the receipt's DocEntry as text, so the printout is keyed to
                 // that receipt's document number.

@@ -319,12 +319,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptBatchSelector
                             pickReceipt.RequiredItems.SetCurrentLine(i);
                             (pickReceipt.RequiredItems as PickReceiptRequiredItems).SetBinAllocations();
                         }
-                        (pickReceipt as UIUDOBean).LoadToForm(parentForm);
+                        pickReceipt.LoadToForm(parentForm);
                         // After the document is written to the parent form, a new document object
                         // is read back from that form and replaces the held resource. Later edits
                         // therefore start from what the parent actually shows.
                         var pickReceiptControler = (IPickReceipt)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PickReceipt);
-                        (pickReceiptControler as UIUDOBean).LoadFromForm(parentForm, true);
+                        pickReceiptControler.LoadFromForm(parentForm, true);
                         CylaLia.Core.UI.Tools.FormDataHolder.SetResource(itemEvent.CurrentForm.UniqueID, "pOrderUdo", pickReceiptControler);
                         ValidateIfRequiredPickedQtyAndPickedSelectedQuantitiesAreSame(itemEvent.CurrentForm, pickReceiptControler);
                     }

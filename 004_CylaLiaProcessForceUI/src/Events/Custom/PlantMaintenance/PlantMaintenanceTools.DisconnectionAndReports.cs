@@ -61,14 +61,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
                         // The item is changed only after both Add and Update of the reading
                         // succeeded.
                         IMaintainableItem maintainableItemDocument = (IMaintainableItem)UdoFactoryClass.CreateDocument("", ObjectTypes.OT_MAINTENANCE_ITEM);
-                        (maintainableItemDocument as UIUDOBean).LoadFromForm(form);
+                        maintainableItemDocument.LoadFromForm(form);
                         // RowNumber selects which effective meter line is disconnected; the other
                         // lines are left as loaded from the form.
                         maintainableItemDocument.EffectiveMeters.SetCurrentLine(meterReadingData.RowNumber);
                         var effectiveMeter = (maintainableItemDocument.EffectiveMeters as EffectiveMeter);
                         effectiveMeter.U_PhysicalMICode = "";
                         effectiveMeter.U_EntryType = EntryType.PhysicalMeterDisconnection;
-                        (maintainableItemDocument as UIUDOBean).LoadToForm(form);
+                        maintainableItemDocument.LoadToForm(form);
                         // Only OK mode is switched to update so the OK click saves the change;
                         // other modes are kept as they are.
                         if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)

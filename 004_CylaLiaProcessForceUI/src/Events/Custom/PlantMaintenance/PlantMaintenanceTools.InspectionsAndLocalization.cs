@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
 
                 IInspectionReading inspectionReading = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_InspectionRead);
 
-                (inspectionReading as UIUDOBean).LoadFromForm(form);
+                inspectionReading.LoadFromForm(form);
                 inspectionReading.U_MaintenanceOrder = inspectionReadingData.DocEntry.ToString();
                 inspectionReading.U_MaintenanceOrderCheckpointLineNum = inspectionReadingData.ChecklistLineNum;
                 inspectionReading.U_MICode = inspectionReadingData.MiCode;
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
                 inspectionReading.U_Done = YesNoType.No;
                 inspectionReading.U_ConfirmZero = YesNoType.No;
 
-                (inspectionReading as UIUDOBean).LoadToForm(form);
+                inspectionReading.LoadToForm(form);
                 API.Documents.PlantMaintenance.InspectionReading.InspectionReading.UISetFormControls(form, inspectionReading);
             }
             finally

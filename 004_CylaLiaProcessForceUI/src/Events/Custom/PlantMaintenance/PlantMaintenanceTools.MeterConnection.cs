@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
                 meterReading.U_MainOrderPriority = pointResult ? meterReading.U_MainOrderPriority : "";
 
                 meterReading.U_CreatedFromType = meterReadingData.CreatedFrom;
-                ((IMeterReading)meterReading as API.Documents.PlantMaintenance.MeterReading.MeterReading).LoadMeterReadingData();
+                (meterReading as API.Documents.PlantMaintenance.MeterReading.MeterReading).LoadMeterReadingData();
                 meterReading.LoadToForm(formMeter);
 
                 // Control states are set last, once the form holds the final values.
@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
                 meterReading.U_IsCorrection = mrd.IsCorrection;
                 meterReading.U_Meter = string.IsNullOrWhiteSpace(meterReading.U_PhysicalMICode) ? API.Documents.PlantMaintenance.MeterReading.Meter.Reference : API.Documents.PlantMaintenance.MeterReading.Meter.Physical;
                 meterReading.U_CreatedFromType = mrd.CreatedFrom;
-                ((IMeterReading)meterReading as API.Documents.PlantMaintenance.MeterReading.MeterReading).LoadMeterReadingData();
+                (meterReading as API.Documents.PlantMaintenance.MeterReading.MeterReading).LoadMeterReadingData();
                 // Add returns zero on success; on any other result no item update or form opening
                 // follows, and the entry in the dictionary keeps its changed code and remarks.
                 if (meterReading.Add() == 0)
@@ -153,8 +153,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
                     // the checkpoint closed, so these steps work on the stored record rather than
                     // the unsaved object.
                     meterReading.GetByKey(key.ToString());
-                    ((IMeterReading)meterReading as API.Documents.PlantMaintenance.MeterReading.MeterReading).SaveMeterData();
-                    ((IMeterReading)meterReading as API.Documents.PlantMaintenance.MeterReading.MeterReading).CloseCheckPoint();
+                    (meterReading as API.Documents.PlantMaintenance.MeterReading.MeterReading).SaveMeterData();
+                    (meterReading as API.Documents.PlantMaintenance.MeterReading.MeterReading).CloseCheckPoint();
 
                     // The item's effective meter is changed only after the reading has been both
                     // added and updated, so a failed update leaves the item form untouched.

@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
         public static SAPbouiCOM.Conditions GetFixedAssetsChooseFromListConditions()
         {
             var isFAEnabled = IsFixedAssetEnabled();
-            var conditions = new SAPbouiCOM.Conditions() as SAPbouiCOM.Conditions;
+            var conditions = new SAPbouiCOM.Conditions();
             var condition = conditions.Add();
 
             condition.Alias = isFAEnabled ? "ItemType" : "AssetItem";
@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
         {
             var requestedCategoryCodes = CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderTools.GetCategories(string.Empty, classCode, entity);
             var elements = requestedCategoryCodes.Count;
-            var conditions = new SAPbouiCOM.Conditions() as SAPbouiCOM.Conditions;
+            var conditions = new SAPbouiCOM.Conditions();
             // With no matching categories, a class code yields a single Code = "" condition so the
             // list shows nothing; with no class code the conditions stay empty and the list is
             // unfiltered.
@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
                 ? CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderTools.GetClasses(string.Empty, entity)
                 : CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderTools.GetPointTypeClasses(string.Empty, pointType);
             var elements = classes.Count;
-            var conditions = new SAPbouiCOM.Conditions() as SAPbouiCOM.Conditions;
+            var conditions = new SAPbouiCOM.Conditions();
             // Unlike categories and items, an empty result always adds Code = "" here, so the list
             // shows nothing even without a point type.
             if (elements == 0)
@@ -145,7 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance
         {
             var requestedMaintenableItemCodes = CylaLia.ProcessForce.API.Documents.PlantMaintenance.Common.MaintenanceOrderTools.GetMaintainableItems(string.Empty, false, classCode, categoryCode, emType, miCode);
             var elements = requestedMaintenableItemCodes.Count;
-            var conditions = new SAPbouiCOM.Conditions() as SAPbouiCOM.Conditions;
+            var conditions = new SAPbouiCOM.Conditions();
             if (elements == 0)
             {
                 // The list is blocked only when a class or category was given; with neither, an

@@ -35,14 +35,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 // A fresh document is loaded from the form after the delete, so the total reflects
                 // the rows that remain.
                 var document = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_OPRV) as IPreferredVendors;
-                (document as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                document.LoadFromForm(menuEvent.CurrentForm);
 
                 // The share fix-up runs only when at least one row left after the delete has an
                 // item code; an empty grid is written back unchanged.
-                if (((IEnumerable<IPreferredVendorsRows>)document.Rows).Any(p => !string.IsNullOrEmpty(p.U_ItemCode)))
+                if (document.Rows.Any(p => !string.IsNullOrEmpty(p.U_ItemCode)))
                 {
                     // Summed over every row, including rows without an item code.
-                    var percentageOfValidRows = ((IEnumerable<IPreferredVendorsRows>)document.Rows).Sum(p => p.U_Percentage);
+                    var percentageOfValidRows = document.Rows.Sum(p => p.U_Percentage);
 
                     // The total is only ever raised to 100, never lowered. For example, rows of 30
                     // and 50 sum to 80, so the first row gets 20 more and becomes 50.
@@ -54,7 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     }
                 }
 
-                (document as API.Core.UIUDOBean).LoadToForm(menuEvent.CurrentForm);
+                document.LoadToForm(menuEvent.CurrentForm);
             }
         }
 

@@ -57,11 +57,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                     // that was never frozen.
                     form.Freeze(true);
 
-                    (tempUdo as UIUDOBean).LoadFromForm(form);
+                    tempUdo.LoadFromForm(form);
                     // The same object is loaded from the form and then asked to validate and push
                     // data back before the save; a false result cancels the update with its own
                     // error text.
-                    if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(form))
+                    if (!tempUdo.LoadToFormBeforeUpdate(form))
                         SetBubbleEvent(false, tempUdo.ErrorDescription);
                 }
                 catch (Exception e)
@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // succeeded; after a failed save the user's edits are left in place.
                         if (businessObjectInfo.ActionSuccess)
                         {
-                            (tempUdo as UIUDOBean).LoadToForm(form);
+                            tempUdo.LoadToForm(form);
 
                             try
                             {
@@ -139,7 +139,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // instead of reusing tempUdo, so the value written back matches what is
                         // now on screen.
                         CylaLia.ProcessForce.API.Documents.ItemDetails.PreferredVendors.IPreferredVendors preferredVendors = UdoFactoryClass.CreateDocument("", ObjectTypes.PreferredVendors) as IPreferredVendors;
-                        (preferredVendors as UIUDOBean).LoadFromForm(form);
+                        preferredVendors.LoadFromForm(form);
                         String parentId = this.GetParentFormId(form);
                         // When the parent ID is empty or the parent form has been closed, the
                         // write-back is skipped without a message, because the save has already
@@ -195,7 +195,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 {
                     form.Freeze(true);
 
-                    (tempUdo as UIUDOBean).LoadFromForm(form);
+                    tempUdo.LoadFromForm(form);
                     // CanDelete decides whether the delete may go ahead; on false its
                     // ErrorDescription is shown and the delete is cancelled.
                     if (!tempUdo.CanDelete())
@@ -273,8 +273,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                 { 
                     form.Freeze(true);
 
-                    (tempUdo as UIUDOBean).LoadFromForm(form);
-                    (tempUdo as UIUDOBean).LoadToForm(form);
+                    tempUdo.LoadFromForm(form);
+                    tempUdo.LoadToForm(form);
                 }
                 catch (Exception e)
                 {

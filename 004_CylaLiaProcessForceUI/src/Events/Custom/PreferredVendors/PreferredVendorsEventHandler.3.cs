@@ -52,11 +52,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             if (form.Mode != SAPbouiCOM.BoFormMode.fm_VIEW_MODE)
                             {
                                 IPreferredVendors doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemPreferredVendors) as IPreferredVendors;
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
                                 // The matrix row is 1-based while the document rows are 0-based,
                                 // hence the minus one.
                                 doc.SetDefaultVendor(itemEvent.Row - 1);
-                                (doc as UIUDOBean).LoadToForm(form);
+                                doc.LoadToForm(form);
                             }
                         }
                         finally
@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                             try
                             {
                                 form.Freeze(true);
-                                (preferredVendors as UIUDOBean).LoadFromForm(form, true);
+                                preferredVendors.LoadFromForm(form, true);
 
                                 SAPbouiCOM.DataRows rows = datatable.Rows;
                                 int rowCount = rows.Count;
@@ -134,7 +134,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                                     Memory.ReleaseComObject(rows);
 
                                 }                             
-                                (preferredVendors as UIUDOBean).LoadToForm(form);                          
+                                preferredVendors.LoadToForm(form);                          
                                 // Adding rows changes the data, so an OK-mode form is switched to
                                 // update mode to enable saving; add mode is left as it is.
                                 if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
@@ -215,8 +215,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
                         // refreshes dependent fields after a change to the code, item code or
                         // vendor matrix.
                         IPreferredVendors preferredVendors = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.ItemPreferredVendors) as IPreferredVendors;
-                        (preferredVendors as UIUDOBean).LoadFromForm(form, true);
-                        (preferredVendors as UIUDOBean).LoadToForm(form);
+                        preferredVendors.LoadFromForm(form, true);
+                        preferredVendors.LoadToForm(form);
                     }
                     catch (Exception ex)
                     {

@@ -24,18 +24,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
                 // Creates a new print-label definition object for each event and fills it from the
                 // form's current values before checking.
                 IPrintLabelDefinition tempUdo = UdoFactoryClass.CreateDocument(string.Empty, (ObjectTypes)PrintLabelDefinitionObjectType) as IPrintLabelDefinition;
-                ((UIUDOBean)tempUdo).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
                 // A false result from LoadToFormBeforeAdd cancels the add; any exception raised
                 // while checking cancels it too.
-                if ((bool)!((UIUDOBean)tempUdo).LoadToFormBeforeAdd(tempForm))
+                if (!tempUdo.LoadToFormBeforeAdd(tempForm))
                 {
-                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", (object)tempUdo.ErrorDescription);
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)
             {
-                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", (object)ex.Message);
+                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", ex.Message);
                 SetBubbleEvent(false);
             } finally
             {
@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
                 ((UIUDOBean)tempUdo).LoadFromForm(tempForm);
                 // When the check fails, SetBubbleEvent(false) cancels the update, and the status
                 // bar shows the object's ErrorDescription.
-                if ((bool)!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", (object)tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
             }
             catch (Exception ex)
             {
-                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", (object)ex.Message);
+                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 SetBubbleEvent(false);
             }
         }
@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
             catch (Exception ex)
             {
                 tempForm.Freeze(false);
-                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", (object)ex.Message);
+                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
             }
 
             try
@@ -115,18 +115,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
             {
                 tempForm.Freeze(true);
                 IPrintLabelDefinition tempUdo = UdoFactoryClass.CreateDocument(string.Empty, (ObjectTypes)PrintLabelDefinitionObjectType) as IPrintLabelDefinition;
-                ((UIUDOBean)tempUdo).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
                 // A false result from CanDelete stops the deletion and shows the object's
                 // ErrorDescription.
-                if ((bool)!((IUDOBean)tempUdo).CanDelete())
+                if (!tempUdo.CanDelete())
                 {
-                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", (object)tempUdo.ErrorDescription);
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
                 }
             }
             catch (Exception ex)
             {
-                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", (object)ex.Message);
+                StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_DeleteError", ex.Message);
                 SetBubbleEvent(false);
             }
             finally
@@ -143,8 +143,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
             {
                 tempForm.Freeze(true);
                 IPrintLabelDefinition tempUdo = UdoFactoryClass.CreateDocument(string.Empty, (ObjectTypes)PrintLabelDefinitionObjectType) as IPrintLabelDefinition;
-                ((UIUDOBean)tempUdo).LoadFromForm(tempForm);
-                ((UIUDOBean)tempUdo).LoadToForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 // Puts the form back into OK mode after loading the record's values into it, so
                 // the reload is not shown as a pending change.
                 tempForm.Mode = BoFormMode.fm_OK_MODE;

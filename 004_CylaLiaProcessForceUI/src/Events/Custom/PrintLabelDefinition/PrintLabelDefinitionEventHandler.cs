@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
             {
                 SAPbouiCOM.Form form = itemEvent.CurrentForm;
                 IPrintLabelDefinition prtLabel = (Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OPLD) as IPrintLabelDefinition);
-                (prtLabel as UIUDOBean).LoadFromForm(form);
+                prtLabel.LoadFromForm(form);
                 // The code is read from the form via the definition object, so a value typed but
                 // not yet saved is used.
                 var lblCode = GetLabelCode(prtLabel.U_LblCode);
@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
             {
                 SAPbouiCOM.Form form = itemEvent.CurrentForm;
                 IPrintLabelDefinition prtLabel = (Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OPLD) as IPrintLabelDefinition);
-                (prtLabel as UIUDOBean).LoadFromForm(form);
+                prtLabel.LoadFromForm(form);
                 var prtCode = GetPrinterCode(prtLabel.U_PrtCode);
                 if (!string.IsNullOrEmpty(prtCode))
                 {
@@ -152,7 +152,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
                         IPrintLabelDefinition prtLabel = (Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OPLD) as IPrintLabelDefinition);
 
                         form.Freeze(true);
-                        (prtLabel as UIUDOBean).LoadFromForm(form);
+                        prtLabel.LoadFromForm(form);
 
                         // Only the first selected row is used; the rows are keyed by sorted
                         // position, so Keys[0] is the lowest index even when several rows come
@@ -161,7 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
                         prtLabel.U_UsrQueryCategory = Convert.ToInt32(data[data.Keys[0]]["QCategory"]);
                         prtLabel.U_UsrQueryIntKey = Convert.ToInt32(data[data.Keys[0]]["IntrnalKey"]);
 
-                        (prtLabel as UIUDOBean).LoadToForm(form);
+                        prtLabel.LoadToForm(form);
                     }
                     finally
                     {
@@ -222,8 +222,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
                 try
                 {
                     form.Freeze(true);
-                    (udo as UIUDOBean).LoadFromForm(form);
-                    (udo as UIUDOBean).LoadToForm(form);
+                    udo.LoadFromForm(form);
+                    udo.LoadToForm(form);
                 }
                 catch (Exception ex)
                 {
@@ -252,9 +252,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
                     {
                         SAPbouiCOM.Form form = itemEvent.CurrentForm;
                         IPrintLabelDefinition prtLabel = (Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OPLD) as IPrintLabelDefinition);
-                        (prtLabel as UIUDOBean).LoadFromForm(form);
+                        prtLabel.LoadFromForm(form);
                         prtLabel.U_LblCode = lblCode;
-                        (prtLabel as UIUDOBean).LoadToForm(form);
+                        prtLabel.LoadToForm(form);
                         // Writing the code through the object does not by itself flag the record
                         // as changed, so update mode is forced to enable saving; add mode is left
                         // alone so a new record stays new.
@@ -269,9 +269,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
                     {
                         SAPbouiCOM.Form form = itemEvent.CurrentForm;
                         IPrintLabelDefinition prtLabel = (Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OPLD) as IPrintLabelDefinition);
-                        (prtLabel as UIUDOBean).LoadFromForm(form);
+                        prtLabel.LoadFromForm(form);
                         prtLabel.U_PrtCode = prtCode;
-                        (prtLabel as UIUDOBean).LoadToForm(form);
+                        prtLabel.LoadToForm(form);
                         if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                             form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                     }

@@ -22,8 +22,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrinterMasterData
             {
                 formIn.Freeze(true);
                 API.Documents.PrinterMasterData.IPrinterMasterData addUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PrinterMasterData) as API.Documents.PrinterMasterData.IPrinterMasterData;
-                (addUdo as API.Core.UIUDOBean).LoadFromForm(formIn);
-                if (!(addUdo as API.Core.UIUDOBean).LoadToFormBeforeAdd(formIn))
+                addUdo.LoadFromForm(formIn);
+                if (!addUdo.LoadToFormBeforeAdd(formIn))
                 {
                     Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", addUdo.ErrorDescription);
                     // Returning false from the before event cancels the add, so the record is not
@@ -54,9 +54,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrinterMasterData
                 // once the update has been saved.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PrinterMasterData) as API.Documents.PrinterMasterData.IPrinterMasterData;
-                (tempUdo as API.Core.UIUDOBean).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
                 // Unlike add and delete, this handler never freezes the form.
-                if (!(tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrinterMasterData
         {
             try
             {
-                (tempUdo as API.Core.UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
             }
             catch (System.Exception ex)
             {
@@ -92,7 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrinterMasterData
             {
                 scanRecordsForm.Freeze(true);
                 API.Documents.PrinterMasterData.IPrinterMasterData iScanRecordsDocument = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PrinterMasterData) as API.Documents.PrinterMasterData.IPrinterMasterData;
-                (iScanRecordsDocument as API.Core.UIUDOBean).LoadFromForm(scanRecordsForm);
+                iScanRecordsDocument.LoadFromForm(scanRecordsForm);
                 // Deletion is allowed only when the document built from the form's current values
                 // passes CanDelete; otherwise the delete is cancelled with the document's error
                 // text.
@@ -120,8 +120,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrinterMasterData
             {
                 scanRecordsForm.Freeze(true);
                 API.Documents.PrinterMasterData.IPrinterMasterData iScanRecordsDocument = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.PrinterMasterData) as API.Documents.PrinterMasterData.IPrinterMasterData;
-                (iScanRecordsDocument as API.Core.UIUDOBean).LoadFromForm(scanRecordsForm);
-                (iScanRecordsDocument as API.Core.UIUDOBean).LoadToForm(scanRecordsForm);
+                iScanRecordsDocument.LoadFromForm(scanRecordsForm);
+                iScanRecordsDocument.LoadToForm(scanRecordsForm);
                 // Setting OK mode after reloading the form's values keeps the form from counting
                 // that reload as a user edit.
                 scanRecordsForm.Mode = BoFormMode.fm_OK_MODE;

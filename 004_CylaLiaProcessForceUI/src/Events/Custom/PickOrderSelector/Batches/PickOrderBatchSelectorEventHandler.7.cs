@@ -163,12 +163,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                     {
                         formFather.Freeze(true);
                         PickOrderHelper.FillBinLocationAllocations(Doc);
-                        ((UIUDOBean)Doc).LoadToForm(formFather);
+                        Doc.LoadToForm(formFather);
                         // A fresh document is read back from the parent form and replaces the
                         // cached one, so later edits in this window start from what the parent
                         // actually shows.
                         IPickOrder tmpDoc = UdoFactoryClass.CreateDocument("", ObjectTypes.PickOrder);
-                        ((UIUDOBean)tmpDoc).LoadFromForm(formFather);
+                        tmpDoc.LoadFromForm(formFather);
                         FormDataHolder.SetResource(itemEvent.FormUID, "pOrderUdo", tmpDoc);
                     }
                     finally
@@ -215,7 +215,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
             // Resize events for a form that isn't visible are ignored.
             if (itemEvent.CurrentForm.Visible)
             {
-                SAPbouiCOM.Form formact = (SAPbouiCOM.Form)itemEvent.CurrentForm;
+                SAPbouiCOM.Form formact = itemEvent.CurrentForm;
                 this.formresizer.Resize(ref formact);
             }
 

@@ -114,7 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Serials
                         // finally block unfreezes it even if loading throws.
                         form.Freeze(true);
                         PickOrderHelper.FillBinLocationAllocations(order);
-                        ((UIUDOBean)order).LoadToForm(form);
+                        order.LoadToForm(form);
                     }
                     finally
                     {

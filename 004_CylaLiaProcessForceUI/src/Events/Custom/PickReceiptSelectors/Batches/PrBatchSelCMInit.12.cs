@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.Batches
                 if (formTypeEx == "DORBEFEN_PReceiptBatchS")
                 {
                     Form currentForm = eventInfo.CurrentForm;
-                    MenuItem menu = (MenuItem)CylaLia.Core.Connection.ConnectionHolder.Application.Menus.Item("1280");
+                    MenuItem menu = CylaLia.Core.Connection.ConnectionHolder.Application.Menus.Item("1280");
                     var oCreationPackage = ((MenuCreationParams)(CylaLia.Core.Connection.ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_MenuCreationParams)));
                     // The entry is added only for clicks on the batch grid and only once, since
                     // adding a duplicate unique ID to the menu would fail.
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.Batches
             {
                 if (formTypeEx == "DORBEFEN_PReceiptBatchS")
                 {
-                    var menu = (MenuItem)CylaLia.Core.Connection.ConnectionHolder.Application.Menus.Item("1280");
+                    var menu = CylaLia.Core.Connection.ConnectionHolder.Application.Menus.Item("1280");
 
                     // Removes the entry after any right-click on this form, so it never lingers
                     // into other forms' menus.

@@ -121,7 +121,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.BinAllocati
         {
             if (evargs.MasterFormTypeEx == FormTypeString)
             {
-                var sortedList = evargs.Values as System.Collections.Generic.SortedList<int, System.Collections.Generic.Dictionary<string, object>>;
+                var sortedList = evargs.Values;
 
                 if (sortedList != null)
                 {

@@ -110,7 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.Serials {
                             rowIndex++;
                         }
 
-                        (pr as API.Core.UIUDOBean).LoadToForm(PrForm);
+                        pr.LoadToForm(PrForm);
                         // Runs after LoadToForm and only warns. The dialog still closes with a
                         // mismatch.
                         ValidateIfRequiredPickedQtyAndPickedSelectedQuantitiesAreSame(itemEvent.CurrentForm, pr);
@@ -511,9 +511,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.Serials {
                                 dtSerials.SetValue("RevName", itemEvent.Row, itemRevName);
                             }
                             finally {
-                                Core.DI.Tools.Memory.ReleaseComObject((object)dtSerials);
-                                Core.DI.Tools.Memory.ReleaseComObject((object)dataTables);
-                                Core.DI.Tools.Memory.ReleaseComObject((object)dataSources);
+                                Core.DI.Tools.Memory.ReleaseComObject(dtSerials);
+                                Core.DI.Tools.Memory.ReleaseComObject(dataTables);
+                                Core.DI.Tools.Memory.ReleaseComObject(dataSources);
                             }
                             // A change made only through code does not move the form out of OK
                             // mode, so it is switched by hand to make the change count.
@@ -521,11 +521,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceiptSelectors.Serials {
                                 form.Mode = BoFormMode.fm_UPDATE_MODE;
                         }
                         finally {
-                            Core.DI.Tools.Memory.ReleaseComObject((object)revRows);
+                            Core.DI.Tools.Memory.ReleaseComObject(revRows);
                         }
                     }
                     finally {
-                        Core.DI.Tools.Memory.ReleaseComObject((object)dtRevCode);
+                        Core.DI.Tools.Memory.ReleaseComObject(dtRevCode);
                     }
                 }
             }

@@ -35,8 +35,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 try
                 {
                     TemporaryForm.Freeze(true);
-                    (TemporaryUdo as API.Core.UIUDOBean).LoadFromForm(TemporaryForm, true);
-                    (TemporaryUdo as API.Core.UIUDOBean).LoadToFormBeforeAdd(TemporaryForm);
+                    TemporaryUdo.LoadFromForm(TemporaryForm, true);
+                    TemporaryUdo.LoadToFormBeforeAdd(TemporaryForm);
                 }
                 catch (Exception ex)
                 {
@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 try
                 {
-                    (TemporaryUdo as API.Core.UIUDOBean).AfterAdd(businessObjectInfo.ActionSuccess);
+                    TemporaryUdo.AfterAdd(businessObjectInfo.ActionSuccess);
                 }
                 catch (Exception e)
                 {
@@ -88,8 +88,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 try
                 {
                     TemporaryForm.Freeze(true);
-                    (TemporaryUdo as API.Core.UIUDOBean).LoadFromForm(TemporaryForm, true);
-                    (TemporaryUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(TemporaryForm);
+                    TemporaryUdo.LoadFromForm(TemporaryForm, true);
+                    TemporaryUdo.LoadToFormBeforeUpdate(TemporaryForm);
                 }
                 catch (Exception ex)
                 {
@@ -110,11 +110,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 try
                 {
-                    (TemporaryUdo as API.Core.UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
-                    (TemporaryUdo as API.Core.UIUDOBean).LoadToForm(TemporaryForm);
+                    TemporaryUdo.AfterUpdate(businessObjectInfo.ActionSuccess);
+                    TemporaryUdo.LoadToForm(TemporaryForm);
                     // Setting the "Load" user data source marks the form as reloaded after an
                     // update; the data source is created on first use.
-                    DataSource source = (DataSource)TemporaryForm.DataSources;
+                    DataSource source = TemporaryForm.DataSources;
                     UserDataSources userSources = source.UserDataSources;
                     UserDataSource ds;
                     try
@@ -180,7 +180,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 try
                 {
                     TemporaryForm.Freeze(true);
-                    (TemporaryUdo as API.Core.UIUDOBean).LoadFromForm(TemporaryForm);
+                    TemporaryUdo.LoadFromForm(TemporaryForm);
                     // When CanDelete returns false, the delete is cancelled and the document's
                     // ErrorDescription is shown to the user.
                     if (!TemporaryUdo.CanDelete())
@@ -221,7 +221,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             {
                 try
                 {
-                    (TemporaryUdo as API.Core.UIUDOBean).AfterDelete(businessObjectInfo.ActionSuccess);
+                    TemporaryUdo.AfterDelete(businessObjectInfo.ActionSuccess);
                 }
                 catch (Exception e)
                 {
@@ -253,8 +253,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 try
                 {
                     TemporaryForm.Freeze(true);
-                    (TemporaryUdo as API.Core.UIUDOBean).LoadFromForm(TemporaryForm);
-                    (TemporaryUdo as API.Core.UIUDOBean).LoadToFormAfterLoad(TemporaryForm);
+                    TemporaryUdo.LoadFromForm(TemporaryForm);
+                    TemporaryUdo.LoadToFormAfterLoad(TemporaryForm);
                     // Controls are set only after the values are written back, so they reflect the
                     // loaded record.
                     API.Documents.PlantMaintenance.InspectionReading.InspectionReading.UISetFormControls(TemporaryForm, TemporaryUdo);

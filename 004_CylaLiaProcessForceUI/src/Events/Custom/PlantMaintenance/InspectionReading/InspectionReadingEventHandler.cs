@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 // The document is rebuilt from the form on every event, so the form's data sources
                 // are the single source of truth and nothing is cached between events.
                 IInspectionReading document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                (document as UIUDOBean).LoadFromForm(form);
+                document.LoadFromForm(form);
 
                 switch (cflEvent.ChooseFromListUID)
                 {
@@ -193,7 +193,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                         // unfrozen in finally.
                         form.Freeze(true);
                         IInspectionReading document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                        (document as UIUDOBean).LoadFromForm(form);
+                        document.LoadFromForm(form);
                         switch (cflEvent.ChooseFromListUID)
                         {
                             case "CFLMICodes":
@@ -209,7 +209,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                                 document.U_AspectPointId = "";
                                 document.U_UoM = "";
                                 document.U_Status = API.Documents.PlantMaintenance.Common.InspectionReadingStatus.Required;
-                                (document as UIUDOBean).LoadToForm(form);
+                                document.LoadToForm(form);
                                 // An edit in OK mode must switch to update mode, otherwise the
                                 // save button would not write the change.
                                 if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
@@ -226,7 +226,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                                     break;
                                 }
                                 document.U_MaintenanceOrder = mainOrder;
-                                (document as UIUDOBean).LoadToForm(form);
+                                document.LoadToForm(form);
                                 if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                                 {
                                     form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -243,7 +243,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                                 // stored.
                                 document.U_Critical = "NO";
                                 document.U_TemplateMainOrder = templateMainOrder;
-                                (document as UIUDOBean).LoadToForm(form);
+                                document.LoadToForm(form);
                                 if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                                 {
                                     form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -257,7 +257,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                                     break;
                                 }
                                 document.U_MESIPCode = mesIPCode;
-                                (document as UIUDOBean).LoadToForm(form);
+                                document.LoadToForm(form);
                                 // Control states are recomputed after the new value is on the
                                 // form, so enabled and visible items match the chosen code.
                                 InspectionReadingDocument.UISetFormControls(form, document);
@@ -302,16 +302,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                     if (data.Count > 0 && data[data.Keys[0]].Count > 0)
                     {
                         IInspectionReading document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                        (document as UIUDOBean).LoadFromForm(form);
+                        document.LoadFromForm(form);
 
-                        switch (DataSelectorType as string)
+                        switch (DataSelectorType)
                         {
                             case "CFL_AspectPoints":
                                 // The selector query must return columns named U_AspectPointId and
                                 // U_Uom.
                                 document.U_AspectPointId = (string)data[data.Keys[0]]["U_AspectPointId"];
                                 document.U_UoM = (string)data[data.Keys[0]]["U_Uom"];
-                                (document as UIUDOBean).LoadToForm(form);
+                                document.LoadToForm(form);
                                 InspectionReadingDocument.UISetFormControls(form, document);
                                 if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                                 {
@@ -358,7 +358,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 {
                     case "MiCodeLnk":
                         IInspectionReading document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                        (document as UIUDOBean).LoadFromForm(form);
+                        document.LoadFromForm(form);
                         if (string.IsNullOrEmpty(document.U_MICode))
                         {
                             break;
@@ -370,7 +370,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
 
                     case "MainOrdLnk":
                         IInspectionReading document1 = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                        (document1 as UIUDOBean).LoadFromForm(form);
+                        document1.LoadFromForm(form);
                         if (string.IsNullOrEmpty(document1.U_MaintenanceOrder))
                         {
                             break;
@@ -381,7 +381,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
 
                     case "ChkCodeLnk":
                         IInspectionReading document3 = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                        (document3 as UIUDOBean).LoadFromForm(form);
+                        document3.LoadFromForm(form);
                         if (string.IsNullOrEmpty(document3.U_CheckCode))
                         {
                             break;
@@ -391,7 +391,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
 
                     case "TempMOLnk":
                         IInspectionReading document4 = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                        (document4 as UIUDOBean).LoadFromForm(form);
+                        document4.LoadFromForm(form);
                         if (string.IsNullOrEmpty(document4.U_TemplateMainOrder))
                         {
                             break;
@@ -406,7 +406,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                         break;
                     case "MoFoUpLnk":
                         IInspectionReading document7 = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                        (document7 as UIUDOBean).LoadFromForm(form);
+                        document7.LoadFromForm(form);
                         if (string.IsNullOrEmpty(document7.U_FollowUpMaintenanceOrder))
                         {
                             break;
@@ -446,10 +446,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                         break;
                     case "CnfmZroCbx":
                         IInspectionReading document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                        (document as UIUDOBean).LoadFromForm(form);
+                        document.LoadFromForm(form);
                         (document as InspectionReadingDocument).SetTemplateMaintenanceOrderProperties();
                         InspectionReadingDocument.UISetFormControls(form, document);
-                        (document as UIUDOBean).LoadToForm(form);
+                        document.LoadToForm(form);
                         break;
                     case "ClsChckBtn":
                         CloseCheckpoint(form);
@@ -558,7 +558,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                         {
                             string value = val.Value;
                             IInspectionReading document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                            (document as UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
                             int series = 0;
                             // A series value that is not a number leaves series at 0.
                             Int32.TryParse(value, out series);
@@ -577,7 +577,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                                 Memory.ReleaseComObject(docNumItem);
                             }
 
-                            (document as UIUDOBean).LoadToForm(form);
+                            document.LoadToForm(form);
                         }
                         finally
                         {
@@ -589,12 +589,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                         break;
                     case "FindingCmb":
                         IInspectionReading documentDefault = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                        (documentDefault as UIUDOBean).LoadFromForm(form);
+                        documentDefault.LoadFromForm(form);
 
 
                         (documentDefault as InspectionReadingDocument).SetTemplateMaintenanceOrderProperties();
                         InspectionReadingDocument.UISetFormControls(form, documentDefault);
-                        (documentDefault as UIUDOBean).LoadToForm(form);
+                        documentDefault.LoadToForm(form);
                         break;
                 }
             }
@@ -614,8 +614,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 if (form.Mode == SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                 {
                     IInspectionReading document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                    (document as UIUDOBean).LoadFromForm(form);
-                    (document as UIUDOBean).LoadToForm(form);
+                    document.LoadFromForm(form);
+                    document.LoadToForm(form);
                 }
             }
             finally
@@ -640,7 +640,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                         case "AspPntTbx":
 
                             IInspectionReading document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                            (document as UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
                             // A value of zero marks the reading as zero-confirmed automatically.
                             if (itemEvent.ItemUID == "ValueTbx" && document.U_Value == 0)
                             {
@@ -648,7 +648,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                             }
                             (document as InspectionReadingDocument).SetTemplateMaintenanceOrderProperties();
                             InspectionReadingDocument.UISetFormControls(form, document);
-                            (document as UIUDOBean).LoadToForm(form);
+                            document.LoadToForm(form);
                             break;
 
                     }
@@ -709,7 +709,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
         {
             IInspectionReading document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
 
-            (document as UIUDOBean).LoadFromForm(form);
+            document.LoadFromForm(form);
             InspectionReadingDocument.UISetFormControls(form, document);
         }
 
@@ -723,9 +723,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
             try
             {
                 IInspectionReading document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_InspectionReading) as IInspectionReading;
-                (document as UIUDOBean).LoadFromForm(form);
+                document.LoadFromForm(form);
                 (document as InspectionReadingDocument).CloseCheckPoint();
-                (document as UIUDOBean).LoadToForm(form);
+                document.LoadToForm(form);
                 InspectionReadingDocument.UISetFormControls(form, document);
                 // The mode is switched first so the click on item 1 saves the change instead of
                 // only confirming the form.
@@ -814,7 +814,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.InspectionReadi
                 }
                 IInspectionReading udo = (IInspectionReading) UdoFactoryClass
                     .CreateDocument("", ObjectTypes.DORBEFEN_UCO_InspectionReading);
-                ((UIUDOBean) udo).LoadFromForm(form);
+                udo.LoadFromForm(form);
                 // Without a checkpoint the findings list stays empty.
                 if (string.IsNullOrWhiteSpace(udo.U_CheckCode))
                     return;

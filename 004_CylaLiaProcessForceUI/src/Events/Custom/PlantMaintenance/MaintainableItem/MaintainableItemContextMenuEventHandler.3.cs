@@ -87,32 +87,32 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                         // Each report and plugin action builds a fresh item object from the form's
                         // current values, so unsaved edits are passed along as well.
                         IMaintainableItem obj1 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        (obj1 as UIUDOBean).LoadFromForm(form);
+                        obj1.LoadFromForm(form);
                         PlantMaintenanceTools.MaintenanceRegistry(obj1.Code, obj1.U_Description);
                         break;
                     case "MaintenanceOrdersReport":
                         IMaintainableItem obj2 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        (obj2 as UIUDOBean).LoadFromForm(form);
+                        obj2.LoadFromForm(form);
                         PlantMaintenanceTools.MaintenanceOrdersReport(obj2.Code, obj2.U_Description, "", "", 0);
                         break;
                     case "PMSchedulesReport":
                         IMaintainableItem obj3 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        (obj3 as UIUDOBean).LoadFromForm(form);
+                        obj3.LoadFromForm(form);
                         PlantMaintenanceTools.PMSchedulesReportReport(obj3.Code, obj3.U_Description, "", "", 0);
                         break;
                     case "ReleaseMaintenanceOrders":
                         IMaintainableItem obj4 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        (obj4 as UIUDOBean).LoadFromForm(form);
+                        obj4.LoadFromForm(form);
                         PlantMaintenanceTools.ReleaseMaintenanceOrders(obj4.Code , obj4.U_MIClass , obj4.U_MICategory);
                         break;
                     case "MaintainableItemsStructureReport":
                         IMaintainableItem obj5 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        (obj5 as UIUDOBean).LoadFromForm(form);
+                        obj5.LoadFromForm(form);
                         PlantMaintenanceTools.MaintainableItemsStructureReport(obj5.Code, obj5.U_Description);
                         break;
                     case "MaintainableItemAE_MI360":
                         IMaintainableItem obj6 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        (obj6 as UIUDOBean).LoadFromForm(form);
+                        obj6.LoadFromForm(form);
                         string miCode = obj6.Code;
                         // A plugin view opens only when the item has a code; on a new, empty item
                         // the menu click does nothing.
@@ -124,7 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                        break;
                     case "MaintainableItemAE_MI360WebBrowser":
                         IMaintainableItem obj7 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        (obj7 as UIUDOBean).LoadFromForm(form);
+                        obj7.LoadFromForm(form);
                         string miCodeWB = obj7.Code;
                         if (!string.IsNullOrEmpty(miCodeWB))
                         {
@@ -133,7 +133,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                         break;
                     case "MaintainableItemAE_MIGraph":
                         IMaintainableItem obj8 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        (obj8 as UIUDOBean).LoadFromForm(form);
+                        obj8.LoadFromForm(form);
                         string miCodeGraph = obj8.Code;
                         if (!string.IsNullOrEmpty(miCodeGraph))
                         {
@@ -144,7 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                         break;
                     case "MaintainableItemAE_MIGraphWebBrowser":
                         IMaintainableItem obj9 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        (obj9 as UIUDOBean).LoadFromForm(form);
+                        obj9.LoadFromForm(form);
                         string miCodeGraphWB = obj9.Code;
                         if (!string.IsNullOrEmpty(miCodeGraphWB))
                         {
@@ -208,7 +208,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         private void Duplicate(SAPbouiCOM.Form form)
         {
             IMaintainableItem mainItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-            (mainItem as UIUDOBean).LoadFromForm(form);
+            mainItem.LoadFromForm(form);
             // A fresh, separate maintainable item form is opened as the copy target; the data is
             // read from the current form first because that form is closed later in this method.
             SAPbouiCOM.Form sourceForm = FormDispatcher.Dispatch("DORBEFEN_MainItem").LoadForm();
@@ -219,7 +219,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 sourceForm.Freeze(true);
                 sourceForm.Mode = SAPbouiCOM.BoFormMode.fm_ADD_MODE;
                 IMaintainableItem targetMainItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                (targetMainItem as UIUDOBean).LoadFromForm(sourceForm);
+                targetMainItem.LoadFromForm(sourceForm);
 
                 // The code is copied as is, so the new form opens in add mode with the same code
                 // as the source; it must be changed before the copy can be saved as a separate
@@ -246,7 +246,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 // leaving gaps.
                 foreach (IEffectiveMeter obj in (IEnumerable<IEffectiveMeter>)mainItem.EffectiveMeters)
                 {
-                    (targetMainItem.EffectiveMeters as IUDOChildBean).SetCurrentLine((int)(targetMainItem.EffectiveMeters as IUDOChildBean).Count - 1);
+                    targetMainItem.EffectiveMeters.SetCurrentLine((int)targetMainItem.EffectiveMeters.Count - 1);
                     targetMainItem.EffectiveMeters.U_EMType = obj.U_EMType;
                     targetMainItem.EffectiveMeters.U_TypeName = obj.U_TypeName;
                     targetMainItem.EffectiveMeters.U_MeterUnit = obj.U_MeterUnit;
@@ -258,13 +258,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     targetMainItem.EffectiveMeters.U_EntryType = API.Documents.PlantMaintenance.MeterReading.EntryType.AC;
                     if ( (targetMainItem.EffectiveMeters as EffectiveMeter).IsRowFilled())
                     {
-                        (targetMainItem.EffectiveMeters as IUDOChildBean).Add();
+                        targetMainItem.EffectiveMeters.Add();
                     }
                 }
 
                 foreach (IPoint obj in (IEnumerable<IPoint>)mainItem.Points)
                 {
-                    (targetMainItem.Points as IUDOChildBean).SetCurrentLine((int)(targetMainItem.Points as IUDOChildBean).Count - 1);
+                    targetMainItem.Points.SetCurrentLine((int)targetMainItem.Points.Count - 1);
                     targetMainItem.Points.U_PointId = obj.U_PointId;
                     targetMainItem.Points.U_PointDescription = obj.U_PointDescription;
                     targetMainItem.Points.U_PointType = obj.U_PointType;
@@ -281,13 +281,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 
                     if ((targetMainItem.Points as Point).IsRowFilled())
                     {
-                        (targetMainItem.Points as IUDOChildBean).Add();
+                        targetMainItem.Points.Add();
                     }
                 }
 
                 foreach (IAspect obj in (IEnumerable<IAspect>)mainItem.Aspects)
                 {
-                    (targetMainItem.Aspects as IUDOChildBean).SetCurrentLine((int)(targetMainItem.Aspects as IUDOChildBean).Count - 1);
+                    targetMainItem.Aspects.SetCurrentLine((int)targetMainItem.Aspects.Count - 1);
                     targetMainItem.Aspects.U_Aspect = obj.U_Aspect;
                     targetMainItem.Aspects.U_AspectDescription = obj.U_AspectDescription;
                     targetMainItem.Aspects.U_AspectClassCode = obj.U_AspectClassCode;
@@ -313,13 +313,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 
                     if ((targetMainItem.Aspects as Aspect).IsRowFilled())
                     {
-                        (targetMainItem.Aspects as IUDOChildBean).Add();
+                        targetMainItem.Aspects.Add();
                     }
                 }
 
                 foreach (IAspectPoint obj in (IEnumerable<IAspectPoint>)mainItem.AspectPoints)
                 {
-                    (targetMainItem.AspectPoints as IUDOChildBean).SetCurrentLine((int)(targetMainItem.AspectPoints as IUDOChildBean).Count - 1);
+                    targetMainItem.AspectPoints.SetCurrentLine((int)targetMainItem.AspectPoints.Count - 1);
                     targetMainItem.AspectPoints.U_AspectPointId = obj.U_AspectPointId;
                     targetMainItem.AspectPoints.U_Description = obj.U_Description;
                     targetMainItem.AspectPoints.U_Date = obj.U_Date;
@@ -348,14 +348,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 
                     if ((targetMainItem.AspectPoints as AspectPoint).IsRowFilled())
                     {
-                        (targetMainItem.AspectPoints as IUDOChildBean).Add();
+                        targetMainItem.AspectPoints.Add();
                     }
                 }
 
                
                 foreach (ICondition obj in (IEnumerable<ICondition>)mainItem.Conditions)
                 {
-                    (targetMainItem.Conditions as IUDOChildBean).SetCurrentLine((int)(targetMainItem.Conditions as IUDOChildBean).Count - 1);
+                    targetMainItem.Conditions.SetCurrentLine((int)targetMainItem.Conditions.Count - 1);
                     targetMainItem.Conditions.U_PointType = obj.U_PointType;
                     targetMainItem.Conditions.U_PointTypeDescription = obj.U_PointTypeDescription;
                     targetMainItem.Conditions.U_Aspect = obj.U_Aspect;
@@ -366,10 +366,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 
                     if ((targetMainItem.Conditions as API.Documents.PlantMaintenance.MaintainableItem.Condition).IsRowFilled())
                     {
-                        (targetMainItem.Conditions as IUDOChildBean).Add();
+                        targetMainItem.Conditions.Add();
                     }
                 }
-                (targetMainItem as UIUDOBean).LoadToForm(sourceForm);
+                targetMainItem.LoadToForm(sourceForm);
                 // Control access depends on the loaded values, so it must run after the data is on
                 // the form, not before.
                 MaintainableItemUITools.SetAssignedObjectsControlsAccess(sourceForm, targetMainItem);

@@ -147,7 +147,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             if (udo == null)
             {
                 MaintainableItem = (IMaintainableItem)UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                ((UIUDOBean)MaintainableItem).LoadFromForm(form);
+                MaintainableItem.LoadFromForm(form);
                 udo = MaintainableItem;
             }
             else
@@ -196,7 +196,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             if (udo == null)
             {
                 MaintainableItem = (IMaintainableItem)UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                ((UIUDOBean)MaintainableItem).LoadFromForm(form);
+                MaintainableItem.LoadFromForm(form);
                 udo = MaintainableItem;
             }
             else
@@ -308,7 +308,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             if (udo == null)
             {
                 MaintainableItem = (IMaintainableItem)UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                ((UIUDOBean)MaintainableItem).LoadFromForm(form);
+                MaintainableItem.LoadFromForm(form);
                 udo = MaintainableItem;
             }
             else
@@ -373,7 +373,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             if (udo == null)
             {
                 MaintainableItem = (IMaintainableItem)UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                ((UIUDOBean)MaintainableItem).LoadFromForm(form);
+                MaintainableItem.LoadFromForm(form);
                 udo = MaintainableItem;
             }
             else
@@ -436,7 +436,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             if (udo == null)
             {
                 MaintainableItem = (IMaintainableItem)UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                ((UIUDOBean)MaintainableItem).LoadFromForm(form);
+                MaintainableItem.LoadFromForm(form);
                 udo = MaintainableItem;
             }
             else
@@ -530,7 +530,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             if (udo == null)
             {
                 MaintainableItem = (IMaintainableItem)UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                ((UIUDOBean)MaintainableItem).LoadFromForm(form);
+                MaintainableItem.LoadFromForm(form);
                 udo = MaintainableItem;
             }
             else
@@ -584,7 +584,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             if (udo == null)
             {
                 MaintainableItem = (IMaintainableItem)UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                ((UIUDOBean)MaintainableItem).LoadFromForm(form);
+                MaintainableItem.LoadFromForm(form);
                 udo = MaintainableItem;
             }
             else
@@ -649,7 +649,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             if (udo == null)
             {
                 MaintainableItem = (IMaintainableItem)UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                ((UIUDOBean)MaintainableItem).LoadFromForm(form);
+                MaintainableItem.LoadFromForm(form);
                 udo = MaintainableItem;
             }
             else

@@ -281,14 +281,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     // Meter units are set up before the form is read, so the values loaded from it
                     // can refer to them.
                     MaintainableItemForm.InitializeMeterUnits(form);
-                    (item as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    item.LoadFromForm(form);
 
                     // Revisions are loaded only when an item code is present. An empty code leaves
                     // the revision list untouched.
                     if (!string.IsNullOrEmpty(item.U_ItemCode))
                         MaintainableItemUITools.LoadItemRevisions(form, item.U_ItemCode);
 
-                    (item as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormAfterLoad(form);
+                    item.LoadToFormAfterLoad(form);
 
                     // Loading leaves the form unchanged, so it is switched to OK mode unless it is
                     // read-only view mode, which must stay as it is.

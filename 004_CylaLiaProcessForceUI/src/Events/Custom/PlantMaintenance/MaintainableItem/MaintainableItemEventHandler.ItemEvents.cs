@@ -459,7 +459,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             DataSelectorType = "PhysicalMeterConnection";
             DataSelectorRowNo = rowNumber;
             var docEx = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument(ObjectTypes.eMaintainableItem);
-            (docEx as UIUDOBean).LoadFromForm(form);
+            docEx.LoadFromForm(form);
             // The current line must be set before U_EMType is read below, because the meter type
             // for the query comes from this row.
             docEx.EffectiveMeters.SetCurrentLine(rowNumber);

@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             // unsaved edits in other fields, which are then written back together
                             // with the new code by LoadToForm.
                             CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem mainItemUDO = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.PF_MAINIT);
-                            (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                            mainItemUDO.LoadFromForm(form, true);
 
                             var chooseFromListUID = cflEvent.ChooseFromListUID;
                             switch (chooseFromListUID)
@@ -86,7 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     // the previous class.
                                     mainItemUDO.U_MICategory = "";
 
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     // Only OK mode is moved to update mode, which marks the loaded
                                     // record as changed. Add mode is left as it is, so a new item
@@ -102,7 +102,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         mainItemUDO.U_MICategory = "";
                                     mainItemUDO.U_MICategory = miCatUID;
 
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -120,7 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     // after the code changes. Control access is set only after
                                     // LoadToForm, which rewrites the field values first.
                                     MaintainableItemUITools.SetMeterCharacteristicControls(form, mainItemUDO);
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -140,7 +140,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     MaintainableItemUITools.LoadItemRevisions(form, mainItemUDO.U_ItemCode);
                                     MaintainableItemUITools.SetMeterCharacteristicControls(form, mainItemUDO);
 
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -161,7 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 
                                     mainItemUDO.U_EquipmentCard = cardSN;
 
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -179,7 +179,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 
                                     mainItemUDO.U_FixedAssetNo = assetCode;
                                     MaintainableItemUITools.SetMeterCharacteristicControls(form, mainItemUDO);
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -195,7 +195,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         mainItemUDO.U_DetailsFixAsset = "";
 
                                     mainItemUDO.U_DetailsFixAsset = detailsAssetCode;
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -212,7 +212,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     if (mainItemUDO.EffectiveMeters.U_EMType == emTypeCode)
                                         mainItemUDO.EffectiveMeters.U_EMType = "";
                                     mainItemUDO.EffectiveMeters.U_EMType = emTypeCode;
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -240,7 +240,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     effectiveMeter.U_ReadingDocNo = docEntry;
 
                                     //Update form
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                     break;
@@ -253,7 +253,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     if (pointList.U_ClassCode == pointClassUID)
                                         pointList.U_ClassCode = "";
                                     pointList.U_ClassCode = pointClassUID;
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -272,7 +272,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     // into a class that is no longer chosen.
                                     pointList1.U_LinkedMICategory = "";
                                     pointList1.U_LinkedMICode = "";
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -289,7 +289,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         pointList2.U_LinkedMICategory = "";
                                     pointList2.U_LinkedMICategory = pointLinkedClassUID;
 
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -310,7 +310,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     aspectList.U_Aspect = "";
                                     (aspectList as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.Aspect).U_AspectDescription = "";
 
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -331,7 +331,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     // description in the same way as the aspect above.
                                     aspectMethodList.U_MethodCode = "";
                                     (aspectMethodList as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintainableItem.Aspect).U_MethodDescription = "";
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -355,7 +355,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     // description, which belonged to the previous class.
                                     condition.U_Condition = "";
                                     condition.U_ConditionDescription = "";
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -375,7 +375,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     // Only the point type changes here. The condition class and
                                     // condition on the line are kept.
                                     condition1.U_PointType = extPointTypeUID;
-                                    (mainItemUDO as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                    mainItemUDO.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;

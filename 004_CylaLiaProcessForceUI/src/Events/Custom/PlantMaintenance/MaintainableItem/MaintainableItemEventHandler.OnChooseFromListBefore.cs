@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             // filter follows the class chosen on screen even before the item is
                             // saved.
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             try
                             {
                                 // Narrows the category list to categories of the item's current
@@ -80,7 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             // selection coming back can be routed to the right field.
                             DataSelectorType = cfl.ChooseFromListUID;
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             try
                             {
                                 DataSelectorForm.FormUid = FormUID;
@@ -126,7 +126,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             try
                             {
                                 var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                                (mi as UIUDOBean).LoadFromForm(form);
+                                mi.LoadFromForm(form);
                                 // Serial numbers are looked up by item code, so without an item
                                 // code there is nothing to filter on. The standard lookup is
                                 // cancelled here.
@@ -218,7 +218,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             // write its choice back into.
                             DataSelectorRowNo = itemEvent.Row - 1;
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             // The meter type has to come from the row being edited, so the current
                             // line is set before U_EMType is read.
                             mi.EffectiveMeters.SetCurrentLine(itemEvent.Row - 1);
@@ -269,7 +269,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             DataSelectorType = cfl.ChooseFromListUID;
                             DataSelectorRowNo = itemEvent.Row - 1;
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             mi.EffectiveMeters.SetCurrentLine(itemEvent.Row - 1);
 
                             try
@@ -298,7 +298,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             DataSelectorType = cfl.ChooseFromListUID;
                             DataSelectorRowNo = itemEvent.Row - 1;
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
 
                             try
                             {
@@ -329,7 +329,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             DataSelectorType = "CFLPointLinkedMICodes";
                             DataSelectorRowNo = itemEvent.Row - 1;
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             mi.Points.SetCurrentLine(itemEvent.Row - 1);
                             try
                             {
@@ -381,7 +381,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             var formLists = form.ChooseFromLists;
                             var formItemList = formLists.Item(cfl.ChooseFromListUID);
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             // The row's linked item class decides which categories are allowed, so
                             // the current line has to be set first.
                             mi.Points.SetCurrentLine(itemEvent.Row - 1);
@@ -402,7 +402,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             DataSelectorType = cfl.ChooseFromListUID;
                             DataSelectorRowNo = itemEvent.Row - 1;
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             var pointClassCode = "";
                             // Only the point grid row carries a point class. For the aspect-point
                             // list the class code stays empty, so the "--" branch of the query is
@@ -441,7 +441,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             var formLists = form.ChooseFromLists;
                             var formItemList = formLists.Item(cfl.ChooseFromListUID);
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             mi.Points.SetCurrentLine(itemEvent.Row - 1);
                             try
                             {
@@ -461,7 +461,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             DataSelectorType = cfl.ChooseFromListUID;
                             DataSelectorRowNo = itemEvent.Row - 1;
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             // Reads the aspect class from the row being edited. A blank class
                             // falls back to the "--" branch of the aspect query.
                             mi.Aspects.SetCurrentLine(itemEvent.Row - 1);
@@ -496,7 +496,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             DataSelectorType = cfl.ChooseFromListUID;
                             DataSelectorRowNo = itemEvent.Row - 1;
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             // The method class comes from the aspect row. The aspect-point lookup
                             // below reads it from the aspect-point row instead, but both use the
                             // same method query.
@@ -528,7 +528,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             DataSelectorType = cfl.ChooseFromListUID;
                             DataSelectorRowNo = itemEvent.Row - 1;
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             // Same method lookup as for aspects, but driven by the aspect-point
                             // row.
                             mi.AspectPoints.SetCurrentLine(itemEvent.Row - 1);
@@ -645,7 +645,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             DataSelectorType = cfl.ChooseFromListUID;
                             DataSelectorRowNo = itemEvent.Row - 1;
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             var miCode = mi.Code;
                             // With no item code, ML.GetCurrentMIAspects has nothing to filter by,
                             // so the handler returns. Bubbling is left on, so the standard lookup
@@ -688,7 +688,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             DataSelectorType = cfl.ChooseFromListUID;
                             DataSelectorRowNo = itemEvent.Row - 1;
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             var miCode = mi.Code;
                             // Same early return as for aspects: without an item code the standard
                             // list opens unchanged and no dialog is prepared.
@@ -701,7 +701,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             // aspect-point rows, leaving out this row's own point, so the dialog
                             // cannot offer a duplicate aspect/point pair. The current row's point
                             // stays selectable.
-                            var points = string.Join("', N'", ((IEnumerable<API.Documents.PlantMaintenance.MaintainableItem.IAspectPoint>)mi.AspectPoints).Where(x => x.U_Aspect == aspect && x.U_PointId != point).Select(x => (x.U_PointId ?? "").Replace("'", "''")).ToList());
+                            var points = string.Join("', N'", mi.AspectPoints.Where(x => x.U_Aspect == aspect && x.U_PointId != point).Select(x => (x.U_PointId ?? "").Replace("'", "''")).ToList());
                             // The NOT IN filter is appended only when at least one point was
                             // found. An empty list would produce "not in (N'')", which still
                             // matches every non-empty id but is avoided by sending no clause at
@@ -739,7 +739,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             DataSelectorType = cfl.ChooseFromListUID;
                             DataSelectorRowNo = itemEvent.Row - 1;
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             var miCode = mi.Code;
                             // Without an item code no dialog is prepared, and the standard lookup
                             // is left to open.
@@ -781,7 +781,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             DataSelectorType = cfl.ChooseFromListUID;
                             DataSelectorRowNo = itemEvent.Row - 1;
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             // The condition class comes from the condition row being edited. A
                             // blank class uses the "--" branch of the query.
                             mi.Conditions.SetCurrentLine(itemEvent.Row - 1);
@@ -812,7 +812,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             var formLists = form.ChooseFromLists;
                             var formItemList = formLists.Item(cfl.ChooseFromListUID);
                             var mi = DF.CreateDocument("", ObjectTypes.MaintainableItem) as API.Documents.PlantMaintenance.MaintainableItem.IMaintainableItem;
-                            (mi as UIUDOBean).LoadFromForm(form);
+                            mi.LoadFromForm(form);
                             try
                             {
                                 // The meter type filter is built from the whole item as loaded

@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     if (data[data.Keys[0]].Count > 0)
                                     {
                                         IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                        mainMaintenanceItem.LoadFromForm(form, true);
                                         API.Documents.PlantMaintenance.MaintainableItem.MaintainableItem maintenanceItem = (mainMaintenanceItem as API.Documents.PlantMaintenance.MaintainableItem.MaintainableItem);
                                         maintenanceItem.U_ParentMICode = (string)data[data.Keys[0]]["Code"];
                                         maintenanceItem.U_ParentMIName = (string)data[data.Keys[0]]["U_Description"];
@@ -82,7 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         // and overwrite whatever the screen held.
                                         maintenanceItem.U_Branch = (string)data[data.Keys[0]]["U_Branch"];
                                         maintenanceItem.U_Department = (string)data[data.Keys[0]]["U_Department"];
-                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                        mainMaintenanceItem.LoadToForm(form);
                                         // Only OK mode is moved to update mode. Add and find modes
                                         // are left as they are, so a new record stays in add mode.
                                         if (form.Mode == BoFormMode.fm_OK_MODE)
@@ -119,7 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (DataSelectorRowNo == -1) break;
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     // The cast to the concrete EffectiveMeter type gives access to
                                     // SetCurrentLine. The line must be chosen before the field
                                     // writes, or they land on whichever line is current.
@@ -129,7 +129,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     effectiveMeter.SetCurrentLine(DataSelectorRowNo);
                                     effectiveMeter.U_AspectPointId = (string)data[data.Keys[0]]["U_AspectPointId"];
                                     effectiveMeter.U_AspectPointDescription = (string)data[data.Keys[0]]["U_Description"];
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -143,14 +143,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(pointLinkedMACode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     // SetCurrentLine must run before the assignments, because the
                                     // Points accessors write to the current line.
                                     mainMaintenanceItem.Points.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.Points.U_LinkedMICode = pointLinkedMACode;
                                     mainMaintenanceItem.Points.U_LinkedMIClassCode = (string)data[data.Keys[0]]["U_MIClass"];
                                     mainMaintenanceItem.Points.U_LinkedMICategory = (string)data[data.Keys[0]]["U_MICategory"];
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -161,7 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(pointMESIPCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     // A selected point takes the code, description and category
                                     // from the picked row.
                                     Point point = (mainMaintenanceItem.Points as Point);
@@ -169,7 +169,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     point.U_MESIPCode = pointMESIPCode;
                                     point.U_MESIPDescription = (string)data[data.Keys[0]]["U_Description"];
                                     point.U_MESIPCategory = (string)data[data.Keys[0]]["U_Category"];
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -180,12 +180,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(asppointMESIPCodes))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     // Only the code is copied for aspect points. No description is
                                     // taken from the picked row.
                                     mainMaintenanceItem.AspectPoints.U_MESRWID = asppointMESIPCodes;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -196,7 +196,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(pointType))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     Point point = (mainMaintenanceItem.Points as Point);
                                     point.SetCurrentLine(DataSelectorRowNo);
                                     // Choosing a point type also sets its class, taken from the
@@ -205,7 +205,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     point.U_PointTypeDescription = (string)data[data.Keys[0]]["U_Description"];
                                     point.U_ClassCode = (string)data[data.Keys[0]]["U_ClassCode"];
                                     point.U_ClassDescription = (string)data[data.Keys[0]]["ClassDescription"];
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -216,7 +216,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspect))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     // Choosing an aspect also copies its class and meter unit into
                                     // the line, so the unit always matches the picked aspect.
                                     Aspect aspectItem = (mainMaintenanceItem.Aspects as Aspect);
@@ -226,7 +226,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     aspectItem.U_AspectClassCode = (string)data[data.Keys[0]]["U_ClassCode"];
                                     aspectItem.U_AspectClassDescription = (string)data[data.Keys[0]]["ClassDescription"];
                                     aspectItem.U_Uom = (string)data[data.Keys[0]]["U_MeterUnit"];
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -239,14 +239,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectsMethods))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     Aspect aspectItem = (mainMaintenanceItem.Aspects as Aspect);
                                     aspectItem.SetCurrentLine(DataSelectorRowNo);
                                     aspectItem.U_MethodCode = aspectsMethods;
                                     aspectItem.U_MethodDescription = (string)data[data.Keys[0]]["U_Description"];
                                     aspectItem.U_MethodClassCode = (string)data[data.Keys[0]]["U_ClassCode"];
                                     aspectItem.U_MethodClassDescription = (string)data[data.Keys[0]]["ClassDescription"];
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -257,11 +257,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectPointsMethods))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MethodCode = aspectPointsMethods;
                                     mainMaintenanceItem.AspectPoints.U_MethodClassCode = (string)data[data.Keys[0]]["U_ClassCode"];
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -275,10 +275,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectMinStdMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.Aspects.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.Aspects.U_MinStdWO = aspectMinStdMOCode;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -289,10 +289,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectMaxStdMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.Aspects.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.Aspects.U_MaxStdWO = aspectMaxStdMOCode;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -303,10 +303,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectMinPMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.Aspects.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.Aspects.U_MinPrevWO = aspectMinPMOCode;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -317,10 +317,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectMaxPMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.Aspects.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.Aspects.U_MaxPrevWO = aspectMaxPMOCode;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -331,10 +331,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectMinExMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.Aspects.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.Aspects.U_MinExtremeWO = aspectMinExMOCode;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -345,10 +345,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspectMaxExMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.Aspects.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.Aspects.U_MaxExtremeWO = aspectMaxExMOCode;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -366,7 +366,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         if (DataSelectorRowNo == -1)
                                             break;
                                         IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                        mainMaintenanceItem.LoadFromForm(form, true);
                                         AspectPoint aspectPoints = (mainMaintenanceItem.AspectPoints as AspectPoint);
                                         aspectPoints.SetCurrentLine(DataSelectorRowNo);
                                         aspectPoints.U_Aspect = (string)data[data.Keys[0]]["U_Aspect"];
@@ -389,7 +389,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         // The line date is stamped with the local time of the
                                         // pick, not a date taken from the picked row.
                                         aspectPoints.U_Date = DateTime.Now;
-                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                        mainMaintenanceItem.LoadToForm(form);
                                         if (form.Mode == BoFormMode.fm_OK_MODE)
                                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                                     }
@@ -406,7 +406,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         if (DataSelectorRowNo == -1)
                                             break;
                                         IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                        mainMaintenanceItem.LoadFromForm(form, true);
                                         AspectPoint aspectPoint = (mainMaintenanceItem.AspectPoints as AspectPoint);
                                         aspectPoint.SetCurrentLine(DataSelectorRowNo);
                                         aspectPoint.U_PointId = (string)data[data.Keys[0]]["U_PointId"];
@@ -416,7 +416,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         // The line date is stamped again, so it shows the time of
                                         // the latest pick on that line.
                                         aspectPoint.U_Date = DateTime.Now;
-                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                        mainMaintenanceItem.LoadToForm(form);
                                         if (form.Mode == BoFormMode.fm_OK_MODE)
                                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                                     }
@@ -430,12 +430,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoPointType))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     AspectPoint AspectPoint = (mainMaintenanceItem.AspectPoints as AspectPoint);
                                     AspectPoint.SetCurrentLine(DataSelectorRowNo);
                                     AspectPoint.U_PointType = aspPoPointType;
                                     AspectPoint.U_PointTypeDescription = (string)data[data.Keys[0]]["U_Description"];
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -448,10 +448,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoMinstdMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MinStdWO = aspPoMinstdMOCode;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -462,10 +462,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoMaxstdMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MaxStdWO = aspPoMaxstdMOCode;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -476,10 +476,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoMinpmOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MinPrevWO = aspPoMinpmOCode;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -490,10 +490,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoMaxpmOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MaxPrevWO = aspPoMaxpmOCode;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -504,10 +504,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoMinExMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MinExtremeWO = aspPoMinExMOCode;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -518,10 +518,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 if (!string.IsNullOrEmpty(aspPoMaxExMOCode))
                                 {
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     mainMaintenanceItem.AspectPoints.SetCurrentLine(DataSelectorRowNo);
                                     mainMaintenanceItem.AspectPoints.U_MaxExtremeWO = aspPoMaxExMOCode;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -537,12 +537,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         if (DataSelectorRowNo == -1)
                                             break;
                                         IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                        mainMaintenanceItem.LoadFromForm(form, true);
                                         API.Documents.PlantMaintenance.MaintainableItem.Condition condition = (mainMaintenanceItem.Conditions as API.Documents.PlantMaintenance.MaintainableItem.Condition);
                                         condition.SetCurrentLine(DataSelectorRowNo);
                                         condition.U_Aspect = (string)data[data.Keys[0]]["U_Aspect"];
                                         condition.U_AspectDescription = (string)data[data.Keys[0]]["U_AspectDescription"];
-                                        (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                        mainMaintenanceItem.LoadToForm(form);
                                         if (form.Mode == BoFormMode.fm_OK_MODE)
                                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                                     }
@@ -557,7 +557,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 {
 
                                     IMaintainableItem mainMaintenanceItem = (IMaintainableItem)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintainableItem);
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                    mainMaintenanceItem.LoadFromForm(form, true);
                                     // Description and class are read after the form is loaded, but
                                     // before the line is chosen. They come only from the picked
                                     // row.
@@ -568,7 +568,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                     condition.U_Condition = condition1;
                                     condition.U_ConditionDescription = conditionDesc;
                                     condition.U_ConditionClass = conditionClass;
-                                    (mainMaintenanceItem as API.Core.UIUDOBean).LoadToForm(form);
+                                    mainMaintenanceItem.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }

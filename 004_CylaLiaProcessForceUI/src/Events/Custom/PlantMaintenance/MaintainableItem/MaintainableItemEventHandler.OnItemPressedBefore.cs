@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                         // the link and not the stored record.
                         dynamic dynamicMI = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
                         IMaintainableItem miMI = dynamicMI;
-                        (miMI as UIUDOBean).LoadFromForm(eventForm);   
+                        miMI.LoadFromForm(eventForm);   
                         if (!string.IsNullOrEmpty(miMI.U_MIClass))
                         {
                             var formMI = FormDispatcher.Dispatch("DORBEFEN_Class");                           
@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     case "MiCtgLnk":
                         dynamic dynamicMIC = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
                         IMaintainableItem miMIC = dynamicMIC;
-                        (miMIC as UIUDOBean).LoadFromForm(eventForm);
+                        miMIC.LoadFromForm(eventForm);
                         if (!string.IsNullOrEmpty(miMIC.U_MICategory))
                         {
                             var formMIC = FormDispatcher.Dispatch("DORBEFEN_Category");
@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     case "PMiCodeLnk":
                         dynamic dynamicParentMI = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
                         IMaintainableItem miMIParent = dynamicParentMI;
-                        (miMIParent as UIUDOBean).LoadFromForm(eventForm);
+                        miMIParent.LoadFromForm(eventForm);
                         if (!string.IsNullOrEmpty(miMIParent.U_ParentMICode))
                         {
                             FormOpener.OpenMasterDataForm("DORBEFEN_MainItem", miMIParent.U_ParentMICode, ObjectTypes.MaintainableItem);                           
@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     case "RscCodeLnk":
                         dynamic dynamicMR = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
                         IMaintainableItem miMR = dynamicMR;
-                        (miMR as UIUDOBean).LoadFromForm(eventForm);
+                        miMR.LoadFromForm(eventForm);
                         if (!string.IsNullOrEmpty(miMR.U_ResourceCode))
                         {
                             // The link shows the resource code, but the resource form is opened by
@@ -84,7 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     case "EquipNoLnk":
                         dynamic dynamicEC = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
                         IMaintainableItem miMIEC = dynamicEC;
-                        (miMIEC as UIUDOBean).LoadFromForm(eventForm);
+                        miMIEC.LoadFromForm(eventForm);
                         // An equipment card is identified by both the item code and the card
                         // number, so both are needed before looking up its id.
                         if (!string.IsNullOrEmpty(miMIEC.U_ItemCode) && !string.IsNullOrEmpty(miMIEC.U_EquipmentCard))
@@ -101,7 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     case "ReadDocLnk":
                         dynamic dynamicRD = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
                         IMaintainableItem miRD = dynamicRD;
-                        (miRD as UIUDOBean).LoadFromForm(eventForm);
+                        miRD.LoadFromForm(eventForm);
                         // Whitespace-only document numbers are treated as empty here, unlike the
                         // other links, which check only for null or empty.
                         if (!string.IsNullOrWhiteSpace(miRD.U_ReadingDocNo))
@@ -155,7 +155,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             eventForm.Freeze(true);
                             dynamic dynamicBB = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
                             IMaintainableItem miRDBB = dynamicBB;
-                            (miRDBB as UIUDOBean).LoadFromForm(eventForm);
+                            miRDBB.LoadFromForm(eventForm);
                             var items = eventForm.Items;
                             var item = items.Item("DORBEFEN_MIT2");
                             var matrix = item.Specific as Matrix;
@@ -198,7 +198,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             eventForm.Freeze(true);
                             dynamic dynamicDisplay = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
                             IMaintainableItem miDisplay = dynamicDisplay;
-                            (miDisplay as UIUDOBean).LoadFromForm(eventForm);
+                            miDisplay.LoadFromForm(eventForm);
                             int selectedRow = MaintainableItemUITools.GetSelectedRow(eventForm, "DORBEFEN_MIT2");
                             // GetSelectedRow returns -1 when no row is selected, in which case
                             // nothing is shown.
@@ -252,7 +252,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                             eventForm.Freeze(true);
                             dynamic dynamicDelete = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
                             IMaintainableItem miDelete = dynamicDelete;
-                            (miDelete as UIUDOBean).LoadFromForm(eventForm);
+                            miDelete.LoadFromForm(eventForm);
                             int selectedRow = MaintainableItemUITools.GetSelectedRow(eventForm, "DORBEFEN_MIT2");
                             // -1 means no row is selected, so nothing is deleted.
                             if (selectedRow != -1)
@@ -268,7 +268,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         // writes the shortened list back to the screen, and
                                         // nothing reaches the database until the form is saved.
                                         miDelete.Attachments.DelRowAtPos(selectedRow - 1);
-                                        (miDelete as UIUDOBean).LoadToForm(eventForm);
+                                        miDelete.LoadToForm(eventForm);
                                     }
                                 }
                             }

@@ -48,8 +48,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                         // case must repeat these three steps before it reads a
                                         // field.
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.EffectiveMeters as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.EffectiveMeters.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.EffectiveMeters.U_EMType))
                                         {
@@ -64,8 +64,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("PhsMICode"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.EffectiveMeters as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.EffectiveMeters.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.EffectiveMeters.U_PhysicalMICode))
                                         {
@@ -80,8 +80,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("ReadDocNo"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.EffectiveMeters as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.EffectiveMeters.SetCurrentLine(itemEvent.Row - 1);
 
                                         // A reading document number of "0" is treated the same as
                                         // an empty one. The column can hold zero when no reading
@@ -99,8 +99,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("MainOrdNo"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.EffectiveMeters as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.EffectiveMeters.SetCurrentLine(itemEvent.Row - 1);
 
                                         // As with the reading document, "0" counts as no linked
                                         // maintenance order. Only a non-empty, non-zero number
@@ -125,8 +125,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("PointType"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Points as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Points.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Points.U_PointType))
                                         {
@@ -137,8 +137,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("PointClass"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Points as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Points.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Points.U_ClassCode))
                                         {
@@ -150,8 +150,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("MESIPCode"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Points as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Points.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Points.U_MESIPCode))
                                         {
@@ -165,8 +165,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("LinkedMI"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Points as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Points.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Points.U_LinkedMICode))
                                         {
@@ -181,8 +181,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("LinkMIClas"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Points as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Points.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Points.U_LinkedMIClassCode))
                                         {
@@ -197,8 +197,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("LinkMICat"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Points as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Points.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Points.U_LinkedMICategory))
                                         {
@@ -220,8 +220,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("Aspect"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Aspects as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Aspects.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Aspects.U_Aspect))
                                         {
@@ -232,8 +232,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspClass"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Aspects as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Aspects.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Aspects.U_AspectClassCode))
                                         {
@@ -245,8 +245,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMethod"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Aspects as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Aspects.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Aspects.U_MethodCode))
                                         {
@@ -257,8 +257,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMetClas"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Aspects as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Aspects.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Aspects.U_MethodClassCode))
                                         {
@@ -270,8 +270,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspUoM"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Aspects as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Aspects.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Aspects.U_Uom))
                                         {
@@ -283,8 +283,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMinSWO"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Aspects as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Aspects.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Aspects.U_MinStdWO))
                                         {
@@ -297,8 +297,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMaxSWO"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Aspects as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Aspects.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Aspects.U_MaxStdWO))
                                         {
@@ -309,8 +309,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMinPWO"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Aspects as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Aspects.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Aspects.U_MinPrevWO))
                                         {
@@ -323,8 +323,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMaxPWO"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Aspects as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Aspects.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Aspects.U_MaxPrevWO))
                                         {
@@ -337,8 +337,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMinExWO"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Aspects as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Aspects.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Aspects.U_MinExtremeWO))
                                         {
@@ -349,8 +349,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMaxExWO"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Aspects as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Aspects.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Aspects.U_MaxExtremeWO))
                                         {
@@ -373,8 +373,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("Aspect"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.AspectPoints as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.AspectPoints.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.AspectPoints.U_Aspect))
                                         {
@@ -386,8 +386,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("PointType"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.AspectPoints as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.AspectPoints.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.AspectPoints.U_PointType))
                                         {
@@ -399,8 +399,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("MESRWID"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.AspectPoints as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.AspectPoints.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.AspectPoints.U_MESRWID))
                                         {
@@ -416,8 +416,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMethod"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.AspectPoints as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.AspectPoints.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.AspectPoints.U_MethodCode))
                                         {
@@ -429,8 +429,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspUoM"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.AspectPoints as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.AspectPoints.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.AspectPoints.U_Uom))
                                         {
@@ -442,8 +442,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMinSWO"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.AspectPoints as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.AspectPoints.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.AspectPoints.U_MinStdWO))
                                         {
@@ -454,8 +454,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMaxSWO"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.AspectPoints as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.AspectPoints.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.AspectPoints.U_MaxStdWO))
                                         {
@@ -466,8 +466,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMinPWO"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.AspectPoints as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.AspectPoints.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.AspectPoints.U_MinPrevWO))
                                         {
@@ -479,8 +479,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMaxPWO"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.AspectPoints as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.AspectPoints.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.AspectPoints.U_MaxPrevWO))
                                         {
@@ -492,8 +492,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMinExWO"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.AspectPoints as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.AspectPoints.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.AspectPoints.U_MinExtremeWO))
                                         {
@@ -505,8 +505,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("AspMaxExWO"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.AspectPoints as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.AspectPoints.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.AspectPoints.U_MaxExtremeWO))
                                         {
@@ -527,8 +527,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("CondPtType"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Conditions as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Conditions.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Conditions.U_PointType))
                                         {
@@ -539,8 +539,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("Aspect"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Conditions as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Conditions.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Conditions.U_Aspect))
                                         {
@@ -551,8 +551,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("Condition"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Conditions as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Conditions.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Conditions.U_Condition))
                                         {
@@ -566,8 +566,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                                 case ("CondClass"):
                                     {
                                         IMaintainableItem maintenanceItem = (IMaintainableItem)UdoFactoryClass.CreateDocument((""), ObjectTypes.MaintainableItem);
-                                        (maintenanceItem as UIUDOBean).LoadFromForm(form);
-                                        (maintenanceItem.Conditions as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        maintenanceItem.LoadFromForm(form);
+                                        maintenanceItem.Conditions.SetCurrentLine(itemEvent.Row - 1);
 
                                         if (!string.IsNullOrEmpty(maintenanceItem.Conditions.U_ConditionClass))
                                         {

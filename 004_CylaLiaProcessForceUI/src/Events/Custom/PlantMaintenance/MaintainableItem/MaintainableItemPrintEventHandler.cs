@@ -22,7 +22,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             var form = Core.Connection.ConnectionHolder.Application.Forms.Item(eventInfo.FormUID);
             try
             {
-                (maintainableItem as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                maintainableItem.LoadFromForm(form);
                 // The document number becomes the print key that the layout resolves the item by.
                 eventInfo.LayoutKey = maintainableItem.DocEntry.ToString();
             }

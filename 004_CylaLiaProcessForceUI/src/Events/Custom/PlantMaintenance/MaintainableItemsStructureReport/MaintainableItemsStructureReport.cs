@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         {
             Form form = itemEvent.CurrentForm;
 
-            ChooseFromListEvent cflEvent = (ChooseFromListEvent)itemEvent.CFL_Event;
+            ChooseFromListEvent cflEvent = itemEvent.CFL_Event;
             SAPbouiCOM.DataTable selectedObjects = cflEvent.SelectedObjects;
 
             try
@@ -86,7 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     }
                     finally
                     {
-                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)rows);
+                        CylaLia.Core.DI.Tools.Memory.ReleaseComObject(rows);
                     }
                 }
             }
@@ -94,9 +94,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             {
                 // The selection table, the event and the form are released on every path,
                 // including find mode and an empty selection.
-                CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)selectedObjects);
-                CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)cflEvent);
-                CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)form);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(selectedObjects);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(cflEvent);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
             }
         }
 
@@ -131,7 +131,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             }
             finally
             {
-                CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)form);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
             }
         }
 
@@ -224,7 +224,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
             }
             finally
             {
-                CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)form);
+                CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
             }
         }
 

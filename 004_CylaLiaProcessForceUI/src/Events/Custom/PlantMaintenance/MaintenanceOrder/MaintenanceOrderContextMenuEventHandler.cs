@@ -153,9 +153,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // opened. The copy is built from the data as shown, including unsaved edits.
                     case "DORBEFEN_Duplicate":
                         IMaintenanceOrder oldOne = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                        (oldOne as UIUDOBean).LoadFromForm(form);                        
+                        oldOne.LoadFromForm(form);                        
                         var newFormType = FormDispatcher.Dispatch("DORBEFEN_MainOrd");
-                        Form newForm = (Form)newFormType.LoadForm();
+                        Form newForm = newFormType.LoadForm();
                         try
                         {
                             newForm.Freeze(true);
@@ -164,9 +164,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             // fills.
                             newForm.Mode = BoFormMode.fm_ADD_MODE;
                             IMaintenanceOrder mordData = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                            (mordData as UIUDOBean).LoadFromForm(newForm);
+                            mordData.LoadFromForm(newForm);
                             MaintenanceOrderUITools.DuplicateMaintenaceOrder(oldOne, mordData);
-                            (mordData as UIUDOBean).LoadToForm(newForm);
+                            mordData.LoadToForm(newForm);
                             try
                             {
                                 // Series are set after LoadToForm so the copied header does not
@@ -354,7 +354,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                    (mtBean as UIUDOBean).LoadFromForm(form);
+                    mtBean.LoadFromForm(form);
                     mtBean.Tasks.SetCurrentLine(rowPos);
 
                     // The task's U_LineNum must be read while that task is the current line.
@@ -367,7 +367,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     MaintenanceOrderTools.DeleteChecklistFromUdo(mtBean, currentTaskRow);
 
                     mtBean.Tasks.DelRowAtPos(rowPos);
-                    (mtBean as UIUDOBean).LoadToForm(form);
+                    mtBean.LoadToForm(form);
 
                     // Changing grid rows does not by itself leave OK mode. Switching to update
                     // mode lets the user save. Add mode is left unchanged.
@@ -415,7 +415,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                    (mtBean as UIUDOBean).LoadFromForm(form);
+                    mtBean.LoadFromForm(form);
 
                     mtBean.Checklists.SetCurrentLine(checkbookRowPosition);
 
@@ -469,7 +469,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     mtBean.Checklists.U_MainOrderStatus = tmpChecklistRow.MainOrderStatus;
                     mtBean.Checklists.U_MainOrderPriority = tmpChecklistRow.MainOrderPriority;
 
-                    (mtBean as UIUDOBean).LoadToForm(form);
+                    mtBean.LoadToForm(form);
 
                     if (form.Mode == BoFormMode.fm_OK_MODE)
                     {
@@ -505,13 +505,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                    (mtBean as UIUDOBean).LoadFromForm(form);
+                    mtBean.LoadFromForm(form);
                     // Maps the clicked matrix row to its position in the full checklist collection
                     // before deleting.
                     int tmpRow = MaintenanceOrderUITools.GetCheckListUdoRowNum(form, checklistEventRow);
                     mtBean.Checklists.DelRowAtPos(tmpRow);
 
-                    (mtBean as UIUDOBean).LoadToForm(form);
+                    mtBean.LoadToForm(form);
 
                     if (form.Mode == BoFormMode.fm_OK_MODE)
                     {
@@ -545,14 +545,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                    (mtBean as UIUDOBean).LoadFromForm(form);
+                    mtBean.LoadFromForm(form);
                     mtBean.RouteMaintenanceOrders.SetCurrentLine(rowPos);
 
                     int curRouteTemplateLine = mtBean.RouteMaintenanceOrders.U_LineNum;
 
                     MaintenanceOrderTools.DeleteRouteTemplateFromUdo(mtBean, curRouteTemplateLine);
 
-                    (mtBean as UIUDOBean).LoadToForm(form);
+                    mtBean.LoadToForm(form);
 
                     if (form.Mode == BoFormMode.fm_OK_MODE)
                     {
@@ -595,7 +595,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                    (mtBean as UIUDOBean).LoadFromForm(form);
+                    mtBean.LoadFromForm(form);
                     mtBean.RouteTasks.SetCurrentLine(curRowNum);
 
                     int tmpMainOrderLineNo = mtBean.RouteTasks.U_MainOrderLineNo;
@@ -613,7 +613,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     mtBean.RouteTasks.U_Trade = tmpTrade;
                     mtBean.RouteTasks.U_EstimatedDuration = tmpEstimatedDuration;
                     mtBean.RouteTasks.U_PeopleRequired = tmpPeopleRequired;                    
-                    (mtBean as UIUDOBean).LoadToForm(form);
+                    mtBean.LoadToForm(form);
 
                     if (form.Mode == BoFormMode.fm_OK_MODE)
                     {
@@ -653,7 +653,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                    (mtBean as UIUDOBean).LoadFromForm(form);
+                    mtBean.LoadFromForm(form);
 
                     mtBean.RouteTasks.SetCurrentLine(curRowNum);
 
@@ -666,7 +666,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     
                     mtBean.RouteTasks.DelRowAtPos(curRowNum);
 
-                    (mtBean as UIUDOBean).LoadToForm(form);
+                    mtBean.LoadToForm(form);
 
                     if (form.Mode == BoFormMode.fm_OK_MODE)
                     {
@@ -707,7 +707,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                    (mtBean as UIUDOBean).LoadFromForm(form);
+                    mtBean.LoadFromForm(form);
 
                     mtBean.RouteChecklists.SetCurrentLine(udoRow);
 
@@ -756,7 +756,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     mtBean.RouteChecklists.U_TemplateMO = tmpChecklistRow.TemplateMO;
                     mtBean.RouteChecklists.U_MainOrderStatus = tmpChecklistRow.MainOrderStatus;
                     mtBean.RouteChecklists.U_MainOrderPriority = tmpChecklistRow.MainOrderPriority;
-                    (mtBean as UIUDOBean).LoadToForm(form);
+                    mtBean.LoadToForm(form);
 
                     if (form.Mode == BoFormMode.fm_OK_MODE)
                     {
@@ -792,11 +792,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                    (mtBean as UIUDOBean).LoadFromForm(form);
+                    mtBean.LoadFromForm(form);
 
                     mtBean.RouteChecklists.DelRowAtPos(udoRow);
                     
-                    (mtBean as UIUDOBean).LoadToForm(form);
+                    mtBean.LoadToForm(form);
 
                     if (form.Mode == BoFormMode.fm_OK_MODE)
                     {
@@ -829,11 +829,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                    (mtBean as UIUDOBean).LoadFromForm(form);
+                    mtBean.LoadFromForm(form);
 
                     mtBean.RouteTools.DelRowAtPos(udoRow);
                     
-                    (mtBean as UIUDOBean).LoadToForm(form);
+                    mtBean.LoadToForm(form);
 
                     if (form.Mode == BoFormMode.fm_OK_MODE)
                     {
@@ -867,7 +867,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                    (mtBean as UIUDOBean).LoadFromForm(form);
+                    mtBean.LoadFromForm(form);
                     mtBean.RouteTools.SetCurrentLine(curRowNum);
 
                     int tmpMainOrderLineNo = mtBean.RouteTools.U_MainOrderLineNo;
@@ -888,7 +888,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     mtBean.RouteTools.U_SerialNo = tmpSerialNo;
                     mtBean.RouteTools.U_Description = tmpDescription;
 
-                    (mtBean as UIUDOBean).LoadToForm(form);
+                    mtBean.LoadToForm(form);
 
                     if (form.Mode == BoFormMode.fm_OK_MODE)
                     {
@@ -922,9 +922,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                    (mtBean as UIUDOBean).LoadFromForm(form);
+                    mtBean.LoadFromForm(form);
                     mtBean.RouteMaterials.DelRowAtPos(udoRow);
-                    (mtBean as UIUDOBean).LoadToForm(form);
+                    mtBean.LoadToForm(form);
 
                     if (form.Mode == BoFormMode.fm_OK_MODE)
                     {
@@ -958,7 +958,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrder mtBean = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-                    (mtBean as UIUDOBean).LoadFromForm(form);
+                    mtBean.LoadFromForm(form);
                     mtBean.RouteMaterials.SetCurrentLine(curRowNum);
 
                     int tmpMainOrderLineNo = mtBean.RouteMaterials.U_MainOrderLineNo;
@@ -979,7 +979,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     mtBean.RouteMaterials.U_WhsCode = tmpWhsCode;
                     mtBean.RouteMaterials.U_IssueType = tmpIssueType;
 
-                    (mtBean as UIUDOBean).LoadToForm(form);
+                    mtBean.LoadToForm(form);
 
                     if (form.Mode == BoFormMode.fm_OK_MODE)
                     {
@@ -1039,7 +1039,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 string uiksKey = docIdTextbox.Value;
 
                 IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.MaintenanceOrder) as IMaintenanceOrder;
-                (maintenanceOrder as IUDOBean).GetByKey(uiksKey);
+                maintenanceOrder.GetByKey(uiksKey);
                 #endregion                
 
                 #region Get Documents Collection
@@ -1159,13 +1159,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             }
 
             IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder) as IMaintenanceOrder;
-            (maintenanceOrder as UIUDOBean).LoadFromForm(form);
+            maintenanceOrder.LoadFromForm(form);
             int docEntry = maintenanceOrder.DocEntry;
 
             // The order is loaded again by DocEntry, so document lines come from the saved order,
             // not from values on the form.
             maintenanceOrder = UdoFactoryClass.CreateDocument(objectType: ObjectTypes.MaintenanceOrder);
-            (maintenanceOrder as IUDOBean).GetByKey(docEntry.ToString());
+            maintenanceOrder.GetByKey(docEntry.ToString());
             maintenanceOrder.Documents.SetCurrentLine(row - 1);
 
             string itemCode = maintenanceOrder.Documents.U_ItemCode;

@@ -18,16 +18,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             IMaintenanceOrder udo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-            (udo as UIUDOBean).LoadFromForm(businessObjectInfo.CurrentForm, true);
-            if (!(udo as UIUDOBean).LoadToFormBeforeAdd(businessObjectInfo.CurrentForm))
+            udo.LoadFromForm(businessObjectInfo.CurrentForm, true);
+            if (!udo.LoadToFormBeforeAdd(businessObjectInfo.CurrentForm))
                 SetBubbleEvent(false);
         }
 
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             IMaintenanceOrder udo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-            (udo as UIUDOBean).LoadFromForm(businessObjectInfo.CurrentForm, true);
-            if (!(udo as UIUDOBean).LoadToFormBeforeUpdate(businessObjectInfo.CurrentForm))
+            udo.LoadFromForm(businessObjectInfo.CurrentForm, true);
+            if (!udo.LoadToFormBeforeUpdate(businessObjectInfo.CurrentForm))
                 SetBubbleEvent(false);
         }
 
@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
         {
             Form form = businessObjectInfo.CurrentForm;
             IMaintenanceOrder udo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-            (udo as UIUDOBean).LoadFromForm(form);
+            udo.LoadFromForm(form);
             MaintenanceOrderEventHandler.LoadMaterialTemplatesComboValues(form, udo);
             MaintenanceOrderEventHandler.ClearMaterialListDataSourcess(form);
             MaintenanceOrderEventHandler.ClearCurrentTablesAndMatrixes(form);

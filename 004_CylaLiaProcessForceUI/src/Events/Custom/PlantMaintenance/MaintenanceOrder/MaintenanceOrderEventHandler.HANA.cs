@@ -25,11 +25,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             IMaintenanceOrderTemplate doc = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
             // A nonzero result from GetByKey means the template could not be loaded, so the order
             // is left untouched and no route line is filled.
-            if (((IUDOBean)doc).GetByKey(docId) != 0)
+            if (doc.GetByKey(docId) != 0)
                 return;
 
             var lastRouteMOLineNum = (from x in udo.RouteMaintenanceOrders select x.U_LineNum).Max();
-            ((IUDOChildBean)udo.RouteMaintenanceOrders).SetCurrentLine(routeRowNo);
+            udo.RouteMaintenanceOrders.SetCurrentLine(routeRowNo);
             // A route line not yet saved has no number: it takes the next one now, which the save
             // keeps, so the task, material and tool rows below point to it after a Find too.
             if (udo.RouteMaintenanceOrders.U_LineNum == 0)
@@ -67,11 +67,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             // The route line number must be read before Add(), because the task, material and tool
             // rows below use it to point back to this route line.
             var currRouteMOLineNum = udo.RouteMaintenanceOrders.U_LineNum;
-            ((IUDOChildBean)udo.RouteMaintenanceOrders).Add();
+            udo.RouteMaintenanceOrders.Add();
 
             foreach (var task in from x in doc.Tasks orderby x.U_Sequence select x)
             {
-                ((IUDOChildBean)udo.RouteTasks).SetCurrentLine(((IUDOChildBean)udo.RouteTasks).Count - 1);
+                udo.RouteTasks.SetCurrentLine(udo.RouteTasks.Count - 1);
                 udo.RouteTasks.U_Sequence = task.U_Sequence;
                 udo.RouteTasks.U_MainOrderLineNo = currRouteMOLineNum;
                 udo.RouteTasks.U_TaskCode = task.U_TaskCode;
@@ -84,7 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // keeps, so the route grids' rows find it and the checklist lines below point to it.
                 ((ChildBeans)udo.RouteTasks).NumberLines("LineId");
                 var currRouteTaskLineNum = udo.RouteTasks.U_LineNum;
-                ((IUDOChildBean)udo.RouteTasks).Add();
+                udo.RouteTasks.Add();
 
                 // Checklists are sorted by sequence inside each task, so they keep the template
                 // order under their task.
@@ -96,7 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     if (checkList.U_TaskLineNum != task.U_LineNum)
                         continue;
 
-                    ((IUDOChildBean)udo.RouteChecklists).SetCurrentLine(((IUDOChildBean)udo.RouteChecklists).Count - 1);
+                    udo.RouteChecklists.SetCurrentLine(udo.RouteChecklists.Count - 1);
                     udo.RouteChecklists.U_Sequence = checkList.U_Sequence;
                     // currRouteTaskLineNum is taken before the task's Add(), so each checklist
                     // points to the route task just written.
@@ -119,13 +119,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     udo.RouteChecklists.U_MainOrderPriority = checkList.U_MainOrderPriority;
 
                     ((ChildBeans)udo.RouteChecklists).NumberLines("LineId");
-                    ((IUDOChildBean)udo.RouteChecklists).Add();
+                    udo.RouteChecklists.Add();
                 }
             }
 
             foreach (var material in doc.Materials)
             {
-                ((IUDOChildBean)udo.RouteMaterials).SetCurrentLine(((IUDOChildBean)udo.RouteMaterials).Count - 1);
+                udo.RouteMaterials.SetCurrentLine(udo.RouteMaterials.Count - 1);
                 udo.RouteMaterials.U_MainOrderLineNo = currRouteMOLineNum;
                 // The material list code, name and class come from the template header, so every
                 // copied material row repeats the same list values.
@@ -140,12 +140,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 udo.RouteMaterials.U_IssueType = material.U_IssueType;
 
                 ((ChildBeans)udo.RouteMaterials).NumberLines("LineId");
-                ((IUDOChildBean)udo.RouteMaterials).Add();
+                udo.RouteMaterials.Add();
             }
 
             foreach (var tool in doc.Tools)
             {
-                ((IUDOChildBean)udo.RouteTools).SetCurrentLine(((IUDOChildBean)udo.RouteTools).Count - 1);
+                udo.RouteTools.SetCurrentLine(udo.RouteTools.Count - 1);
                 udo.RouteTools.U_MainOrderLineNo = currRouteMOLineNum;
                 udo.RouteTools.U_ItemCode = tool.U_ItemCode;
                 udo.RouteTools.U_ItemName = tool.U_ItemName;
@@ -159,7 +159,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 udo.RouteTools.U_MO = tool.U_MO;
 
                 ((ChildBeans)udo.RouteTools).NumberLines("LineId");
-                ((IUDOChildBean)udo.RouteTools).Add();
+                udo.RouteTools.Add();
             }
         }
 

@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         case "CFL_RouteMainOrders":
                             {
                                 IMaintenanceOrder udo = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-                                (udo as UIUDOBean).LoadFromForm(form, true);
+                                udo.LoadFromForm(form, true);
                                 switch (DataSelectorType)
                                 {
                                     case "CFL_MatListMICode":
@@ -128,7 +128,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                         udo.RouteMaintenanceOrders.U_MO = picked["DocEntry"].ToString();
                                         break;
                                 }
-                                (udo as UIUDOBean).LoadToForm(form);
+                                udo.LoadToForm(form);
                                 break;
                             }
                         default:

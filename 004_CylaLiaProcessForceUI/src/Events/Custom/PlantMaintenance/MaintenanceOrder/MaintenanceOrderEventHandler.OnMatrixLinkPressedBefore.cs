@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "TaskCode":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     // Matrix rows are 1-based and UDO lines are 0-based, so grid
                                     // row 1 maps to line 0. Without the minus one, the code would
                                     // read the next line's task code, and clicking the last row
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "Trade":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     maintenanceOrderUDF.Tasks.SetCurrentLine(itemEvent.Row - 1);
                                     if (string.IsNullOrEmpty(maintenanceOrderUDF.Tasks.U_Trade))
                                     {
@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "CheckCode":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     // Checklist rows cannot use Row - 1. The grid row is mapped to
                                     // a UDO line number by GetCheckListUdoRowNum, so the visible
                                     // order need not match the stored order.
@@ -92,7 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "MeterType":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     maintenanceOrderUDF.Checklists.SetCurrentLine(MaintenanceOrderUITools.GetCheckListUdoRowNum(Form, itemEvent.Row));
                                     if (string.IsNullOrEmpty(maintenanceOrderUDF.Checklists.U_MeterType))
                                     {
@@ -106,7 +106,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "MeterRead":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     maintenanceOrderUDF.Checklists.SetCurrentLine(MaintenanceOrderUITools.GetCheckListUdoRowNum(Form, itemEvent.Row));
                                     // A meter reading document link is followed only for
                                     // checkpoints of type MeterReading. The inspection case below
@@ -122,7 +122,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "InspRead":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     maintenanceOrderUDF.Checklists.SetCurrentLine(MaintenanceOrderUITools.GetCheckListUdoRowNum(Form, itemEvent.Row));
                                     // This is the mirror of the MeterRead case. Every non-meter
                                     // checkpoint type is treated as an inspection.
@@ -136,7 +136,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "Findings":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     maintenanceOrderUDF.Checklists.SetCurrentLine(MaintenanceOrderUITools.GetCheckListUdoRowNum(Form, itemEvent.Row));
                                     if (string.IsNullOrEmpty(maintenanceOrderUDF.Checklists.U_Findings))
                                     {
@@ -150,7 +150,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "MICode":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     maintenanceOrderUDF.Checklists.SetCurrentLine(MaintenanceOrderUITools.GetCheckListUdoRowNum(Form, itemEvent.Row));
                                     if (string.IsNullOrEmpty(maintenanceOrderUDF.Checklists.U_MICode))
                                     {
@@ -162,7 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "TemplateMO":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     maintenanceOrderUDF.Checklists.SetCurrentLine(MaintenanceOrderUITools.GetCheckListUdoRowNum(Form, itemEvent.Row));
                                     if (string.IsNullOrEmpty(maintenanceOrderUDF.Checklists.U_TemplateMO))
                                     {
@@ -174,7 +174,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "MODocument":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     maintenanceOrderUDF.Checklists.SetCurrentLine(MaintenanceOrderUITools.GetCheckListUdoRowNum(Form, itemEvent.Row));
                                     if (string.IsNullOrEmpty(maintenanceOrderUDF.Checklists.U_MainOrderDocument))
                                     {
@@ -437,7 +437,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "RevCode":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     string item = "";
                                     // line is dynamic because the four line collections are
                                     // different types exposing the same U_ItemCode, U_MICode and
@@ -488,7 +488,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "MICode":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     string ItemMainItemCode = "";
                                     dynamic line = null;
                                     switch (itemEvent.ItemUID)
@@ -520,7 +520,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "EQCard":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     string ItemCode = "", EquipmentCard = "";
                                     dynamic line = null;
                                     switch (itemEvent.ItemUID)
@@ -566,7 +566,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "TemplCode":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     maintenanceOrderUDF.RouteMaintenanceOrders.SetCurrentLine(itemEvent.Row - 1);
                                     if (string.IsNullOrEmpty(maintenanceOrderUDF.RouteMaintenanceOrders.U_Code))
                                     {
@@ -581,7 +581,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "MICode":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     maintenanceOrderUDF.RouteMaintenanceOrders.SetCurrentLine(itemEvent.Row - 1);
                                     if (string.IsNullOrEmpty(maintenanceOrderUDF.RouteMaintenanceOrders.U_MICode))
                                     {
@@ -593,7 +593,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "MODoc":
                                 {
                                     IMaintenanceOrder maintenanceOrderUDF = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_D_MaintenanceOrder);
-                                    (maintenanceOrderUDF as UIUDOBean).LoadFromForm(Form);
+                                    maintenanceOrderUDF.LoadFromForm(Form);
                                     maintenanceOrderUDF.RouteMaintenanceOrders.SetCurrentLine(itemEvent.Row - 1);
                                     if (string.IsNullOrEmpty(maintenanceOrderUDF.RouteMaintenanceOrders.U_MO))
                                     {

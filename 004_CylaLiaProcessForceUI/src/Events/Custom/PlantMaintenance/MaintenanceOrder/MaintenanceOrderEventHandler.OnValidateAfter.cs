@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // written back with LoadToForm after the switch. Every case therefore sees all
                     // field values and overwrites the whole form.
                     IMaintenanceOrder mainOrder = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.PFC_MAINORDUDO);
-                    ((UIUDOBean)(mainOrder)).LoadFromForm(Form, true);
+                    mainOrder.LoadFromForm(Form, true);
                     switch (itemEvent.ItemUID)
                     {
                         case "DORBEFEN_MTR3":
@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 {
                                     case "Quantity":
                                     case "Hours":
-                                        ((IUDOChildBean)mainOrder.Materials).SetCurrentLine(itemEvent.Row - 1);
+                                        mainOrder.Materials.SetCurrentLine(itemEvent.Row - 1);
                                         // Total hours are the line's quantity times its hours, for
                                         // example 4 × 2.5 = 10.
                                         mainOrder.Materials.U_TotalHours = mainOrder.Materials.U_Quantity * mainOrder.Materials.U_Hours;
@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 {
                                     case "Quantity":
                                     case "Hours":
-                                        ((IUDOChildBean)mainOrder.Tools).SetCurrentLine(itemEvent.Row - 1);
+                                        mainOrder.Tools.SetCurrentLine(itemEvent.Row - 1);
                                         mainOrder.Tools.U_TotalHours = mainOrder.Tools.U_Quantity * mainOrder.Tools.U_Hours;
                                         break;
                                 }
@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             (mainOrder as MaintenanceOrderDocument).SetDefaultEndDate();
                             break;
                     }
-                    ((UIUDOBean)(mainOrder)).LoadToForm(Form);
+                    mainOrder.LoadToForm(Form);
                 }
                 finally
                 {

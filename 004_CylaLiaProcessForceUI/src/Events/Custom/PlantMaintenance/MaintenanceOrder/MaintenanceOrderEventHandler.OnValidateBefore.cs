@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 // written back, so the form shows any values the document
                                 // recalculates from the new duration.
                                 IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
-                                (maintenanceOrder as UIUDOBean).LoadFromForm(form, true);
+                                maintenanceOrder.LoadFromForm(form, true);
                                 // Matrix rows are 1-based in the UI API while the document's line
                                 // collection is 0-based, so row 1 maps to line 0.
                                 maintenanceOrder.Tasks.SetCurrentLine(itemEvent.Row - 1);
@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 // taken to have produced a non-null value, otherwise this throws
                                 // and the catch below rejects the edit.
                                 maintenanceOrder.Tasks.U_EstimatedDuration = (TimeSpan)timeSpanValue;
-                                (maintenanceOrder as UIUDOBean).LoadToForm(form);
+                                maintenanceOrder.LoadToForm(form);
                             }
                             else
                             {
@@ -99,12 +99,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText1.Value, ref timeSpanValue))
                                 {
                                     IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
-                                    (maintenanceOrder as UIUDOBean).LoadFromForm(form1, true);
+                                    maintenanceOrder.LoadFromForm(form1, true);
                                     // Same 1-based row to 0-based line mapping as the task matrix,
                                     // applied to the route lines.
                                     maintenanceOrder.RouteMaintenanceOrders.SetCurrentLine(itemEvent.Row - 1);
                                     maintenanceOrder.RouteMaintenanceOrders.U_Duration = (TimeSpan)timeSpanValue;
-                                    (maintenanceOrder as UIUDOBean).LoadToForm(form1);
+                                    maintenanceOrder.LoadToForm(form1);
                                 }
                                 else
                                 {
@@ -141,10 +141,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText2.Value, ref timeSpanValue) && MaintenanceOrderTools.CheckHoursPerDayValue(timeSpanValue))
                                 {
                                     IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
-                                    (maintenanceOrder as UIUDOBean).LoadFromForm(form2, true);
+                                    maintenanceOrder.LoadFromForm(form2, true);
                                     maintenanceOrder.RouteMaintenanceOrders.SetCurrentLine(itemEvent.Row - 1);
                                     maintenanceOrder.RouteMaintenanceOrders.U_HoursPerDay = (TimeSpan)timeSpanValue;
-                                    (maintenanceOrder as UIUDOBean).LoadToForm(form2);
+                                    maintenanceOrder.LoadToForm(form2);
                                 }
                                 else
                                 {
@@ -181,9 +181,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText3.Value, ref timeSpanValue))
                         {
                             IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
-                            (maintenanceOrder as UIUDOBean).LoadFromForm(form3, true);
+                            maintenanceOrder.LoadFromForm(form3, true);
                             maintenanceOrder.U_Duration = (TimeSpan)timeSpanValue;
-                            (maintenanceOrder as UIUDOBean).LoadToForm(form3);
+                            maintenanceOrder.LoadToForm(form3);
                         }
                         else
                         {
@@ -212,9 +212,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText4.Value, ref timeSpanValue) && MaintenanceOrderTools.CheckHoursPerDayValue(timeSpanValue))
                         {
                             IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
-                            (maintenanceOrder as UIUDOBean).LoadFromForm(form4, true);
+                            maintenanceOrder.LoadFromForm(form4, true);
                             maintenanceOrder.U_HoursPerDay = (TimeSpan)timeSpanValue;
-                            (maintenanceOrder as UIUDOBean).LoadToForm(form4);
+                            maintenanceOrder.LoadToForm(form4);
                         }
                         else
                         {
@@ -236,7 +236,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     Form form5 = itemEvent.CurrentForm;
                     // No freeze here: the form is only rewritten when the end date check fails.
                     IMaintenanceOrder maintenanceOrderNew = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_CMOR) as IMaintenanceOrder;
-                    (maintenanceOrderNew as UIUDOBean).LoadFromForm(form5, true);
+                    maintenanceOrderNew.LoadFromForm(form5, true);
                     // An empty or whitespace result means the scheduled end is acceptable and the
                     // form is left as entered.
                     string errorMessage = (maintenanceOrderNew as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder.MaintenanceOrder).CheckScheduledEndDateAndTime();
@@ -247,7 +247,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         // before its start.
                         CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_MaintenanceOrderTemplate_EndDateRestriction", errorMessage);
                         (maintenanceOrderNew as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder.MaintenanceOrder).SetDefaultEndDate();
-                        (maintenanceOrderNew as UIUDOBean).LoadToForm(form5);
+                        maintenanceOrderNew.LoadToForm(form5);
                     }
                     break;
             }

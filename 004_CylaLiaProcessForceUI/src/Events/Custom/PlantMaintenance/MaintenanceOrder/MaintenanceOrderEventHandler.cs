@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                             MaintenanceOrderInterface document = (MaintenanceOrderInterface)MaintenanceOrderFactory.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintenanceOrder);
                             // safe cast as it is UImode only
-                            (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
                             dynamic udo = null;
                             switch (DataSelectorType)
                             {
@@ -224,7 +224,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         {
                             MaintenanceOrderInterface document = (MaintenanceOrderInterface)MaintenanceOrderFactory.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintenanceOrder);
                             // safe cast as it is UImode only
-                            (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             // This is the checklist matrix row as given by the event, one-based,
                             // mapped to the checklist line whose MI code narrows the EM types.
@@ -262,7 +262,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         {
                             MaintenanceOrderInterface document = (MaintenanceOrderInterface)MaintenanceOrderFactory.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintenanceOrder);
                             // safe cast as it is UImode only
-                            (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             // This does the same as the checklist case above, but reads the route
                             // checklist line instead.
@@ -295,7 +295,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             DataSelectorRowNo = itemEvent.Row - 1;
                             MaintenanceOrderInterface document = (MaintenanceOrderInterface)MaintenanceOrderFactory.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintenanceOrder);
                             // safe cast as it is UImode only
-                            (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
                             try
                             {
                                 // DataSelectorRowNo is zero-based, so one is added back before
@@ -331,7 +331,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             DataSelectorRowNo = itemEvent.Row - 1;
                             MaintenanceOrderInterface document = (MaintenanceOrderInterface)MaintenanceOrderFactory.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintenanceOrder);
                             // safe cast as it is UImode only
-                            (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
                             try
                             {
                                 document.Checklists.SetCurrentLine(MaintenanceOrderUITools.GetCheckListUdoRowNum(form, DataSelectorRowNo + 1));
@@ -361,7 +361,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             DataSelectorRowNo = itemEvent.Row - 1;
                             MaintenanceOrderInterface document = (MaintenanceOrderInterface)MaintenanceOrderFactory.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintenanceOrder);
                             // safe cast as it is UImode only
-                            (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
                             try
                             {
                                 document.Checklists.SetCurrentLine(MaintenanceOrderUITools.GetCheckListUdoRowNum(form, DataSelectorRowNo + 1));
@@ -393,7 +393,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             DataSelectorRowNo = itemEvent.Row - 1;
                             MaintenanceOrderInterface document = (MaintenanceOrderInterface)MaintenanceOrderFactory.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintenanceOrder);
                             // safe cast as it is UImode only
-                            (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
                             try
                             {
                                 document.RouteChecklists.SetCurrentLine(MaintenanceOrderUITools.GetRouteCheckListUdoRowNum(form, DataSelectorRowNo + 1));
@@ -448,7 +448,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             DataSelectorRowNo = itemEvent.Row - 1;
                             MaintenanceOrderInterface document = (MaintenanceOrderInterface)MaintenanceOrderFactory.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintenanceOrder);
                             // safe cast as it is UImode only
-                            (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
                             try
                             {
                                 document.RouteChecklists.SetCurrentLine(MaintenanceOrderUITools.GetRouteCheckListUdoRowNum(form, DataSelectorRowNo + 1));
@@ -642,7 +642,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         {
                             MaintenanceOrderInterface document = (MaintenanceOrderInterface)MaintenanceOrderFactory.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintenanceOrder);
                             // safe cast as it is UImode only
-                            (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             ChooseFromListCollection chooseFromLists = form.ChooseFromLists;
                             ChooseFromList choose = chooseFromLists.Item(ChooseFromListEvent.ChooseFromListUID);
@@ -664,7 +664,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         {
                             MaintenanceOrderInterface document = (MaintenanceOrderInterface)MaintenanceOrderFactory.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintenanceOrder);
                             // safe cast as it is UImode only
-                            (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             ChooseFromListCollection chooseFromLists = form.ChooseFromLists;
                             ChooseFromList choose = chooseFromLists.Item(ChooseFromListEvent.ChooseFromListUID);
@@ -691,7 +691,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             // block.
                             MaintenanceOrderInterface document = (MaintenanceOrderInterface)MaintenanceOrderFactory.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintenanceOrder);
                             // safe cast as it is UImode only
-                            (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             try
                             {
@@ -801,7 +801,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                             MaintenanceOrderInterface document = (MaintenanceOrderInterface)MaintenanceOrderFactory.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintenanceOrder);
                             // safe cast as it is UImode only
-                            (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             try
                             {
@@ -841,7 +841,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                     ChooseFromList choose = chooseFromLists.Item(ChooseFromListEvent.ChooseFromListUID);
                                     MaintenanceOrderInterface document = (MaintenanceOrderInterface)MaintenanceOrderFactory.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.MaintenanceOrder);
                                     // safe cast as it is UImode only
-                                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                    document.LoadFromForm(form);
                                     try
                                     {
                                         // The class comes from the form's user data source, not

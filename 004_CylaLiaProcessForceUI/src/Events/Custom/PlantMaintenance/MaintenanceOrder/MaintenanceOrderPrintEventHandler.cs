@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 var form = Core.Connection.ConnectionHolder.Application.Forms.Item(eventInfo.FormUID);
                 try
                 {
-                    (_Doc as API.Core.UIUDOBean).LoadFromForm(form);
+                    _Doc.LoadFromForm(form);
                     // The layout key is the document's DocEntry as text. It is set only after
                     // LoadFromForm succeeds, so a failed load never leaves a partial key.
                     eventInfo.LayoutKey = _Doc.DocEntry.ToString();

@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // into the form's matrices are read too, as it writes them back below.
                     // UpdateChecklistDataSources runs before the task cursor is set.
                     IMaintenanceOrder mor = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-                    (mor as UIUDOBean).LoadFromForm(form, loadFromMatrix);
+                    mor.LoadFromForm(form, loadFromMatrix);
                     (mor as CylaLia.ProcessForce.API.Documents.PlantMaintenance.MaintenanceOrder.MaintenanceOrder).UpdateChecklistDataSources();
                     mor.Tasks.SetCurrentLine(taskUdoRowNum);
 
@@ -317,8 +317,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                             dt.SetValue("TemplateMO", ix, mor.Checklists.U_TemplateMO);
                             dt.SetValue("StatusMO", ix, MaintenanceOrderStatusConverter.Convert(mor.Checklists.U_MainOrderStatus));
-                            dt.SetValue("PriorityMO", ix, (string)mor.Checklists.U_MainOrderPriority);
-                            dt.SetValue("DocumentMO", ix, (string)mor.Checklists.U_MainOrderDocument);
+                            dt.SetValue("PriorityMO", ix, mor.Checklists.U_MainOrderPriority);
+                            dt.SetValue("DocumentMO", ix, mor.Checklists.U_MainOrderDocument);
 
                             dt.SetValue("ConfidenceRating", ix, ConfidenceRatingConverter.Convert(mor.Checklists.U_ConfidenceRating));
                             dt.SetValue("Completed", ix, (mor.Checklists.U_Completed == YesNoType.Yes ? "Y" : "N"));
@@ -359,7 +359,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // screen when the form's own data sources are written back.
                     chkMtx.LoadFromDataSourceEx();
 
-                    (mor as UIUDOBean).LoadToForm(form);
+                    mor.LoadToForm(form);
 
                     // UX column
                     SetColumnsAccessOnCheckpointListMatrix(form,mor.U_MOStatus, dt);

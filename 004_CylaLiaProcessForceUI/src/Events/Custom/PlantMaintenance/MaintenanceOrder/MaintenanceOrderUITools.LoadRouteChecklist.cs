@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 }
 
                 IMaintenanceOrder udo = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-                (udo as UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
 
                 // A route line that names no order shows its own tasks in every mode (LoadRouteTasks), so its
                 // task's checklist is its own too, with its entry row, and what is typed in it is taken as in add mode.
@@ -375,7 +375,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // Shows the rebuilt table. The document's header state is then written back to the
                 // form, which includes changes made to its checklist lines in add mode.
                 mtx.LoadFromDataSourceEx();
-                (udo as UIUDOBean).LoadToForm(form);
+                udo.LoadToForm(form);
                 // Column editability depends on the row contents, and is adjusted only while the
                 // document is being added.
                 if(add)

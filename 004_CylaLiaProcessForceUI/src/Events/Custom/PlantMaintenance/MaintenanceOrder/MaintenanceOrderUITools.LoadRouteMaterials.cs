@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         mtxRouteMaterial.FlushToDataSource();
                     }
                     IMaintenanceOrder document = UdoFactoryClass.CreateDocument("", ObjectTypes.ptk_MaintenanceOrder);
-                    (document as UIUDOBean).LoadFromForm(form);
+                    document.LoadFromForm(form);
                     // A step that names no order shows its own lines, as in add mode. The rows flushed
                     // above are written back in every mode (an order's rows carry MainLineNo -1).
                     var ownLines = isAdd || !document.RouteMaintenanceOrders.Any(x => x.U_LineNum == mainLine && !string.IsNullOrWhiteSpace(x.U_MO));
@@ -250,7 +250,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // The matrix is loaded only after the data table is filled. LoadToForm then
                     // pushes the document, including any lines written back above, onto the form.
                     mtxRouteMaterial.LoadFromDataSourceEx(false);
-                    (document as UIUDOBean).LoadToForm(form);
+                    document.LoadToForm(form);
                 }
                 finally
                 {

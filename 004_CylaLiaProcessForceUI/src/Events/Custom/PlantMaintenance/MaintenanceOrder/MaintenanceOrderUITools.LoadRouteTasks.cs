@@ -54,7 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     }
 
                     var maintenanceOrder = (IMaintenanceOrder)UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-                    ((UIUDOBean)maintenanceOrder).LoadFromForm(form);
+                    maintenanceOrder.LoadFromForm(form);
                     maintenanceOrder.RouteMaintenanceOrders.SetCurrentLine(maintenanceOrderUdoRowNo);
 
                     int routeMaintenanceOrderLineNumber = maintenanceOrder.RouteMaintenanceOrders.U_LineNum;
@@ -229,7 +229,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     matrix.LoadFromDataSourceEx(false);
 
                     //Load to form header level
-                    ((UIUDOBean)maintenanceOrder).LoadToForm(form);
+                    maintenanceOrder.LoadToForm(form);
                 }
                 finally
                 {

@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // grid is reloaded.
                     IMaintenanceOrder document =
                         (IMaintenanceOrder)SapFactory.CreateDocument("", SapObjectType.MaintenanceOrder);
-                    (document as UIUDOBean).LoadFromForm(form);
+                    document.LoadFromForm(form);
 
                     // An order line that names no order shows its own tools, as in add mode. The rows
                     // flushed above are written back in every mode (an order's rows carry MainLineNo -1).
@@ -270,7 +270,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     }
                     //-----------
                     oMatrix.LoadFromDataSourceEx(false);
-                    (document as UIUDOBean).LoadToForm(form);
+                    document.LoadToForm(form);
                 }
                 finally
                 {

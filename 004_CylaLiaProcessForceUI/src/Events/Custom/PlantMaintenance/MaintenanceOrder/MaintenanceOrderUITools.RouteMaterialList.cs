@@ -43,13 +43,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // The order is rebuilt from the form's current state, so unsaved edits on other
                 // rows are kept when it is written back.
                 IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-                (maintenanceOrder as UIUDOBean).LoadFromForm(form);
+                maintenanceOrder.LoadFromForm(form);
 
                 // Only route material rows for this order line are removed; rows of other lines
                 // stay.
                 MaintenanceOrderTools.DeleteRouteMaterialsFromUdo(maintenanceOrder, mainOrderLineNo);
 
-                (maintenanceOrder as UIUDOBean).LoadToForm(form);
+                maintenanceOrder.LoadToForm(form);
             }
             finally
             {
@@ -85,7 +85,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     return;
 
                 IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-                (maintenanceOrder as UIUDOBean).LoadFromForm(form);
+                maintenanceOrder.LoadFromForm(form);
 
                 // Old rows for this line are removed before the new list is added, so picking a
                 // list twice does not duplicate its materials.
@@ -100,8 +100,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // rows for other order lines are kept.
                 if (maintenanceOrder.RouteMaterials.U_MainOrderLineNo > 0)
                 {       //create new line only if some data was filled in line (MO),
-                    (maintenanceOrder.RouteMaterials as IUDOChildBean).Add(); // go to next line 
-                    (maintenanceOrder.RouteMaterials as IUDOChildBean).SetCurrentLine((maintenanceOrder.RouteMaterials as IUDOChildBean).Count - 1);
+                    maintenanceOrder.RouteMaterials.Add(); // go to next line 
+                    maintenanceOrder.RouteMaterials.SetCurrentLine(maintenanceOrder.RouteMaterials.Count - 1);
                 }
 
 
@@ -110,7 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // one blank row follows them.
                 foreach (MaterialData materialData in materialsData)
                 {
-                    (maintenanceOrder.RouteMaterials as IUDOChildBean).SetCurrentLine((maintenanceOrder.RouteMaterials as IUDOChildBean).Count - 1);
+                    maintenanceOrder.RouteMaterials.SetCurrentLine(maintenanceOrder.RouteMaterials.Count - 1);
 
                     maintenanceOrder.RouteMaterials.U_MainOrderLineNo = mainOrderLineNo;
                     maintenanceOrder.RouteMaterials.U_MaterialListCode = materialListCode;
@@ -125,10 +125,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     maintenanceOrder.RouteMaterials.U_WhsCode = materialData.WarehouseCode;
                     maintenanceOrder.RouteMaterials.U_IssueType = materialData.IssueType;
 
-                    (maintenanceOrder.RouteMaterials as IUDOChildBean).Add();
+                    maintenanceOrder.RouteMaterials.Add();
                 }
 
-                (maintenanceOrder as UIUDOBean).LoadToForm(form);
+                maintenanceOrder.LoadToForm(form);
             }
             finally
             {
@@ -162,11 +162,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 routeMaterialListCode.ValueEx = "";
                 routeMaterialListName.ValueEx = "";
                 IMaintenanceOrder maintenanceOrder = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-                (maintenanceOrder as UIUDOBean).LoadFromForm(form);
+                maintenanceOrder.LoadFromForm(form);
 
                 MaintenanceOrderTools.DeleteRouteMaterialsFromUdo(maintenanceOrder, mainOrderLineNo);
 
-                (maintenanceOrder as UIUDOBean).LoadToForm(form);
+                maintenanceOrder.LoadToForm(form);
             }
             finally
             {

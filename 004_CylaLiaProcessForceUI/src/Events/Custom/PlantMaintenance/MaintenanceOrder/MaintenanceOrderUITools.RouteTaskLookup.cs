@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // The document is rebuilt from the form's current contents, so unsaved edits on
                 // the screen are included in the line search.
                 IMaintenanceOrder _doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-                ((UIUDOBean)_doc).LoadFromForm(form);
+                _doc.LoadFromForm(form);
 
                 int _rowsCount = _dataRows.Count;
 
@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 }
 
                 IMaintenanceOrder _doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-                ((UIUDOBean)_doc).LoadFromForm(form);
+                _doc.LoadFromForm(form);
 
                 // The order's own route tasks (in add mode, and of a route line naming no order) are
                 // not taken in the matrix row order, so the task's line number stored in the hidden
@@ -149,7 +149,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 }
 
                 IMaintenanceOrder _doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrder);
-                ((UIUDOBean)_doc).LoadFromForm(form);
+                _doc.LoadFromForm(form);
 
                 // A checklist row points to its parent task through TaskLineNo, so the returned
                 // index is a RouteTasks position, not a checklist position.

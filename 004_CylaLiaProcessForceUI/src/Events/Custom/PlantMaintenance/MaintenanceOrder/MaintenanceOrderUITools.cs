@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             try
             {
                 IMaintenanceOrder maintenenceOrder = PF.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, PF.Core.ObjectTypes.ProcessOrder);
-                (maintenenceOrder as PF.Core.UIUDOBean).LoadFromForm(form);
+                maintenenceOrder.LoadFromForm(form);
                 // Matrix rows are 1-based and data table rows 0-based, so matrix row 3 reads table
                 // row 2.
                 int lineNo = checkTable.GetValue("LineNo", checkListMtxRowNumber - 1);
@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             try
             {
                 IMaintenanceOrder maintenenceOrder = PF.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, PF.Core.ObjectTypes.ProcessOrder);
-                (maintenenceOrder as PF.Core.UIUDOBean).LoadFromForm(form);
+                maintenenceOrder.LoadFromForm(form);
                 // A -1 from the checklist lookup is passed on unchecked; any exception it causes
                 // ends in -1.
                 maintenenceOrder.Checklists.SetCurrentLine(rowIndex);
@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrder maintenenceOrder = PF.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, PF.Core.ObjectTypes.ProcessOrder);
-                    (maintenenceOrder as PF.Core.UIUDOBean).LoadFromForm(form);
+                    maintenenceOrder.LoadFromForm(form);
                     maintenenceOrder.RouteTasks.SetCurrentLine(rowIndex);
                     // Route tasks point to their order line by its line number, not by position,
                     // so the position is found by search.

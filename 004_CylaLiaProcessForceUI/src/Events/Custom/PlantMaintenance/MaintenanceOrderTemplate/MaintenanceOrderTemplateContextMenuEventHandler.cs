@@ -38,14 +38,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         // The template is read from the form before the mode changes and the menu
                         // fires, because those steps reset or clear what the form shows.
                         IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                        (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form, true);
+                        moTemplateDocument.LoadFromForm(form, true);
                         // The form is put in OK mode first so that activating the menu below
                         // starts from a saved-document state.
                         form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                         // The document captured above is written back into the form this menu
                         // prepares, via the duplicate-aware loader.
                         Core.Connection.ConnectionHolder.Application.Menus.Item("1282").Activate();
-                        (moTemplateDocument as API.Core.UIUDOBean).LoadToFormWithDuplicate(form);
+                        moTemplateDocument.LoadToFormWithDuplicate(form);
                     }
                     finally
                     {
@@ -147,7 +147,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form);
+                    moTemplateDocument.LoadFromForm(form);
                     moTemplateDocument.Tasks.SetCurrentLine(rowNo);
                     // U_LineNum is the task's own line key that checklist rows refer to, which is
                     // not the same as its position.
@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // read from the current task line and would be lost once that line is gone.
                     MaintenanceOrderTools.DeleteChecklistFromUdo(moTemplateDocument, UdoRowNum);
                     moTemplateDocument.Tasks.DelRowAtPos(rowNo);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadToForm(form);
+                    moTemplateDocument.LoadToForm(form);
 
                     // Only OK mode moves to Update mode, so the edit is saved on the next update;
                     // Add mode is left as it is.
@@ -198,7 +198,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form, true);
+                    moTemplateDocument.LoadFromForm(form, true);
                     moTemplateDocument.Checklists.SetCurrentLine(rowNumInUdoClDocument);
                     // orgCheckPoint is the same line object as Checklists, so after AddRowAtPos
                     // the assignments below land on the newly inserted line.
@@ -253,7 +253,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     orgCheckPoint.U_MainOrderStatus = dataCheckpoint.MainOrderStatus;
                     orgCheckPoint.U_MainOrderPriority = dataCheckpoint.MainOrderPriority;
 
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadToForm(form);
+                    moTemplateDocument.LoadToForm(form);
                     // Only OK mode is switched to Update mode; the form stays in Add mode for an
                     // unsaved template.
                     if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
@@ -291,7 +291,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form);
+                    moTemplateDocument.LoadFromForm(form);
 
                     //Load row number from udo for current checkpoint row from matrix
                     int rowNumInUdoClDocument = MaintenanceOrderTemplateUITools.GetCheckListUdoRowNum(form, cMatrixRowId);
@@ -300,7 +300,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // itself.
                     moTemplateDocument.Checklists.DelRowAtPos(rowNumInUdoClDocument);
 
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadToForm(form);
+                    moTemplateDocument.LoadToForm(form);
 
                     if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -333,13 +333,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form);
+                    moTemplateDocument.LoadFromForm(form);
                     moTemplateDocument.RouteTemplates.SetCurrentLine(rowNo);
                     int UdoRowNum = moTemplateDocument.RouteTemplates.U_LineNum;
                     // The helper is given the line key, not the position; route template and
                     // linked rows are removed there, so no DelRowAtPos is called here.
                     MaintenanceOrderTools.DeleteRouteTemplateFromUdo(moTemplateDocument, UdoRowNum);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadToForm(form);
+                    moTemplateDocument.LoadToForm(form);
 
                     if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -383,7 +383,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form, true);
+                    moTemplateDocument.LoadFromForm(form, true);
 
                     moTemplateDocument.RouteTasks.SetCurrentLine(rowNumInUdoRtDocument);
 
@@ -407,7 +407,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     moTemplateDocument.RouteTasks.U_EstimatedDuration = bufferEstimatedDuration;
                     moTemplateDocument.RouteTasks.U_PeopleRequired = bufferPeopleRequired;
 
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadToForm(form);
+                    moTemplateDocument.LoadToForm(form);
                     if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                 }
@@ -451,7 +451,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 {
 
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form);
+                    moTemplateDocument.LoadFromForm(form);
                     moTemplateDocument.RouteTasks.SetCurrentLine(rowNumInUdoRtDocument);
                     // U_LineNum is the key the route checklist rows refer to; it is read before
                     // the task row goes.
@@ -462,7 +462,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                     moTemplateDocument.RouteTasks.DelRowAtPos(rowNumInUdoRtDocument);
 
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadToForm(form);
+                    moTemplateDocument.LoadToForm(form);
 
                     if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -507,7 +507,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form, true);
+                    moTemplateDocument.LoadFromForm(form, true);
 
                     // The source line is read before AddRowAtPos, which moves the current line to
                     // the inserted row.
@@ -561,7 +561,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     newCheckpoint.U_MainOrderStatus = dataCheckpoint.MainOrderStatus;
                     newCheckpoint.U_MainOrderPriority = dataCheckpoint.MainOrderPriority;
 
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadToForm(form);
+                    moTemplateDocument.LoadToForm(form);
 
                     if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -600,10 +600,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form);
+                    moTemplateDocument.LoadFromForm(form);
                     moTemplateDocument.RouteChecklists.DelRowAtPos(rowNumInUdoClmDocument);
 
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadToForm(form);
+                    moTemplateDocument.LoadToForm(form);
                     if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                 }
@@ -634,10 +634,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form);
+                    moTemplateDocument.LoadFromForm(form);
                     moTemplateDocument.RouteTools.DelRowAtPos(UdoRouteToolsRowNum);
 
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadToForm(form);
+                    moTemplateDocument.LoadToForm(form);
                     if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                 }
@@ -672,7 +672,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form, true);
+                    moTemplateDocument.LoadFromForm(form, true);
 
                     moTemplateDocument.RouteTools.SetCurrentLine(UdoRouteToolsRowNum);
 
@@ -698,7 +698,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     CurrTools.U_SerialNo = bufferSerialNo;
                     CurrTools.U_Description = bufferDescription;
 
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadToForm(form);
+                    moTemplateDocument.LoadToForm(form);
                     if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                 }
@@ -729,10 +729,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form);
+                    moTemplateDocument.LoadFromForm(form);
                     moTemplateDocument.RouteMaterials.DelRowAtPos(UdoRouteToolsRowNum);
 
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadToForm(form);
+                    moTemplateDocument.LoadToForm(form);
                     if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                 }
@@ -766,7 +766,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate moTemplateDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaintenanceOrderTemplate);
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadFromForm(form, true);
+                    moTemplateDocument.LoadFromForm(form, true);
 
                     moTemplateDocument.RouteMaterials.SetCurrentLine(UdoRouteMaterialsRowNum);
 
@@ -790,7 +790,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     moTemplateDocument.RouteMaterials.U_WhsCode = bufferWhsCode;
                     moTemplateDocument.RouteMaterials.U_IssueType = bufferIssueType;
 
-                    (moTemplateDocument as API.Core.UIUDOBean).LoadToForm(form);
+                    moTemplateDocument.LoadToForm(form);
                     if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                 }

@@ -238,8 +238,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     LoadForm.Freeze(true);
-                    (CurrentUdo as UIUDOBean).LoadFromForm(LoadForm);
-                    (CurrentUdo as UIUDOBean).LoadToFormAfterLoad(LoadForm);
+                    CurrentUdo.LoadFromForm(LoadForm);
+                    CurrentUdo.LoadToFormAfterLoad(LoadForm);
                     // The checklist grid is emptied on every load.
                     ResetChecklist(LoadForm);
                     MaintenanceOrderTemplateEventHandler.LoadMaterialTemplatesComboValues(LoadForm, CurrentUdo);

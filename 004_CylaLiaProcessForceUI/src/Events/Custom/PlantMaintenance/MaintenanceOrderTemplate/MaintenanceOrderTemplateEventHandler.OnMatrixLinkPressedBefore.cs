@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 // current data, so the value read is what is on screen, unsaved
                                 // edits included, not what the database holds.
                                 IMaintenanceOrderTemplate taskCode = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_F_DORBEFEN_MainOrdTemp_D);
-                                (taskCode as UIUDOBean).LoadFromForm(form);
+                                taskCode.LoadFromForm(form);
                                 // Grid rows are 1-based and bean lines are 0-based, so a click on
                                 // row 1 selects line 0. This direct mapping assumes the grid lists
                                 // the task lines in bean order with no filtering.
@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                             case "Trade":
                                 IMaintenanceOrderTemplate trade = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_F_DORBEFEN_MainOrdTemp_D);
-                                (trade as UIUDOBean).LoadFromForm(form);
+                                trade.LoadFromForm(form);
                                 trade.Tasks.SetCurrentLine(itemEvent.Row - 1);
                                 if (!string.IsNullOrEmpty(trade.Tasks.U_Trade))
                                 {
@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                             case "CheckCode":
 
                                 IMaintenanceOrderTemplate templateCheck = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_F_DORBEFEN_MainOrdTemp_D);
-                                (templateCheck as UIUDOBean).LoadFromForm(form);
+                                templateCheck.LoadFromForm(form);
                                 // Checklist grid rows do not map one-to-one to bean lines, so the
                                 // row number is translated by the UI helper instead of subtracting
                                 // 1. Reading by Row - 1 here could select the wrong checklist
@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 break;
                             case "MeterType":
                                 IMaintenanceOrderTemplate meterType = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_F_DORBEFEN_MainOrdTemp_D);
-                                (meterType as UIUDOBean).LoadFromForm(form);
+                                meterType.LoadFromForm(form);
 
                                 meterType.Checklists
                                     .SetCurrentLine(MaintenanceOrderTemplateUITools.GetCheckListUdoRowNum(form, itemEvent.Row));
@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 break;
                             case "Findings":
                                 IMaintenanceOrderTemplate findings = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_F_DORBEFEN_MainOrdTemp_D);
-                                (findings as UIUDOBean).LoadFromForm(form);
+                                findings.LoadFromForm(form);
                                 findings.Checklists
                                     .SetCurrentLine(MaintenanceOrderTemplateUITools.GetCheckListUdoRowNum(form, itemEvent.Row));
 
@@ -120,7 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 break;
                             case "MICode":
                                 IMaintenanceOrderTemplate mainItem = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_F_DORBEFEN_MainOrdTemp_D);
-                                (mainItem as UIUDOBean).LoadFromForm(form);
+                                mainItem.LoadFromForm(form);
                                 mainItem.Checklists
                                     .SetCurrentLine(MaintenanceOrderTemplateUITools.GetCheckListUdoRowNum(form, itemEvent.Row));
 
@@ -131,7 +131,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 break;
                             case "TemplateMO":
                                 IMaintenanceOrderTemplate templateMO = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_F_DORBEFEN_MainOrdTemp_D);
-                                (templateMO as UIUDOBean).LoadFromForm(form);
+                                templateMO.LoadFromForm(form);
                                 templateMO.Checklists
                                     .SetCurrentLine(MaintenanceOrderTemplateUITools.GetCheckListUdoRowNum(form, itemEvent.Row));
 
@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         {
                             case "RevCode":
                                 IMaintenanceOrderTemplate revCode = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_F_DORBEFEN_MainOrdTemp_D);
-                                (revCode as UIUDOBean).LoadFromForm(form);
+                                revCode.LoadFromForm(form);
 
                                 String itemCodeTmp = "";
                                 // Declared dynamic because the four line collections are different
@@ -222,7 +222,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                             case "MICode":
                                 IMaintenanceOrderTemplate mainCode = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_F_DORBEFEN_MainOrdTemp_D);
-                                (mainCode as UIUDOBean).LoadFromForm(form);
+                                mainCode.LoadFromForm(form);
                                 String mainItemCodeTmp = "";
                                 // Same dynamic pattern as the RevCode branch, but here every
                                 // collection must expose U_MICode.
@@ -266,7 +266,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                             case "EQCard":
                                 IMaintenanceOrderTemplate equipmentCard = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_F_DORBEFEN_MainOrdTemp_D);
-                                (equipmentCard as UIUDOBean).LoadFromForm(form);
+                                equipmentCard.LoadFromForm(form);
 
                                 String itemCode = "";
                                 String serialNo = "";
@@ -340,7 +340,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         {
                             case "TempCode":
                                 IMaintenanceOrderTemplate templateCode = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_F_DORBEFEN_MainOrdTemp_D);
-                                (templateCode as UIUDOBean).LoadFromForm(form);
+                                templateCode.LoadFromForm(form);
                                 // The route templates grid maps Row - 1 directly to bean lines,
                                 // unlike the route material, tool and checklist grids.
                                 templateCode.RouteTemplates.SetCurrentLine(itemEvent.Row - 1);
@@ -353,7 +353,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                                 break;
                             case "MICode":
                                 IMaintenanceOrderTemplate mainCode = UdoFactoryClass.CreateDocument("", ObjectTypes.UDO_F_DORBEFEN_MainOrdTemp_D);
-                                (mainCode as UIUDOBean).LoadFromForm(form);
+                                mainCode.LoadFromForm(form);
                                 mainCode.RouteTemplates.SetCurrentLine(itemEvent.Row - 1);
                                 if (!string.IsNullOrEmpty(mainCode.RouteTemplates.U_MICode))
                                 {

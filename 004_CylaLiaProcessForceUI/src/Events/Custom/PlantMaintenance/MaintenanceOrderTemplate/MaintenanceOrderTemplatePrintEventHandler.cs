@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                 try
                 {
-                    (form as UIUDOBean).LoadFromForm(uiform);
+                    form.LoadFromForm(uiform);
                     // The template's DocEntry becomes the layout key, so the print layout is
                     // filled for this document.
                     eventInfo.LayoutKey = form.DocEntry.ToString();

@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 						{
 							// The dynamic cast lets whatever the converter returns be assigned to
 							// CheckpointType at run time.
-							CheckpointType cpType = (dynamic)CheckpointTypeConverter.Convert(dataTable.GetValue("Type", i));
+							CheckpointType cpType = CheckpointTypeConverter.Convert(dataTable.GetValue("Type", i));
 							// Matrix rows in the XML start at 1, so DataTable row 0 becomes rowNum
 							// 1.
 							XElement RowXML = new XElement("Row", new XAttribute("rowNum", (i + 1)));
@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 			// Done is locked for every checkpoint type. Types not listed in the switch lock only
 			// Done.
 			notEditableColumns.Add("Done");
-			switch ((CheckpointType)checkpointType)
+			switch (checkpointType)
 			{
 				case CheckpointType.Meter:
 				case CheckpointType.Counter:
@@ -128,7 +128,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 						form.Freeze(true);
 						for (int i = 0; (i < dataTable.Rows.Count); i = (i + 1))
 						{
-							CheckpointType cpType = (dynamic)CheckpointTypeConverter.Convert(dataTable.GetValue("Type", i));
+							CheckpointType cpType = CheckpointTypeConverter.Convert(dataTable.GetValue("Type", i));
 							XElement RowXML = new XElement("Row", new XAttribute("rowNum", (i + 1)));
 							XElement cellXm = GetRouteChecklistPropertiesCells(form, cpType);
 							RowXML.Add(cellXm);

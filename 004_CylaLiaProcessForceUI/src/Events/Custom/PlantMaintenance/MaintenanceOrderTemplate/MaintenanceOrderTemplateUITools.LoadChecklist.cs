@@ -74,7 +74,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
 
                     IMaintenanceOrderTemplate document = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
-                    ((UIUDOBean)document).LoadFromForm(form, loadFromMatrix);
+                    document.LoadFromForm(form, loadFromMatrix);
 
 
 
@@ -362,7 +362,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // afterwards, so the saved changes stay on the form.
                     mtx_Checklist.LoadFromDataSourceEx(false);
 
-                    ((UIUDOBean)document).LoadToForm(form);
+                    document.LoadToForm(form);
 
                     // Column access is set from the new rows, for example so each row can depend
                     // on its checkpoint type.

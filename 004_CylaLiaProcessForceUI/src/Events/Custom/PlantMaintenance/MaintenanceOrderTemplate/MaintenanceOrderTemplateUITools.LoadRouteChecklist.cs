@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                 IMaintenanceOrderTemplate maintenanceOrderTemplate = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
 
-                (maintenanceOrderTemplate as UIUDOBean).LoadFromForm(form, loadFromMatrix);
+                maintenanceOrderTemplate.LoadFromForm(form, loadFromMatrix);
 
                 (maintenanceOrderTemplate as API.Documents.PlantMaintenance.MaintenanceOrderTemplate.MaintenanceOrderTemplate).UpdateChecklistDataSources(true);
 
@@ -313,7 +313,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // table and the form receives the updated checklist rows.
                 routeCheckMatrix.LoadFromDataSourceEx(false);
 
-                (maintenanceOrderTemplate as UIUDOBean).LoadToForm(form);
+                maintenanceOrderTemplate.LoadToForm(form);
                 // Column access depends on the table's final contents, including the entry line,
                 // so it is set last.
                 SetColumnsAccessOnRouteCheckpointListMatrix(form, dataTable);

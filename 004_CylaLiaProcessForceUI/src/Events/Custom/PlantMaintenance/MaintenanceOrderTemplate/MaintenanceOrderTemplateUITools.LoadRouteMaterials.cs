@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 }
 
                 IMaintenanceOrderTemplate maintenance = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
-                (maintenance as UIUDOBean).LoadFromForm(form, loadFromMatrix);
+                maintenance.LoadFromForm(form, loadFromMatrix);
 
                 if (rows.Count > 0)
                 {
@@ -206,7 +206,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 }
 
                 routeMatrix.LoadFromDataSourceEx(false);
-                (maintenance as UIUDOBean).LoadToForm(form);
+                maintenance.LoadToForm(form);
             }
             finally
             {

@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 }
 
                 IMaintenanceOrderTemplate order = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
-                (order as UIUDOBean).LoadFromForm(form, loadFromMatrix);
+                order.LoadFromForm(form, loadFromMatrix);
                 order.RouteTemplates.SetCurrentLine(templatesUdoRowNum);
                 var templateLineNum = order.RouteTemplates.U_LineNum;
                 var templateTempalteCode = order.RouteTemplates.U_TemplateCode;
@@ -176,7 +176,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // The grid is reloaded before LoadToForm so that both show the same document
                 // state.
                 matrix.LoadFromDataSourceEx(false);
-                (order as UIUDOBean).LoadToForm(form);
+                order.LoadToForm(form);
 
             }
             finally

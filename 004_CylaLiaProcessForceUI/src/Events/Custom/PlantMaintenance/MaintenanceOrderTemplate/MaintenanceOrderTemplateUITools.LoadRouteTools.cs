@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     matrix.FlushToDataSource();
                 }
                 IMaintenanceOrderTemplate currentTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
-                (currentTemplate as UIUDOBean).LoadFromForm(form, loadFromMatrix);
+                currentTemplate.LoadFromForm(form, loadFromMatrix);
 
                 var rowCount = rows.Count;
                 if (rowCount > 0)
@@ -197,7 +197,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // The template is written back to the form after the grid load, so the form data
                 // reflects the edited route tools.
                 matrix.LoadFromDataSourceEx(false);
-                (currentTemplate as UIUDOBean).LoadToForm(form);
+                currentTemplate.LoadToForm(form);
             }
             finally
             {

@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
         /// </summary>
         internal static void SetEntryLine(IUDOChildBean lines)
         {
-            if (lines.Count == 0 || ((ChildBeans)((ChildBeans)lines).Childs[lines.Count - 1]).IsRowFilled())
+            if (lines.Count == 0 || ((ChildBeans)lines).Childs[lines.Count - 1].IsRowFilled())
                 lines.Add();
             else
                 lines.SetCurrentLine(lines.Count - 1);

@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // The template is rebuilt from the form's current state on each call, so unsaved
                 // edits on screen are included in the lookup.
                 IMaintenanceOrderTemplate udo = UdoFactoryClass.CreateDocument("", ObjectTypes.PF_MOT_PRJ);
-                (udo as UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
 
                 // Matrix rows are 1-based while DataTable rows are 0-based, so matrix row 3 reads
                 // table row 2.
@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             try
             {
                 IMaintenanceOrderTemplate udo = UdoFactoryClass.CreateDocument("", ObjectTypes.PF_MOT_PRJ);
-                (udo as UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
 
                 int lineNo = routeMaterialsDt.GetValue("LineNo", routeToolsMtxRowNum - 1);
 
@@ -125,7 +125,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
             try
             {
                 IMaintenanceOrderTemplate udo = UdoFactoryClass.CreateDocument("", ObjectTypes.PF_MOT_PRJ);
-                (udo as UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
 
                 int lineNo = routeCheckListDt.GetValue("LineNo", routeCheckListMtxRowNumber - 1);
 

@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 if (tmpMOcode < 0)
                     return;
                 IMaintenanceOrderTemplate tmpMO = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ODN_TemplateMO);
-                (tmpMO as UIUDOBean).LoadFromForm(form);
+                tmpMO.LoadFromForm(form);
                 MaintenanceOrderTools.DeleteRouteMaterialsFromUdo(tmpMO, tmpMOcode);
                 var routeMaterials = PlantMaintenanceTools.GetMaterialData(materialListCode);
                 // If the last route material line is already in use (its template line number is
@@ -43,14 +43,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // overwriting it.
                 if (tmpMO.RouteMaterials.U_TemplateLineNo > 0)
                 {
-                    ((IUDOChildBean)tmpMO.RouteMaterials).Add();
-                    ((IUDOChildBean)tmpMO.RouteMaterials).SetCurrentLine(((IUDOChildBean)tmpMO.RouteMaterials).Count - 1);
+                    tmpMO.RouteMaterials.Add();
+                    tmpMO.RouteMaterials.SetCurrentLine(tmpMO.RouteMaterials.Count - 1);
                 }                    
                 // Each pass writes into the last line and then adds a fresh one, so the child
                 // collection always ends with one blank line after the loop.
                 foreach (var route in routeMaterials)
                 {
-                    ((IUDOChildBean)tmpMO.RouteMaterials).SetCurrentLine(((IUDOChildBean)tmpMO.RouteMaterials).Count - 1);
+                    tmpMO.RouteMaterials.SetCurrentLine(tmpMO.RouteMaterials.Count - 1);
                     RouteMaterial row = (tmpMO.RouteMaterials) as RouteMaterial;
                     row.U_TemplateLineNo = tmpMOcode;
                     row.U_MaterialListCode = materialListCode;
@@ -63,9 +63,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     row.U_UoM = route.UnitOfMeasure;
                     row.U_WhsCode = route.WarehouseCode;
                     row.U_IssueType = route.IssueType;                    
-                    ((ChildBeans)row).Add();
+                    row.Add();
                 }
-                (tmpMO as UIUDOBean).LoadToForm(form);
+                tmpMO.LoadToForm(form);
             }
             finally
             {
@@ -103,9 +103,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 mlCode.ValueEx = "";
                 mlName.ValueEx = "";
                 IMaintenanceOrderTemplate tmpMO = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ODN_TemplateMO);
-                (tmpMO as UIUDOBean).LoadFromForm(form);
+                tmpMO.LoadFromForm(form);
                 MaintenanceOrderTools.DeleteRouteMaterialsFromUdo(tmpMO, tmpMOcode);
-                (tmpMO as UIUDOBean).LoadToForm(form);
+                tmpMO.LoadToForm(form);
             }
             finally
             {

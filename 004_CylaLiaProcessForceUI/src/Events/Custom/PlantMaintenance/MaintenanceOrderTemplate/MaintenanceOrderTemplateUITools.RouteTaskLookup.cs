@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // A fresh document is created and loaded from the form on each call, so the
                     // index matches the lines the form holds at that moment.
                     IMaintenanceOrderTemplate document = (IMaintenanceOrderTemplate)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Document_MaintenanceOrderTemplate);
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    document.LoadFromForm(form);
                     int count = dataRowsUdo.Count;
                     // Matrix rows are 1-based and data table rows are 0-based, hence the minus
                     // one. No range check precedes this, so a row past the end or below 1 throws
@@ -100,7 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     if (dataTableUdo.Rows.Count < routeTasksMtxRowNum)
                         return -1;
                     IMaintenanceOrderTemplate document = (IMaintenanceOrderTemplate)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Document_MaintenanceOrderTemplate);
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    document.LoadFromForm(form);
                     // Matrix row is 1-based and the table is 0-based. The TaskLineNo value links
                     // the matrix row to its task.
                     int taskLineNo = dataTableUdo.GetValue("TaskLineNo", routeTasksMtxRowNum - 1);
@@ -154,7 +154,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     if (dataTableUdo.Rows.Count < routeChecklisMtxRowNum)
                         return -1;
                     IMaintenanceOrderTemplate document = (IMaintenanceOrderTemplate)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Document_MaintenanceOrderTemplate);
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    document.LoadFromForm(form);
                     // A checklist row is mapped to the task it belongs to through TaskLineNo, so
                     // this looks in RouteTasks, not in a checklist collection.
                     int taskLineNo = dataTableUdo.GetValue("TaskLineNo", routeChecklisMtxRowNum - 1);

@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate orderTemplate = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
-                    (orderTemplate as UIUDOBean).LoadFromForm(form);
+                    orderTemplate.LoadFromForm(form);
 
                     // The matrix row number is 1-based while the data table row index is 0-based,
                     // so row 1 reads data table row 0.
@@ -84,8 +84,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 try
                 {
                     IMaintenanceOrderTemplate orderTemplate = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
-                    (orderTemplate as UIUDOBean).LoadFromForm(form);
-                    ((IUDOChildBean)orderTemplate.Checklists).SetCurrentLine(taskLineNum);
+                    orderTemplate.LoadFromForm(form);
+                    orderTemplate.Checklists.SetCurrentLine(taskLineNum);
                     int id = orderTemplate.Checklists.U_TaskLineNum;
                     // FindIndex yields -1 when no task has that line number, so -1 means both "not
                     // found" and "failed".
@@ -118,8 +118,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     try
                     {
                         IMaintenanceOrderTemplate orderTemplate = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintenanceOrderTemplate);
-                        (orderTemplate as UIUDOBean).LoadFromForm(form);
-                        ((IUDOChildBean)orderTemplate.RouteTasks).SetCurrentLine(routeTasksLineNum);
+                        orderTemplate.LoadFromForm(form);
+                        orderTemplate.RouteTasks.SetCurrentLine(routeTasksLineNum);
                         int id = orderTemplate.RouteTasks.U_TemplateLineNo;
                         var templatesTasksLineNum = orderTemplate.RouteTemplates.ToList().FindIndex(x => x.U_LineNum == id);
                         return templatesTasksLineNum;

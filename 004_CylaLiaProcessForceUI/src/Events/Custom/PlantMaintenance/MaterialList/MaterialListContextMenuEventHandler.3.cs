@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                             // Snapshot of the source form, taken before a new form is opened so
                             // the copy reads the original entry.
                             IMaterialList udo = UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.MaterialList);
-                            (udo as API.Core.UIUDOBean).LoadFromForm(form);
+                            udo.LoadFromForm(form);
                             // Opens a fresh material list form that receives the copied header and
                             // rows.
                             var activeForm = FormDispatcher.Dispatch("DORBEFEN_MatList").LoadForm();
@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                                 // Bean loaded from the new form so its row collection starts from
                                 // that form's current rows.
                                 IMaterialList tmp = UdoFactoryClass.CreateDocument(String.Empty, API.Core.ObjectTypes.MaterialList);
-                                (tmp as API.Core.UIUDOBean).LoadFromForm(activeForm);
+                                tmp.LoadFromForm(activeForm);
                                 tmp.Code = udo.Code;
                                 tmp.U_Description = udo.U_Description;
                                 tmp.U_Class = udo.U_Class;
@@ -75,7 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                                     }
                                 }
 
-                                (tmp as API.Core.UIUDOBean).LoadToForm(activeForm);
+                                tmp.LoadToForm(activeForm);
                             }
                             finally
                             {

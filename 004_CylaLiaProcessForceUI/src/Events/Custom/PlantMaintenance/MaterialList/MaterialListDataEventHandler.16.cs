@@ -300,8 +300,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                 try
                 {
                     form.Freeze(true);
-                    (tmpUdo as UIUDOBean).LoadFromForm(form);
-                    (tmpUdo as UIUDOBean).LoadToFormAfterLoad(form);
+                    tmpUdo.LoadFromForm(form);
+                    tmpUdo.LoadToFormAfterLoad(form);
 
                     // After a load, any mode other than view is set to OK mode so the freshly
                     // loaded data does not count as pending changes.

@@ -76,8 +76,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     case "CFLRevCodes":
 
                         IMaterialList maintenanceListBean = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaterialList);
-                        (maintenanceListBean as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                        (maintenanceListBean.Items as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                        maintenanceListBean.LoadFromForm(form);
+                        maintenanceListBean.Items.SetCurrentLine(itemEvent.Row - 1);
                         // Without an item code on the line there are no revisions to offer, so the
                         // list is cancelled instead of opening an empty selector.
                         if (string.IsNullOrEmpty(maintenanceListBean.Items.U_ItemCode))
@@ -124,8 +124,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                         {
 
                         IMaterialList maintenanceListBean1 = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaterialList);
-                        (maintenanceListBean1 as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                        (maintenanceListBean1.Items as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                        maintenanceListBean1.LoadFromForm(form);
+                        maintenanceListBean1.Items.SetCurrentLine(itemEvent.Row - 1);
                         // Without an item code the warehouse list cannot be filtered, so it is
                         // cancelled.
                         if (string.IsNullOrEmpty(maintenanceListBean1.Items.U_ItemCode))
@@ -177,7 +177,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                         // and written back; the finally below always unfreezes it.
                         form.Freeze(true);
                         IMaterialList row = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaterialList);
-                        (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                        row.LoadFromForm(form, true);
 
                         // Only the first selected row (index 0) is used, even if the list allows
                         // several selections.
@@ -188,7 +188,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                                 return;
 
                             row.U_Class = classCode;
-                            (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                            row.LoadToForm(form);
                             // Writing values back does not by itself mark the form changed, so OK
                             // mode is switched to update mode to enable saving; other modes such
                             // as add are left alone.
@@ -203,7 +203,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                             if (string.IsNullOrEmpty(itemCode))
                                 return;
 
-                            (row.Items as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                            row.Items.SetCurrentLine(itemEvent.Row - 1);
                             row.Items.U_ItemCode = itemCode;
                             row.Items.U_Description = itemName;
                             // Dependent fields are cleared first so values from the previous item
@@ -232,7 +232,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                             if (string.IsNullOrEmpty(row.Items.U_IssueType))
                                 row.Items.U_IssueType = "M";
 
-                            (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                            row.LoadToForm(form);
 
                             if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                                 form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -242,9 +242,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                             string uomCode = selectedObjects.GetValue("UomCode", 0).ToString();
                             if (string.IsNullOrEmpty(uomCode))
                                 return;
-                            (row.Items as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                            row.Items.SetCurrentLine(itemEvent.Row - 1);
                             row.Items.U_UoM = uomCode;
-                            (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                            row.LoadToForm(form);
 
                             if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                                 form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -255,9 +255,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                             string WhsCode = selectedObjects.GetValue("WhsCode", 0).ToString();
                             if (string.IsNullOrEmpty(WhsCode))
                                 return;
-                            (row.Items as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                            row.Items.SetCurrentLine(itemEvent.Row - 1);
                             row.Items.U_WhsCode = WhsCode;
-                            (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                            row.LoadToForm(form);
 
                             if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                                 form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -298,13 +298,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                         if (data.Count > 0 && data[data.Keys[0]].Count > 0)
                         {
                             IMaterialList row = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaterialList);
-                            (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                            row.LoadFromForm(form, true);
 
-                            (row.Items as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(DataSelectorRowNo);
+                            row.Items.SetCurrentLine(DataSelectorRowNo);
                                 // The "U_Code" key matches the first column of the selector query
                                 // built in OnChooseFromListBefore.
                                 row.Items.U_RevisionCode = (string)data[data.Keys[0]]["U_Code"];
-                            (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                            row.LoadToForm(form);
                             if (form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                                 form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                         }
@@ -340,7 +340,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     if (itemEvent.ItemUID == "ClsCodeLnk")
                     {
                         IMaterialList row = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaterialList);
-                        (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                        row.LoadFromForm(form);
                         // The class form is only opened when the header has a class code set.
                         if (!string.IsNullOrEmpty(row.U_Class))
                             Core.UI.Forms.FormDispatcher.Dispatch("DORBEFEN_Class").LoadForm();
@@ -365,8 +365,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                         try
                         {
                             IMaterialList row = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaterialList);
-                            (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                            (row.Items as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                            row.LoadFromForm(form);
+                            row.Items.SetCurrentLine(itemEvent.Row - 1);
                             if (string.IsNullOrEmpty(row.Items.U_ItemCode))
                                 return;
 
@@ -405,7 +405,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                     form.Freeze(true);
                     IMaterialList row = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MaterialList);
                     // The matrix is flushed first, so the cell just typed is read and written back.
-                    (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                    row.LoadFromForm(form, true);
                     // The code control is only updated once the record has a code; errors from
                     // that step are ignored so the form is still written back and unfrozen.
                     if (!string.IsNullOrEmpty(row.Code))
@@ -419,7 +419,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaterialList
                             // ignored
                         }
                     }
-                    (row as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                    row.LoadToForm(form);
 
                 }
                 finally

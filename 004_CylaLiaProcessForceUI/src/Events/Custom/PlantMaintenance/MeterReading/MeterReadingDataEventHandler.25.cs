@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         {
             try
             {
-                (TemporaryUdo as UIUDOBean).AfterAdd((bool)businessObjectInfo.ActionSuccess);
+                (TemporaryUdo as UIUDOBean).AfterAdd(businessObjectInfo.ActionSuccess);
             }
             catch (Exception ex)
             {
@@ -92,7 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         {
             try
             {
-                (TemporaryUdo as UIUDOBean).AfterUpdate((bool)businessObjectInfo.ActionSuccess);
+                (TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
                 (TemporaryUdo as UIUDOBean).LoadToForm(TemporaryForm);
                 DataSources dataSources = TemporaryForm.DataSources;
                 UserDataSources userDataSources = dataSources.UserDataSources;
@@ -179,7 +179,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
           
             try
             {
-                (TemporaryUdo as UIUDOBean).AfterDelete((bool)businessObjectInfo.ActionSuccess);
+                (TemporaryUdo as UIUDOBean).AfterDelete(businessObjectInfo.ActionSuccess);
             }
             catch (Exception ex)
             {
@@ -203,8 +203,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             try
             {
                 sapForm.Freeze(true);
-                (TemporaryUdo as UIUDOBean).LoadFromForm(sapForm);
-                (TemporaryUdo as UIUDOBean).LoadToFormAfterLoad(sapForm);
+                TemporaryUdo.LoadFromForm(sapForm);
+                TemporaryUdo.LoadToFormAfterLoad(sapForm);
                 CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.MeterReading.UISetFormControls(sapForm, TemporaryUdo);
 
                 // Loading data leaves the form in OK mode so that it does not appear changed; a
@@ -219,7 +219,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             finally
             {
                 sapForm.Freeze(false);
-                Memory.ReleaseComObject((object)sapForm);
+                Memory.ReleaseComObject(sapForm);
             }
         }
         public override bool HandleEvent(ref PBusinessObjectInfo businessObjectInfo)

@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
             try
             {
                 IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                ((UIUDOBean)document).LoadFromForm(form);
+                document.LoadFromForm(form);
 
                 switch (cflEvent.ChooseFromListUID)
                 {
@@ -249,7 +249,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                         form.Freeze(true);
 
                         IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                        ((UIUDOBean)document).LoadFromForm(form, true);
+                        document.LoadFromForm(form, true);
 
                         switch (oCFLEvento.ChooseFromListUID)
                         {
@@ -267,7 +267,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                                 document.U_MICode = value1.ToString();
                                 ((CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.MeterReading)document).LoadMeterReadingData();
 
-                                ((UIUDOBean)document).LoadToForm(form);
+                                document.LoadToForm(form);
 
                                 // Writing fields through code does not always flag the form as
                                 // changed. Moving OK mode to update mode makes the OK button save
@@ -289,7 +289,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
 
                                 document.U_MaintenanceOrder = value3.ToString();
 
-                                ((UIUDOBean)document).LoadToForm(form);
+                                document.LoadToForm(form);
 
                                 if (form.Mode == BoFormMode.fm_OK_MODE)
                                 { form.Mode = BoFormMode.fm_UPDATE_MODE; }
@@ -313,7 +313,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                                 document.U_Meter = Meter.Of;
                                 document.U_Status = MeterReadingStatus.Created;
 
-                                ((UIUDOBean)document).LoadToForm(form);
+                                document.LoadToForm(form);
 
                                 if (form.Mode == BoFormMode.fm_OK_MODE)
                                 { form.Mode = BoFormMode.fm_UPDATE_MODE; }
@@ -337,7 +337,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                                 document.U_MeterUnit = oDataTable.GetValue("U_MeterUnit", 0).ToString();
                                 ((CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.MeterReading)document).LoadMeterReadingData();
 
-                                ((UIUDOBean)document).LoadToForm(form);
+                                document.LoadToForm(form);
 
                                 if (form.Mode == BoFormMode.fm_OK_MODE)
                                 { form.Mode = BoFormMode.fm_UPDATE_MODE; }
@@ -356,7 +356,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
 
                                 document.U_TemplateMainOrder = value9.ToString();
 
-                                ((UIUDOBean)document).LoadToForm(form);
+                                document.LoadToForm(form);
 
                                 if (form.Mode == BoFormMode.fm_OK_MODE)
                                 { form.Mode = BoFormMode.fm_UPDATE_MODE; }
@@ -401,7 +401,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                                 document.U_MainOrderPriority = data["Priority"];
                                 document.U_FindCode = "";
 
-                                ((UIUDOBean)document).LoadToForm(form);
+                                document.LoadToForm(form);
 
                                 if (form.Mode == BoFormMode.fm_OK_MODE)
                                 { form.Mode = BoFormMode.fm_UPDATE_MODE; }
@@ -466,7 +466,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     case "MiCodeLnk":
                         {
                             IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                            ((UIUDOBean)document).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             if (String.IsNullOrEmpty(document.U_MICode))
                             { break; }
@@ -477,7 +477,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     case "LastDocLnk":
                         {
                             IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                            ((UIUDOBean)document).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             if (String.IsNullOrEmpty(document.U_LastReadingDocument))
                             { break; }
@@ -488,7 +488,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     case "MainOrdLnk":
                         {
                             IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                            ((UIUDOBean)document).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             if (String.IsNullOrEmpty(document.U_MaintenanceOrder))
                             { break; }
@@ -499,7 +499,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     case "PhsMetLnk":
                         {
                             IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                            ((UIUDOBean)document).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             if (String.IsNullOrEmpty(document.U_PhysicalMICode))
                             { break; }
@@ -510,7 +510,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     case "MetTypeLnk":
                         {
                             IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                            ((UIUDOBean)document).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             if (String.IsNullOrEmpty(document.U_MeterType))
                             { break; }
@@ -524,7 +524,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     case "ChkCodeLnk":
                         {
                             IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                            ((UIUDOBean)document).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             if (String.IsNullOrEmpty(document.U_CheckCode))
                             { break; }
@@ -535,7 +535,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     case "TempMOLnk":
                         {
                             IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                            ((UIUDOBean)document).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             if (String.IsNullOrEmpty(document.U_TemplateMainOrder))
                             { break; }
@@ -552,7 +552,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     case "MoFoUpLnk":
                         {
                             IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                            ((UIUDOBean)document).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             if (String.IsNullOrEmpty(document.U_FollowUpMaintenanceOrder))
                             { break; }
@@ -580,8 +580,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 if (itemEvent.ItemUID == "DORBEFEN_MRD1" && itemEvent.ColUID == "MICode")
                 {
                     IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                    ((UIUDOBean)document).LoadFromForm(form);
-                    ((IUDOChildBean)document.Inheritences).SetCurrentLine(itemEvent.Row - 1);
+                    document.LoadFromForm(form);
+                    document.Inheritences.SetCurrentLine(itemEvent.Row - 1);
 
                     if (String.IsNullOrEmpty(document.Inheritences.U_MICode))
                     { return; }
@@ -590,8 +590,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 else if (itemEvent.ItemUID == "DORBEFEN_MRD1" && itemEvent.ColUID == "MeterType")
                 {
                     IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                    ((UIUDOBean)document).LoadFromForm(form);
-                    ((IUDOChildBean)document.Inheritences).SetCurrentLine(itemEvent.Row - 1);
+                    document.LoadFromForm(form);
+                    document.Inheritences.SetCurrentLine(itemEvent.Row - 1);
 
                     if (String.IsNullOrEmpty(document.Inheritences.U_MeterType))
                     { return; }
@@ -709,7 +709,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     {
                         string seriesValue = selectedValue.Value;
                         IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                        ((UIUDOBean)document).LoadFromForm(form, true);
+                        document.LoadFromForm(form, true);
 
                         int series = 0;
                         // A value that does not parse leaves the series at 0.
@@ -730,7 +730,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                             Memory.ReleaseComObject(docNumItem);
                         }
 
-                        ((UIUDOBean)document).LoadToForm(form);
+                        document.LoadToForm(form);
                     }
                     finally
                     {
@@ -760,12 +760,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 form.Freeze(true);
 
                 IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                ((UIUDOBean)document).LoadFromForm(form, true);
+                document.LoadFromForm(form, true);
 
                 bool status = false;
                 try
                 {
-                    status = (((IUDOBean)document).Add() == 0);
+                    status = (document.Add() == 0);
                 }
                 catch (Exception ex)
                 {
@@ -807,7 +807,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         private void PropagateReadingData(Form form)
         {
             IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-            ((UIUDOBean)document).LoadFromForm(form);
+            document.LoadFromForm(form);
 
             var docEntry = document.DocEntry;
             var mainOrderDocEntry = document.U_MaintenanceOrder;
@@ -820,9 +820,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 {
                     // Add assigns the DocEntry. It is read back right after, because the value
                     // taken before the add does not identify the new record.
-                    status = (((IUDOBean)document).Add() == 0);
+                    status = (document.Add() == 0);
                     docEntry = document.DocEntry;
-                    ((UIUDOBean)document).LoadToForm(form);
+                    document.LoadToForm(form);
                     needUpdateForm = true;
                 }
                 else
@@ -832,16 +832,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 if (status)
                 {
                     IMeterReading document2 = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                    ((IUDOBean)document2).GetByKey(docEntry.ToString());
+                    document2.GetByKey(docEntry.ToString());
                     // After an add the fetched record already matches what the form held. Only in
                     // the other modes are the form values applied over the database state before
                     // propagating.
                     if (!needUpdateForm)
                     {
-                        ((UIUDOBean)document2).LoadFromForm(form);
+                        document2.LoadFromForm(form);
                     }
                     ((CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.MeterReading)document2).SaveMeterData();
-                    status = (((IUDOBean)document2).Update() == 0);
+                    status = (document2.Update() == 0);
                 }
             }
             catch (Exception ex)
@@ -886,7 +886,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         private void CloseDocument(Form form)
         {
             IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-            ((UIUDOBean)document).LoadFromForm(form);
+            document.LoadFromForm(form);
             if (document.U_Status == MeterReadingStatus.Closed)
             { return; }
             int docEntry = document.DocEntry;
@@ -897,9 +897,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 form.Freeze(true);
 
                 IMeterReading document2 = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                ((IUDOBean)document2).GetByKey(docEntry.ToString());
+                document2.GetByKey(docEntry.ToString());
                 ((CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.MeterReading)document2).CloseCheckPoint();
-                status = (((IUDOBean)document2).Update() == 0);
+                status = (document2.Update() == 0);
             }
             catch (Exception ex)
             {
@@ -934,7 +934,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
         private void CancelDocument(Form form)
         {
             IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-            ((UIUDOBean)document).LoadFromForm(form);
+            document.LoadFromForm(form);
             if (document.U_Status == MeterReadingStatus.Cancelled)
             { return; }
             int docEntry = document.DocEntry;
@@ -945,9 +945,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 form.Freeze(true);
 
                 IMeterReading document2 = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                ((IUDOBean)document2).GetByKey(docEntry.ToString());
+                document2.GetByKey(docEntry.ToString());
                 document2.U_Status = MeterReadingStatus.Cancelled;
-                status = (((IUDOBean)document2).Update() == 0);
+                status = (document2.Update() == 0);
             }
             catch (Exception ex)
             {
@@ -1032,7 +1032,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     }
                 }
                 IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                ((UIUDOBean)document).LoadFromForm(form);
+                document.LoadFromForm(form);
                 if (String.IsNullOrWhiteSpace(document.U_CheckCode))
                 { return; }
                 var findings = GetFindings(document.U_CheckCode);
@@ -1070,11 +1070,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                         try
                         {
                             IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                            ((UIUDOBean)document).LoadFromForm(form);
+                            document.LoadFromForm(form);
 
                             ((CylaLia.ProcessForce.API.Documents.PlantMaintenance.MeterReading.MeterReading)document).CalculateMeterReadingData();
 
-                            ((UIUDOBean)document).LoadToForm(form);
+                            document.LoadToForm(form);
 
                             if (form.Mode == BoFormMode.fm_OK_MODE)
                             { form.Mode = BoFormMode.fm_UPDATE_MODE; }
@@ -1115,9 +1115,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                 if (form.Mode == BoFormMode.fm_ADD_MODE)
                 {
                     IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                    ((UIUDOBean)document).LoadFromForm(form);
+                    document.LoadFromForm(form);
 
-                    ((UIUDOBean)document).LoadToForm(form);
+                    document.LoadToForm(form);
                 }
             }
             finally
@@ -1142,7 +1142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                     form.Freeze(true);
 
                     IMeterReading document = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.DORBEFEN_OMTR);
-                    ((UIUDOBean)document).LoadFromForm(form, true);
+                    document.LoadFromForm(form, true);
 
                     switch (itemEvent.ItemUID)
                     {
@@ -1152,7 +1152,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MeterReading
                             break;
                     }
 
-                    ((UIUDOBean)document).LoadToForm(form);
+                    document.LoadToForm(form);
                 }
                 finally
                 {

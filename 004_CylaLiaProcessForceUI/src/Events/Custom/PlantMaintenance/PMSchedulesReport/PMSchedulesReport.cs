@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.PMSchedulesRepo
             try
             {
                 SAPbouiCOM.Form form = itemEvent.CurrentForm;
-                ChooseFromListEvent cflEvent = (ChooseFromListEvent)itemEvent.CFL_Event;
+                ChooseFromListEvent cflEvent = itemEvent.CFL_Event;
 
                 DataTable dtVal = cflEvent.SelectedObjects;
                 try

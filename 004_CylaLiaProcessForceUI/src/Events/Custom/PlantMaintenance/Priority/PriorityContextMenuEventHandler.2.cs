@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Priority
                 Items items = currentForm.Items;
                 Item matrixItem = items.Item("DataMtx");
                 Matrix matrix = matrixItem.Specific as Matrix;
-                CommonSetting CommonSetting = (CommonSetting)matrix.CommonSetting;
+                CommonSetting CommonSetting = matrix.CommonSetting;
 
                 try
                 {

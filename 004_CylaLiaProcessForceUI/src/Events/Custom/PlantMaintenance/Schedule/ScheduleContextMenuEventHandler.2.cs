@@ -73,7 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 		private static void Duplicate(Form form)
 		{
 			ISchedule data = (ISchedule) UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.UDO_F_PMSchedule_D);
-			(data as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+			data.LoadFromForm(form);
 
 			// The new form is frozen while it is filled. The finally block always unfreezes it,
 			// even if copying throws.
@@ -85,7 +85,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 				// new document.
 				newForm.Mode = BoFormMode.fm_ADD_MODE;
 				ISchedule newData = (ISchedule)UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.UDO_F_PMSchedule_D);
-				(newData as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(newForm);
+				newData.LoadFromForm(newForm);
 				// The Code is copied as it stands from the source schedule.
 				newData.Code = data.Code;
 				newData.U_PMType = data.U_PMType;
@@ -342,7 +342,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 					newData.Tools.Add();
 				}
 
-				(newData as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(newForm);
+				newData.LoadToForm(newForm);
 				// Material templates are loaded only after the bean has been written to the form,
 				// so they work on the copied data.
 				ScheduleEventHandler.LoadMaterialTemplates(newForm, newData);

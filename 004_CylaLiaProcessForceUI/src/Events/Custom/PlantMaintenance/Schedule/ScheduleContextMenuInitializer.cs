@@ -111,7 +111,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
             if (udo == null)
             {
                 udoBean = UdoFactoryClass.CreateDocument("", ObjectTypes.PMSchedule);
-                (udoBean as UIUDOBean).LoadFromForm(form);
+                udoBean.LoadFromForm(form);
                 udo = udoBean;
             }
             else

@@ -283,8 +283,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 try
                 {
                     form.Freeze(true);
-                    (udo as UIUDOBean).LoadFromForm(form);
-                    (udo as UIUDOBean).LoadToFormAfterLoad(form);
+                    udo.LoadFromForm(form);
+                    udo.LoadToFormAfterLoad(form);
 
                     #region additional settings implemented
                     // Empties the checklist and the helper tables so no rows from the previous

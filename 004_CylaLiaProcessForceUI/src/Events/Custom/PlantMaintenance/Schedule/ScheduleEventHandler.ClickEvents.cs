@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             // A fresh bean is read from the form each time, so control access
                             // follows the checkbox state on screen, including unsaved changes.
                             ISchedule uiBean = (UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.UDO_BasedPreventiveMaintenanceSchedule));
-                            (uiBean as UIUDOBean).LoadFromForm(form);
+                            uiBean.LoadFromForm(form);
                             PMScheduleTools.SetControlsAccess(form, uiBean);
                             return;
                         }
@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     case "TimeBased":
                     {
                         ISchedule uiBean = (UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.UDO_BasedPreventiveMaintenanceSchedule));
-                        (uiBean as UIUDOBean).LoadFromForm(form);
+                        uiBean.LoadFromForm(form);
                         // Matrix rows are 1-based and bean lines 0-based. A row past the bean's
                         // line count is ignored; for example, row 3 with only 2 lines returns
                         // here.
@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     case "MeterBased":
                     {
                         ISchedule uiBean = (UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.UDO_BasedPreventiveMaintenanceSchedule));
-                        (uiBean as UIUDOBean).LoadFromForm(form);
+                        uiBean.LoadFromForm(form);
                         if (uiBean.ServicedMIs.Count < itemEvent.Row)
                             return;
                         uiBean.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     case "OutService":
                     {
                         ISchedule uiBean = (UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.UDO_BasedPreventiveMaintenanceSchedule));
-                        (uiBean as UIUDOBean).LoadFromForm(form);
+                        uiBean.LoadFromForm(form);
                         if (uiBean.ServicedMIs.Count < itemEvent.Row)
                             return;
                         uiBean.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
@@ -210,7 +210,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             form.Freeze(true);
 
                             ISchedule uiBean = (UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.UDO_BasedPreventiveMaintenanceSchedule));
-                            (uiBean as UIUDOBean).LoadFromForm(form); 
+                            uiBean.LoadFromForm(form); 
                             bool manualTrigger = uiBean.U_ManualTrigger == CylaLia.ProcessForce.API.Enumerators.YesNoType.Yes;
                             // Only schedules marked for manual triggering can be generated from
                             // this button.
@@ -262,7 +262,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 {
                     form.Freeze(true);
                     ISchedule uiBean = (UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.UDO_BasedPreventiveMaintenanceSchedule));
-                    (uiBean as UIUDOBean).LoadFromForm(form, true); 
+                    uiBean.LoadFromForm(form, true); 
                     uiBean.Attachments.SetCurrentLine(itemEvent.Row-1);
                     // If a path is already stored, the folder and file name are joined into one
                     // Path value here, for example C:\Docs and a.pdf become C:\Docs\a.pdf. The
@@ -270,7 +270,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     if (!IsNullOrEmpty(uiBean.Attachments.U_Path))
                     {
                         uiBean.Attachments.U_Path = System.IO.Path.Combine(uiBean.Attachments.U_Path, uiBean.Attachments.U_FileName);
-                        (uiBean as UIUDOBean).LoadToForm(form);
+                        uiBean.LoadToForm(form);
                     } else { 
                     // With no path stored, a file dialog is expected. This flag tells the After
                     // handler to treat the Path cell as a newly chosen full file path.
@@ -295,7 +295,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 {
                     form.Freeze(true);
                     ISchedule uiBean = (UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.UDO_BasedPreventiveMaintenanceSchedule));
-                    (uiBean as UIUDOBean).LoadFromForm(form, true);
+                    uiBean.LoadFromForm(form, true);
                     if (ScheduleForm.IsFileDialogDisplayed)
                     {
                         // The flag is cleared at once so that the next double-click starts in a
@@ -324,7 +324,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         // folder, for example C:\Docs\a.pdf goes back to C:\Docs.
                         uiBean.Attachments.U_Path = System.IO.Path.GetDirectoryName(uiBean.Attachments.U_Path);
                     }
-                    (uiBean as UIUDOBean).LoadToForm(form);
+                    uiBean.LoadToForm(form);
                  }
                 finally
                 {

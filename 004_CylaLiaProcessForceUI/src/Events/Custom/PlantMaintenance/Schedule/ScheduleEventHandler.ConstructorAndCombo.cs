@@ -135,7 +135,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     try
                                     {
                                         ISchedule udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                                        (udo as UIUDOBean).LoadFromForm(form, true);
+                                        udo.LoadFromForm(form, true);
                                         // The matrix row is 1-based and the current line index is
                                         // 0-based, so row 1 maps to line 0.
                                         udo.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
@@ -145,7 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                         // entered.
                                         udo.ServicedMIs.CheckFrequencyWarningConstraints();
                                         udo.ServicedMIs.CalculateTriggerAndRequredDate(false);
-                                        (udo as UIUDOBean).LoadToForm(form);
+                                        udo.LoadToForm(form);
                                     }
                                     catch (Exception e)
                                     {
@@ -168,7 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             try
                             {
                                 ISchedule udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                                (udo as UIUDOBean).LoadFromForm(form);
+                                udo.LoadFromForm(form);
                                 // This checks the header frequency and warning types only. The
                                 // document is never loaded back into the form, so no values change
                                 // here.

@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 if (data.Count > 0 && data[data.Keys[0]].Count > 0 && CurrentTemplateRowNo >= 0)
                 {
                     ISchedule udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                    (udo as UIUDOBean).LoadFromForm(form, true);
+                    udo.LoadFromForm(form, true);
                     // The "Code" field of the selected row identifies the template whose data is
                     // copied into line CurrentTemplateRowNo.
                     string Code = data[data.Keys[0]]["Code"].ToString();
@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     // line number from before the template was replaced is not left selected.
                     ClearMaterialListData(form);
                     LoadMaterialTemplates(form, udo);
-                    (udo as UIUDOBean).LoadToForm(form);
+                    udo.LoadToForm(form);
                     // Copying template data is a change, so a saved record moves to update mode
                     // and the user has to save it again.
                     if (form.Mode == BoFormMode.fm_OK_MODE)

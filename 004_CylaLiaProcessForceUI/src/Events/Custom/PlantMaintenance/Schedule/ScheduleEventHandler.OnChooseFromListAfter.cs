@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {
             Form form = itemEvent.CurrentForm;
-            IChooseFromListEvent cflArgs = (IChooseFromListEvent)itemEvent.CFL_Event;
+            IChooseFromListEvent cflArgs = itemEvent.CFL_Event;
             var dataTable = cflArgs.SelectedObjects;
             try
             {

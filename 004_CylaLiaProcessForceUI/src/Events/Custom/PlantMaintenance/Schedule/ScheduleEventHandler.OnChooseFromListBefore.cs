@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             // values, so the filter reflects what the user has typed rather than
                             // what is stored.
                             ISchedule schedule = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                            (schedule as UIUDOBean).LoadFromForm(form);
+                            schedule.LoadFromForm(form);
                             var formDataSource = form.ChooseFromLists;
                             var cfl = formDataSource.Item(cflEvent.ChooseFromListUID);
                             try
@@ -90,7 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     case "CFL_HeaderMoCategory":
                         {
                             ISchedule schedule = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                            (schedule as UIUDOBean).LoadFromForm(form);
+                            schedule.LoadFromForm(form);
                             var formDataSource = form.ChooseFromLists;
                             var cfl = formDataSource.Item(cflEvent.ChooseFromListUID);
                             try
@@ -111,7 +111,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             var formDataSource = form.ChooseFromLists;
                             var cfl = formDataSource.Item(cflEvent.ChooseFromListUID);
                             ISchedule schedule = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                            (schedule as UIUDOBean).LoadFromForm(form);
+                            schedule.LoadFromForm(form);
                             try
                             {
                                 // Header item lookups are filtered by class, category and meter
@@ -130,7 +130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             var formDataSource = form.ChooseFromLists;
                             var cfl = formDataSource.Item(cflEvent.ChooseFromListUID);
                             ISchedule schedule = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                            (schedule as UIUDOBean).LoadFromForm(form);
+                            schedule.LoadFromForm(form);
                             try
                             {
                                 // Header template lookups are filtered by order class and
@@ -147,7 +147,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     case "CFL_MeterTypes":
                         {
                             ISchedule schedule = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                            (schedule as UIUDOBean).LoadFromForm(form);
+                            schedule.LoadFromForm(form);
                             var formDataSource = form.ChooseFromLists;
                             var cfl = formDataSource.Item(cflEvent.ChooseFromListUID);
                             try
@@ -168,7 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             try
                             {
                                 ISchedule schedule = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                                (schedule as UIUDOBean).LoadFromForm(form);
+                                schedule.LoadFromForm(form);
                                 // Tool rows are 0-based while itemEvent.Row is 1-based. Without
                                 // the minus one, the next grid row's item code would be checked.
                                 schedule.Tools.SetCurrentLine(itemEvent.Row - 1);
@@ -230,7 +230,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     case "CFL_MIsCategoryCode":
                         {
                             ISchedule schedule = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                            (schedule as UIUDOBean).LoadFromForm(form);
+                            schedule.LoadFromForm(form);
                             var formDataSource = form.ChooseFromLists;
                             var cfl = formDataSource.Item(cflEvent.ChooseFromListUID);
                             // Only the row's item class is used here, with no header fallback,
@@ -250,7 +250,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     case "CFL_MOsCategoryCode":
                         {
                             ISchedule schedule = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                            (schedule as UIUDOBean).LoadFromForm(form);
+                            schedule.LoadFromForm(form);
                             var formDataSource = form.ChooseFromLists;
                             var cfl = formDataSource.Item(cflEvent.ChooseFromListUID);
                             // Only the row's order class is used, with no header fallback.
@@ -272,7 +272,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 
                             var cfl = formDataSource.Item(cflEvent.ChooseFromListUID);
                             ISchedule schedule = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                            (schedule as UIUDOBean).LoadFromForm(form);
+                            schedule.LoadFromForm(form);
                             // Grid rows are 1-based in the event but the document lines are
                             // 0-based, so the row is shifted down by one before reading the
                             // serviced-item line.
@@ -302,7 +302,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 
                             var cfl = formDataSource.Item(cflEvent.ChooseFromListUID);
                             ISchedule schedule = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                            (schedule as UIUDOBean).LoadFromForm(form);
+                            schedule.LoadFromForm(form);
                             schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
 
                             var Template = string.IsNullOrEmpty(schedule.ServicedMIs.U_MOTemplate) ? schedule.U_MOTemplate : "";
@@ -324,7 +324,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                     case "CFL_MIsEmType":
                         {
                             ISchedule schedule = UdoFactoryClass.CreateDocument("", ObjectTypes.Schedule);
-                            (schedule as UIUDOBean).LoadFromForm(form);
+                            schedule.LoadFromForm(form);
                             var formDataSource = form.ChooseFromLists;
                             var cfl = formDataSource.Item(cflEvent.ChooseFromListUID);
                             schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);

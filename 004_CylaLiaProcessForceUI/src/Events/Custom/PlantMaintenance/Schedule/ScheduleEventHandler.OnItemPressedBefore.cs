@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 // the form into a fresh schedule bean instead of fetching the
                                 // stored record. An empty code opens nothing.
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
                                 if (!string.IsNullOrEmpty(doc.U_PMClassCode))
                                     FormDispatcher.Dispatch("DORBEFEN_Class").LoadForm(null);
                             }
@@ -54,7 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         case ("SuperLnk"):
                             {
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
                                 if (!string.IsNullOrEmpty(doc.U_Supervisor))
                                     ConnectionHolder.Application.OpenForm(BoFormObjectEnum.fo_User, "", doc.U_Supervisor);
                                 break;
@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         case ("MiClassLnk"):
                             {
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
                                 if (!string.IsNullOrEmpty(doc.U_MIClassCode))
                                     FormDispatcher.Dispatch("DORBEFEN_Class").LoadForm(null);
                             }
@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         case ("MiCategLnk"):
                             {
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
                                 if (!string.IsNullOrEmpty(doc.U_MICategoryCode))
                                     FormDispatcher.Dispatch("DORBEFEN_Category").LoadForm(null);
                             }
@@ -78,7 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         case ("MiCodeLnk"):
                             {
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
                                 if (!string.IsNullOrEmpty(doc.U_MICode))
                                 {
                                     // The master data form is opened on the given code, and false
@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         case ("MetTypeLnk"):
                             {
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
                                 if (!string.IsNullOrEmpty(doc.U_MeterType))
                                     FormDispatcher.Dispatch("DORBEFEN_EMType").LoadForm(null);
                             }
@@ -99,7 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         case ("MoTemplLnk"):
                             {
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
                                 if (!string.IsNullOrEmpty(doc.U_MOTemplate))
                                     API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_MainOrdTemp", doc.U_MOTemplate, ObjectTypes.otMaintenanceOrderTemplate, false);
                             }
@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         case ("MoClassLnk"):
                             {
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
                                 if (!string.IsNullOrEmpty(doc.U_MOClassCode))
                                     FormDispatcher.Dispatch("DORBEFEN_Class").LoadForm(null);
                             }
@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         case ("MoCategLnk"):
                             {
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
                                 if (!string.IsNullOrEmpty(doc.U_MOCategoryCode))
                                     FormDispatcher.Dispatch("DORBEFEN_Category").LoadForm(null);
                             }
@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         case ("MatLCodLnk"):
                             {
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
                                 if (!string.IsNullOrEmpty(doc.U_MaterialListCode))
                                     API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_MatList", doc.U_MaterialListCode, ObjectTypes.otMaterialList, false);
                             }
@@ -131,7 +131,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         case ("MatLClsLnk"):
                             {
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
                                 if (!string.IsNullOrEmpty(doc.U_MaterialListClass))
                                     FormDispatcher.Dispatch("DORBEFEN_Class").LoadForm(null);
                             }
@@ -144,7 +144,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 // including when loading or clicking fails.
                                 form.Freeze(true);
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
                                 var items = form.Items;
                                 var item = items.Item("CT_PFPMS11");
                                 var matrix = item.Specific as Matrix;
@@ -191,7 +191,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             {
                                 form.Freeze(true);
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form);
+                                doc.LoadFromForm(form);
 
 
                                 int actRow = CylaLia.Core.UI.Tools.UITools.GetSelectedRow(form, "CT_PFPMS11");
@@ -241,7 +241,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             {
                                 form.Freeze(true);
                                 ISchedule doc = UdoFactoryClass.CreateDocument("", ObjectTypes.otMaintenanceSchedule);
-                                (doc as UIUDOBean).LoadFromForm(form, true);
+                                doc.LoadFromForm(form, true);
 
 
                                 int actRow = CylaLia.Core.UI.Tools.UITools.GetSelectedRow(form, "CT_PFPMS11");
@@ -254,7 +254,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                         // the matrix. The form is then reloaded from the bean so
                                         // that the matrix shows the shortened list.
                                         doc.Attachments.DelRowAtPos(actRow - 1);
-                                        (doc as UIUDOBean).LoadToForm(form);
+                                        doc.LoadToForm(form);
                                     }
                                 }
                                 // Any press of the delete button outside add mode marks the form

@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     // data, so the link follows what the row shows now, including
                                     // edits that have not been saved yet.
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     // Grid rows are 1-based and bean lines are 0-based, so
                                     // clicking row 1 selects line 0. The same shift applies in
                                     // every branch below.
@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
 
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     newItem.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                     // One case serves both the maintained-item class column and
                                     // the order class column. The column id picks which code is
@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
 
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     newItem.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                     // This uses the same shared-case pattern as the class columns,
                                     // here for the item and order category codes.
@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
 
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     newItem.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                     if (string.IsNullOrEmpty(newItem.ServicedMIs.U_EMType))
                                         return;
@@ -104,7 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             case "TempMO":
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     newItem.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                     if (string.IsNullOrEmpty(newItem.ServicedMIs.U_MOTemplate))
                                         return;
@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
 
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     newItem.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                     // The last order is kept as a document entry number, not a
                                     // code, so zero marks a line that has no order yet.
@@ -132,7 +132,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
 
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     newItem.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                     // One case serves both meter-reading columns. The column id
                                     // picks the current reading or the reading at the end of the
@@ -153,7 +153,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
 
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     // The task and trade columns of the tasks grid select a line
                                     // on the bean's task lines, not on the serviced item lines.
                                     newItem.Tasks.SetCurrentLine(itemEvent.Row - 1);
@@ -166,7 +166,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
 
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     newItem.Tasks.SetCurrentLine(itemEvent.Row - 1);
                                     if (string.IsNullOrEmpty(newItem.Tasks.U_Trade))
                                         return;
@@ -181,7 +181,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             case "CheckCode":
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
 
                                     // The checklist grid is read from the form's data table, not
                                     // from the bean, so the value is taken by column name and
@@ -197,7 +197,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
 
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     // Only the emptiness of the meter type is checked. The meter
                                     // type form is then opened through the dispatcher without a
                                     // key.
@@ -211,7 +211,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
 
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     // As with the meter type, a non-empty finding only enables the
                                     // link, and the findings form opens without a key.
                                     if (string.IsNullOrEmpty(GetDataTableValue(form, "Checklist", "Findings", itemEvent.Row - 1)))
@@ -222,7 +222,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             case "MICode":
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
 
                                     string dtValue = GetDataTableValue(form, "Checklist", "MICode", itemEvent.Row - 1);
                                     if (string.IsNullOrEmpty(dtValue))
@@ -239,7 +239,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
 
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     // The materials grid maps to the bean's material lines.
                                     newItem.Materials.SetCurrentLine(itemEvent.Row - 1);
                                     // The link sits on the revision column, but the record opened
@@ -262,7 +262,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
 
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     newItem.Materials.SetCurrentLine(itemEvent.Row - 1);
                                     // The unit of measure is stored by its code, but the system
                                     // form is opened by an id. The code is resolved first, and an
@@ -285,7 +285,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             case "MICode":
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
 
                                     // The tools grid maps to the bean's tool lines.
                                     newItem.Tools.SetCurrentLine(itemEvent.Row - 1);
@@ -298,7 +298,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
 
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     newItem.Tools.SetCurrentLine(itemEvent.Row - 1);
 
                                     if (string.IsNullOrEmpty(newItem.Tools.U_MO))
@@ -317,7 +317,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             case "TempCode":
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     // The route template grid maps to the bean's route template
                                     // lines. Each of its three columns opens a different record.
                                     newItem.RouteTemplates.SetCurrentLine(itemEvent.Row - 1);
@@ -330,7 +330,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             case "MICode":
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     newItem.RouteTemplates.SetCurrentLine(itemEvent.Row - 1);
 
 
@@ -342,7 +342,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             case "ParentMO":
                                 {
                                     ISchedule newItem = UdoFactoryClass.CreateDocument("", ObjectTypes.MP_Schedule);
-                                    (newItem as UIUDOBean).LoadFromForm(form);
+                                    newItem.LoadFromForm(form);
                                     newItem.RouteTemplates.SetCurrentLine(itemEvent.Row - 1);
 
                                     if (string.IsNullOrEmpty(newItem.RouteTemplates.U_ParentMO))

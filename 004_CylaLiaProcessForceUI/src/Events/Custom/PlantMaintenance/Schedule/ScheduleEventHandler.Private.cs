@@ -302,7 +302,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 
 
                 ISchedule udo = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.PF_PMSchedule);
-                (udo as UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
                 for (int i = 0, n = udo.RouteMaterials.Count; i < n; i++)
                 {
                     udo.RouteMaterials.SetCurrentLine(i);
@@ -373,7 +373,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 }
 
                 ISchedule udo = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.PF_PMSchedule);
-                (udo as UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
                 for (int i = 0, n = udo.RouteTools.Count; i < n; i++)
                 {
                     udo.RouteTools.SetCurrentLine(i);

@@ -62,10 +62,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                         // than left in the cell. LoadToForm then writes back the
                                         // value as the document holds it.
                                         ISchedule Schedule = UdoFactoryClass.CreateDocument("", ObjectTypes.PMSchedule);
-                                        (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                                        Schedule.LoadFromForm(form, true);
                                         Schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                         Schedule.ServicedMIs.U_MODuration = timeSpan.Value;
-                                        (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                        Schedule.LoadToForm(form);
                                     }
                                     catch (Exception exception)
                                     {
@@ -104,10 +104,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                         if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText1.Value, ref hoursPerDay) && MaintenanceOrderTools.CheckHoursPerDayValue(hoursPerDay))
                                         {
                                             ISchedule Schedule1 = UdoFactoryClass.CreateDocument("", ObjectTypes.PMSchedule);
-                                            (Schedule1 as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                                            Schedule1.LoadFromForm(form, true);
                                             Schedule1.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                             Schedule1.ServicedMIs.U_HoursPerDay = hoursPerDay.Value;
-                                            (Schedule1 as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                            Schedule1.LoadToForm(form);
                                         }
                                         else
                                         {
@@ -139,7 +139,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     try
                                     {
                                         ISchedule Schedule2 = UdoFactoryClass.CreateDocument("", ObjectTypes.PMSchedule);
-                                        (Schedule2 as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                        Schedule2.LoadFromForm(form);
                                         Schedule2.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                         Schedule2.ServicedMIs.CheckMeterWarningConstraints();
                                     }
@@ -163,7 +163,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     try
                                     {
                                         ISchedule Schedule3 = UdoFactoryClass.CreateDocument("", ObjectTypes.PMSchedule);
-                                        (Schedule3 as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                        Schedule3.LoadFromForm(form);
                                         Schedule3.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                         Schedule3.ServicedMIs.CheckFrequencyWarningConstraints();
                                     }
@@ -192,7 +192,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         try
                         {
                             ISchedule Schedule4 = UdoFactoryClass.CreateDocument("", ObjectTypes.PMSchedule);
-                            (Schedule4 as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            Schedule4.LoadFromForm(form);
                             Schedule4.CheckFrequencyWarningConstraints();
                         }
                         catch (Exception exception4)
@@ -214,7 +214,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         try
                         {
                             ISchedule Schedule5 = UdoFactoryClass.CreateDocument("", ObjectTypes.PMSchedule);
-                            (Schedule5 as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            Schedule5.LoadFromForm(form);
                             Schedule5.CheckMeterWarningConstraints();
                         }
                         catch (Exception exception5)
@@ -259,10 +259,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     case "ReqDate":
                                     case "ReqTime":
                                         {
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                                            Schedule.LoadFromForm(form, true);
                                             Schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                             Schedule.ServicedMIs.CalculateCurrentTriggerDate();
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                            Schedule.LoadToForm(form);
                                             break;
                                         }
                                     // Changing the start or the frequency recalculates both the
@@ -273,20 +273,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     case "PerfEvery":
                                     case "FreqWarn":
                                         {
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                                            Schedule.LoadFromForm(form, true);
                                             Schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                             Schedule.ServicedMIs.CalculateTriggerAndRequredDate(SetInitDate: false);
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                            Schedule.LoadToForm(form);
                                             break;
                                         }
                                     // Changing the required meter value recalculates only the
                                     // current trigger meter value of the row.
                                     case "ReqMetVal":
                                         {
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                                            Schedule.LoadFromForm(form, true);
                                             Schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                             Schedule.ServicedMIs.CalculateCurrentTriggerMeterValue();
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                            Schedule.LoadToForm(form);
                                             break;
                                         }
                                     // The meter counterpart of the date case. SetInitValue is
@@ -295,15 +295,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                     case "MeterInter":
                                     case "MeterWarn":
                                         {
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                                            Schedule.LoadFromForm(form, true);
                                             Schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                             Schedule.ServicedMIs.CalculateTriggerAndRequredMeterValue(SetInitValue: false);
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                            Schedule.LoadToForm(form);
                                             break;
                                         }
                                     case "EMType":
                                         {
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                                            Schedule.LoadFromForm(form, true);
                                             Schedule.ServicedMIs.SetCurrentLine(itemEvent.Row - 1);
                                             // An empty meter type leaves no valid unit, so the
                                             // unit is cleared. Afterwards the editable state of
@@ -311,7 +311,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                                             // the meter type. That step runs after LoadToForm so
                                             // that it acts on the rewritten values.
                                             if (string.IsNullOrEmpty(Schedule.ServicedMIs.U_EMType)) { Schedule.ServicedMIs.U_MeterUnit = ""; }
-                                            (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                            Schedule.LoadToForm(form);
                                             PMScheduleTools.SetAccessToCelservicedMiMatrix(form, Schedule, itemEvent.Row);
                                             break;
                                         }
@@ -320,21 +320,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                             }
                         case "MiCodeTbx":
                             {
-                                (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                                Schedule.LoadFromForm(form, true);
                                 // Clearing the maintenance item code also clears the fields taken
                                 // from it: its name, meter type and meter unit.
                                 if (string.IsNullOrEmpty(Schedule.U_MICode)) { Schedule.U_MIName = Schedule.U_MeterType = Schedule.U_MeterUnit = ""; }
-                                (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                Schedule.LoadToForm(form);
                                 break;
                             }
                         case "MetTypeTbx":
                             {
-                                (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                                Schedule.LoadFromForm(form, true);
                                 // Clearing the meter type clears the unit. Control access is then
                                 // reapplied, because which header controls are usable depends on
                                 // the meter type.
                                 if (string.IsNullOrEmpty(Schedule.U_MeterType)) { Schedule.U_MeterUnit = ""; }
-                                (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                Schedule.LoadToForm(form);
                                 PMScheduleTools.SetControlsAccess(form, Schedule);
                                 break;
                             }
@@ -342,8 +342,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                         // with the values as the document holds them.
                         case "CodeTbx":
                             {
-                                (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
-                                (Schedule as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                Schedule.LoadFromForm(form, true);
+                                Schedule.LoadToForm(form);
                                 break;
                             }
                     }
@@ -351,7 +351,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
                 finally
                 {
                     form.Freeze(false);
-                    Memory.ReleaseComObject((object)form);
+                    Memory.ReleaseComObject(form);
                 }
             }
         }

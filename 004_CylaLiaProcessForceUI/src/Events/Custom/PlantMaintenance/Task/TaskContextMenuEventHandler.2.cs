@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task {
             try {
                 if (menuEvent.MenuUID == "Duplicate") {
                     ITask aOldTask = UdoFactoryClass.CreateDocument("", ObjectTypes.Task);
-                    (aOldTask as UIUDOBean).LoadFromForm(aForm);
+                    aOldTask.LoadFromForm(aForm);
                     var aForm1 = FormDispatcher.Dispatch("DORBEFEN_Task").LoadForm();
                     try {
                         // The new form stays frozen while the bean is built and loaded back. The
@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task {
                         // task starts from an add-mode form and not from the source record.
                         aForm1.Mode=BoFormMode.fm_ADD_MODE;
                         ITask aNewTask = UdoFactoryClass.CreateDocument("", ObjectTypes.Task);
-                        (aNewTask as UIUDOBean).LoadFromForm(aForm1);
+                        aNewTask.LoadFromForm(aForm1);
                         // The code is copied as well, so the duplicate carries the same Code value
                         // as the task it came from.
                         aNewTask.Code = aOldTask.Code;
@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task {
         
                             }
                         }
-                        (aNewTask as UIUDOBean).LoadToForm(aForm1);
+                        aNewTask.LoadToForm(aForm1);
                         // The source form is closed only after the copy has been pushed into the
                         // new form. If anything earlier fails, the original stays open.
                         aForm.Close();

@@ -27,8 +27,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             try
             {
                 TemporaryForm.Freeze(true);
-                ((UIUDOBean)TemporaryUdo).LoadFromForm(TemporaryForm, true);
-                ((UIUDOBean)TemporaryUdo).LoadToFormBeforeAdd(TemporaryForm);
+                TemporaryUdo.LoadFromForm(TemporaryForm, true);
+                TemporaryUdo.LoadToFormBeforeAdd(TemporaryForm);
             }
             catch (System.Exception ex)
             {
@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
         {
             try
             {
-                ((UIUDOBean)TemporaryUdo).AfterAdd(businessObjectInfo.ActionSuccess);
+                TemporaryUdo.AfterAdd(businessObjectInfo.ActionSuccess);
             }
             catch (System.Exception ex)
             {
@@ -67,8 +67,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             try
             {
                 TemporaryForm.Freeze(true);
-                ((UIUDOBean)TemporaryUdo).LoadFromForm(TemporaryForm, true);
-                ((UIUDOBean)TemporaryUdo).LoadToFormBeforeUpdate(TemporaryForm);
+                TemporaryUdo.LoadFromForm(TemporaryForm, true);
+                TemporaryUdo.LoadToFormBeforeUpdate(TemporaryForm);
 
             }
             catch (System.Exception ex)
@@ -83,8 +83,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
         {
             try
             {
-                ((UIUDOBean)TemporaryUdo).AfterUpdate(businessObjectInfo.ActionSuccess);
-                ((UIUDOBean)TemporaryUdo).LoadToForm(TemporaryForm);
+                TemporaryUdo.AfterUpdate(businessObjectInfo.ActionSuccess);
+                TemporaryUdo.LoadToForm(TemporaryForm);
                 // After an update the checkpoint list column access is set again from the freshly
                 // loaded task, so editability matches the saved state rather than the state before
                 // the update.
@@ -148,7 +148,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
             try
             {
                 TemporaryForm.Freeze(true);
-                ((UIUDOBean)TemporaryUdo).LoadFromForm(TemporaryForm);
+                TemporaryUdo.LoadFromForm(TemporaryForm);
                 // Deletion is refused by cancelling the event when the task reports it cannot be
                 // deleted; the message carries the task code.
                 if (!TemporaryUdo.CanDelete())
@@ -175,7 +175,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
         {
             try
             {
-                ((UIUDOBean)TemporaryUdo).AfterDelete(businessObjectInfo.ActionSuccess);
+                TemporaryUdo.AfterDelete(businessObjectInfo.ActionSuccess);
             }
             catch (System.Exception ex)
             {
@@ -200,8 +200,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 form.Freeze(true);
             
             
-                ((UIUDOBean)TemporaryUdo).LoadFromForm(form);
-                ((UIUDOBean)TemporaryUdo).LoadToFormAfterLoad(form);
+                TemporaryUdo.LoadFromForm(form);
+                TemporaryUdo.LoadToFormAfterLoad(form);
                 
                 // View mode is kept as is; any other mode is reset to OK mode so the freshly
                 // loaded data is not treated as changed.

@@ -63,7 +63,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                         {
                             // ---- GET FORM DATA ---- 
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             // Matrix rows are 1-based and checklist lines are 0-based, so matrix
                             // row 3 maps to line 2.
                             task.Checklists.SetCurrentLine(itemEvent.Row - 1);
@@ -109,7 +109,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                             DataSelectorRowNo = itemEvent.Row - 1;
                             // ---- GET FORM DATA ---- 
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             try
                             {
                                 task.Checklists.SetCurrentLine(DataSelectorRowNo);
@@ -162,7 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                             DataSelectorRowNo = itemEvent.Row - 1;
                             // ---- GET FORM DATA ---- 
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             try
                             {
                                 task.Checklists.SetCurrentLine(DataSelectorRowNo);
@@ -222,7 +222,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     if ((data.Count > 0) && (data[data.Keys[0]].Count > 0) && (DataSelectorRowNo >= 0))
                     {
                         ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                        (task as UIUDOBean).LoadFromForm(form, true);
+                        task.LoadFromForm(form, true);
                         switch (DataSelectorType)
                         {
                             case "CFLCheckListAspects":
@@ -234,7 +234,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                                     // by its column name.
                                     task.Checklists.U_Aspect = (string)data[data.Keys[0]]["U_Aspect"];
                                     task.Checklists.U_AspectDescription = (string)data[data.Keys[0]]["U_AspectDescription"];
-                                    (task as UIUDOBean).LoadToForm(form);
+                                    task.LoadToForm(form);
                                     // Moving from OK to update mode lets the changed line be
                                     // saved.
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
@@ -250,7 +250,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                                     task.Checklists.SetCurrentLine(DataSelectorRowNo);
                                     task.Checklists.U_PointType = (string)data[data.Keys[0]]["U_PointType"];
                                     task.Checklists.U_PointTypeDescription = (string)data[data.Keys[0]]["U_PointTypeDescription"];
-                                    (task as UIUDOBean).LoadToForm(form);
+                                    task.LoadToForm(form);
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                     {
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -303,7 +303,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                         form.Freeze(true);
                         // ---- GET FORM DATA ---- 
                         ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                        (task as UIUDOBean).LoadFromForm(form, true);
+                        task.LoadFromForm(form, true);
                         switch (choice.ChooseFromListUID)
                         {
                             case "CFLClasses":
@@ -313,7 +313,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                                     if (string.IsNullOrEmpty(classCode)) return;
                                     task.U_Class = classCode;
                                     // ---- SET UI OBJECTS VALUES ---- 
-                                    (task as UIUDOBean).LoadToForm(form);
+                                    task.LoadToForm(form);
                                     // ---- SET FORM MODE ---- 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                     {
@@ -327,7 +327,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                                     if (string.IsNullOrEmpty(tradeCode)) return;
                                     task.U_Trade = tradeCode;
                                     // ---- SET UI OBJECTS VALUES ---- 
-                                    (task as UIUDOBean).LoadToForm(form);
+                                    task.LoadToForm(form);
                                     // ---- SET FORM MODE ---- 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                     {
@@ -373,7 +373,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                                     (task as API.Documents.PlantMaintenance.Task.Task).UpdateChecklistDataSources();
 
                                     // ---- SET UI OBJECTS VALUES ---- 
-                                    (task as UIUDOBean).LoadToForm(form);
+                                    task.LoadToForm(form);
                                     // Column editability depends on the checkpoint type just set,
                                     // so it is refreshed after the form reload.
                                     TaskForm.SetColumnsAccessOnCheckpointListMatrix(form, task);
@@ -394,7 +394,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                                     (task as API.Documents.PlantMaintenance.Task.Task).UpdateChecklistDataSources();
 
                                     // ---- SET UI OBJECTS VALUES ---- 
-                                    (task as UIUDOBean).LoadToForm(form);
+                                    task.LoadToForm(form);
 
                                     // ---- SET FORM MODE ---- 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
@@ -412,7 +412,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                                     (task as API.Documents.PlantMaintenance.Task.Task).UpdateChecklistDataSources();
 
                                     // ---- SET UI OBJECTS VALUES ---- 
-                                    (task as UIUDOBean).LoadToForm(form);
+                                    task.LoadToForm(form);
 
                                     // ---- SET FORM MODE ---- 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
@@ -461,7 +461,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     case "ClassLnk":
                         {
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             // With no class set, there is nothing to open.
                             if (string.IsNullOrEmpty(task.U_Class)) return;
                             FormDispatcher.Dispatch("DORBEFEN_Class").LoadForm();
@@ -470,7 +470,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     case "TradeLnk":
                         {
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             if (string.IsNullOrEmpty(task.U_Trade)) return;
                             API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_Trade", task.U_Trade, API.Core.ObjectTypes.trades, false);
                             break;
@@ -480,7 +480,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                         {
                             form.Freeze(true);
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             SAPbouiCOM.Items items = form.Items;
                             // The button targets the attachment matrix's path column.
                             SAPbouiCOM.Item item = items.Item("DORBEFEN_TSK4");
@@ -520,7 +520,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                         {
                             form.Freeze(true);
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             int selectedRow = CylaLia.Core.UI.Tools.UITools.GetSelectedRow(form, "DORBEFEN_TSK4");
                             // selectedRow is 1-based and -1 means no selection. Rows past the
                             // stored attachments, such as a trailing empty row, are ignored.
@@ -566,7 +566,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                         {
                             form.Freeze(true);
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             int selectedRow = CylaLia.Core.UI.Tools.UITools.GetSelectedRow(form, "DORBEFEN_TSK4");
                             if (selectedRow != -1 && selectedRow - 1 < task.Attachments.Count)
                             {
@@ -575,7 +575,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                                 {
                                     // Only rows that hold a path are removed.
                                     task.Attachments.DelRowAtPos(selectedRow - 1);
-                                    (task as UIUDOBean).LoadToForm(form);
+                                    task.LoadToForm(form);
                                 }
                             }
                             // Outside add mode the form is moved to update mode, even when no row
@@ -608,7 +608,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     case "CheckCode":
                         {
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             // Row numbers are 1-based and lines 0-based.
                             task.Checklists.SetCurrentLine(itemEvent.Row - 1);
                             if (string.IsNullOrEmpty(task.Checklists.U_CheckCode)) return;
@@ -618,7 +618,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     case "MeterType1":
                         {
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             task.Checklists.SetCurrentLine(itemEvent.Row - 1);
                             if (string.IsNullOrEmpty(task.Checklists.U_MeterType)) return;
                             FormDispatcher.Dispatch("DORBEFEN_EMType").LoadForm();
@@ -627,7 +627,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     case "Findings":
                         {
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             task.Checklists.SetCurrentLine(itemEvent.Row - 1);
                             if (string.IsNullOrEmpty(task.Checklists.U_Findings)) return;
                             FormDispatcher.Dispatch("DORBEFEN_InsFind").LoadForm();
@@ -636,7 +636,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     case "MICode":
                         {
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             task.Checklists.SetCurrentLine(itemEvent.Row - 1);
                             if (string.IsNullOrEmpty(task.Checklists.U_MICode)) return;
                             API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_MainItem", task.Checklists.U_MICode, API.Core.ObjectTypes.assetMI, false);
@@ -645,7 +645,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     case "TempMO":
                         {
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             task.Checklists.SetCurrentLine(itemEvent.Row - 1);
                             if (string.IsNullOrEmpty(task.Checklists.U_TemplateMainOrder)) return;
                             API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_MainOrdTemp", task.Checklists.U_TemplateMainOrder, API.Core.ObjectTypes.maintenanceOrderTemplates, false);
@@ -654,7 +654,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     case "PhsMICode":
                         {
                             ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                            (task as UIUDOBean).LoadFromForm(form);
+                            task.LoadFromForm(form);
                             (task as API.Documents.PlantMaintenance.Task.Task).UpdateChecklistDataSources();
                             task.Checklists.SetCurrentLine(itemEvent.Row - 1);
                             if (string.IsNullOrEmpty(task.Checklists.DS_PhysicalMICode)) return;
@@ -729,13 +729,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     form.Freeze(true);
 
                     ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                    (task as UIUDOBean).LoadFromForm(form);
+                    task.LoadFromForm(form);
                     task.Attachments.SetCurrentLine(itemEvent.Row - 1);
                     if (!string.IsNullOrEmpty(task.Attachments.U_Path))
                     {
                         // For example, C:\Docs and a.pdf become C:\Docs\a.pdf.
                         task.Attachments.U_Path = Path.Combine(task.Attachments.U_Path, task.Attachments.U_FileName);
-                        (task as UIUDOBean).LoadToForm(form);
+                        task.LoadToForm(form);
                     }
                     else
                     {
@@ -763,7 +763,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 {
                     form.Freeze(true);
                     ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                    (task as UIUDOBean).LoadFromForm(form);
+                    task.LoadFromForm(form);
 
                     // The flag is reset here, so one dialog affects one row only.
                     if (TaskForm.IsFileDialogDisplayed)
@@ -791,7 +791,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                         // back to its folder.
                         task.Attachments.U_Path = Path.GetDirectoryName(task.Attachments.U_Path);
                     }
-                    (task as UIUDOBean).LoadToForm(form);
+                    task.LoadToForm(form);
                 }
                 finally
                 {
@@ -825,9 +825,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                                 if (MaintenanceOrderTools.ConvertStringAsTimeSpan(editText.Value, ref ts))
                                 {
                                     ITask task = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.tasks) as ITask;
-                                    (task as UIUDOBean).LoadFromForm(form, true);
+                                    task.LoadFromForm(form, true);
                                     task.U_EstimatedDuration = ts.Value;
-                                    (task as UIUDOBean).LoadToForm(form);
+                                    task.LoadToForm(form);
                                 }
                                 else
                                 {
@@ -862,10 +862,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                 {
                     form.Freeze(true);
                     ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                    (task as UIUDOBean).LoadFromForm(form, true);
+                    task.LoadFromForm(form, true);
                     // "U" is the default language when none is set.
                     if (string.IsNullOrEmpty(task.U_Language)) task.U_Language = "U";
-                    (task as UIUDOBean).LoadToForm(form);
+                    task.LoadToForm(form);
                 }
                 finally
                 {
@@ -899,7 +899,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Task
                     return;
                 }
                 ITask task = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.tasks) as ITask;
-                (task as UIUDOBean).LoadFromForm(form);
+                task.LoadFromForm(form);
                 TaskForm.SetColumnsAccessOnCheckpointListMatrix(form, task);
             }
             finally

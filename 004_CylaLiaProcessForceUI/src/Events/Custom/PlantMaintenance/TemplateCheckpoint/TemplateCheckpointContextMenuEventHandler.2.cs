@@ -21,7 +21,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 if (menuEvent.MenuUID == "Duplicate")
                 {
                     API.Documents.PlantMaintenance.TemplateCheckpoint.ITemplateCheckpoint document = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TemplateCheckpoint);
-                    (document as API.Core.UIUDOBean).LoadFromForm(formActive);
+                    document.LoadFromForm(formActive);
                     // The new form is built before the original closes, so a failure during load
                     // leaves the original form open.
                     var newForm = FormDispatcher.Dispatch("DORBEFEN_TempCheck").LoadForm(null);
@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         newForm.Freeze(true);
                         newForm.Mode = SAPbouiCOM.BoFormMode.fm_ADD_MODE;
                         API.Documents.PlantMaintenance.TemplateCheckpoint.ITemplateCheckpoint newDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TemplateCheckpoint);
-                        (newDocument as API.Core.UIUDOBean).LoadFromForm(newForm);
+                        newDocument.LoadFromForm(newForm);
                         // Code is copied as well, so the new template starts with the source's
                         // code in add mode.
                         newDocument.Code = document.Code;
@@ -75,7 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         }
 
                         TemplateCheckpointForm.SetControls(newForm, newDocument, false);
-                        (newDocument as API.Core.UIUDOBean).LoadToForm(newForm);
+                        newDocument.LoadToForm(newForm);
                         // The original form is closed only after the copy has been written to the
                         // new form.
                         formActive.Close();

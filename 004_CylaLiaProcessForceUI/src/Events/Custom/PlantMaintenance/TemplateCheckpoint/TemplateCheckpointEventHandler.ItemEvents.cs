@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         // The form values are read into a fresh document object so that the linked
                         // code reflects what is currently on screen.
                         ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                        (checkpoint as UIUDOBean).LoadFromForm(form);
+                        checkpoint.LoadFromForm(form);
                         if (string.IsNullOrEmpty(checkpoint.U_MIClass))
                             return;
                         FormDispatcher.Dispatch("DORBEFEN_Class").LoadForm();
@@ -96,7 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     try
                     {
                         ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                        (checkpoint as UIUDOBean).LoadFromForm(form);
+                        checkpoint.LoadFromForm(form);
                         if (string.IsNullOrEmpty(checkpoint.U_MICategory))
                             return;
                         FormDispatcher.Dispatch("DORBEFEN_Category").LoadForm();
@@ -113,7 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     try
                     {
                         ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                        (checkpoint as UIUDOBean).LoadFromForm(form);
+                        checkpoint.LoadFromForm(form);
                         if (string.IsNullOrEmpty(checkpoint.U_MICode))
                             return;
                         FormOpener.OpenMasterDataForm("DORBEFEN_MainItem", checkpoint.U_MICode, ObjectTypes.TemplateMaintenaceItem);
@@ -130,7 +130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     try
                     {
                         ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                        (checkpoint as UIUDOBean).LoadFromForm(form);
+                        checkpoint.LoadFromForm(form);
                         if (string.IsNullOrEmpty(checkpoint.U_TemplateMainOrder))
                             return;
                         FormOpener.OpenMasterDataForm("DORBEFEN_MainOrdTemp", checkpoint.U_TemplateMainOrder, ObjectTypes.TemplateMaintenanceOrder);
@@ -149,7 +149,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         // The priority form opens without checking a value, unlike the other
                         // links.
                         ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                        (checkpoint as UIUDOBean).LoadFromForm(form);
+                        checkpoint.LoadFromForm(form);
                         FormDispatcher.Dispatch("DORBEFEN_Priority").LoadForm();
                     }
                     finally
@@ -177,13 +177,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         {
                             form.Freeze(true);
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form);
+                            checkpoint.LoadFromForm(form);
 
                             // Freeze is released in finally, so the form is not left frozen if the
                             // toggle or the write-back throws.
                             SelectDeselectFindings(checkpoint);
 
-                            (checkpoint as UIUDOBean).LoadToForm(form);
+                            checkpoint.LoadToForm(form);
 
                             // The mode is only raised from OK to Update, so Add and Find modes are
                             // left unchanged.
@@ -201,9 +201,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         {
                             form.Freeze(true);
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form);
+                            checkpoint.LoadFromForm(form);
                             bool imported = ImportFindings(checkpoint);
-                            (checkpoint as UIUDOBean).LoadToForm(form);
+                            checkpoint.LoadToForm(form);
 
 
                             // ImportFindings always returns true at present, so after an import
@@ -237,8 +237,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         try
                         {
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form);
-                            (checkpoint.Findings as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                            checkpoint.LoadFromForm(form);
+                            checkpoint.Findings.SetCurrentLine(itemEvent.Row - 1);
                             if (string.IsNullOrEmpty(checkpoint.Findings.U_FindCode))
                                 return;
                             FormDispatcher.Dispatch("DORBEFEN_InsFind").LoadForm();
@@ -254,8 +254,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         try
                         {
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form);
-                            (checkpoint.Findings as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                            checkpoint.LoadFromForm(form);
+                            checkpoint.Findings.SetCurrentLine(itemEvent.Row - 1);
                             if (string.IsNullOrEmpty(checkpoint.Findings.U_MIClass))
                                 return;
                             FormDispatcher.Dispatch("DORBEFEN_Class").LoadForm();
@@ -271,8 +271,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         try
                         {
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form);
-                            (checkpoint.Findings as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                            checkpoint.LoadFromForm(form);
+                            checkpoint.Findings.SetCurrentLine(itemEvent.Row - 1);
                             if (string.IsNullOrEmpty(checkpoint.Findings.U_MICategory))
                                 return;
                             FormDispatcher.Dispatch("DORBEFEN_Category").LoadForm();
@@ -298,7 +298,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             try
             {
                 ITemplateCheckpoint udo = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                (udo as UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
 
                 switch (cflEvent.ChooseFromListUID)
                 {
@@ -384,7 +384,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         form.Freeze(true);
 
                         ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                        (checkpoint as UIUDOBean).LoadFromForm(form, true);
+                        checkpoint.LoadFromForm(form, true);
                         switch (cflEvent.ChooseFromListUID)
                         {
                             case "CFL_HdrMiClass":
@@ -406,7 +406,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
 
                                 ImportFindings(checkpoint);
 
-                                (checkpoint as UIUDOBean).LoadToForm(form);
+                                checkpoint.LoadToForm(form);
 
                                 if (form.Mode == BoFormMode.fm_OK_MODE)
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -424,7 +424,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
 
                                 ImportFindings(checkpoint);
 
-                                (checkpoint as UIUDOBean).LoadToForm(form);
+                                checkpoint.LoadToForm(form);
 
                                 if (form.Mode == BoFormMode.fm_OK_MODE)
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -469,7 +469,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                                             break;
                                     }
 
-                                    (checkpoint as UIUDOBean)
+                                    checkpoint
                                         .LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
@@ -492,7 +492,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                                         MaintenanceOrderPriorityConverter.Convert(priority);
                                     checkpoint.U_MainOrderStatus = MaintenanceOrderStatus.Open;
 
-                                    (checkpoint as UIUDOBean).LoadToForm(form);
+                                    checkpoint.LoadToForm(form);
 
                                     if (form.Mode == BoFormMode.fm_OK_MODE)
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -532,50 +532,50 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                     case "EMTypeCmb":
                         {
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form, true);
+                            checkpoint.LoadFromForm(form, true);
                             checkpoint.UpdateDatasourcesEntryTypeAndUoM();
-                            (checkpoint as UIUDOBean).LoadToForm(form);
+                            checkpoint.LoadToForm(form);
                         }
                         break;
 
                     case "AspectCmb":
                         {
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form, true);
+                            checkpoint.LoadFromForm(form, true);
                             checkpoint.U_AspectDescription = TemplateCheckpointForm.GetDescriptionFromCombo(form, "AspectCmb");
                             checkpoint.UpdateDatasourcesEntryTypeAndUoM();
-                            (checkpoint as UIUDOBean).LoadToForm(form);
+                            checkpoint.LoadToForm(form);
                         }
                         break;
 
                     case "PointCmb":
                         {
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form, true);
+                            checkpoint.LoadFromForm(form, true);
                             checkpoint.U_PointTypeDescription = TemplateCheckpointForm.GetDescriptionFromCombo(form, "PointCmb");
-                            (checkpoint as UIUDOBean).LoadToForm(form);
+                            checkpoint.LoadToForm(form);
                         }
                         break;
 
                     case "TypeCmb":
                         {
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form, true);
+                            checkpoint.LoadFromForm(form, true);
                             // Changing the type rearranges the controls before the values are
                             // written back.
                             TemplateCheckpointForm.SetControls(form, checkpoint, true);
-                            (checkpoint as UIUDOBean).LoadToForm(form);
+                            checkpoint.LoadToForm(form);
                         }
                         break;
 
                     case "UoMCmb":
                         {
                             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-                            (checkpoint as UIUDOBean).LoadFromForm(form, true);
+                            checkpoint.LoadFromForm(form, true);
                             // The unit is read from the "UoMDs" user data source bound to the
                             // combo, not from the document.
                             checkpoint.U_UoM = GetUoMFromDatasource(form);
-                            (checkpoint as UIUDOBean).LoadToForm(form);
+                            checkpoint.LoadToForm(form);
                         }
                         break;
                 }
@@ -594,7 +594,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
         {
             Form form = menuEvent.CurrentForm;
             ITemplateCheckpoint checkpoint = UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint);
-            (checkpoint as UIUDOBean).LoadFromForm(form);
+            checkpoint.LoadFromForm(form);
 
             TemplateCheckpointForm.SetControls(form, checkpoint, true);
         }
@@ -695,19 +695,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             // leaves the positions still to be removed unchanged. The list is then rebuilt only
             // from the database result, so rows entered by hand that the query does not return are
             // dropped.
-            for (int i = (udo.Findings as IUDOChildBean).Count; i > 0; i--)
-                (udo.Findings as IUDOChildBean).DelRowAtPos(i - 1);
+            for (int i = udo.Findings.Count; i > 0; i--)
+                udo.Findings.DelRowAtPos(i - 1);
 
             foreach (Finding finding in importedFindings)
             {
-                (udo.Findings as IUDOChildBean).SetCurrentLine((udo.Findings as IUDOChildBean).Count - 1);
+                udo.Findings.SetCurrentLine(udo.Findings.Count - 1);
                 udo.Findings.U_FindCode = finding.Code;
                 udo.Findings.U_Description = finding.Description;
                 udo.Findings.U_MIClass = finding.ClassCode;
                 udo.Findings.U_MICategory = finding.CategoryCode;
                 udo.Findings.U_General = finding.General ? YesNoType.Yes : YesNoType.No;
                 udo.Findings.U_Select = finding.Selected ? YesNoType.Yes : YesNoType.No;
-                (udo.Findings as IUDOChildBean).Add();
+                udo.Findings.Add();
             }
 
             return true;
@@ -734,7 +734,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
             manager.CommandText =
                 $"{Queries.GetFindings}" +
                 $"{classCondition}{categoryCondition}{generalCondition}";
-            using (CTRecordset rs = (CTRecordset)manager.Execute())
+            using (CTRecordset rs = manager.Execute())
             {
                 int recordCount = rs.RecordCount;
                 // With no rows, an empty list is returned, and ImportFindings then clears all

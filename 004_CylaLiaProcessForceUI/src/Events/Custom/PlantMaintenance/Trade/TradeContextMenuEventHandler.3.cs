@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 {
                     var tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Trade) as ITrade;
 
-                    (tempUdo as UIUDOBean).LoadFromForm(form);
+                    tempUdo.LoadFromForm(form);
                     // This opens a second, new Trade form for the copy. The source form is left as
                     // it is.
                     var duplicatedForm = FormDispatcher.Dispatch("DORBEFEN_Trade").LoadForm();
@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                         // record and does not overwrite the source.
                         duplicatedForm.Mode = BoFormMode.fm_ADD_MODE;
                         var newUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Trade) as ITrade;
-                        (newUdo as UIUDOBean).LoadFromForm(duplicatedForm);
+                        newUdo.LoadFromForm(duplicatedForm);
                         // The code is copied unchanged, so it will probably need to be changed
                         // before the copy can be added.
                         newUdo.Code = tempUdo.Code;
@@ -86,7 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                             newUdo.Qualifications.U_Description = q.U_Description;
                             newUdo.Qualifications.Add();
                         }
-                            ((newUdo as UIUDOBean)).LoadToForm(duplicatedForm);
+                            newUdo.LoadToForm(duplicatedForm);
                     }
                     finally
                     {

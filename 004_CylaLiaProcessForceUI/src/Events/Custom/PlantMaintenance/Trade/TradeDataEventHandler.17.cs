@@ -31,8 +31,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                 // Freezing keeps the form from redrawing while values are read from it and written
                 // back before the add.
                 this.TemporaryForm.Freeze(true);
-                (this.TemporaryUdo as UIUDOBean).LoadFromForm(this.TemporaryForm, true);
-                (this.TemporaryUdo as UIUDOBean).LoadToFormBeforeAdd(this.TemporaryForm);
+                this.TemporaryUdo.LoadFromForm(this.TemporaryForm, true);
+                this.TemporaryUdo.LoadToFormBeforeAdd(this.TemporaryForm);
             }
             catch (Exception e)
             {
@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         {
             try
             {
-                (this.TemporaryUdo as UIUDOBean).AfterAdd(businessObjectInfo.ActionSuccess);
+                this.TemporaryUdo.AfterAdd(businessObjectInfo.ActionSuccess);
             }
             catch (Exception e)
             {
@@ -70,8 +70,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 this.TemporaryForm.Freeze(true);
-                (this.TemporaryUdo as UIUDOBean).LoadFromForm(this.TemporaryForm, true);
-                (this.TemporaryUdo as UIUDOBean).LoadToFormBeforeUpdate(this.TemporaryForm);
+                this.TemporaryUdo.LoadFromForm(this.TemporaryForm, true);
+                this.TemporaryUdo.LoadToFormBeforeUpdate(this.TemporaryForm);
             }
             catch (Exception e)
             {
@@ -90,12 +90,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         {
             try
             {
-                (this.TemporaryUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
+                this.TemporaryUdo.AfterUpdate(businessObjectInfo.ActionSuccess);
                 if (!businessObjectInfo.ActionSuccess)
                 {
                     return;
                 }
-                (this.TemporaryUdo as UIUDOBean).LoadToForm(this.TemporaryForm);
+                this.TemporaryUdo.LoadToForm(this.TemporaryForm);
                 
                 var dataSources = this.TemporaryForm.DataSources;
                 var userDataSources = dataSources.UserDataSources;
@@ -153,11 +153,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 this.TemporaryForm.Freeze(true);
-                (this.TemporaryUdo as UIUDOBean).LoadFromForm(this.TemporaryForm);
+                this.TemporaryUdo.LoadFromForm(this.TemporaryForm);
 
                 // A record that is in use may not be deleted; returning false from the bubble
                 // cancels the delete and shows the translated message with the record's code.
-                if(!((IUDOBean)this.TemporaryUdo).CanDelete())
+                if(!this.TemporaryUdo.CanDelete())
                 {
                     cancelled = true;
                     this.SetBubbleEvent(false,Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_Trade_CannotDeleteThisEntry",this.TemporaryUdo.Code));
@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
         {
             try
             {
-                (this.TemporaryUdo as UIUDOBean).AfterDelete(businessObjectInfo.ActionSuccess);
+                this.TemporaryUdo.AfterDelete(businessObjectInfo.ActionSuccess);
             }
             catch (Exception e)
             {
@@ -205,8 +205,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
             try
             {
                 form.Freeze(true);
-                (utility as UIUDOBean).LoadFromForm(form);
-                (utility as UIUDOBean).LoadToFormAfterLoad(form); 
+                utility.LoadFromForm(form);
+                utility.LoadToFormAfterLoad(form); 
                 // After a load the form is set to OK mode so the freshly loaded values do not
                 // count as unsaved changes; view mode is kept as it is.
                 if (form.Mode!=BoFormMode.fm_VIEW_MODE)

@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                                     // and it is written back. This keeps edits the user has not
                                     // saved yet.
                                     var trade = (ITrade)UdoFactoryClass.CreateDocument("", ObjectTypes.TradeUDO);
-                                    ((UIUDOBean)trade).LoadFromForm(Form);
+                                    trade.LoadFromForm(Form);
                                     switch (cflEvent.ChooseFromListUID)
                                     {
                                         case "CFLQualifications":
@@ -124,7 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                                                 trade.Qualifications.U_Description = desc;
                                                 trade.Qualifications.U_Class = cl;
 
-                                                ((UIUDOBean)trade).LoadToForm(Form);
+                                                trade.LoadToForm(Form);
                                                 // A change made in OK mode switches the form to
                                                 // Update mode, so the user is asked to save and the
                                                 // change is not lost.
@@ -141,7 +141,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                                             {
                                                 trade.U_Class = classCode;
 
-                                                ((UIUDOBean)trade).LoadToForm(Form);
+                                                trade.LoadToForm(Form);
                                                 if (Form.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                                                     Form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                                             }
@@ -191,7 +191,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     if (itemEvent.ItemUID == "ClassLnk")
                     {
                         var trade = (ITrade)UdoFactoryClass.CreateDocument("", ObjectTypes.TradeUDO);
-                        ((UIUDOBean)trade).LoadFromForm(Form);
+                        trade.LoadFromForm(Form);
                         if (!string.IsNullOrEmpty(trade.U_Class))
                         {
                             var form = FormDispatcher.Dispatch("DORBEFEN_Class");
@@ -225,7 +225,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                         try
                         {
                             var trade = (ITrade)UdoFactoryClass.CreateDocument("", ObjectTypes.TradeUDO);
-                            ((UIUDOBean)trade).LoadFromForm(Form);
+                            trade.LoadFromForm(Form);
                             // The clicked row is converted to a 0-based line before the code is
                             // read.
                             trade.Qualifications.SetCurrentLine(itemEvent.Row - 1);
@@ -248,7 +248,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                         try
                         {
                             var trade = (ITrade)UdoFactoryClass.CreateDocument("", ObjectTypes.TradeUDO);
-                            ((UIUDOBean)trade).LoadFromForm(Form);
+                            trade.LoadFromForm(Form);
                             trade.Qualifications.SetCurrentLine(itemEvent.Row - 1);
 
                             if (!string.IsNullOrEmpty(trade.Qualifications.U_Class))
@@ -289,8 +289,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     {
                         Form.Freeze(true);
                         var trade = (ITrade)UdoFactoryClass.CreateDocument("", ObjectTypes.TradeUDO);
-                        ((UIUDOBean)trade).LoadFromForm(Form);
-                        ((UIUDOBean)trade).LoadToForm(Form);
+                        trade.LoadFromForm(Form);
+                        trade.LoadToForm(Form);
                     }
                     finally
                     {

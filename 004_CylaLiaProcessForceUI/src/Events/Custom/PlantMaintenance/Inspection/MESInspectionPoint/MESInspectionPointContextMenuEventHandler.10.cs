@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
                 {
                     case "Duplicate":
                         API.Documents.PlantMaintenance.Inspection.MESInspectionPoint.IMESInspectionPoint inspectionPoint = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ptMESInspectionPoint);
-                        (inspectionPoint as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(oForm);
+                        inspectionPoint.LoadFromForm(oForm);
 
                         SAPbouiCOM.Form newForm = CylaLia.Core.UI.Forms.FormDispatcher.Dispatch("MESInspectionPoint").LoadForm();
                         try
@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
                             // The new screen's own bean is read first so fields not copied below
                             // keep the defaults the fresh screen came with.
                             API.Documents.PlantMaintenance.Inspection.MESInspectionPoint.IMESInspectionPoint newInspectionPoint = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ptMESInspectionPoint);
-                            (newInspectionPoint as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(newForm);
+                            newInspectionPoint.LoadFromForm(newForm);
 
                             // The code is copied as is, so the duplicate carries the source's code
                             // until the user changes it before adding.
@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
                             newInspectionPoint.U_Server = inspectionPoint.U_Server;
                             newInspectionPoint.U_Database = inspectionPoint.U_Database;
                             newInspectionPoint.U_Table = inspectionPoint.U_Table;
-                            (newInspectionPoint as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(newForm);
+                            newInspectionPoint.LoadToForm(newForm);
                             // The source screen is closed only after the new one is filled, so an
                             // exception while copying leaves it open.
                             oForm.Close();

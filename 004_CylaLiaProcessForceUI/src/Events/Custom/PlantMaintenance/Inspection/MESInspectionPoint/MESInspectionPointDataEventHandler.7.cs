@@ -38,11 +38,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
                     // finally block, so an exception never leaves it frozen.
                     form.Freeze(true);
                     var mesInspectionPoint = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_MESInspPoint) as IMESInspectionPoint;
-                    (mesInspectionPoint as UIUDOBean).LoadFromForm(form);
+                    mesInspectionPoint.LoadFromForm(form);
                     // The record is read from the form and then written back before the add. If
                     // that check fails, the add is cancelled and the business object's error is
                     // shown.
-                    if (!(mesInspectionPoint as UIUDOBean).LoadToFormBeforeAdd(form))
+                    if (!mesInspectionPoint.LoadToFormBeforeAdd(form))
                     {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", $"{mesInspectionPoint.ErrorDescription}"));
                     }
@@ -88,7 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
                 {
                     form.Freeze(true);
                     IMESInspectionPoint mesInspectionPoint = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_MESInspPoint);
-                    (mesInspectionPoint as UIUDOBean).LoadFromForm(form);
+                    mesInspectionPoint.LoadFromForm(form);
                     // Data that is still in use cannot be deleted. The delete is cancelled and the
                     // lookup fields stay as they are.
                     if (!mesInspectionPoint.CanDelete())
@@ -154,8 +154,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
                 {
                     form.Freeze(true);
                     IMESInspectionPoint mesInspectionPoint = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_MESInspPoint);
-                    (mesInspectionPoint as UIUDOBean).LoadFromForm(form);
-                    (mesInspectionPoint as UIUDOBean).LoadToFormAfterLoad(form);
+                    mesInspectionPoint.LoadFromForm(form);
+                    mesInspectionPoint.LoadToFormAfterLoad(form);
 
                     // Loading values into the form marks it as changed, so it is put back to OK
                     // mode and the user is not asked to save a record they have not edited.

@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
                     IMESInspectionPoint bean = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MESInspectionPoint);
 
                     // Load current form data to the bean.
-                    (bean as API.Core.UIUDOBean).LoadFromForm(form);
+                    bean.LoadFromForm(form);
 
                     // Fecth main item mapped to the inspection point.
                     bean.GetAssignedMI();
@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
                                 try
                                 {
                                     IMESInspectionPoint bean = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MESInspectionPoint);
-                                    (bean as API.Core.UIUDOBean).LoadFromForm(form);
+                                    bean.LoadFromForm(form);
                                     // The category list is narrowed to the class currently on the
                                     // form; the bean is reloaded from the form each time so a
                                     // class picked moments ago is used.
@@ -122,7 +122,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
                                         break;
                                     ;
                                     IMESInspectionPoint bean = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MESInspectionPoint);
-                                    (bean as API.Core.UIUDOBean).LoadFromForm(form);
+                                    bean.LoadFromForm(form);
                                     // Only the first selected row is read, even when several rows
                                     // were chosen.
                                     var classCode = dataTable.GetValue("Code", 0).ToString();
@@ -135,7 +135,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
                                         // category after a class change would leave a mismatched
                                         // pair on the form.
                                         bean.U_Category = ""; // Clear the category field when change the class
-                                        (bean as API.Core.UIUDOBean).LoadToForm(form);
+                                        bean.LoadToForm(form);
                                         // Writing through the bean does not itself mark the form
                                         // dirty; switching OK to update mode lets the user save.
                                         // Add and find modes are left alone.
@@ -152,7 +152,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
                                         break;
                                     ;
                                     IMESInspectionPoint bean = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.MESInspectionPoint);
-                                    (bean as API.Core.UIUDOBean).LoadFromForm(form);
+                                    bean.LoadFromForm(form);
                                     var categoryCode = dataTable.GetValue("Code", 0).ToString();
                                     if (!string.IsNullOrEmpty(categoryCode))
                                     {
@@ -161,7 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Inspection.MESI
                                         // was picked without a class set first.
                                         bean.U_Class = dataTable.GetValue("U_ClassCode", 0).ToString();
                                         bean.U_Category = categoryCode;
-                                        (bean as API.Core.UIUDOBean).LoadToForm(form);
+                                        bean.LoadToForm(form);
                                         if (form.Mode == BoFormMode.fm_OK_MODE)
                                             form.Mode = BoFormMode.fm_UPDATE_MODE;
                                     }
