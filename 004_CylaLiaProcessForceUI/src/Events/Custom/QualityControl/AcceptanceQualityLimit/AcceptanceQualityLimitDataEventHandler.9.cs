@@ -34,10 +34,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
 			{
 				currentForm.Freeze(true);
 				IAcceptanceQualityLimit document = (IAcceptanceQualityLimit)UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit);
-				((UIUDOBean)document).LoadFromForm(currentForm, true);
+				document.LoadFromForm(currentForm, true);
 				// A false result cancels the add and shows the document's error text in the
 				// message.
-				if (!((UIUDOBean)document).LoadToFormBeforeAdd(currentForm))
+				if (!document.LoadToFormBeforeAdd(currentForm))
 				{
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", new object[]
 							{
@@ -77,12 +77,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
 				// having run first.
 				tempForm = businessObjectInfo.CurrentForm;
 				tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit) as IAcceptanceQualityLimit;
-				((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
-				if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+				tempUdo.LoadFromForm(tempForm, true);
+				if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
 				{
 					SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", new object[]
 							{
-								((IUDOBean)tempUdo).ErrorDescription
+								tempUdo.ErrorDescription
 							}));
 					Memory.ReleaseComObject(tempForm);
 				}
@@ -104,7 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
 			// whatever state that check produced is what gets shown.
 			try
 			{
-				((UIUDOBean)tempUdo).LoadToForm(tempForm);
+				tempUdo.LoadToForm(tempForm);
 				tempForm.Freeze(false);
 			}
 			catch (Exception ex)
@@ -130,7 +130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
 			{
 				currentForm.Freeze(true);
 				IAcceptanceQualityLimit document = (IAcceptanceQualityLimit)UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit);
-				((UIUDOBean)document).LoadFromForm(currentForm, true);
+				document.LoadFromForm(currentForm, true);
 				// Deletion is cancelled with a fixed message rather than the document's error
 				// text.
 				if (!document.CanDelete())
@@ -160,8 +160,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.AcceptanceQuality
 			{
 				currentForm.Freeze(true);
 				IAcceptanceQualityLimit document = (IAcceptanceQualityLimit)UdoFactoryClass.CreateDocument("", ObjectTypes.AcceptanceQualityLimit);
-				((UIUDOBean)document).LoadFromForm(currentForm, true);
-				((UIUDOBean)document).LoadToFormAfterLoad(currentForm);
+				document.LoadFromForm(currentForm, true);
+				document.LoadToFormAfterLoad(currentForm);
 				// After a load the form is put into OK mode so it does not count as changed, but a
 				// form in view mode is left as it is.
 				if (currentForm.Mode != BoFormMode.fm_VIEW_MODE)

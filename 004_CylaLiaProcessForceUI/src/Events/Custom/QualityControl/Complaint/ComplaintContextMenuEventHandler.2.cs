@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
         private void CreateActivity(SAPbouiCOM.Form form)
         {
             IComplaint complaint = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Complaint);
-            (complaint as UIUDOBean).LoadFromForm(form);
+            complaint.LoadFromForm(form);
             AcctivityAssigner.AssignActivity("DORBEFEN_Complaint", complaint.DocNum.ToString(),
                 complaint.DocEntry.ToString(), complaint.U_ItemCode,complaint.U_BpCode);
         }
@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             // LoadForm.
             ActivityReportForm.DocType = "DORBEFEN_Complaint";
             IComplaint doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Complaint);
-            (doc as UIUDOBean).LoadFromForm(form);
+            doc.LoadFromForm(form);
             ActivityReportForm.DocEntry = doc.DocEntry.ToString();
             FormDispatcher.Dispatch("DORBEFEN_ActivRpt").LoadForm();
         }
@@ -119,7 +119,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     {
                         IComplaint complaint =
                             UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Complaint);
-                        (complaint as UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                        complaint.LoadFromForm(menuEvent.CurrentForm);
                         // The context-menu row is 1-based, so zero means no batch row was
                         // right-clicked, and line Row - 1 is the batch line (Row 3 selects index
                         // 2).
@@ -168,7 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     {
                         IComplaint complaint =
                             UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Complaint);
-                        (complaint as UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                        complaint.LoadFromForm(menuEvent.CurrentForm);
                         // The context-menu row is 1-based, so zero means no batch row was
                         // right-clicked, and line Row - 1 is the batch line (Row 3 selects index
                         // 2).
@@ -227,7 +227,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
         private void OpeningAndClosingRemarks(SAPbouiCOM.Form form)
         {
             IComplaint order = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Complaint);
-            (order as UIUDOBean).LoadFromForm(form);
+            order.LoadFromForm(form);
             // These static fields are read when the remarks form loads, so they must be set before
             // Dispatch.
             OpeningAndClosingRemarksForm.ParentFormUID = form.UniqueID;
@@ -260,7 +260,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             {
                 IComplaint complaint =
                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Complaint);
-                (complaint as UIUDOBean).LoadFromForm(form);
+                complaint.LoadFromForm(form);
 
                 string businessPartner = complaint.U_BpCode;
                 string itemCode = complaint.U_ItemCode;
@@ -336,7 +336,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
 
                 IComplaint complaint =
                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Complaint);
-                (complaint as UIUDOBean).LoadFromForm(form);
+                complaint.LoadFromForm(form);
 
                 int complaintNo = complaint.U_ComplaintNo;
                 string itemCode = complaint.U_ItemCode;

@@ -38,9 +38,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 // The empty first argument to CreateDocument is passed in every handler; the
                 // document is then filled only from the form.
                 IComplaint udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint);
-                (udo as UIUDOBean).LoadFromForm(form, true);
+                udo.LoadFromForm(form, true);
 
-                if (!(udo as UIUDOBean).LoadToFormBeforeAdd(form))
+                if (!udo.LoadToFormBeforeAdd(form))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription));
                 }
@@ -141,9 +141,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             {
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint);
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
 
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     Memory.ReleaseComObject(tempForm);
@@ -166,7 +166,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
         {
             try
             {
-                (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -233,7 +233,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             {
                 form.Freeze(true);
                 IComplaint udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint);
-                (udo as UIUDOBean).LoadFromForm(form, true);
+                udo.LoadFromForm(form, true);
                 if (!udo.CanDelete())
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_QualityControl_DataCannotBeDeleted"));
@@ -320,8 +320,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             try
             {
                 form.Freeze(true);
-                (udo as UIUDOBean).LoadFromForm(form, true);
-                (udo as UIUDOBean).LoadToFormAfterLoad(form);
+                udo.LoadFromForm(form, true);
+                udo.LoadToFormAfterLoad(form);
                 // A form in view mode stays in view mode; every other mode is reset to OK because
                 // loading is not a user edit.
                 if (form.Mode != BoFormMode.fm_VIEW_MODE)

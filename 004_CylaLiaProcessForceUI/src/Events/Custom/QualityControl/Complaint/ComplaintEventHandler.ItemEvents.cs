@@ -76,7 +76,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 try
                 {
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
                     var matrixAttachments = form.Items.Item("cplAttMtx")
                         .Specific as Matrix;
 
@@ -112,7 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 try
                 {
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
                     var currentRow = GetSelectedRow(form, "cplAttMtx");
 
                     // GetSelectedRow is 1-based and returns -1 when nothing is selected. The
@@ -157,7 +157,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     form.Freeze(true);
 
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
                     var currentRow = GetSelectedRow(form, "cplAttMtx");
 
                     if (currentRow != -1 && currentRow - 1 < complaintDocument.Attachments.Count)
@@ -169,7 +169,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         if (!string.IsNullOrEmpty(complaintDocument.Attachments.U_Path))
                         {
                             complaintDocument.Attachments.DelRowAtPos(currentRow - 1);
-                            ((UIUDOBean) complaintDocument).LoadToForm(form);
+                            complaintDocument.LoadToForm(form);
                         }
                     }
 
@@ -189,7 +189,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 try
                 {
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
                     // The default link action is cancelled before the checks, so nothing opens
                     // when the item has no detail record.
                     SetBubbleEvent(false);
@@ -222,7 +222,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 try
                 {
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
                     SetBubbleEvent(false);
 
                     // Employee ids of 0 or below mean no employee is set, so nothing opens.
@@ -248,7 +248,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 try
                 {
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
                     SetBubbleEvent(false);
 
                     if (complaintDocument.U_Owner > 0)
@@ -275,7 +275,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 try
                 {
                     var document = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) document).LoadFromForm(form);
+                    document.LoadFromForm(form);
 
                     // Convert.ToInt32 throws on a non-numeric U_DocNo, and this branch has no
                     // catch. Only positive numbers open a target.
@@ -355,7 +355,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     form.Freeze(true);
 
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
                     // Matrix rows are 1-based and document lines 0-based. The flag set in the else
                     // branch tells OnDoubleClickAfter that a file dialog is about to show for an
                     // empty path.
@@ -363,7 +363,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
 
                     if (!string.IsNullOrEmpty(complaintDocument.Attachments.U_FullPath))
                     {
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
                     }
                     else
                     {
@@ -387,7 +387,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 try
                 {
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
                     complaintDocument.Reasons.SetCurrentLine(itemEvent.Row - 1);
 
                     if (itemEvent.ColUID == "RsnCodCol")
@@ -427,7 +427,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 try
                 {
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
                     complaintDocument.Batches.SetCurrentLine(itemEvent.Row - 1);
 
                     if (itemEvent.ColUID == "batchCol")
@@ -465,7 +465,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 try
                 {
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
                     complaintDocument.SerialNumbers.SetCurrentLine(itemEvent.Row - 1);
 
                     // The serial-details form is opened by the OSRN AbsEntry found for the item
@@ -518,7 +518,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 {
                     var form = itemEvent.CurrentForm;
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
 
                     DataSelectorForm.FormUid = FormUID;
                     // Revisions are limited to item-detail lines for the complaint's item. The
@@ -563,7 +563,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     {
                         var form = itemEvent.CurrentForm;
                         var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        complaintDocument.LoadFromForm(form);
                         var itemManaginType = ItemUtils.GetItemManageType("", complaintDocument.U_ItemCode);
 
                         // Serial-managed ("S") and "N" items have no batches to pick. This check
@@ -645,7 +645,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     {
                         var form = itemEvent.CurrentForm;
                         var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        complaintDocument.LoadFromForm(form);
                         var itemManaginType = ItemUtils.GetItemManageType("", complaintDocument.U_ItemCode);
 
                         // Batch-managed ("B") and "N" items have no serials to pick.
@@ -728,7 +728,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 {
                     var form = itemEvent.CurrentForm;
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
 
                     // Manufacturing-order types ("MN", "MO") do not need a business partner. All
                     // other types need partner, item and type before the list is useful.
@@ -918,7 +918,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                 if (itemEvent.ItemUID == "QltTstCbx")
                 {
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
 
                     if (complaintDocument.U_QualityTest != "Y")
                     {
@@ -926,7 +926,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         {
                             form.Freeze(true);
                             complaintDocument.U_QcTest = "";
-                            ((UIUDOBean) complaintDocument).LoadToForm(form);
+                            complaintDocument.LoadToForm(form);
                             form.Items.Item("QcTestTbx").Enabled = false;
                         }
                         finally
@@ -945,7 +945,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     {
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        complaintDocument.LoadFromForm(form);
                         SetBubbleEvent(false);
 
                         if (!string.IsNullOrEmpty(complaintDocument.U_QcTest))
@@ -971,9 +971,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
         public override void OnDataSelectionAfter(string FormUID, DataSelectotEventArgs evargs)
         {
             if (evargs.MasterFormTypeEx == "DORBEFEN_Complaint"
-                && (SortedList<int, Dictionary<string, object>>) evargs.Values != null)
+                && evargs.Values != null)
             {
-                var values = (SortedList<int, Dictionary<string, object>>) evargs.Values;
+                var values = evargs.Values;
 
                 if (values.Count == 0)
                 {
@@ -997,7 +997,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                             var qcTestDocument =
                                 UdoFactoryClass.CreateDocument("",
                                     ObjectTypes.QualityControlTest) as IQualityControlTest2;
-                            ((UIUDOBean) qcTestDocument).LoadFromForm(form, true);
+                            qcTestDocument.LoadFromForm(form, true);
 
                             // The complaint comes from the form's held "ComplUdo" resource, not
                             // from the new test form.
@@ -1034,7 +1034,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                                 }
                             }
 
-                            ((UIUDOBean) qcTestDocument).LoadToFormAfterLoad(form);
+                            qcTestDocument.LoadToFormAfterLoad(form);
                         }
                     }
                     catch (Exception exc)
@@ -1079,7 +1079,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
 
                     try
                     {
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
 
                         // Customer ("C") and supplier ("S") complaints clear the partner and keep
                         // its fields editable. Internal ("I") complaints clear it and lock the
@@ -1104,7 +1104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                                 break;
                         }
 
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
                     }
                     catch (Exception exc)
                     {
@@ -1124,13 +1124,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     try
                     {
                         form.Freeze(true);
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
 
                         // A new transaction type invalidates the chosen source document, so both
                         // its entry and the displayed number are cleared.
                         complaintDocument.U_DocNo = "";
                         itemEvent.CurrentForm.DataSources.UserDataSources.Item("DocNumDs").Value = "";
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
                     }
                     catch (Exception exc)
                     {
@@ -1174,7 +1174,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     try
                     {
                         form.Freeze(true);
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                        complaintDocument.LoadFromForm(form);
                         // In find mode the series field is a search value, so no next number is
                         // shown.
                         var nextDocNumber = DocumentSeriesTools.GetNextDocumentNumber(
@@ -1211,7 +1211,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     form.Freeze(true);
 
                     var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                    ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                    complaintDocument.LoadFromForm(form);
 
                     // The flag comes from OnDoubleClickBefore and is cleared here, so it applies
                     // to exactly one double click.
@@ -1241,7 +1241,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         complaintDocument.Attachments.SetCurrentLine(itemEvent.Row - 1);
                     }
 
-                    ((UIUDOBean) complaintDocument).LoadToForm(form);
+                    complaintDocument.LoadToForm(form);
                 }
                 finally
                 {
@@ -1267,7 +1267,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     try
                     {
                         form.Freeze(true);
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
 
                         // Empty header values get defaults on the first edit: complaint type "C",
                         // status "CR", transaction type "PG".
@@ -1286,7 +1286,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                             complaintDocument.U_TransType = "PG";
                         }
 
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
                     }
                     catch (Exception exc)
                     {
@@ -1321,7 +1321,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
 
                         complaintDocument.U_BpCode =
                             ((dynamic) cflEvent.SelectedObjects).GetValue("CardCode", 0);
@@ -1330,7 +1330,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         // Picking a partner, contact, warehouse or project also re-applies the
                         // default series.
                         complaintDocument.SetDefaultSeries();
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         // In add mode the form stays in add mode. Otherwise the edit moves it to
                         // update mode.
@@ -1344,14 +1344,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
 
                         complaintDocument.U_BpContactCode =
                             ((dynamic) cflEvent.SelectedObjects).GetValue("CntctCode", 0);
                         complaintDocument.U_ConPerNam =
                             ((dynamic) cflEvent.SelectedObjects).GetValue("Name", 0);
                         complaintDocument.SetDefaultSeries();
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                         {
@@ -1363,12 +1363,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
 
                         complaintDocument.U_WhsCode =
                             ((dynamic) cflEvent.SelectedObjects).GetValue("WhsCode", 0);
                         complaintDocument.SetDefaultSeries();
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                         {
@@ -1380,12 +1380,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
 
                         complaintDocument.U_PrjCode =
                             ((dynamic) cflEvent.SelectedObjects).GetValue("PrjCode", 0);
                         complaintDocument.SetDefaultSeries();
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                         {
@@ -1397,7 +1397,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
 
                         complaintDocument.U_ItemCode =
                             ((dynamic) cflEvent.SelectedObjects).GetValue("ItemCode", 0);
@@ -1407,7 +1407,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         // because that document was chosen for the old item.
                         complaintDocument.U_DocNo = "";
                         itemEvent.CurrentForm.DataSources.UserDataSources.Item("DocNumDs").Value = "";
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                         {
@@ -1419,7 +1419,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
 
                         // The first selection overwrites the clicked line (matrix row - 1). The
                         // code, table key and name all come from the first selected row.
@@ -1430,7 +1430,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                             ((dynamic) cflEvent.SelectedObjects).GetValue("Code", 0);
                         complaintDocument.Reasons.DS_RsnName =
                             ((dynamic) cflEvent.SelectedObjects).GetValue("U_RsnName", 0);
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                         {
@@ -1442,7 +1442,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
 
                         // The first selected batch is written to the clicked line. Add is called
                         // after each batch, so further batches go onto following lines.
@@ -1455,7 +1455,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                             complaintDocument.Batches.Add();
                         }
 
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                         {
@@ -1470,7 +1470,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
 
                         // Each selected serial fills the current line and then Add moves on, so
                         // several picks become several lines starting at the clicked row.
@@ -1489,7 +1489,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                             complaintDocument.SerialNumbers.Add();
                         }
 
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                         {
@@ -1516,10 +1516,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
 
                         documentNumberUdf.Value = ((dynamic) cflEvent.SelectedObjects)
                             .GetValue("DocNum", 0).ToString();
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
                         complaintDocument.U_DocNo = ((dynamic) cflEvent.SelectedObjects)
                             .GetValue("DocEntry", 0).ToString();
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                         {
@@ -1531,11 +1531,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
 
                         complaintDocument.U_ActionWhsCode = ((dynamic) cflEvent.SelectedObjects)
                             .GetValue("WhsCode", 0);
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                         {
@@ -1547,11 +1547,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         var form = itemEvent.CurrentForm;
                         var complaintDocument =
                             UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean) complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
 
                         complaintDocument.U_QcTest = ((dynamic) cflEvent.SelectedObjects)
                             .GetValue("DocEntry", 0).ToString();
-                        ((UIUDOBean) complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                         {
@@ -1729,9 +1729,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         if (data.Count > 0 && data[data.Keys[0]].Count > 0)
                         {
                             var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                            ((UIUDOBean)complaintDocument).LoadFromForm(form, true);
+                            complaintDocument.LoadFromForm(form, true);
                             complaintDocument.U_RevCode = ((string)data[data.Keys[0]]["U_Code"]);
-                            ((UIUDOBean)complaintDocument).LoadToForm(form);
+                            complaintDocument.LoadToForm(form);
                         }
                     }
                     else if (dataSelectorType == "batch")
@@ -1741,10 +1741,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         if (dataSelectorRow > 0 && data.Count > 0 && data[data.Keys[0]].Count > 0)
                         {
                             var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                            ((UIUDOBean)complaintDocument).LoadFromForm(form, true);
+                            complaintDocument.LoadFromForm(form, true);
                             complaintDocument.Batches.SetCurrentLine(dataSelectorRow - 1);
                             complaintDocument.Batches.U_Batch = ((string)data[data.Keys[0]]["DistNumber"]);
-                            ((UIUDOBean)complaintDocument).LoadToForm(form);
+                            complaintDocument.LoadToForm(form);
                         }
                     }
                     else if (dataSelectorType == "serial")
@@ -1752,7 +1752,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                         if (dataSelectorRow > 0 && data.Count > 0 && data[data.Keys[0]].Count > 0)
                         {
                             var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                            ((UIUDOBean)complaintDocument).LoadFromForm(form, true);
+                            complaintDocument.LoadFromForm(form, true);
                             complaintDocument.SerialNumbers.SetCurrentLine(dataSelectorRow - 1);
 
                             // Every selected row adds one serial line, starting at the target row.
@@ -1762,14 +1762,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                                 complaintDocument.SerialNumbers.Add();
                             }
 
-                            ((UIUDOBean)complaintDocument).LoadToForm(form);
+                            complaintDocument.LoadToForm(form);
                         }
                     }
                     else if (dataSelectorType == "CFL_Originator" && data.Count == 1)
                     {
                         var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
                         var dict = data[data.Keys[0]];
-                        ((UIUDOBean)complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
                         complaintDocument.U_Originator = (int)dict["empID"];
                         complaintDocument.DS_OriginatorId = dict["empID"].ToString();
                         complaintDocument.DS_OriginatorFirstName = (string)dict["firstName"];
@@ -1779,7 +1779,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                             complaintDocument.DS_OriginatorFirstName + " " + complaintDocument.DS_OriginatorLastName;
                         
                         complaintDocument.SetDefaultSeries();
-                        ((UIUDOBean)complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                         {
@@ -1789,7 +1789,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     else if (dataSelectorType == "CFL_Owner" && data.Count == 1)
                     {
                         var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                        ((UIUDOBean)complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
                         var dict = data[data.Keys[0]];
 
                         complaintDocument.U_Owner = (int)dict["empID"];
@@ -1800,7 +1800,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                             complaintDocument.DS_OwnerFirstName + " " + complaintDocument.DS_OwnerLastName;
 
                         complaintDocument.SetDefaultSeries();
-                        ((UIUDOBean)complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                         {
@@ -1812,10 +1812,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                     {
                         var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
                         var dict = data[data.Keys[0]];
-                        ((UIUDOBean)complaintDocument).LoadFromForm(form, true);
+                        complaintDocument.LoadFromForm(form, true);
                         complaintDocument.U_DocNo = dict["DocEntry"].ToString();
                         complaintDocument.DS_DocNum = dict["DocNum"].ToString();
-                        ((UIUDOBean)complaintDocument).LoadToForm(form);
+                        complaintDocument.LoadToForm(form);
 
                         if (form.Mode != BoFormMode.fm_ADD_MODE)
                         {
@@ -1967,7 +1967,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             try
             {
                 var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                complaintDocument.LoadFromForm(form);
 
                 var conditions = (Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
                 var singleCondition = conditions.Add();
@@ -2005,7 +2005,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             try
             {
                 var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                complaintDocument.LoadFromForm(form);
 
                 var conditions = (Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
                 var singleCondition = conditions.Add();
@@ -2039,7 +2039,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             try
             {
                 var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                complaintDocument.LoadFromForm(form);
 
                 var conditions = (Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
                 var singleFilter = conditions.Add();
@@ -2064,7 +2064,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             try
             {
                 var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                complaintDocument.LoadFromForm(form);
 
                 var conditions = (Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
                 var singleFilter = conditions.Add();
@@ -2087,7 +2087,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             try
             {
                 var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                complaintDocument.LoadFromForm(form);
 
                 var conditions = (Conditions) ConnectionHolder.Application.CreateObject(BoCreatableObjectType.cot_Conditions);
                 var singleFilter = conditions.Add();
@@ -2401,7 +2401,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             try
             {
                 var complaintDocument = UdoFactoryClass.CreateDocument("", ObjectTypes.Complaint) as IComplaint;
-                ((UIUDOBean) complaintDocument).LoadFromForm(form);
+                complaintDocument.LoadFromForm(form);
 
                 var listOfDocEntries =
                     GetDocumentNo(complaintDocument.U_TransType, complaintDocument.U_BpCode, complaintDocument.U_ItemCode);

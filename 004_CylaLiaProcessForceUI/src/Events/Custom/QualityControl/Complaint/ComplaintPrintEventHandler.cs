@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
             var form = CylaLia.Core.Connection.ConnectionHolder.Application.Forms.Item(eventInfo.FormUID);
             try
             {
-                (complaint as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                complaint.LoadFromForm(form);
                 // The layout key is the complaint's DocEntry, so the print layout resolves to the
                 // document currently shown on the form.
                 eventInfo.LayoutKey = complaint.DocEntry.ToString();

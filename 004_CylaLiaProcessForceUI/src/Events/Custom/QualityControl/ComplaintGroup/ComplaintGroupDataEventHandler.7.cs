@@ -25,10 +25,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             {
                 form.Freeze(true);
                 IComplaintGroup udo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);
-                (udo as UIUDOBean).LoadFromForm(form, true);
+                udo.LoadFromForm(form, true);
                 // A false result cancels the add and shows the object's ErrorDescription in the
                 // translated message.
-                if (!(udo as UIUDOBean).LoadToFormBeforeAdd(form))
+                if (!udo.LoadToFormBeforeAdd(form))
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription));
             }
             catch (Exception e)
@@ -78,8 +78,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 // only when the update is cancelled and that handler does not run.
                 this.tempForm = businessObjectInfo.CurrentForm;
                 this.tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);
-                (this.tempUdo as UIUDOBean).LoadFromForm(this.tempForm, true);
-                if (!(this.tempUdo as UIUDOBean).LoadToFormBeforeUpdate(this.tempForm))
+                this.tempUdo.LoadFromForm(this.tempForm, true);
+                if (!this.tempUdo.LoadToFormBeforeUpdate(this.tempForm))
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     Memory.ReleaseComObject(this.tempForm);
@@ -99,7 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             // threw before assigning them, this call throws and the catch reports it.
             try
             {
-                (this.tempUdo as UIUDOBean).LoadToForm(this.tempForm);
+                this.tempUdo.LoadToForm(this.tempForm);
                 // The form is unfrozen on both the success and the error path so it never stays
                 // frozen after an update.
                 this.tempForm.Freeze(false);
@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             {
                 form.Freeze(true);
                 IComplaintGroup udo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);
-                (udo as UIUDOBean).LoadFromForm(form, true);
+                udo.LoadFromForm(form, true);
                 // A record that CanDelete rejects is kept, and the user sees the translated
                 // cannot-delete message.
                 if (!udo.CanDelete())
@@ -150,8 +150,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
             {
                 form.Freeze(true);
                 IComplaintGroup udo = UdoFactoryClass.CreateDocument("", ObjectTypes.ComplaintGroup);
-                (udo as UIUDOBean).LoadFromForm(form, true);
-                (udo as UIUDOBean).LoadToFormAfterLoad(form);
+                udo.LoadFromForm(form, true);
+                udo.LoadToFormAfterLoad(form);
                 // View mode is left alone so a read-only form stays read-only; any other mode
                 // becomes OK mode so the freshly loaded record does not count as changed.
                 if (form.Mode != SAPbouiCOM.BoFormMode.fm_VIEW_MODE)

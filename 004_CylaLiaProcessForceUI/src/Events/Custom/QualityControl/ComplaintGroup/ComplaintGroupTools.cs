@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                 // This is a fresh bean with an empty key, filled from the form. It therefore holds
                 // the box value as just toggled, not the saved record.
                 udo = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ComplaintGroup);
-                (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
                 try
                 {
                     form.Freeze(true);
@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                             // shows two boxes ticked at once.
                             udo.U_Supplier = "N";
                             udo.U_Internal = "N";
-                            (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                            udo.LoadToForm(form);
                             // Lock the other boxes only while this one is ticked. Unticking it
                             // unlocks them again.
                             if (udo.U_Customer == "Y")
@@ -100,7 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                         case "SuppCbx":
                             udo.U_Customer = "N";
                             udo.U_Internal = "N";
-                            (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                            udo.LoadToForm(form);
                             // Same rule as the customer case, applied to the supplier box.
                             if (udo.U_Supplier == "Y")
                             {
@@ -116,7 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
                         case "IntCbx":
                             udo.U_Customer = "N";
                             udo.U_Supplier = "N";
-                            (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                            udo.LoadToForm(form);
                             // Same rule as the customer case, applied to the internal box.
                             if (udo.U_Internal == "Y")
                             {

@@ -24,10 +24,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 tempForm.Freeze(true);
                 IComplaintReason tempUdo = UdoFactoryClass.CreateDocument(objectType: CylaLia.ProcessForce.API.Core.ObjectTypes.ProcessForceDocument_ComplaintReason);
 
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
                 // A false result cancels the add and shows the object's error description in the
                 // translated add-error message.
-                if ((tempUdo as UIUDOBean).LoadToFormBeforeAdd(tempForm) == false)
+                if (tempUdo.LoadToFormBeforeAdd(tempForm) == false)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", tempUdo.ErrorDescription));
                 }
@@ -105,8 +105,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                 // OnFormDataUpdateAfter reuses them after the save.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument(objectType: CylaLia.ProcessForce.API.Core.ObjectTypes.ProcessForceDocument_ComplaintReason);
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
-                if ((tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm) == false)
+                tempUdo.LoadFromForm(tempForm, true);
+                if (tempUdo.LoadToFormBeforeUpdate(tempForm) == false)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     Core.DI.Tools.Memory.ReleaseComObject(tempForm);
@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
         {
             try
             {
-                (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 tempForm.Freeze(false);
             }
             catch (Exception exc)
@@ -146,7 +146,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
             {
                 tempForm.Freeze(true);
                 IComplaintReason tempUdo = UdoFactoryClass.CreateDocument(objectType: CylaLia.ProcessForce.API.Core.ObjectTypes.ProcessForceDocument_ComplaintReason);
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
                 // A record that fails CanDelete cancels the delete with a fixed translated
                 // message, and the user data sources are left untouched.
                 if (!tempUdo.CanDelete())
@@ -198,8 +198,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
             {
                 tempForm.Freeze(true);
                 IComplaintReason tempUdo = UdoFactoryClass.CreateDocument(objectType: CylaLia.ProcessForce.API.Core.ObjectTypes.ProcessForceDocument_ComplaintReason);
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
-                (tempUdo as UIUDOBean).LoadToFormAfterLoad(tempForm);
+                tempUdo.LoadFromForm(tempForm, true);
+                tempUdo.LoadToFormAfterLoad(tempForm);
 
                 // View mode is kept as it is; any other mode is set to OK so the freshly loaded
                 // record does not count as changed.

@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                      // The reason is rebuilt from the form's current values, so the lookup uses a
                      // code that has been typed in but not yet saved.
                      IComplaintReason currentData = UdoFactoryClass.CreateDocument("", ObjectTypes.otQualityControlComplaintReason);
-                    (currentData as UIUDOBean).LoadFromForm(formUID);
+                    currentData.LoadFromForm(formUID);
                     // Cancelling the event stops the link's default behaviour. The complaint group
                     // form is opened here instead, keyed by the group table's Code rather than
                     // U_GrpCode.
@@ -65,13 +65,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
                             if (choseFromListEvt.ChooseFromListUID == "CFL_GroupCode")
                             {
                                 IComplaintReason currentData = UdoFactoryClass.CreateDocument("", ObjectTypes.otQualityControlComplaintReason);
-                                (currentData as UIUDOBean).LoadFromForm(formUID);
+                                currentData.LoadFromForm(formUID);
                                 // Only the first selected row is used. Code, name and table key
                                 // all come from that same row, so they stay consistent.
                                 currentData.U_GrpCode = selectedData.GetValue("U_GrpCode", 0);
                                 currentData.DS_GroupName = selectedData.GetValue("U_GrpName", 0);
                                 currentData.DS_GroupTableCode = selectedData.GetValue("Code", 0);
-                                (currentData as UIUDOBean).LoadToForm(formUID);
+                                currentData.LoadToForm(formUID);
                                 // Moving the form to update mode lets the user save the new group.
                                 // In add mode the record does not exist yet, and changing the mode
                                 // would leave add mode, so add mode is left as it is, and so is find mode.

@@ -28,11 +28,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 Form.Freeze(true);
 
                 IDefect udo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Defect);
-                (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(Form, true);
+                udo.LoadFromForm(Form, true);
 
                 // A false result cancels the add and shows the record's own error text; the data
                 // is only written when this preparation succeeds.
-                if (!(udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(Form))
+                if (!udo.LoadToFormBeforeAdd(Form))
                 {
                     // Setting the bubble event to false stops the add from reaching the database.
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription));
@@ -109,9 +109,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
             try
             {
                 tempUdo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Defect);
-                (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
 
-                if (!(tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     Memory.ReleaseComObject(tempForm);
@@ -131,7 +131,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
             try
             {
                 tempForm.Freeze(true);
-                (tempUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 // Unfreezing here matches the Freeze(true) above; both paths unfreeze so a failed
                 // refresh never leaves the form frozen.
                 tempForm.Freeze(false);
@@ -162,7 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 Form.Freeze(true);
 
                 IDefect udo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Defect);
-                (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(Form, true);
+                udo.LoadFromForm(Form, true);
 
                 // A defect still in use is never deleted; returning early skips clearing the group
                 // fields, and the finally block still unfreezes and releases the form.
@@ -226,9 +226,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 Form.Freeze(true);
 
                 IDefect udo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Defect);
-                (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(Form, true);
+                udo.LoadFromForm(Form, true);
 
-                (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormAfterLoad(Form);
+                udo.LoadToFormAfterLoad(Form);
 
                 // View mode is left untouched so a read-only form is not made editable; any other
                 // mode becomes OK mode so the freshly loaded record is not treated as modified.

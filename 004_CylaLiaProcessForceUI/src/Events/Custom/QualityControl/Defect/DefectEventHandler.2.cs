@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                 try
                 {
                     API.Documents.QualityControl.Defect.IDefect oDefect = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Defect);
-                    (oDefect as API.Core.UIUDOBean).LoadFromForm(oForm);
+                    oDefect.LoadFromForm(oForm);
                     // The default link action is cancelled, so the form shown is the one opened
                     // below, found through the group code held on the form.
                     SetBubbleEvent(false);
@@ -81,8 +81,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                     // refresh draws only once. The finally block always unfreezes it, because a
                     // form left frozen would stop repainting.
                     oForm.Freeze(true);
-                    (oDefect as API.Core.UIUDOBean).LoadFromForm(oForm);
-                    (oDefect as API.Core.UIUDOBean).LoadToForm(oForm);
+                    oDefect.LoadFromForm(oForm);
+                    oDefect.LoadToForm(oForm);
                 }
                 catch (Exception ex)
                 {
@@ -118,7 +118,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                             if (cflEvent.ChooseFromListUID == "CFL_GroupCode")
                             {
                                 API.Documents.QualityControl.Defect.IDefect oDefect = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Defect);
-                                (oDefect as API.Core.UIUDOBean).LoadFromForm(oForm);
+                                oDefect.LoadFromForm(oForm);
                                 // Row 0 is used because only the first selected group is taken.
                                 // The name, remarks and table code are copied along with the code
                                 // so the displayed details match the chosen group.
@@ -126,7 +126,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
                                 oDefect.DS_DefectGroupName = objects.GetValue("U_DefGrpName", 0);
                                 oDefect.DS_DefectGroupRemarks = objects.GetValue("U_DefGrpRemarks", 0);
                                 oDefect.DS_DefectGroupTableCode = objects.GetValue("Code", 0);
-                                (oDefect as API.Core.UIUDOBean).LoadToForm(oForm);
+                                oDefect.LoadToForm(oForm);
                                 // A record that already exists is flagged as changed so the user
                                 // can save the new group. Add and find modes are left as they are, because
                                 // switching them to update would break the insert or the search.

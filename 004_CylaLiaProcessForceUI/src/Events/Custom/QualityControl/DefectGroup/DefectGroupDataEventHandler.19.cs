@@ -22,10 +22,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
                 // A fresh document is built from the form on every add, so nothing carries over
                 // from an earlier event.
                 API.Documents.QualityControl.DefectGroup.IDefectGroup defectGroup = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DefectGroup);
-                (defectGroup as API.Core.UIUDOBean).LoadFromForm(oForm, true);
+                defectGroup.LoadFromForm(oForm, true);
                 // A false result cancels the add and shows the document's ErrorDescription inside
                 // the add-error message.
-                if (!(defectGroup as API.Core.UIUDOBean).LoadToFormBeforeAdd(oForm))
+                if (!defectGroup.LoadToFormBeforeAdd(oForm))
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", (defectGroup).ErrorDescription));
             }
             catch (Exception ex)
@@ -62,9 +62,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
             {
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DefectGroup) as API.Documents.QualityControl.DefectGroup.IDefectGroup;
-                (tempUdo as API.Core.UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
                 // A false result cancels the update and reports ErrorDescription.
-                if (!(tempUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     Core.DI.Tools.Memory.ReleaseComObject(tempForm);
@@ -86,7 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
         {
             try
             {
-                (tempUdo as API.Core.UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 // Unfreezes on both the success and the error path.
                 tempForm.Freeze(false);
             }
@@ -113,7 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
                 try
                 {
                     API.Documents.QualityControl.DefectGroup.IDefectGroup defectGroup = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DefectGroup);
-                    (defectGroup as API.Core.UIUDOBean).LoadFromForm(oForm, true);
+                    defectGroup.LoadFromForm(oForm, true);
 
                     // When CanDelete is false the delete is cancelled with a fixed message that
                     // carries no detail.
@@ -146,8 +146,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.DefectGroup
             {
                 oForm.Freeze(true);
                 API.Documents.QualityControl.DefectGroup.IDefectGroup defectGroup = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DefectGroup);
-                (defectGroup as API.Core.UIUDOBean).LoadFromForm(oForm, true);
-                (defectGroup as API.Core.UIUDOBean).LoadToFormAfterLoad(oForm);
+                defectGroup.LoadFromForm(oForm, true);
+                defectGroup.LoadToFormAfterLoad(oForm);
                 // Leaves view mode alone; any other mode is reset to OK, so changes made by
                 // LoadToFormAfterLoad do not mark the form as modified.
                 if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_VIEW_MODE)

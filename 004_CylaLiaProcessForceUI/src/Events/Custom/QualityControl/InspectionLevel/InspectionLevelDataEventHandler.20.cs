@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
         /// </summary>
         public override void OnFormDataAddBefore(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
-            Form tempForm = businessObjectInfo.CurrentForm as Form;
+            Form tempForm = businessObjectInfo.CurrentForm;
             try
             {
                 tempForm.Freeze(true);
@@ -43,10 +43,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
                 // between adds.
                 IInspectionLevel tempInspectionLevel = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionLevel);
 
-                (tempInspectionLevel as UIUDOBean).LoadFromForm(tempForm, true);
+                tempInspectionLevel.LoadFromForm(tempForm, true);
                 // LoadFromForm must run first so the object holds the entered values before they
                 // are checked.
-                if (!(tempInspectionLevel as UIUDOBean).LoadToFormBeforeAdd(tempForm))
+                if (!tempInspectionLevel.LoadToFormBeforeAdd(tempForm))
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", tempInspectionLevel.ErrorDescription));
                 }
@@ -89,11 +89,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
             {
                 // This form is released here only when the update is refused (UpdateAfter does
                 // not run then); otherwise UpdateAfter still needs it.
-                tempForm = businessObjectInfo.CurrentForm as Form;
+                tempForm = businessObjectInfo.CurrentForm;
 
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionLevel) as IInspectionLevel;
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                tempUdo.LoadFromForm(tempForm, true);
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     Core.DI.Tools.Memory.ReleaseComObject(tempForm);
@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
         {
             try
             {
-                (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 tempForm.Freeze(false);
                 Core.DI.Tools.Memory.ReleaseComObject(tempForm);
             }
@@ -135,14 +135,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
         /// </summary>
         public override void OnFormDataDeleteBefore(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
-            Form tempForm = businessObjectInfo.CurrentForm as Form;
+            Form tempForm = businessObjectInfo.CurrentForm;
             try
             {
                 tempForm.Freeze(true);
 
                 IInspectionLevel tempInspectionLevel = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionLevel);
 
-                (tempInspectionLevel as UIUDOBean).LoadFromForm(tempForm, true);
+                tempInspectionLevel.LoadFromForm(tempForm, true);
                 if (!tempInspectionLevel.CanDelete())
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_QualityControl_DataCannotBeDeleted"));
             }
@@ -165,15 +165,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectionLevel
         /// </summary>
         public override void OnFormDataLoadAfter(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
-            Form tempForm = businessObjectInfo.CurrentForm as Form;
+            Form tempForm = businessObjectInfo.CurrentForm;
             try
             {
                 tempForm.Freeze(true);
 
                 IInspectionLevel tempInspectionLevel = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectionLevel);
 
-                (tempInspectionLevel as UIUDOBean).LoadFromForm(tempForm, true);
-                (tempInspectionLevel as UIUDOBean).LoadToFormAfterLoad(tempForm);
+                tempInspectionLevel.LoadFromForm(tempForm, true);
+                tempInspectionLevel.LoadToFormAfterLoad(tempForm);
 
                 // View mode is left unchanged; any other mode becomes OK, so the refresh itself
                 // does not leave the form marked as changed.

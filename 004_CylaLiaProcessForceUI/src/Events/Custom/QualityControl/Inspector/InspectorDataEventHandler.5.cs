@@ -28,10 +28,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 // A fresh bean is built from the current form contents on every event, so no state
                 // carries over between adds.
                 IInspector tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Inspector);
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
                 // A false result cancels the add through SetBubbleEvent, so the record is not
                 // saved and the user sees the bean's ErrorDescription.
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeAdd(tempForm))
+                if (!tempUdo.LoadToFormBeforeAdd(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", tempUdo.ErrorDescription));
                 }
@@ -100,10 +100,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                 if (tempForm != null) Memory.ReleaseComObject(tempForm);
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Inspector);
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
                 // A false result cancels the update through SetBubbleEvent, so the record is not
                 // saved and the user sees the bean's ErrorDescription.
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     Memory.ReleaseComObject(tempForm);
@@ -125,7 +125,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             try
             {
                 tempForm.Freeze(true);
-                (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 // Like the add, delete and load handlers, this method freezes the form while it
                 // writes to it and releases the form kept by the update-before handler at the end.
                 tempForm.Freeze(false);
@@ -151,7 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             {
                 tempForm.Freeze(true);
                 IInspector tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Inspector);
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
                 // Deletion is blocked when the bean refuses it; the helper fields are only cleared
                 // when the delete is allowed to go ahead.
                 if (!tempUdo.CanDelete())
@@ -211,8 +211,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
             {
                 tempForm.Freeze(true);
                 IInspector tempInspector = UdoFactoryClass.CreateDocument("", ObjectTypes.Inspector);
-                (tempInspector as UIUDOBean).LoadFromForm(tempForm, true);
-                (tempInspector as UIUDOBean).LoadToFormAfterLoad(tempForm);
+                tempInspector.LoadFromForm(tempForm, true);
+                tempInspector.LoadToFormAfterLoad(tempForm);
                 // Marks the freshly loaded record as unchanged so the form does not ask to save
                 // it; view mode is left alone so read-only forms stay read-only.
                 if (tempForm.Mode != BoFormMode.fm_VIEW_MODE) tempForm.Mode = BoFormMode.fm_OK_MODE;

@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                     // The group code is read from the form as it stands, so an unsaved value typed
                     // into the group field is what gets looked up.
                     IInspector udoObject = UdoFactoryClass.CreateDocument(ObjectTypes.QualityControl_Inspector);
-                    (udoObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    udoObject.LoadFromForm(form);
                     // The default link handling is suppressed before the lookup, so it stays
                     // cancelled even if the lookup or form opening throws.
                     this.SetBubbleEvent(false);
@@ -80,8 +80,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                     // Freezing prevents visible redraws while every field is rewritten; the
                     // finally block always unfreezes, so an error cannot leave the form frozen.
                     form.Freeze(true);
-                    (udoObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                    (udoObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                    udoObject.LoadFromForm(form);
+                    udoObject.LoadToForm(form);
                 }
                 catch (System.Exception ex)
                 {
@@ -118,7 +118,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                             if (chooseFromListEvent.ChooseFromListUID == "CFL_GroupCode")
                             {//InspectorGroup
                                 IInspector udoObject = UdoFactoryClass.CreateDocument(ObjectTypes.QualityControl_Inspector);
-                                (udoObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                udoObject.LoadFromForm(form);
                                 IInspector insp = udoObject;
                                 // Only the first selected row is used, even if several rows were
                                 // picked.
@@ -130,7 +130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                                 IInspector insp4 = udoObject;
                                 insp4.DS_InspectorGroupTableCode = cflDataTable.GetValue("Code", 0);
 
-                                (udoObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                udoObject.LoadToForm(form);
 
                                 // A record being added stays in add mode and a search in find mode; an existing record is
                                 // switched to update mode so the changes can be saved.
@@ -142,7 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                             else if (chooseFromListEvent.ChooseFromListUID == "CFL_EmpId")
                             {
                                 IInspector udoObject = UdoFactoryClass.CreateDocument(ObjectTypes.QualityControl_Inspector);
-                                (udoObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                udoObject.LoadFromForm(form);
                                 IInspector insp = udoObject;
                                 // The employee ID arrives as a number and is stored as text.
                                 insp.U_EmployeeId = cflDataTable.GetValue("empID", 0).ToString();
@@ -153,7 +153,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                                 IInspector insp4 = udoObject;
                                 insp4.DS_EmployeeLastName = cflDataTable.GetValue("lastName", 0);
 
-                                (udoObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                udoObject.LoadToForm(form);
                                 if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                                 {
                                     form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -162,13 +162,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Inspector
                             else if (chooseFromListEvent.ChooseFromListUID == "CFL_WhsCode")
                             {
                                 IInspector udoObject = UdoFactoryClass.CreateDocument(ObjectTypes.QualityControl_Inspector);
-                                (udoObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                                udoObject.LoadFromForm(form);
                                 IInspector insp = udoObject;
                                 insp.U_WhsCode = cflDataTable.GetValue("WhsCode", 0);
                                 IInspector insp2 = udoObject;
                                 insp2.DS_WarehouseName = cflDataTable.GetValue("WhsName", 0);
 
-                                (udoObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                                udoObject.LoadToForm(form);
                                 if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                                 {
                                     form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;

@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
         /// </summary>
         public override void OnFormDataAddBefore(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
-            Form tempForm = businessObjectInfo.CurrentForm as Form;
+            Form tempForm = businessObjectInfo.CurrentForm;
             try
             {
                 tempForm.Freeze(true);
@@ -43,10 +43,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 // between adds.
                 IInspectorGroup tempInspectorGroup = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectorGroup);
 
-                (tempInspectorGroup as UIUDOBean).LoadFromForm(tempForm, true);
+                tempInspectorGroup.LoadFromForm(tempForm, true);
                 // LoadFromForm must run first so the object holds the entered values before they
                 // are checked.
-                if (!(tempInspectorGroup as UIUDOBean).LoadToFormBeforeAdd(tempForm))
+                if (!tempInspectorGroup.LoadToFormBeforeAdd(tempForm))
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", tempInspectorGroup.ErrorDescription));
                 }
@@ -91,11 +91,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
                 // still needs it; one kept by an update that never reached UpdateAfter goes first.
                 if (tempForm != null)
                     Core.DI.Tools.Memory.ReleaseComObject(tempForm);
-                tempForm = businessObjectInfo.CurrentForm as Form;
+                tempForm = businessObjectInfo.CurrentForm;
 
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectorGroup);
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                tempUdo.LoadFromForm(tempForm, true);
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     Core.DI.Tools.Memory.ReleaseComObject(tempForm);
@@ -121,7 +121,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
         {
             try
             {
-                (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -145,14 +145,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
         /// </summary>
         public override void OnFormDataDeleteBefore(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
-            Form tempForm = businessObjectInfo.CurrentForm as Form;
+            Form tempForm = businessObjectInfo.CurrentForm;
             try
             {
                 tempForm.Freeze(true);
 
                 IInspectorGroup tempInspectorGroup = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectorGroup);
 
-                (tempInspectorGroup as UIUDOBean).LoadFromForm(tempForm, true);
+                tempInspectorGroup.LoadFromForm(tempForm, true);
                 // A refused delete shows its own message, separate from the general delete error.
                 if(!tempInspectorGroup.CanDelete())
                     this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_QualityControl_DataCannotBeDeleted"));
@@ -176,15 +176,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorGroup
         /// </summary>
         public override void OnFormDataLoadAfter(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
-            Form tempForm = businessObjectInfo.CurrentForm as Form;
+            Form tempForm = businessObjectInfo.CurrentForm;
             try
             {
                 tempForm.Freeze(true);
 
                 IInspectorGroup tempInspectorGroup = UdoFactoryClass.CreateDocument("", ObjectTypes.InspectorGroup);
 
-                (tempInspectorGroup as UIUDOBean).LoadFromForm(tempForm, true);
-                (tempInspectorGroup as UIUDOBean).LoadToFormAfterLoad(tempForm);
+                tempInspectorGroup.LoadFromForm(tempForm, true);
+                tempInspectorGroup.LoadToFormAfterLoad(tempForm);
 
                 // View mode is left unchanged; any other mode becomes OK, so the refresh itself
                 // does not leave the form marked as changed.

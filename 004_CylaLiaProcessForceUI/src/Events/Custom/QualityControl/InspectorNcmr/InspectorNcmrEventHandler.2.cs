@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                 try
                 {
                     API.Documents.QualityControl.InspectorNcmr.IInspectorNcmr header = UdoFactoryClass.CreateDocument("", ObjectTypes.IpInspectionNCMR);
-                    (header as UIUDOBean).LoadFromForm(form);
+                    header.LoadFromForm(form);
                     // Cancels the default link action before the lookup so only the group form
                     // opened here appears; the cancel stays in force even if the query or the
                     // opener throws.
@@ -81,8 +81,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                     // Freezes the form so the read-back and rewrite redraw once; the finally
                     // always unfreezes, even when loading fails.
                     form.Freeze(true);
-                    (header as UIUDOBean).LoadFromForm(form);
-                    (header as UIUDOBean).LoadToForm(form);
+                    header.LoadFromForm(form);
+                    header.LoadToForm(form);
                 }
                 catch (System.Exception ex)
                 {
@@ -119,14 +119,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                                 // Reads the current form values first so fields other than the
                                 // group ones survive the LoadToForm below.
                                 API.Documents.QualityControl.InspectorNcmr.IInspectorNcmr header = UdoFactoryClass.CreateDocument("", ObjectTypes.IpInspectionNCMR);
-                                (header as UIUDOBean).LoadFromForm(form);
+                                header.LoadFromForm(form);
                                 // Row 0 is the only selection used; any further selected rows are
                                 // ignored.
                                 header.U_InsGrpCode = dStoreHeader.GetValue("U_InsGrpCode", 0);
                                 header.DS_InspectorGroupName = dStoreHeader.GetValue("U_InsGrpName", 0);
                                 header.DS_InspectorGroupRemarks = dStoreHeader.GetValue("U_InsGrpRemarks", 0);
                                 header.DS_InspectorGroupTableCode = dStoreHeader.GetValue("Code", 0);
-                                (header as UIUDOBean).LoadToForm(form);
+                                header.LoadToForm(form);
                                 // Setting update mode marks the record as changed so it can be
                                 // saved; add mode is kept because switching it would turn a new
                                 // record into an update of one that does not exist yet; find mode is kept for the search.
@@ -136,24 +136,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.InspectorNcmr
                             else if (cfle.ChooseFromListUID == "CFL_EmpId")
                             {
                                 API.Documents.QualityControl.InspectorNcmr.IInspectorNcmr header = UdoFactoryClass.CreateDocument("", ObjectTypes.IpInspectionNCMR);
-                                (header as UIUDOBean).LoadFromForm(form);
+                                header.LoadFromForm(form);
                                 // The employee id column is converted to text because the header
                                 // stores it as a string.
                                 header.U_EmployeeId = dStoreHeader.GetValue("empID", 0).ToString();
                                 header.DS_EmployeeFirstName = dStoreHeader.GetValue("firstName", 0);
                                 header.DS_EmployeeSecondName = dStoreHeader.GetValue("middleName", 0);
                                 header.DS_EmployeeLastName = dStoreHeader.GetValue("lastName", 0);
-                                (header as UIUDOBean).LoadToForm(form);
+                                header.LoadToForm(form);
                                 if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
                             else if (cfle.ChooseFromListUID == "CFL_WhsCode")
                             {
                                 API.Documents.QualityControl.InspectorNcmr.IInspectorNcmr header = UdoFactoryClass.CreateDocument("", ObjectTypes.IpInspectionNCMR);
-                                (header as UIUDOBean).LoadFromForm(form);
+                                header.LoadFromForm(form);
                                 header.U_WhsCode = dStoreHeader.GetValue("WhsCode", 0);
                                 header.DS_WarehouseName = dStoreHeader.GetValue("WhsName", 0);
-                                (header as UIUDOBean).LoadToForm(form);
+                                header.LoadToForm(form);
                                 if (form.Mode != BoFormMode.fm_ADD_MODE && form.Mode != BoFormMode.fm_FIND_MODE)
                                     form.Mode = BoFormMode.fm_UPDATE_MODE;
                             }

@@ -122,7 +122,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                         {
                             //update qctest.UDF.NCMRNo with last NcmrTransaction.DocEntry
                             INcmrTransaction ncmrTransaction = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_NcmrTrans);
-                            (ncmrTransaction as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                            ncmrTransaction.LoadFromForm(form, true);
                             // The new DocEntry is not read from the form;
                             // GetLastNcmrTransactionDocEntry supplies it, so the link only holds
                             // if this add is still the latest NCMR.
@@ -157,7 +157,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                                                 // write.
                                                 qualityControlTest = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_QCTest2);
                                                 qualityControlTest.GetByKey(ncmrTransaction.U_QcTestNo.ToString());
-                                                (qualityControlTest as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(qcTestForm);
+                                                qualityControlTest.LoadToForm(qcTestForm);
                                                 // Loading values into the test form would put it
                                                 // into update mode; setting OK mode marks it as
                                                 // matching the database so closing it does not ask
@@ -297,7 +297,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
             {
                 form.Freeze(true);
                 INcmrTransaction ncmrTransaction = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_NcmrTrans);
-                (ncmrTransaction as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                ncmrTransaction.LoadFromForm(form, true);
                 // CanDelete decides whether the delete may go ahead; when it returns false the
                 // delete is cancelled with a translated message and the helper fields are left as
                 // they are.
@@ -378,9 +378,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
             {
                 form.Freeze(true);
                 INcmrTransaction ncmrTransaction = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_NcmrTrans);
-                (ncmrTransaction as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                ncmrTransaction.LoadFromForm(form, true);
 
-                (ncmrTransaction as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormAfterLoad(form);
+                ncmrTransaction.LoadToFormAfterLoad(form);
                 // Keeps view mode when the form is read-only; otherwise after loading values into
                 // the form it is set to OK mode so it is not taken as edited.
                 if (form.Mode != BoFormMode.fm_VIEW_MODE)
@@ -418,7 +418,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
         private void SetControls(Form form)
         {
             INcmrTransaction currentObject = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_NcmrTrans);
-            (currentObject as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+            currentObject.LoadFromForm(form);
             try
             {
                 // A control missing from the form throws in Items.Item, and the error is only

@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                         // Each branch builds a fresh bean from the current form contents, so it
                         // reflects unsaved edits rather than the stored record.
                         API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                        ncmr.LoadFromForm(form);
                         // The default press handling is cancelled before the lookup, so it stays
                         // cancelled even if the lookup fails.
                         SetBubbleEvent(false);
@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     try
                     {
                         API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                        ncmr.LoadFromForm(form);
                         SetBubbleEvent(false);
 
                         // The creator code is mapped to the inspector table key through U_InsCode.
@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     try
                     {
                         API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                        ncmr.LoadFromForm(form);
                         SetBubbleEvent(false);
 
                         // Zero or below means no linked QC test, so the link does nothing.
@@ -110,7 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     try
                     {
                         API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                        ncmr.LoadFromForm(form);
                         SetBubbleEvent(false);
 
                         string complaintDocId = GetQualityControlComplaintDocumentId(ncmr.DocEntry);
@@ -129,7 +129,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     try
                     {
                         API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                        ncmr.LoadFromForm(form);
                         Matrix matrix = form.Items.Item("NTrAttMtx").Specific as Matrix;
                         // Cleared before the synthetic double-click so that a later press on the
                         // attachment matrix is blocked again until "AttDspBtn" sets it.
@@ -151,7 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     try
                     {
                         API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                        ncmr.LoadFromForm(form);
 
                         int row = GetSelectedRow(form, "NTrAttMtx");
                         if (row != -1)
@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                         form.Freeze(true);
 
                         API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form, true);
+                        ncmr.LoadFromForm(form, true);
 
                         int row = GetSelectedRow(form, "NTrAttMtx");
                         if (row != -1)
@@ -199,7 +199,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                                 if (!string.IsNullOrEmpty(ncmr.Attachments.U_FullPath))
                                 {
                                     ncmr.Attachments.DelRowAtPos(row - 1);
-                                    (ncmr as API.Core.UIUDOBean).LoadToForm(form);
+                                    ncmr.LoadToForm(form);
 
                                     // Only a removed row switches the form to update mode; add
                                     // mode is kept so that a new document is still added.
@@ -231,14 +231,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     form.Freeze(true);
 
                     API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                    (ncmr as API.Core.UIUDOBean).LoadFromForm(form, true);
+                    ncmr.LoadFromForm(form, true);
                     // A cell that already holds a path is written back unchanged and the handler
                     // returns without raising the file-dialog flag. Only an empty path cell
                     // proceeds to the dialog.
                     ncmr.Attachments.SetCurrentLine(itemEvent.Row - 1);
                     if (!string.IsNullOrEmpty(ncmr.Attachments.U_FullPath))
                     {
-                        (ncmr as API.Core.UIUDOBean).LoadToForm(form);
+                        ncmr.LoadToForm(form);
                         return;
                     }
                     // This static flag is shared by every open NCMR form. OnDoubleClickAfter reads
@@ -265,7 +265,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     try
                     {
                         API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                        ncmr.LoadFromForm(form);
                         // Matrix rows are 1-based and the bean lines are 0-based.
                         ncmr.Defects.SetCurrentLine(itemEvent.Row - 1);
 
@@ -293,7 +293,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     try
                     {
                         API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                        ncmr.LoadFromForm(form);
                         ncmr.Reasons.SetCurrentLine(itemEvent.Row - 1);
 
                         SetBubbleEvent(false);
@@ -363,7 +363,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     {
                         form.Freeze(true);
                         API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                        ncmr.LoadFromForm(form);
 
                         // Only the date field matching the chosen status is editable. An unknown
                         // status leaves the enabled states as they were.
@@ -419,7 +419,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     {
                         form.Freeze(true);
                         API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form);
+                        ncmr.LoadFromForm(form);
 
                         EditText seriesTbx = form.Items.Item("SeriesTbx").Specific as EditText;
 
@@ -456,7 +456,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     form.Freeze(true);
 
                     API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                    (ncmr as API.Core.UIUDOBean).LoadFromForm(form, true);
+                    ncmr.LoadFromForm(form, true);
 
                     // Only a double-click whose Before step opened the dialog takes this branch.
                     // Any other double-click just moves the current attachment line.
@@ -479,7 +479,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                         ncmr.Attachments.SetCurrentLine(itemEvent.Row - 1);
                     }
 
-                    (ncmr as API.Core.UIUDOBean).LoadToForm(form);
+                    ncmr.LoadToForm(form);
                 }
                 finally
                 {
@@ -506,7 +506,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                     try
                     {
                         form.Freeze(true);
-                        (ncmr as API.Core.UIUDOBean).LoadFromForm(form, true);
+                        ncmr.LoadFromForm(form, true);
 
                         // Defaults fill only empty fields, so values already chosen by the user
                         // are kept. A blank status becomes "CR".
@@ -523,7 +523,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                             ncmr.U_ManItems = "RW";
                         }
 
-                        (ncmr as API.Core.UIUDOBean).LoadToForm(form);
+                        ncmr.LoadToForm(form);
                         return;
                     }
                     catch (Exception ex)
@@ -581,7 +581,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                             if (cflEvent.ChooseFromListUID == "CFL_NcmrCreatorCode")
                             {
                                 API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                                (ncmr as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                ncmr.LoadFromForm(form, true);
 
                                 ncmr.U_NcmrCrtCode = valuesTable.GetValue("U_InsCode", 0);
                                 ncmr.DS_NcmrCreatorTableCode = valuesTable.GetValue("Code", 0);
@@ -589,7 +589,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                                 // since the default may depend on the creator.
                                 ncmr.SetDefaultSeries();
 
-                                (ncmr as API.Core.UIUDOBean).LoadToForm(form);
+                                ncmr.LoadToForm(form);
 
                                 // An unsaved new document must stay in add mode. Switching it to
                                 // update would break adding it.
@@ -601,7 +601,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                             else if (cflEvent.ChooseFromListUID == "CFL_NcmrReasonCode")
                             {
                                 API.Documents.QualityControl.NcmrTransaction.INcmrTransaction ncmr = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.NcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                                (ncmr as API.Core.UIUDOBean).LoadFromForm(form, true);
+                                ncmr.LoadFromForm(form, true);
                                 // itemEvent.Row is the 1-based matrix row where the list was
                                 // opened.
                                 ncmr.Reasons.SetCurrentLine(itemEvent.Row - 1);
@@ -610,7 +610,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
                                 ncmr.Reasons.DS_NcmrReasonTableCode = valuesTable.GetValue("Code", 0);
                                 ncmr.Reasons.DS_NcmrReasonName = valuesTable.GetValue("U_RsnName", 0);
 
-                                (ncmr as API.Core.UIUDOBean).LoadToForm(form);
+                                ncmr.LoadToForm(form);
 
                                 if (form.Mode != BoFormMode.fm_ADD_MODE)
                                 {

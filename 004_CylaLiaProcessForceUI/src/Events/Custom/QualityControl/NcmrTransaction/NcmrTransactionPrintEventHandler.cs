@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.NcmrTransaction
             INcmrTransaction doc = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_TQualityNCMR);
             try
             {
-                (doc as UIUDOBean).LoadFromForm(UIForm);
+                doc.LoadFromForm(UIForm);
                 eventInfo.LayoutKey = doc.DocEntry.ToString();
             }
             catch

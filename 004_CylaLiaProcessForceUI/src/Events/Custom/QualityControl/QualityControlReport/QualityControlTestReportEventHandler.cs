@@ -79,8 +79,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlRep
                 // from that table by name, so this call must come before the SELECT below.
                 string tableName = CreateSelectorTable(query);
 
-                SAPRecordset rs = QueryManager.CreateSAPRecordset(string.Empty) as SAPRecordset;
-                ((CTRecordset)rs).DoQuery($"SELECT * FROM \"{tableName}\"");
+                SAPRecordset rs = QueryManager.CreateSAPRecordset(string.Empty);
+                rs.DoQuery($"SELECT * FROM \"{tableName}\"");
 
                 // The results form reads the recordset from this resource key, so it has to be
                 // stored before the form is loaded.

@@ -112,7 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     MatrixContextMenuManager.AddRow(menuEvent, (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_QCT));
                     MatrixContextMenuManager.DisposeContextMenu(menuEvent);
                     var document = (IQualityControlTest2)UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_QCT);
-                    ((UIUDOBean)document).LoadFromForm(form);
+                    document.LoadFromForm(form);
                     FormTools.SetFontColorInMatrix(form, document, GetMatrixKind(menuEvent), 0);
                 }
                 else if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) == MatrixContextMenuManager.ContextMenuEventType.Delete)
@@ -120,7 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     MatrixContextMenuManager.DeleteRow(menuEvent, (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_QCT));
                     MatrixContextMenuManager.DisposeContextMenu(menuEvent);
                     var document = (IQualityControlTest2)UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_QCT);
-                    ((UIUDOBean)document).LoadFromForm(form);
+                    document.LoadFromForm(form);
                     FormTools.SetFontColorInMatrix(form, document, GetMatrixKind(menuEvent), 0);
                 }
                 if (menuEvent.MenuUID.Equals("DORBEFEN_MORAddActVty"))
@@ -148,7 +148,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     if (menuEvent.MenuUID.StartsWith("DORBEFEN_BusinessPartnerRel"))
                     {
                         var document = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_QCT);
-                        ((UIUDOBean)document).LoadFromForm(menuEvent.CurrentForm);
+                        document.LoadFromForm(menuEvent.CurrentForm);
                         var line = BusinessPartnerRelationsForm.GetRowNumberMenuEvent(menuEvent);
                         // Row number 0 means no matrix row was clicked; line - 1 below would
                         // otherwise be -1.
@@ -247,7 +247,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         private void CreateActivity(SAPbouiCOM.Form form)
         {
             var document = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_QCT);
-            ((UIUDOBean)document).LoadFromForm(form);
+            document.LoadFromForm(form);
             AcctivityAssigner.AssignActivity("DORBEFEN_QCTest", document.DocNum.ToString(), document.DocEntry.ToString(), document.U_ItemCode, document.U_BpCode);
         }
 
@@ -255,7 +255,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         {
             ActivityReportForm.DocType = "DORBEFEN_QCTest";
             var document = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_QCT);
-            ((UIUDOBean)document).LoadFromForm(form);
+            document.LoadFromForm(form);
             ActivityReportForm.DocEntry = document.DocEntry.ToString();
             FormDispatcher.Dispatch("DORBEFEN_ActivRpt").LoadForm();
         }
@@ -263,7 +263,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         private void OpenMaterialReport(SAPbouiCOM.Form form)
         {
             var document = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_QCT);
-            ((UIUDOBean)document).LoadFromForm(form);
+            document.LoadFromForm(form);
             MaterialReportForm.DocEntry = document.DocEntry;
             FormDispatcher.Dispatch("DORBEFEN_QCCMRpt").LoadForm();
         }
@@ -271,7 +271,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         private void OpeningAndClosingRemarks(SAPbouiCOM.Form form)
         {
             var document = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_QCT);
-            ((UIUDOBean)document).LoadFromForm(form);
+            document.LoadFromForm(form);
             OpeningAndClosingRemarksForm.ParentFormUID = form.UniqueID;
             OpeningAndClosingRemarksForm.Header = document.U_Header;
             OpeningAndClosingRemarksForm.Footer = document.U_Footer;
@@ -304,10 +304,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     newComplaint = FormDispatcher.Dispatch("DORBEFEN_CPL").LoadForm();
                     newComplaint.Freeze(true);
                     var complaint = (UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_CPL) as IComplaint);
-                    ((UIUDOBean)complaint).LoadFromForm(newComplaint);
+                    complaint.LoadFromForm(newComplaint);
 
                     var qct = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_QCT);
-                    ((UIUDOBean)qct).LoadFromForm(form);
+                    qct.LoadFromForm(form);
 
                     complaint.U_ItemCode = qct.U_ItemCode;
                     complaint.DS_ItemName = qct.U_ItemName;
@@ -359,7 +359,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     // The series is set last, just before the data is written into the complaint
                     // form.
                     complaint.SetDefaultSeries();
-                    ((UIUDOBean)complaint).LoadToFormAfterLoad(newComplaint);
+                    complaint.LoadToFormAfterLoad(newComplaint);
                 }
                 finally
                 {

@@ -121,7 +121,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             // read from the database, so unsaved edits in update mode are what the
                             // multiple-results data sees.
                             var udoFromForm = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.tQualityControlTest2) as API.Documents.QualityControl.Test.QualityControlTest2.IQualityControlTest2;
-                            (udoFromForm as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            udoFromForm.LoadFromForm(form);
                             var testLineNo = 0;
                             var testType = "";
                             var prpCode = "";

@@ -267,10 +267,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 form.Freeze(true);
 
                 var udo = (IQualityControlTest2)Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_QCTest);
-                ((UIUDOBean)udo).LoadFromForm(form);
+                udo.LoadFromForm(form);
                 // CanDelete is decided by the business object; when it returns false the user gets
                 // a generic "cannot be deleted" message.
-                if (!((IUDOBean)udo).CanDelete())
+                if (!udo.CanDelete())
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_QualityControl_DataCannotBeDeleted"));
                     return;
@@ -352,8 +352,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 IQualityControlTest2 udo;
 
                 udo = (IQualityControlTest2)Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_QCTest);
-                ((UIUDOBean)udo).LoadFromForm(form);
-                ((UIUDOBean)udo).LoadToFormAfterLoad(form);
+                udo.LoadFromForm(form);
+                udo.LoadToFormAfterLoad(form);
                 API.UI.Tools.FormTools.SetControlsOnQCTestForm(form, udo);
                 Forms.Custom.QualityControl.QualityControlTest.QualityControlTestForm.AddValidateValuesToYouCanAlsoButton(form, udo);
             }

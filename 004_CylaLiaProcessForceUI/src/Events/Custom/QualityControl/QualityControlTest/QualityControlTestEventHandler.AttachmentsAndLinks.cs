@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                          // the database, so links resolve against what is on screen, including
                          // unsaved edits.
                          IQualityControlTest2 testHeader = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                         (testHeader as UIUDOBean).LoadFromForm(form);
+                         testHeader.LoadFromForm(form);
                          // Matrix rows count from 1 and the bean lines from 0, so clicked row 3
                          // maps to line index 2.
                          testHeader.TestResults.SetCurrentLine(itemEvent.Row - 1);
@@ -121,7 +121,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                          Form form = itemEvent.CurrentForm;
 
                          IQualityControlTest2 testHeader = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                         (testHeader as UIUDOBean).LoadFromForm(form);
+                         testHeader.LoadFromForm(form);
                          // Same row-to-index shift as for test results: the matrix row minus 1.
                          testHeader.ItemProperties.SetCurrentLine(itemEvent.Row -1);
                          if (itemEvent.ColUID == "iprCodCol")
@@ -176,7 +176,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                          Form form = itemEvent.CurrentForm;
 
                          IQualityControlTest2 testHeader = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                         (testHeader as UIUDOBean).LoadFromForm(form);
+                         testHeader.LoadFromForm(form);
                          // Only the defect-code column is linked; presses on other defect columns
                          // pass through unchanged.
                          testHeader.Defects.SetCurrentLine(itemEvent.Row - 1);
@@ -202,7 +202,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                          Form form = itemEvent.CurrentForm;
 
                          IQualityControlTest2 testHeader = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                         (testHeader as UIUDOBean).LoadFromForm(form);
+                         testHeader.LoadFromForm(form);
                          testHeader.Batches.SetCurrentLine(itemEvent.Row -1);
                          if (itemEvent.ColUID == "bnCol")
                          {
@@ -243,7 +243,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                    // loading or querying propagates out of the handler.
                    Form form = itemEvent.CurrentForm;
                    IQualityControlTest2 testHeader = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                   (testHeader as UIUDOBean).LoadFromForm(form);
+                   testHeader.LoadFromForm(form);
                    // Serial rows open the standard serial-number form only when the transaction
                    // type is not "PR"; for "PR" nothing is opened and the link event is left to
                    // bubble.

@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm);
                                 qcDoc.U_TestProtocolNo = sboCFL.SelectedObjects.GetValue("U_TestPrclCode", 0);
                                 qcDoc.SetDefaultSeries();
@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 {
                                     qcDoc.U_TransType = "PG";
                                 }
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
                                 // Passing true re-runs the transaction-type logic as if the combo
                                 // box had changed, so fields that depend on the type match the
@@ -90,12 +90,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 qcDoc.U_ItemCode = sboCFL.SelectedObjects.GetValue("ItemCode", 0);
                                 qcDoc.U_ItemName = sboCFL.SelectedObjects.GetValue("ItemName", 0);
                                 qcDoc.SetDefaultSeries();
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
                                 (objectForm.Items.Item("ItmCodTbx").Specific as SAPbouiCOM.EditText).Value = qcDoc.U_ItemCode;
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             var objectForm = itemEvent.CurrentForm;
                     QualityControlTest2.IQualityControlTest2 qcDoc =
                         UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                    ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                    qcDoc
                         .LoadFromForm(objectForm, true);
                     qcDoc.U_WhsCode = sboCFL.SelectedObjects.GetValue("WhsCode", 0);
                     // A bin that doesn't belong to the newly chosen warehouse is cleared, so the
@@ -117,7 +117,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         qcDoc.U_BinCode = string.Empty;
                     }
                     qcDoc.SetDefaultSeries();
-                    ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                    qcDoc
                         .LoadToForm(objectForm);
                     if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
                         objectForm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -128,7 +128,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 qcDoc.U_ComplaintNo = sboCFL.SelectedObjects.GetValue("U_ComplaintNo", 0);
                                 qcDoc.DS_ComplaintDocEntry = sboCFL.SelectedObjects.GetValue("DocEntry", 0);
@@ -140,7 +140,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 qcDoc.DS_ComplaintSeries = this.GetSeriesName(sboCFL.SelectedObjects.GetValue("Series", 0), "DORBEFEN_Complaint", objectForm);
                                 qcDoc.DS_ComplaintNo = qcDoc.U_ComplaintNo.ToString();
                                 qcDoc.SetDefaultSeries();
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
                                     objectForm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -151,11 +151,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 qcDoc.U_PrjCode = sboCFL.SelectedObjects.GetValue("PrjCode", 0);
                                 qcDoc.SetDefaultSeries();
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
 
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
@@ -167,14 +167,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 qcDoc.U_InsCode = sboCFL.SelectedObjects.GetValue("U_InsCode", 0);
                                 // The table key of the inspector is kept alongside the inspector
                                 // code.
                                 qcDoc.DS_InspectorTableCode = sboCFL.SelectedObjects.GetValue("Code", 0);
                                 qcDoc.SetDefaultSeries();
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
                                     objectForm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
 
                                 var selectedObjects = sboCFL.SelectedObjects;
@@ -252,7 +252,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                     }
                                 }
 
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
 
                                 // After a single pick, only the edited row is recoloured. After a
@@ -268,7 +268,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 qcDoc.TestResults.SetCurrentLine(itemEvent.Row - 1);
 
@@ -277,7 +277,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 qcDoc.TestResults.DS_RefName = sboCFL.SelectedObjects.GetValue("U_WordName", 0);
 
                                 qcDoc.TestResults.DS_RefTableCode = sboCFL.SelectedObjects.GetValue("Code", 0);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
                                 FormTools.SetFontColorInMatrix(objectForm, qcDoc, FormTools.QCMatrixKind.qmkTestingStage, itemEvent.Row);
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
@@ -289,7 +289,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 qcDoc.TestResults.SetCurrentLine(itemEvent.Row - 1);
                                 qcDoc.TestResults.U_RsnCode = sboCFL.SelectedObjects.GetValue("U_RsnCode", 0);
@@ -297,7 +297,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 qcDoc.TestResults.DS_RsnName = sboCFL.SelectedObjects.GetValue("U_RsnName", 0);
 
                                 qcDoc.TestResults.DS_RsnTableCode = sboCFL.SelectedObjects.GetValue("Code", 0);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
                                     objectForm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -308,7 +308,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 qcDoc.TestResults.SetCurrentLine(itemEvent.Row - 1);
 
@@ -317,7 +317,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 qcDoc.TestResults.DS_WrdName = sboCFL.SelectedObjects.GetValue("U_WordName", 0);
 
                                 qcDoc.TestResults.DS_WrdTableCode = sboCFL.SelectedObjects.GetValue("Code", 0);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
                                 FormTools.SetFontColorInMatrix(objectForm, qcDoc, FormTools.QCMatrixKind.qmkTestingStage, itemEvent.Row);
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
@@ -329,7 +329,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 var selectedObjects = sboCFL.SelectedObjects;
                                 var rows = selectedObjects.Rows.Count;
@@ -407,7 +407,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                     }
                                 }
 
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
 
                                 // A single pick recolours only the clicked row of the property
@@ -422,7 +422,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 qcDoc.ItemProperties.SetCurrentLine(itemEvent.Row - 1);
                                 qcDoc.ItemProperties.U_RefCode = sboCFL.SelectedObjects.GetValue("U_WordCode", 0);
@@ -430,7 +430,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 qcDoc.ItemProperties.DS_ReferenceName = sboCFL.SelectedObjects.GetValue("U_WordName", 0);
 
                                 qcDoc.ItemProperties.DS_ReferenceTableCode = sboCFL.SelectedObjects.GetValue("Code", 0);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
                                 FormTools.SetFontColorInMatrix(objectForm, qcDoc, FormTools.QCMatrixKind.qmkPropertyTests, itemEvent.Row);
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
@@ -442,7 +442,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 qcDoc.ItemProperties.SetCurrentLine(itemEvent.Row - 1);
                                 qcDoc.ItemProperties.U_RsnCode = sboCFL.SelectedObjects.GetValue("U_RsnCode", 0);
@@ -451,7 +451,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
 
                                 qcDoc.ItemProperties.DS_RsnTableCode = sboCFL.SelectedObjects.GetValue("Code", 0);
 
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
                                     objectForm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -462,7 +462,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 qcDoc.ItemProperties.SetCurrentLine(itemEvent.Row - 1);
 
@@ -472,7 +472,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
 
                                 qcDoc.ItemProperties.DS_WrdTableCode = sboCFL.SelectedObjects.GetValue("Code", 0);
 
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
                                 FormTools.SetFontColorInMatrix(objectForm, qcDoc, FormTools.QCMatrixKind.qmkPropertyTests, itemEvent.Row);
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
@@ -484,12 +484,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 qcDoc.U_NcmrInsCode = sboCFL.SelectedObjects.GetValue("U_InsCode", 0);
                                 qcDoc.DS_NcmrInspectorTableCode = sboCFL.SelectedObjects.GetValue("Code", 0);
 
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
                                     objectForm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -500,7 +500,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 // Writing starts at the clicked row, and every chosen defect is
                                 // followed by a new line. So after any selection the grid ends
@@ -513,7 +513,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 qcDoc.Defects.DS_DefTableCode = sboCFL.SelectedObjects.GetValue("Code", i);
                                 qcDoc.Defects.Add();
                                 }
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
                                     objectForm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -524,7 +524,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             var objectForm = itemEvent.CurrentForm;
                             QualityControlTest2.IQualityControlTest2 qcDoc =
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                            ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                            qcDoc
                                 .LoadFromForm(objectForm, true);
                             qcDoc.U_BpCode = sboCFL.SelectedObjects.GetValue("CardCode", 0);
 
@@ -537,7 +537,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             qcDoc.DS_ManufacturingOperationName = "";
                             qcDoc.DS_ManufacturingOperationStatus = "";
                             qcDoc.DS_ManufacturingOperationTableCode = "";
-                            ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                            qcDoc
                                 .LoadToForm(objectForm);
                             if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
                                 objectForm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -551,7 +551,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             var objectForm = itemEvent.CurrentForm;
                             QualityControlTest2.IQualityControlTest2 qcDoc =
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                            ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                            qcDoc
                                 .LoadFromForm(objectForm, true);
                             qcDoc.U_MnfOrder = sboCFL.SelectedObjects.GetValue("DocEntry", 0);
                             qcDoc.DS_ManufacturingDocNum = sboCFL.SelectedObjects.GetValue("DocNum", 0).ToString();
@@ -563,7 +563,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             {
                                 qcDoc.U_MnfOprCode = "";
                             }
-                            ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                            qcDoc
                                 .LoadToForm(objectForm);
                             if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
                                 objectForm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -577,13 +577,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             var objectForm = itemEvent.CurrentForm;
                             QualityControlTest2.IQualityControlTest2 qcDoc =
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                            ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                            qcDoc
                                 .LoadFromForm(objectForm, true);
                             qcDoc.U_MnfOprCode = sboCFL.SelectedObjects.GetValue("U_OprCode", 0);
                             // The operation name is looked up again from the operation code
                             // instead of being read from the lookup's columns.
                             qcDoc.DS_ManufacturingOperationName = API.Tools.ItemUtils.Technology.GetOperationName("", sboCFL.SelectedObjects.GetValue("U_OprCode", 0));
-                            ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                            qcDoc
                                 .LoadToForm(objectForm);
                             if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
                                 objectForm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -606,7 +606,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             var objectForm = itemEvent.CurrentForm;
                             QualityControlTest2.IQualityControlTest2 qcDoc =
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                            ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                            qcDoc
                                 .LoadFromForm(objectForm, true);
                             qcDoc.U_MnfOrder = sboCFL.SelectedObjects.GetValue("DocEntry", 0);
                             qcDoc.DS_ManufacturingDocNum = sboCFL.SelectedObjects.GetValue("DocNum", 0).ToString();
@@ -619,7 +619,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             qcDoc.DS_ManufacturingOperationName = "";
 
 
-                            ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                            qcDoc
                                     .LoadToForm(objectForm);
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
                                 objectForm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -631,7 +631,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 var objectForm = itemEvent.CurrentForm;
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
                                 // Same pattern as defects: the first batch goes into the clicked
                                 // row, and a new line follows every chosen batch, including the
@@ -642,7 +642,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                     qcDoc.Batches.U_Batch = sboCFL.SelectedObjects.GetValue("BatchNum", i);
                                     qcDoc.Batches.Add();
                                 }
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
                                     objectForm.Mode = BoFormMode.fm_UPDATE_MODE;
@@ -656,7 +656,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
 
-                                ((QualityControlTest2.IQualityControlTest2) qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
 
                                 qcDoc.Items.SetCurrentLine(itemEvent.Row - 1);
@@ -679,7 +679,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                     StatusBarTools.DisplayMessage("DORBEFEN_BillOfMaterials_CannotAssignItemWithoutDefaultWarehouse");
                                 }
 
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
 
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
@@ -695,14 +695,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 QualityControlTest2.IQualityControlTest2 qcDoc =
                                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
 
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadFromForm(objectForm, true);
 
                                 qcDoc.Items.SetCurrentLine(itemEvent.Row - 1);
 
                                 qcDoc.Items.U_WhsCode = sboCFL.SelectedObjects.GetValue("WhsCode", 0);
 
-                                ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                                qcDoc
                                     .LoadToForm(objectForm);
 
                                 if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
@@ -718,7 +718,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             QualityControlTest2.IQualityControlTest2 qcDoc =
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
 
-                            ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                            qcDoc
                                 .LoadFromForm(objectForm, true);
 
                             qcDoc.Resources.SetCurrentLine(itemEvent.Row - 1);
@@ -740,7 +740,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 StatusBarTools.DisplayMessage("DORBEFEN_BillOfMaterials_CannotAssignItemWithoutDefaultWarehouse");
                             }
 
-                            ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                            qcDoc
                                 .LoadToForm(objectForm);
 
                             if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
@@ -756,14 +756,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             QualityControlTest2.IQualityControlTest2 qcDoc =
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
 
-                            ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                            qcDoc
                                 .LoadFromForm(objectForm, true);
 
                             qcDoc.Resources.SetCurrentLine(itemEvent.Row - 1);
 
                             qcDoc.Resources.U_WhsCode = sboCFL.SelectedObjects.GetValue("WhsCode", 0);
 
-                            ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                            qcDoc
                                 .LoadToForm(objectForm);
 
                             if (objectForm.Mode != BoFormMode.fm_ADD_MODE)
@@ -779,14 +779,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             QualityControlTest2.IQualityControlTest2 qcDoc =
                                 UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest) as QualityControlTest2.IQualityControlTest2;
 
-                            ((QualityControlTest2.IQualityControlTest2)qcDoc as UIUDOBean)
+                            qcDoc
                                 .LoadFromForm(objectForm, true);
 
                             // Only the bin is set here. Unlike the warehouse lookup, this branch
                             // doesn't check whether the bin belongs to the warehouse.
                             qcDoc.U_BinCode = sboCFL.SelectedObjects.GetValue("BinCode", 0);
 
-                            ((QualityControlTest2.IQualityControlTest2) qcDoc as UIUDOBean)
+                            qcDoc
                                 .LoadToForm(objectForm);
 
                             if (objectForm.Mode != BoFormMode.fm_ADD_MODE)

@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             // Only selections started from a quality-control test form are handled here.
             if (evargs.MasterFormTypeEx == "DORBEFEN_QCTest")
             {
-                var values = (SortedList<int, Dictionary<string, object>>)evargs.Values;
+                var values = evargs.Values;
                 #region Multiple Selection
                 if (values != null && values.Count > 0)
                 {
@@ -96,11 +96,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 // goes through the document object rather than being typed into
                                 // the item directly.
                                 IQualityControlTest2 qualityControlTest = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((UIUDOBean)qualityControlTest).LoadFromForm(parentForm, true);
+                                qualityControlTest.LoadFromForm(parentForm, true);
 
                                 qualityControlTest.U_RevCode = (string)data[data.Keys[0]]["U_Code"];
 
-                                ((UIUDOBean)qualityControlTest).LoadToForm(parentForm);
+                                qualityControlTest.LoadToForm(parentForm);
                                 // Add mode is kept as it is; any other mode is switched to update
                                 // so the change can be saved.
                                 if (parentForm.Mode != BoFormMode.fm_ADD_MODE)
@@ -113,7 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             case "CFL_SerialIS":
                             case "CFL_SerialBI":
                                 IQualityControlTest2 qualityControlTestUDOBean = (IQualityControlTest2)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                                ((UIUDOBean)qualityControlTestUDOBean).LoadFromForm(parentForm, true);
+                                qualityControlTestUDOBean.LoadFromForm(parentForm, true);
                                 // New serial rows start at the line the selector was opened from.
                                 qualityControlTestUDOBean.SerialNumbers.SetCurrentLine(DataSelectorRowNo);
                                 // Each selected row is written to the current line and then added,
@@ -128,7 +128,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                     qualityControlTestUDOBean.SerialNumbers.U_IntrSerial = ((string)data[data.Keys[i]]["IntrSerial"]);
                                     qualityControlTestUDOBean.SerialNumbers.Add();
                                 }
-                                ((UIUDOBean)qualityControlTestUDOBean).LoadToForm(parentForm);
+                                qualityControlTestUDOBean.LoadToForm(parentForm);
                                 if (parentForm.Mode != BoFormMode.fm_ADD_MODE)
                                     parentForm.Mode = BoFormMode.fm_UPDATE_MODE;
                                 break;

@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             // The document is built from the current screen, so unsaved values on the form drive
             // the transfer.
             IQualityControlTest2 qcTest = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.QualityControlTest);
-            ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTest).LoadFromForm(itemEvent.CurrentForm);
+            qcTest.LoadFromForm(itemEvent.CurrentForm);
             var transferData = new InventoryTransferData()
             {
                 QualityControlTestFormId = itemEvent.CurrentForm.UniqueID,
@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         {
                             form.Freeze(true);
                             IQualityControlTest2 qcTest = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.QualityControlTest);
-                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTest).LoadFromForm(form, true);
+                            qcTest.LoadFromForm(form, true);
                             // The flag is consumed here. It is reset on the first double-click
                             // after the dialog, so only that click takes this branch.
                             if (QualityControlTestForm.IsFileDialogDisplayed)
@@ -136,7 +136,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 }
                             }
 
-                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTest).LoadToForm(form);
+                            qcTest.LoadToForm(form);
                         }
                         finally
                         {
@@ -187,7 +187,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 row = itemEvent.Row;
 
                                 var qcTestTR = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.QualityControlTest) as IQualityControlTest2;
-                                ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTestTR).LoadFromForm(form);
+                                qcTestTR.LoadFromForm(form);
 
                                 // A row past the end of the loaded lines leaves the zero-value
                                 // check undone.
@@ -213,7 +213,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             case "tstValCol":
                                 row = itemEvent.Row;
                                 var qcTestIP = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.QualityControlTest) as IQualityControlTest2;
-                                ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTestIP).LoadFromForm(form);
+                                qcTestIP.LoadFromForm(form);
                                 if (row < 0 || row > qcTestIP.ItemProperties.Count)
                                     return;
                                 qcTestIP.ItemProperties.SetCurrentLine(row - 1);
@@ -258,7 +258,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     {
                         form.Freeze(true);
 
-                        ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTest).LoadFromForm(form, true);
+                        qcTest.LoadFromForm(form, true);
 
                         // Defaults are filled only where the field is empty, so values already
                         // chosen by the user are never overwritten.
@@ -271,7 +271,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         if (string.IsNullOrEmpty(qcTest.U_TransType))
                             qcTest.U_TransType = "PG";
 
-                        ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTest).LoadToForm(form);
+                        qcTest.LoadToForm(form);
                     }
                     catch (Exception ex)
                     {
@@ -292,9 +292,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         if (string.IsNullOrEmpty((form.Items.Item(itemEvent.ItemUID).Specific as EditText).Value.Trim()))
                         {
                             IQualityControlTest2 qcTestMnfOrder = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.QualityControlTest);
-                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTestMnfOrder).LoadFromForm(form, true);
+                            qcTestMnfOrder.LoadFromForm(form, true);
                             qcTestMnfOrder.U_MnfOrder = 0;
-                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTestMnfOrder).LoadToForm(form);
+                            qcTestMnfOrder.LoadToForm(form);
 
                             UserDataSource mnfDocNumberDataSource = form.DataSources.UserDataSources.Item("TrMfDNmDs");
                             mnfDocNumberDataSource.Value = qcTestMnfOrder.U_MnfOrder.ToString();
@@ -308,7 +308,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         {
                             form.Freeze(true);
 
-                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTestMnfDocNo).LoadFromForm(form);
+                            qcTestMnfDocNo.LoadFromForm(form);
 
                             var manufactureResourceGroup = qcTestMnfDocNo.U_TestProtocolNo;
                             // Blanking and restoring the protocol number makes the setter see a
@@ -331,7 +331,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             if (string.IsNullOrEmpty(qcTestMnfDocNo.U_TransType))
                                 qcTestMnfDocNo.U_TransType = "PG";
 
-                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTestMnfDocNo).LoadToForm(form);
+                            qcTestMnfDocNo.LoadToForm(form);
 
                             // Colouring runs after LoadToForm, so the matrices are coloured
                             // against the values just written to the screen.
@@ -351,7 +351,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
 
                     case "WhsCodTbx":
                         var qcTestItem = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.QualityControlTest) as IQualityControlTest2;
-                        ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTestItem).LoadFromForm(form);
+                        qcTestItem.LoadFromForm(form);
                         try
                         {
                             form.Freeze(true);
@@ -406,7 +406,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         {
                             form.Freeze(true);
 
-                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)qcTestColor).LoadFromForm(form);
+                            qcTestColor.LoadFromForm(form);
 
                             FormTools.ColorQCTestFormTestPropertyMatrix(form, qcTestColor, 0);
                             FormTools.ColorQCTestFormItemPropertyMatrix(form, qcTestColor, 0);
@@ -545,7 +545,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 form.Freeze(true);
 
                 IQualityControlTest2 qualityControl = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                (qualityControl as UIUDOBean).LoadFromForm(form, true);
+                qualityControl.LoadFromForm(form, true);
                 form.Items.Item("MnfSerCmb").Enabled = true;
                 form.Items.Item("MnfDcNTbx").Enabled = true;
                 // The operation code is editable only for the "MO" transaction type. For every
@@ -564,7 +564,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     qualityControl.DS_ManufacturingOperationStatus = string.Empty;
                     qualityControl.DS_ManufacturingOperationTableCode = string.Empty;
                     qualityControl.DS_ManufacturingSeries = string.Empty;
-                    (qualityControl as UIUDOBean).LoadToForm(form);
+                    qualityControl.LoadToForm(form);
                 }
                 // These four calls use U_TransType read from the form before the reset, so they
                 // still see the newly selected type.
@@ -591,7 +591,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             QualityControlTools.TransferType transferType)
         {
             IQualityControlTest2 qualityControl = UdoFactoryClass.CreateDocument("", ObjectTypes.QualityControlTest);
-            (qualityControl as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+            qualityControl.LoadFromForm(itemEvent.CurrentForm);
             InventoryTransferData inventoryTransferData = new InventoryTransferData();
             inventoryTransferData.QualityControlTestFormId = itemEvent.CurrentForm.UniqueID;
             inventoryTransferData.QualityControlTest2Udo = qualityControl;

@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                     // edits not yet saved are included in what the window
                                     // receives.
                                     var qualityControlTestUDO = UdoFactoryClass.CreateDocument("", ObjectTypes.QualityControlTest) as IQualityControlTest2;
-                                    ( qualityControlTestUDO as UIUDOBean ).LoadFromForm(itemEvent.CurrentForm);
+                                     qualityControlTestUDO .LoadFromForm(itemEvent.CurrentForm);
                                     // The document line collections are 0-based while the matrix
                                     // row is 1-based, so row 3 on screen is line index 2 of the
                                     // document.

@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     try
                     {
                         test = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCT);
-                        (test as UIUDOBean).LoadFromForm(currentForm);
+                        test.LoadFromForm(currentForm);
                         // The standard press is cancelled before the pool lookup, so even if the
                         // lookup throws or finds nothing the form does no default handling.
                         SetBubbleEvent(false);
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     try
                     {
                         mwinterface3 = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCT);
-                        (mwinterface3 as UIUDOBean).LoadFromForm(currentForm3);
+                        mwinterface3.LoadFromForm(currentForm3);
                         // The operation master is opened by its Code, looked up from the operation
                         // code stored on the test.
                         var oprCode = QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OOPR", "Code", "U_OprCode", mwinterface3.U_MnfOprCode);
@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     try
                     {
                         mwinterface4 = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCT);
-                        (mwinterface4 as UIUDOBean).LoadFromForm(currentForm4);
+                        mwinterface4.LoadFromForm(currentForm4);
                         SetBubbleEvent(false);
                         // Inspection codes are looked up by U_InsCode to get the master Code the
                         // form opens with.
@@ -102,7 +102,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     try
                     {
                         mwinterface5 = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCT);
-                        (mwinterface5 as UIUDOBean).LoadFromForm(currentForm5);
+                        mwinterface5.LoadFromForm(currentForm5);
                         SetBubbleEvent(false);
                         // The non-conformance inspection code is looked up in @DORBEFEN_OINN, but the
                         // form is opened with object type DORBEFEN_ONIN.
@@ -124,7 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     try
                     {
                         mwinterface6 = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCT);
-                        (mwinterface6 as UIUDOBean).LoadFromForm(currentForm6);
+                        mwinterface6.LoadFromForm(currentForm6);
                         SetBubbleEvent(false);
 
                         // U_NcmrNo is used directly as the document key; 0 or less means no report
@@ -145,7 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     try
                     {
                         mwinterface7 = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCT);
-                        (mwinterface7 as UIUDOBean).LoadFromForm(currentForm7);
+                        mwinterface7.LoadFromForm(currentForm7);
                         // Sets the document link buttons from the manufacturing order and
                         // transaction type on the test; this case opens no form itself.
                         QualityControlTestTools.SetDocumentsLinkButtons(mwinterface7.U_MnfOrder ,mwinterface7.U_TransType);
@@ -162,7 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     try
                     {
                         mwinterface8 = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCT);
-                        (mwinterface8 as UIUDOBean).LoadFromForm(currentForm8);
+                        mwinterface8.LoadFromForm(currentForm8);
                         SetBubbleEvent(false);
 
                         // The test holds the protocol number, which is turned into the protocol's
@@ -184,7 +184,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     try
                     {
                         mwinterface9 = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCT);
-                        (mwinterface9 as UIUDOBean).LoadFromForm(currentForm9);
+                        mwinterface9.LoadFromForm(currentForm9);
                         SetBubbleEvent(false);
 
                         // The item details record is found by item code; nothing opens when the
@@ -210,7 +210,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     try
                     {
                         mwinterface10 = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCT);
-                        (mwinterface10 as UIUDOBean).LoadFromForm(currentForm10);
+                        mwinterface10.LoadFromForm(currentForm10);
                         SetBubbleEvent(false);
 
                         // Complaint number 0 means no complaint; otherwise its DocEntry is looked
@@ -240,7 +240,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 case "AttBrwBtn":
                     Form form = itemEvent.CurrentForm;
                     IQualityControlTest2 udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCT);
-                    (udo as UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     Matrix m = form.Items.Item("QctAttMtx").Specific as Matrix;
                     // Cleared before the double-click so the QctAttMtx press raised by that click
                     // is cancelled in this handler instead of acting as a display.
@@ -249,12 +249,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     // existing attachments, and double-clicks its column 5 so that a new file is
                     // picked there rather than over an existing one.
                     m.SetCellFocus(udo.Attachments.Count, 5);
-                    (m.Columns.Item(5).Cells.Item(udo.Attachments.Count) as Cell).Click(BoCellClickType.ct_Double);
+                    m.Columns.Item(5).Cells.Item(udo.Attachments.Count).Click(BoCellClickType.ct_Double);
                     break;
                 case "AttDspBtn":
                     Form formDispBtn = itemEvent.CurrentForm;
                     IQualityControlTest2 udoDispBtn = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCT);
-                    (udoDispBtn as UIUDOBean).LoadFromForm(formDispBtn);
+                    udoDispBtn.LoadFromForm(formDispBtn);
 
                     int selectedRow = QualityControlTestTools.GetSelectedRow(formDispBtn, "QctAttMtx");
                     // GetSelectedRow gives -1 when nothing is selected; matrix rows start at 1 and
@@ -282,7 +282,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         // block unfreezes it even if loading or deleting throws.
                         formDelBtn.Freeze(true);
                         IQualityControlTest2 udoDelBtn = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCT);
-                        (udoDelBtn as UIUDOBean).LoadFromForm(formDelBtn, true);
+                        udoDelBtn.LoadFromForm(formDelBtn, true);
 
                         int selRow = QualityControlTestTools.GetSelectedRow(formDelBtn, "QctAttMtx");
                         // Same row-to-line rule as the display button: matrix row N is attachment
@@ -296,7 +296,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 // is then written back to the form, so the matrix is redrawn from
                                 // the remaining lines.
                                 udoDelBtn.Attachments.DelRowAtPos(selRow - 1);
-                                (udoDelBtn as UIUDOBean).LoadToForm(formDelBtn);
+                                udoDelBtn.LoadToForm(formDelBtn);
                             }
                         }
                         // Any press of the delete button moves a loaded document into update mode

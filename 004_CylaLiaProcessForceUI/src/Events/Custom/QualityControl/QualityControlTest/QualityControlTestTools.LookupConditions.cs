@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 // The document is filled from the form rather than the database, so values the
                 // user has entered but not saved are used.
                 IQualityControlTest2 _qualityControl = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTest);
-                (_qualityControl as UIUDOBean).LoadFromForm(form);
+                _qualityControl.LoadFromForm(form);
                 // rowNo selects the item property line whose property code drives the filter.
                 _qualityControl.ItemProperties.SetCurrentLine(rowNo);
                 // With no property code on the line there is nothing to filter by, so an empty

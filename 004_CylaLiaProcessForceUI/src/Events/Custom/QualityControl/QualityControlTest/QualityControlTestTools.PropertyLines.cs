@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         // block always unfreezes, even when loading or the status calculation throws.
         form.Freeze(true);
         oQualityControlTest = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.QualityControlTest) as IQualityControlTest2;
-        (oQualityControlTest as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+        oQualityControlTest.LoadFromForm(form);
         if (rowNumber >= 1 && rowNumber <= oQualityControlTest.TestResults.Count)
         {
           // The grid row number is one-based and the document lines are zero-based, so row 1 maps
@@ -35,7 +35,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
           // Recolouring runs after the status is recalculated, so the colour reflects the new
           // result.
           FormTools.SetFontColorInMatrix(form, oQualityControlTest, FormTools.QCMatrixKind.TestResult, rowNumber);
-          (oQualityControlTest as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+          oQualityControlTest.LoadToForm(form);
         }
       }
       finally
@@ -51,13 +51,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
       {
         form.Freeze(true);
         oQualityControlTest = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.QualityControlTest) as IQualityControlTest2;
-        (oQualityControlTest as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+        oQualityControlTest.LoadFromForm(form);
         if (rowNumber >= 1 && rowNumber <= oQualityControlTest.ItemProperties.Count)
         {
           oQualityControlTest.ItemProperties.SetCurrentLine((rowNumber - 1));
           (oQualityControlTest.ItemProperties as QualityControlTest2ItemProperties).SetResultStatus();
           FormTools.SetFontColorInMatrix(form, oQualityControlTest, FormTools.QCMatrixKind.ItemProperty, rowNumber);
-          (oQualityControlTest as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+          oQualityControlTest.LoadToForm(form);
         }
       }
       finally
@@ -100,7 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
       try
       {
         IQualityControlTest2 qualityControlTest = (IQualityControlTest2)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.QualityControlTest);
-        (qualityControlTest as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+        qualityControlTest.LoadFromForm(form);
         // Here rowNo is used as the line index exactly as passed, with no one-based conversion.
         qualityControlTest.TestResults.SetCurrentLine(rowNo);
         // An empty Conditions object puts no restriction on the lookup, so a row without a
@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
     internal static List<string> GetTestPropertyReferenceCodes(
       string prpCode)
     {
-      CTRecordset queryResult = (CTRecordset)null;
+      CTRecordset queryResult = null;
       try
       {
         queryResult = new QualityControlBaseQueries().GetTestPropertyReferenceCodes("", prpCode);

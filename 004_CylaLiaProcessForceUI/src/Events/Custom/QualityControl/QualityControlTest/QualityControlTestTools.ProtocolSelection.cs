@@ -333,7 +333,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         // block whether or not filling succeeds.
                         form.Freeze(true);
                         var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.TestCodeset) as API.Documents.QualityControl.QualityControlTestPool.IQualityControlTestPool;
-                        ((UIUDOBean)doc).LoadFromForm(form);
+                        doc.LoadFromForm(form);
                         doc.U_TestProtocolNo = troCode;
                         doc.U_TransType = qcData.TransactionType;
                         doc.U_BpCode = qcData.BpCode;
@@ -347,7 +347,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         {
                             doc.U_BatchNumber = qcData.Batches.FirstOrDefault();
                         }
-                        ((UIUDOBean)doc).LoadToFormAfterLoad(form);
+                        doc.LoadToFormAfterLoad(form);
                         API.UI.Tools.FormTools.SetControlsOnQCTestPoolForm(form, doc);
                     }
                     if (createPool == 0)
@@ -355,7 +355,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         form = FormDispatcher.Dispatch("DORBEFEN_OQCT").LoadForm(null);
                         form.Freeze(true);
                         var doc = UdoFactoryClass.CreateDocument("", ObjectTypes.TestCode) as API.Documents.QualityControl.Test.QualityControlTest2.IQualityControlTest2;
-                        ((UIUDOBean)doc).LoadFromForm(form);
+                        doc.LoadFromForm(form);
                         doc.U_TestProtocolNo = troCode;
                         doc.U_TransType = qcData.TransactionType;
                         doc.U_BpCode = qcData.BpCode;
@@ -387,7 +387,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             doc.SerialNumbers.U_SuppSerial = serialNoData.SupplementalNumber;
                             doc.SerialNumbers.Add();
                         }
-                        ((UIUDOBean)doc).LoadToFormAfterLoad(form);
+                        doc.LoadToFormAfterLoad(form);
                     }
                 }
             }

@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
           // other database type raises an error.
           if (Core.Connection.ConnectionHolder.DbType == Core.Connection.DatabaseType.MSSQL ||
               Core.Connection.ConnectionHolder.DbType == Core.Connection.DatabaseType.HANA)
-            recordset.DoQuery(string.Format("SELECT DISTINCT t0.\"CardCode\" FROM \"{1}\" t0 INNER JOIN \"{2}\" t1 ON t0.\"DocEntry\" = t1.\"DocEntry\" WHERE t0.\"DocStatus\" = N'O' AND t1.\"ItemCode\" = N'{0}'", (object) itemCode?.Replace("'", "''"), (object) headerTable, (object) childTable));
+            recordset.DoQuery(string.Format("SELECT DISTINCT t0.\"CardCode\" FROM \"{1}\" t0 INNER JOIN \"{2}\" t1 ON t0.\"DocEntry\" = t1.\"DocEntry\" WHERE t0.\"DocStatus\" = N'O' AND t1.\"ItemCode\" = N'{0}'", itemCode?.Replace("'", "''"), headerTable, childTable));
           else
             throw new Exception("This database connection type is not supported.");
           int recordCount;
@@ -67,9 +67,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         // zero or less and an empty bpCode leave their filters out.
         queryManager.CommandText = "SELECT DISTINCT Header.\"DocEntry\" FROM \"" + headerTable + "\" Header INNER JOIN \"" + childTable + "\" Child ON Header.\"DocEntry\" = Child.\"DocEntry\" WHERE Child." + (pickReceipt ? "\"U_ItemCode\"" : "\"ItemCode\"") + " = @ItemCode" + (pickReceipt ? "" : " AND Header.\"DocStatus\" = N'O'") + (series > 0 ? " AND Header.\"Series\" = @Series" : "") + (string.IsNullOrEmpty(bpCode) ? "" : " AND Header.\"CardCode\" = @CardCode");
         // All three parameters are always added, even when the query text does not refer to them.
-        queryManager.AddParameter("Series", (object) series);
-        queryManager.AddParameter("CardCode", (object) bpCode);
-        queryManager.AddParameter("ItemCode", (object) itemCode);
+        queryManager.AddParameter("Series", series);
+        queryManager.AddParameter("CardCode", bpCode);
+        queryManager.AddParameter("ItemCode", itemCode);
         using (Core.DI.Database.CTRecordset recordset = queryManager.Execute(string.Empty))
         {
           int recordCount;

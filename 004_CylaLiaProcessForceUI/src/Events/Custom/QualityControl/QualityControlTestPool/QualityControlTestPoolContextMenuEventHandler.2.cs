@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             // The document is loaded from the form's current data, so remarks and report use what
             // is on screen, including unsaved edits.
             IQualityControlTestPool udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTestPool) as IQualityControlTestPool;
-            (udo as UIUDOBean).LoadFromForm(form);
+            udo.LoadFromForm(form);
             // These static values must be set before LoadForm, because the remarks form reads them
             // while it initializes.
             OpeningAndClosingRemarksForm.ParentFormUID = form.UniqueID;
@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             // ignored and the existing source is reused.
             try
             {
-                ((form as SAPbouiCOM.Form).DataSources.UserDataSources as SAPbouiCOM.IUserDataSources).Add("ChildUID", BoDataType.dt_SHORT_TEXT, 120);
+                (form.DataSources.UserDataSources as SAPbouiCOM.IUserDataSources).Add("ChildUID", BoDataType.dt_SHORT_TEXT, 120);
             }
             catch (Exception)
             {
@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         private void OpenBatchReport(SAPbouiCOM.Form form)
         {
             IQualityControlTestPool udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTestPool) as IQualityControlTestPool;
-            (udo as UIUDOBean).LoadFromForm(form);
+            udo.LoadFromForm(form);
             // The pool number is handed over statically and must be set before the report form
             // loads.
             BatchReportForm.QcPoolNo = udo.U_QcTestPoolNo;

@@ -275,7 +275,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 {
                     form.Freeze(true);
                     API.Documents.QualityControl.QualityControlTestPool.IQualityControlTestPool udo = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.otQualityControlTestPool);
-                    (udo as UIUDOBean).LoadFromForm(form, true);
+                    udo.LoadFromForm(form, true);
 
                     // A pool that CanDelete rejects stops the delete before the helper fields are
                     // touched.
@@ -343,8 +343,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 {
                     form.Freeze(true);
                     API.Documents.QualityControl.QualityControlTestPool.IQualityControlTestPool udo = API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.otQualityControlTestPool);
-                    (udo as UIUDOBean).LoadFromForm(form, true);
-                    (udo as UIUDOBean).LoadToFormAfterLoad(form);
+                    udo.LoadFromForm(form, true);
+                    udo.LoadToFormAfterLoad(form);
 
                     // Enables and disables the form controls to match the loaded pool.
                     API.UI.Tools.FormTools.SetControlsOnQCTestPoolForm(form, udo);

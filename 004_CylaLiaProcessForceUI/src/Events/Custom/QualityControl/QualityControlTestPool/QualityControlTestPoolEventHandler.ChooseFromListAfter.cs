@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
         {
             try
             {
-                ChooseFromListEvent choose = (itemEvent.CFL_Event as ChooseFromListEvent);
+                ChooseFromListEvent choose = itemEvent.CFL_Event;
                 // An empty or cancelled selection does nothing. Only row 0 is read, so a multi-row
                 // selection uses only its first row.
                 if (choose.SelectedObjects != null && choose.SelectedObjects.Rows.Count > 0)

@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 // reflect unsaved edits such as a just-changed item code.
                 IQualityControlTestPool qualityControlTestPool = UdoFactoryClass.CreateDocument(string.Empty,
                     ObjectTypes.dt_QualityControlTestPool);
-                (qualityControlTestPool as UIUDOBean).LoadFromForm(form);
+                qualityControlTestPool.LoadFromForm(form);
 
                 if (pEvent.ChooseFromListUID == "CFL_Batch")
                 {
@@ -221,7 +221,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 {
                     IQualityControlTestPool qualityControlTestPool = UdoFactoryClass.CreateDocument(string.Empty,
                         ObjectTypes.dt_QualityControlTestPool);
-                    (qualityControlTestPool as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                    qualityControlTestPool.LoadFromForm(itemEvent.CurrentForm);
                     // Only status CL triggers view mode; any other status leaves the form mode
                     // unchanged.
                     if (qualityControlTestPool.U_Status == "CL")

@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             // The bean is filled from the form, changed, and then written back, so
                             // anything set on it is lost unless LoadToForm runs afterwards.
                             var test = (IQualityControlTestPool) API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Test_Document);
-                            (test as API.Core.UIUDOBean).LoadFromForm(form);
+                            test.LoadFromForm(form);
                             string status = test.U_Status;
                             // Each status enables only its own date field and stamps only that
                             // date, leaving other dates as they were. An unknown status changes no
@@ -82,7 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                     test.U_Closed = ConnectionHolder.GetCompanyDateTime("");
                                     break;
                             }
-                            (test as API.Core.UIUDOBean).LoadToForm(form);
+                            test.LoadToForm(form);
                         }
                         catch (Exception ex)
                         {
@@ -103,13 +103,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         {
                             form.Freeze(true);
                             var test = (IQualityControlTestPool)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Test_Document);
-                            (test as API.Core.UIUDOBean).LoadFromForm(form);
+                            test.LoadFromForm(form);
                             string tstSts = test.U_TestStatus;
                             // Only a final pass or fail result stamps the date. Any other result
                             // keeps the date already on the form.
                             if ((tstSts == "FL") || (tstSts == "PS"))
                                 test.U_PassFailDate = ConnectionHolder.GetCompanyDateTime("");
-                            (test as API.Core.UIUDOBean).LoadToForm(form);
+                            test.LoadToForm(form);
                         }
                         catch (Exception ex)
                         {
@@ -133,7 +133,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             {
                                 form.Freeze(true);
                                 var test = (IQualityControlTestPool)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Test_Document);
-                                (test as API.Core.UIUDOBean).LoadFromForm(form);
+                                test.LoadFromForm(form);
                                 EditText testNum = form.Items.Item("SeriesTbx").Specific as EditText;
                                 // Looked up for the series just chosen. Reselecting a series
                                 // fetches a fresh number and replaces whatever the field held.
@@ -162,7 +162,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         {
                             form.Freeze(true);
                             var test = (IQualityControlTestPool)API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Test_Document);
-                            (test as API.Core.UIUDOBean).LoadFromForm(form);
+                            test.LoadFromForm(form);
                             // Read before the bean is cleared. If nothing is selected, Selected is
                             // null, this throws, and the catch registers the error.
                             string value = (form.Items.Item(itemEvent.ItemUID).Specific as ComboBox).Selected.Value;
@@ -182,7 +182,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 test.DS_ManufacturingOperationStatus = "";
                                 test.DS_ManufacturingOperationTableCode = "";
                                 test.DS_ManufacturingSeries = "";
-                                (test as API.Core.UIUDOBean).LoadToForm(form);
+                                test.LoadToForm(form);
                                 // Set after LoadToForm, so this data source ends up holding the
                                 // selected series whatever the bean writes to the form.
                                 form.DataSources.UserDataSources.Item("TrMfSerDs").ValueEx = value;
@@ -215,9 +215,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         {
                             form.Freeze(true);
                             var qcTestPool = (IQualityControlTestPool)API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Test_Document);
-                            (qcTestPool as API.Core.UIUDOBean).LoadFromForm(form);
+                            qcTestPool.LoadFromForm(form);
                             (qcTestPool as QualityControlTestPool).CalculateParametersFromQualityPlan();
-                            (qcTestPool as API.Core.UIUDOBean).LoadToForm(form);
+                            qcTestPool.LoadToForm(form);
 
                             // Checked after the write-back, so the controls reflect the freshly
                             // calculated parameters.

@@ -70,11 +70,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             // The document is filled from the form, changed and written back, so
                             // the other fields on the form keep their current values.
                             IQualityControlTestPool doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.QualityControlTestPool);
-                            (doc as UIUDOBean).LoadFromForm(form);
+                            doc.LoadFromForm(form);
 
                             doc.U_RevCode = (string)data[data.Keys[0]]["U_Code"];
 
-                            (doc as UIUDOBean).LoadToForm(form);
+                            doc.LoadToForm(form);
 
                             // Add mode is kept because switching it to update would leave the new
                             // record unsaved; other modes become update so the change can be

@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 form.Freeze(true);
                 IQualityControlTestPool qualityControlTestPool =
                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCPOL);
-                ((ProcessForce.API.Core.UIUDOBean) qualityControlTestPool).LoadFromForm(form);
+                qualityControlTestPool.LoadFromForm(form);
                 form.Items.Item("MnfSerCmb").Enabled = true;
                 form.Items.Item("MnfDcNTbx").Enabled = true;
                 // The operation code is editable only for the "MO" transaction type.
@@ -54,7 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                     qualityControlTestPool.DS_ManufacturingSeries = "";
                     ((ProcessForce.API.Documents.QualityControl.QualityControlTestPool.QualityControlTestPool) qualityControlTestPool)
                         .CalculateParametersFromQualityPlan();
-                    ((ProcessForce.API.Core.UIUDOBean) qualityControlTestPool).LoadToForm(form);
+                    qualityControlTestPool.LoadToForm(form);
                     // Control states from the quality plan are applied only when parameters come
                     // from the plan, after LoadToForm so the form already shows the recalculated
                     // values.
@@ -96,7 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 try
                 {
                     form.Freeze(true);
-                    ((ProcessForce.API.Core.UIUDOBean) qualityControlTestPool).LoadFromForm(form);
+                    qualityControlTestPool.LoadFromForm(form);
                     string u_TestProtocolNo = qualityControlTestPool.U_TestProtocolNo;
                     qualityControlTestPool.U_TestProtocolNo = "";
                     // Re-assigning the same protocol number after blanking it forces the property
@@ -121,13 +121,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                         qualityControlTestPool.U_TransType = "PG";
                     }
 
-                    ((ProcessForce.API.Core.UIUDOBean) qualityControlTestPool).LoadToForm(form);
+                    qualityControlTestPool.LoadToForm(form);
                     FormTools.SetControlsOnQCTestPoolForm(form, qualityControlTestPool);
                 }
                 catch (Exception ex)
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_FormRefreshError",
-                        (object) ex.Message);
+                        ex.Message);
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
                 finally
@@ -142,7 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             {
                 var qualityControlTestPool =
                     UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQCPOL) as IQualityControlTestPool;
-                ((ProcessForce.API.Core.UIUDOBean) qualityControlTestPool).LoadFromForm(form);
+                qualityControlTestPool.LoadFromForm(form);
 
                 try
                 {
@@ -189,10 +189,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                 form.Freeze(false);
                 // The COM wrappers are released in the reverse order they were obtained, and in
                 // finally so they are freed even if repositioning throws.
-                Memory.ReleaseComObject((object) rectangleForm);
-                Memory.ReleaseComObject((object) item2);
-                Memory.ReleaseComObject((object) item1);
-                Memory.ReleaseComObject((object) items);
+                Memory.ReleaseComObject(rectangleForm);
+                Memory.ReleaseComObject(item2);
+                Memory.ReleaseComObject(item1);
+                Memory.ReleaseComObject(items);
             }
         }
     }

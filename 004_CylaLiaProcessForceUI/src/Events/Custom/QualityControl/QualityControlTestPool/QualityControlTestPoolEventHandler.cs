@@ -43,7 +43,7 @@ internal partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
                     var form = itemEvent.CurrentForm;
                     IQualityControlTestPool qualityControlTestPool =
                         UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQTP);
-                    ((UIUDOBean)qualityControlTestPool).LoadFromForm(form);
+                    qualityControlTestPool.LoadFromForm(form);
                     // Returning false from the before-event stops the platform's own link button
                     // handling, so only the form opened here appears.
                     SetBubbleEvent(false);
@@ -71,7 +71,7 @@ internal partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
                     var form = itemEvent.CurrentForm;
                     IQualityControlTestPool qualityControlTestPool =
                         UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQTP);
-                    ((UIUDOBean)qualityControlTestPool).LoadFromForm(form);
+                    qualityControlTestPool.LoadFromForm(form);
                     // Bubbling is switched off before any lookup, so even if the lookup throws,
                     // the platform's default link action stays suppressed.
                     SetBubbleEvent(false);
@@ -101,7 +101,7 @@ internal partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
                     var form = itemEvent.CurrentForm;
                     IQualityControlTestPool qualityControlTestPool =
                         UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQTP);
-                    ((UIUDOBean)qualityControlTestPool).LoadFromForm(form);
+                    qualityControlTestPool.LoadFromForm(form);
                     SetBubbleEvent(false);
                     // The complaint number is numeric, so zero or negative values are treated as
                     // no linked complaint and nothing opens.
@@ -124,7 +124,7 @@ internal partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
                     var form = itemEvent.CurrentForm;
                     IQualityControlTestPool qualityControlTestPool =
                         UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQTP);
-                    ((UIUDOBean)qualityControlTestPool).LoadFromForm(form);
+                    qualityControlTestPool.LoadFromForm(form);
                     SetBubbleEvent(false);
                     // The inspection code shown on the pool is matched against U_InsCode, and the
                     // master data form is opened by the matching row's Code.
@@ -145,7 +145,7 @@ internal partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
                 {
                     var form = itemEvent.CurrentForm;
                     IQualityControlTestPool qualityControlTestPool =UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQTP);
-                    ((UIUDOBean)qualityControlTestPool).LoadFromForm(form);
+                    qualityControlTestPool.LoadFromForm(form);
                     // This hands the manufacturing order and its transaction type to the shared
                     // tool, which decides which related production document to open; bubbling is
                     // switched off after that call.
@@ -164,7 +164,7 @@ internal partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
                     var form = itemEvent.CurrentForm;
                     IQualityControlTestPool qualityControlTestPool =
                         UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQTP);
-                    ((UIUDOBean)qualityControlTestPool).LoadFromForm(form);
+                    qualityControlTestPool.LoadFromForm(form);
                     // Here bubbling is switched off only after the lookup, so an exception in the
                     // query or form opening leaves the default link action enabled.
                     var code = CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>(string.Empty, "@DORBEFEN_OOPR", "Code", "U_OprCode", qualityControlTestPool.U_MnfOprCode);
@@ -186,7 +186,7 @@ internal partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
                     var form = itemEvent.CurrentForm;
                     IQualityControlTestPool qualityControlTestPool =
                         UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQTP);
-                    ((UIUDOBean)qualityControlTestPool).LoadFromForm(form);
+                    qualityControlTestPool.LoadFromForm(form);
 
                     // The quality plan code is already the record's key, so it is opened directly
                     // without a query.
@@ -205,7 +205,7 @@ internal partial class QualityControlTestPoolEventHandler : ApplicationItemEvent
                 {
                     var form = itemEvent.CurrentForm;
                     IQualityControlTestPool qualityControlTestPool = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OQTP);
-                    ((UIUDOBean)qualityControlTestPool).LoadFromForm(form);
+                    qualityControlTestPool.LoadFromForm(form);
                     if (!string.IsNullOrEmpty(qualityControlTestPool.U_BatchNumber))
                     {
                         // The additional batch details record is keyed by item code and batch

@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             lotsBox.Item.Enabled = false;
 
             IQualityControlTestPool t = Factory.UdoFactoryClass.CreateDocument(string.Empty,ObjectTypes.DORBEFEN_OQCCS);
-            (t as UIUDOBean).LoadFromForm(form);
+            t.LoadFromForm(form);
 
             var qrTestDocument = t;
 

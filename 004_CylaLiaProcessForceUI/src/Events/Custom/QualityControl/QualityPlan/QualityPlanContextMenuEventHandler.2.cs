@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     // Reads the plan from the form before duplicating, so the code and name shown
                     // before the copy are kept.
                     IQualityPlan qualityPlan = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_OQUALITYPLAN) as IQualityPlan;
-                    (qualityPlan as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                    qualityPlan.LoadFromForm(menuEvent.CurrentForm);
                     tmpCode = qualityPlan.Code;
                     tmpName = qualityPlan.Name;
 
@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     FormDataDuplicator.Duplicate(menuEvent.CurrentForm);
 
                     IQualityPlan formQualityPlan = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_OQUALITYPLAN) as IQualityPlan;
-                    (formQualityPlan as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                    formQualityPlan.LoadFromForm(menuEvent.CurrentForm);
                     formQualityPlan.Code = tmpCode;
                     formQualityPlan.Name = tmpName;
                     
@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     {
                         formQualityPlan.Code = string.Format("{0}{1}", formQualityPlan.Code.Substring(0, formQualityPlan.Code.Length - 1), "_");
                     }
-                    (formQualityPlan as API.Core.UIUDOBean).LoadToForm(menuEvent.CurrentForm);
+                    formQualityPlan.LoadToForm(menuEvent.CurrentForm);
                 }
                 else if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) == MatrixContextMenuManager.ContextMenuEventType.AddRow)
                 {

@@ -36,9 +36,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
 
 
                 IQualityPlan udo = UdoFactoryClass.CreateDocument("", ObjectTypes.UD_QualityPlan);
-                (udo as UIUDOBean).LoadFromForm(form, true);
+                udo.LoadFromForm(form, true);
 
-                if (!(udo as UIUDOBean).LoadToFormBeforeAdd(form))
+                if (!udo.LoadToFormBeforeAdd(form))
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription));
 
             }
@@ -93,11 +93,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                 tempForm.Freeze(true);
 
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.UD_QualityPlan);
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
 
                 // On failure the form is unfrozen and released here because the after event may
                 // not follow a cancelled update.
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     tempForm.Freeze(false);
@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
 
             try
             {
-                (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 tempForm.Freeze(false);
             }
             catch (System.Exception exception)
@@ -170,7 +170,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             {
                 form.Freeze(true);
                 IQualityPlan udo = UdoFactoryClass.CreateDocument("", ObjectTypes.UD_QualityPlan);
-                (udo as UIUDOBean).LoadFromForm(form, true);
+                udo.LoadFromForm(form, true);
                 // Deletion is refused when the plan reports it cannot be deleted; the return still
                 // runs the finally that unfreezes and releases the form.
                 if (!udo.CanDelete())
@@ -214,8 +214,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
             {
                 form.Freeze(true);
                 IQualityPlan udo = UdoFactoryClass.CreateDocument("", ObjectTypes.UD_QualityPlan);
-                (udo as UIUDOBean).LoadFromForm(form, true);
-                (udo as UIUDOBean).LoadToFormAfterLoad(form);
+                udo.LoadFromForm(form, true);
+                udo.LoadToFormAfterLoad(form);
 
                 // View mode is kept for read-only forms; any other mode is reset to OK so the load
                 // itself does not leave the form marked as changed.

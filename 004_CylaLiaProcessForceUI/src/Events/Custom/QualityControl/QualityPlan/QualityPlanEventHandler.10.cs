@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                             // The document is built from the current form contents, so an unsaved
                             // value typed into the field is the one followed.
                             var doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.OT_QUALITY_PLAN) as CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan.IQualityPlan;
-                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadFromForm(instance);
+                            doc.LoadFromForm(instance);
                             // Cancelling the default link action here means the form opened below
                             // is the only one. The cancel is set before the lookup, so it holds
                             // even if the query throws.
@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     case "InsLevLnk":
                         {
                             var doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.OT_QUALITY_PLAN) as CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan.IQualityPlan;
-                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadFromForm(instance);
+                            doc.LoadFromForm(instance);
                             SetBubbleEvent(false);
                             string code = CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OILV", "Code", "U_Code", doc.U_InspectionLevel);
 
@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                     case "AQLimitLnk":
                         {
                             var doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.OT_QUALITY_PLAN) as CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan.IQualityPlan;
-                            ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadFromForm(instance);
+                            doc.LoadFromForm(instance);
                             SetBubbleEvent(false);
                             string code = CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OAQL", "Code", "U_Code", doc.U_AcceptanceQualityLimit);
 
@@ -166,13 +166,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 {
                                     SAPbouiCOM.Form form = itemEvent.CurrentForm;
                                     var doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.OT_QUALITY_PLAN) as CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan.IQualityPlan;
-                                    ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadFromForm(form, true);
+                                    doc.LoadFromForm(form, true);
                                     // Only the first selected row is used; further selections are
                                     // ignored. The whole document is read from the form before one
                                     // field changes, so writing it back keeps every other field as
                                     // the user left it.
                                     doc.U_SamplingTable = evt.SelectedObjects.GetValue("U_Code", 0);
-                                    ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadToForm(form);
+                                    doc.LoadToForm(form);
                                     // Outside add mode, switching to update mode makes the change
                                     // savable. Add mode is left as it is, so a new plan is still
                                     // created rather than updated.
@@ -186,9 +186,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 {
                                     SAPbouiCOM.Form form = itemEvent.CurrentForm;
                                     var doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.OT_QUALITY_PLAN) as CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan.IQualityPlan;
-                                    ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadFromForm(form, true);
+                                    doc.LoadFromForm(form, true);
                                     doc.U_InspectionLevel = evt.SelectedObjects.GetValue("U_Code", 0);
-                                    ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadToForm(form);
+                                    doc.LoadToForm(form);
                                     if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
@@ -198,9 +198,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
                                 {
                                     SAPbouiCOM.Form form = itemEvent.CurrentForm;
                                     var doc = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.OT_QUALITY_PLAN) as CylaLia.ProcessForce.API.Documents.QualityControl.QualityPlan.IQualityPlan;
-                                    ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadFromForm(form, true);
+                                    doc.LoadFromForm(form, true);
                                     doc.U_AcceptanceQualityLimit = evt.SelectedObjects.GetValue("U_Code", 0);
-                                    ((CylaLia.ProcessForce.API.Core.UIUDOBean)doc).LoadToForm(form);
+                                    doc.LoadToForm(form);
                                     if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                         form.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
                                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);

@@ -37,9 +37,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 // the check fails, bubbling is turned off and the add is cancelled with the
                 // object's error text.
                 IReason udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Reason);
-                (udo as UIUDOBean).LoadFromForm(form, true);
+                udo.LoadFromForm(form, true);
 
-                if (!(udo as UIUDOBean).LoadToFormBeforeAdd(form))
+                if (!udo.LoadToFormBeforeAdd(form))
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription));
 
             }
@@ -127,11 +127,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 // A new object is created for each update, so values from an earlier update never
                 // carry over.
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Reason);
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
 
                 // If the check fails, bubbling is turned off and the update is cancelled, so the
                 // after handler does not run for it.
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     Memory.ReleaseComObject(tempForm);
@@ -158,7 +158,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
         {
             try
             {
-                (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 tempForm.Freeze(false);
             }
             catch (Exception ex)
@@ -192,7 +192,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
             {
                 form.Freeze(true);
                 IReason udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Reason);
-                (udo as UIUDOBean).LoadFromForm(form, true);
+                udo.LoadFromForm(form, true);
 
                 // A reason that is still in use cannot be deleted. Bubbling is turned off so the
                 // delete is cancelled.
@@ -253,8 +253,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
             {
                 form.Freeze(true);
                 IReason udo = UdoFactoryClass.CreateDocument("", ObjectTypes.Reason);
-                (udo as UIUDOBean).LoadFromForm(form, true);
-                (udo as UIUDOBean).LoadToFormAfterLoad(form);
+                udo.LoadFromForm(form, true);
+                udo.LoadToFormAfterLoad(form);
                
                 // Writing values into the form can switch it to update mode. Setting OK mode
                 // clears that, so a record that was only loaded does not look changed. View mode

@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                 {
                    
                 IReason udo = (IReason)UdoFactoryClass.CreateDocument("", ObjectTypes.Reason);
-                  ((UIUDOBean)udo).LoadFromForm(form);
+                  udo.LoadFromForm(form);
 
                     
                     // Cancels the default link action, so the group form is opened only through
@@ -91,9 +91,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                     // Reading the form into a fresh object and writing it back lets the object
                     // recompute dependent fields from the new value.
                     IReason udo = (IReason)UdoFactoryClass.CreateDocument("", ObjectTypes.Reason);
-                    ((UIUDOBean)udo).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                    
-                    ((UIUDOBean)udo).LoadToForm(form);
+                    udo.LoadToForm(form);
                 }
                 catch (Exception e)
                 {
@@ -112,7 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {
             Form form = itemEvent.CurrentForm;
-            ChooseFromListEvent cfl = (ChooseFromListEvent)itemEvent.CFL_Event;
+            ChooseFromListEvent cfl = itemEvent.CFL_Event;
             DataTable dataTable = cfl.SelectedObjects;
             try
             {     
@@ -129,7 +129,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                         if (cfl.ChooseFromListUID == "CFL_GroupCode")
                         {
                             IReason udo = (IReason)UdoFactoryClass.CreateDocument("", ObjectTypes.Reason);
-                            ((UIUDOBean)udo).LoadFromForm(form);
+                            udo.LoadFromForm(form);
 
 
                             IReason r = udo;
@@ -147,7 +147,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
                             r3.DS_ReasonGroupTableCode = dataTable.GetValue("Code", 0);
 
 
-                            ((UIUDOBean)udo).LoadToForm(form);
+                            udo.LoadToForm(form);
 
                             // Flags an existing record as changed so the new group gets saved; a
                             // form in add or find mode stays in that mode.

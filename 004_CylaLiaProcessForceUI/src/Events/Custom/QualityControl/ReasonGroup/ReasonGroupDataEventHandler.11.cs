@@ -46,11 +46,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 form.Freeze(true);
                 IReasonGroup tempUdo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ReasonGroup);
 
-                (tempUdo as UIUDOBean).LoadFromForm(form, true);
+                tempUdo.LoadFromForm(form, true);
 
                 // A false result means the record failed its checks, and ErrorDescription carries
                 // the reason shown to the user.
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeAdd(form))
+                if (!tempUdo.LoadToFormBeforeAdd(form))
                 {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", tempUdo.ErrorDescription));
                 }
@@ -83,9 +83,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
                 // check, so it relies on this method having run first.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ReasonGroup);
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
 
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     CylaLia.Core.DI.Tools.Memory.ReleaseComObject(tempForm);
@@ -108,7 +108,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
         {
             try
             {
-                (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 // Unfreezes the form here rather than in a finally block, so the catch block has
                 // to unfreeze it too.
                 tempForm.Freeze(false);
@@ -137,7 +137,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
             {
                 form.Freeze(true);
                 IReasonGroup udo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ReasonGroup);
-                (udo as UIUDOBean).LoadFromForm(form, true);
+                udo.LoadFromForm(form, true);
 
                 if (!udo.CanDelete())
                 {
@@ -165,8 +165,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
             {
                 form.Freeze(true);
                 IReasonGroup reasonGroup = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.ReasonGroup);
-                (reasonGroup as UIUDOBean).LoadFromForm(form, true);
-                (reasonGroup as UIUDOBean).LoadToFormAfterLoad(form);
+                reasonGroup.LoadFromForm(form, true);
+                reasonGroup.LoadToFormAfterLoad(form);
                 // Once data is loaded, a form in any mode other than view mode is switched to OK
                 // mode so that the refresh does not leave it marked as changed.
                 if (form.Mode != SAPbouiCOM.BoFormMode.fm_VIEW_MODE)

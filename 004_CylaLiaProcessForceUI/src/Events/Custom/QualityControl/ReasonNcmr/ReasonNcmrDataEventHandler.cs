@@ -31,11 +31,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
             {
                 oForm.Freeze(true);
                 IReasonNcmr reasonNcmr = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ReasonNcmr);
-                (reasonNcmr as UIUDOBean).LoadFromForm(oForm, true);
+                reasonNcmr.LoadFromForm(oForm, true);
 
                 // A false return blocks the add, and the bean's ErrorDescription becomes the text
                 // of the add error message.
-                if (!(reasonNcmr as UIUDOBean).LoadToFormBeforeAdd(oForm))
+                if (!reasonNcmr.LoadToFormBeforeAdd(oForm))
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", reasonNcmr.ErrorDescription));
             }
             catch (Exception e)
@@ -102,8 +102,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 // releases the form only when it cancels the update.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.ReasonNcmr);//Create instance of reasonNcmr class
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);//Load all data from Form to instance of reasonNcmr class
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))//By analogy - load data form instance of reasonNcmr class to Active UI Form (if something was changed in instance of reasonNcmr class)
+                tempUdo.LoadFromForm(tempForm, true);//Load all data from Form to instance of reasonNcmr class
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))//By analogy - load data form instance of reasonNcmr class to Active UI Form (if something was changed in instance of reasonNcmr class)
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     Memory.ReleaseComObject(tempForm);
@@ -127,7 +127,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
         {
             try
             {
-                (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 // The form is unfrozen here even though OnFormDataUpdateBefore does not freeze it;
                 // unfreezing a form that is not frozen is harmless.
                 tempForm.Freeze(false);
@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 oForm.Freeze(true);
                 IReasonNcmr reasonNcmr = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ReasonNcmr);
 
-                (reasonNcmr as UIUDOBean).LoadFromForm(oForm, true);
+                reasonNcmr.LoadFromForm(oForm, true);
                 // Reasons that CanDelete reports as in use block the delete; the group fields keep
                 // their values in that case.
                 if (!reasonNcmr.CanDelete())
@@ -213,8 +213,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
                 oForm.Freeze(true);
                 IReasonNcmr reasonNcmr = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ReasonNcmr);
 
-                (reasonNcmr as UIUDOBean).LoadFromForm(oForm, true);
-                (reasonNcmr as UIUDOBean).LoadToFormAfterLoad(oForm);
+                reasonNcmr.LoadFromForm(oForm, true);
+                reasonNcmr.LoadToFormAfterLoad(oForm);
 
                 // View mode is kept; every other mode becomes OK mode, so a freshly loaded record
                 // is not shown as modified.

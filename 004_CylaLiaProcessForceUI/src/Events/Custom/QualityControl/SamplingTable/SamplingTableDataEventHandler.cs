@@ -26,10 +26,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable {
                     
                 ISamplingTable samplingTable = UdoFactoryClass.CreateDocument("", ObjectTypes.SamplingTable);
 
-                (samplingTable as UIUDOBean).LoadFromForm(form, true);
+                samplingTable.LoadFromForm(form, true);
 
                 // A false result cancels the add and shows the bean's own error description.
-                if (!(samplingTable as UIUDOBean).LoadToFormBeforeAdd(form))
+                if (!samplingTable.LoadToFormBeforeAdd(form))
                    SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", samplingTable.ErrorDescription));
 
             } catch (System.Exception e) {
@@ -59,9 +59,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable {
                 // validated bean back to the same form after the update.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.SamplingTable) as ISamplingTable;
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
 
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
             } catch (System.Exception e) {
                 SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", e.Message));
@@ -75,7 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable {
         /// </summary>
         public override void OnFormDataUpdateAfter(ref PBusinessObjectInfo businessObjectInfo) {
             try {
-                (tempUdo as UIUDOBean).LoadToForm(tempForm);     
+                tempUdo.LoadToForm(tempForm);     
                 tempForm.Freeze(false);
             }catch (System.Exception e) {
                 tempForm.Freeze(false);
@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable {
 
                 ISamplingTable samplingTable = UdoFactoryClass.CreateDocument("", ObjectTypes.SamplingTable);
 
-                (samplingTable as UIUDOBean).LoadFromForm(form, true);
+                samplingTable.LoadFromForm(form, true);
 
                 // Deletion is cancelled when the sampling table reports that it cannot be deleted.
                 if (!samplingTable.CanDelete())
@@ -119,9 +119,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.SamplingTable {
 
                 ISamplingTable samplingTable = UdoFactoryClass.CreateDocument("", ObjectTypes.SamplingTable);
 
-                (samplingTable as UIUDOBean).LoadFromForm(form, true);
+                samplingTable.LoadFromForm(form, true);
 
-                (samplingTable as UIUDOBean).LoadToFormAfterLoad(form);             
+                samplingTable.LoadToFormAfterLoad(form);             
 
                 // A form shown in view mode keeps that mode; any other mode becomes OK mode so the
                 // freshly loaded record does not count as changed.

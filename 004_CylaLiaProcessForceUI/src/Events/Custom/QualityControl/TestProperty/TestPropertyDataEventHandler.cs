@@ -26,10 +26,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             {
                 form.Freeze(true);
                 ITestProperty udo = UdoFactoryClass.CreateDocument("", ObjectTypes.PF_CS_TESTPROPERTY);
-                ((UIUDOBean)udo).LoadFromForm(form, true);
+                udo.LoadFromForm(form, true);
                 // A false result cancels the add and shows the document's own error description in
                 // the translated message.
-                if (!((UIUDOBean)udo).LoadToFormBeforeAdd(form))
+                if (!udo.LoadToFormBeforeAdd(form))
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription));
             }
             catch (Exception e1)
@@ -89,8 +89,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.PF_CS_TESTPROPERTY);
-                ((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
-                if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                tempUdo.LoadFromForm(tempForm, true);
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                     tempForm.Freeze(false);
@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
         {
             try
             {
-                ((UIUDOBean)tempUdo).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 // Unfreezes only after the document has been written back, so the user never sees
                 // a half-refreshed form.
                 tempForm.Freeze(false);
@@ -142,10 +142,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             {
                 form.Freeze(true);
                 ITestProperty udo = UdoFactoryClass.CreateDocument("", ObjectTypes.PF_CS_TESTPROPERTY);
-                ((UIUDOBean)udo).LoadFromForm(form, true);
+                udo.LoadFromForm(form, true);
                 // The document is loaded from the form first so that CanDelete judges the record
                 // on screen; a false result cancels the delete with a translated message.
-                if (!((IUDOBean)udo).CanDelete())
+                if (!udo.CanDelete())
                 {
                     base.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_QualityControl_DataCannotBeDeleted"));
                 }
@@ -198,8 +198,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
             {
                 form.Freeze(true);
                 ITestProperty udo = UdoFactoryClass.CreateDocument("", ObjectTypes.PF_CS_TESTPROPERTY);
-                ((UIUDOBean)udo).LoadFromForm(form, true);
-                ((UIUDOBean)udo).LoadToFormAfterLoad(form);
+                udo.LoadFromForm(form, true);
+                udo.LoadToFormAfterLoad(form);
                 // Loading the document into the form can mark it as changed; forcing OK mode drops
                 // that flag, while a form in view mode keeps its read-only state.
                 if (form.Mode != BoFormMode.fm_VIEW_MODE)

@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                     try
                     {
                         var activeSheetDocument = (ITestProperty)UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.otTestProperty);
-                        (activeSheetDocument as UIUDOBean).LoadFromForm(form);
+                        activeSheetDocument.LoadFromForm(form);
                         SetBubbleEvent(false);
                         // The form holds the group's user code. The record's Code has to be looked
                         // up from it before the master data form can be opened.
@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                     try
                     {
                         var activeSheetDocument = (ITestProperty)UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.otTestProperty);
-                        (activeSheetDocument as UIUDOBean).LoadFromForm(form);
+                        activeSheetDocument.LoadFromForm(form);
                         // Matrix rows are 1-based and the words lines are 0-based, so clicking row
                         // 3 selects line 2.
                         activeSheetDocument.Words.SetCurrentLine(itemEvent.Row - 1);
@@ -170,8 +170,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                         // written to it again, so the user sees a single repaint. The finally
                         // block always unfreezes it, even if the refresh fails.
                         form.Freeze(true);
-                        (activeSheetDocument as UIUDOBean).LoadFromForm(form, true);
-                        (activeSheetDocument as UIUDOBean).LoadToForm(form);
+                        activeSheetDocument.LoadFromForm(form, true);
+                        activeSheetDocument.LoadToForm(form);
                     }
                     catch (Exception e)
                     {
@@ -216,7 +216,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                                 if (oCFLEvent.ChooseFromListUID == "CFL_GroupCode")
                                 {
                                     var activeSheetDocument = (ITestProperty)UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.otTestProperty);
-                                    (activeSheetDocument as UIUDOBean).LoadFromForm(form, true);
+                                    activeSheetDocument.LoadFromForm(form, true);
                                     activeSheetDocument.U_TestPrpGrpCode = chooseResult.GetValue("U_TestPrpGrpCode", 0);
                                     // Besides the group code, the table code, name and remarks of
                                     // the chosen group are copied so the display fields match the
@@ -224,7 +224,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                                     activeSheetDocument.DS_TestPropertyGroupTableCode = chooseResult.GetValue("Code", 0);
                                     activeSheetDocument.DS_TestPropertyGroupName = chooseResult.GetValue("U_TestPrpGrpName", 0);
                                     activeSheetDocument.DS_TestPropertyGroupRemarks = chooseResult.GetValue("U_TestPrpGrpRemarks", 0);
-                                    (activeSheetDocument as UIUDOBean).LoadToForm(form);
+                                    activeSheetDocument.LoadToForm(form);
 
                                     // Changing a lookup on a saved record must switch the form to
                                     // update mode so the change can be saved. Add mode is left as
@@ -237,14 +237,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProperty
                                 else if (oCFLEvent.ChooseFromListUID == "CFL_WordCode")
                                 {
                                     var activeSheetDocument = (ITestProperty)UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.otTestProperty);
-                                    (activeSheetDocument as UIUDOBean).LoadFromForm(form, true);
+                                    activeSheetDocument.LoadFromForm(form, true);
                                     // The CFL row is 1-based and the words lines are 0-based, so
                                     // the chosen word lands on the line that was edited.
                                     activeSheetDocument.Words.SetCurrentLine(itemEvent.Row - 1);
                                     activeSheetDocument.Words.U_WordCode = chooseResult.GetValue("U_WordCode", 0);
                                     activeSheetDocument.Words.DS_WordName = chooseResult.GetValue("U_WordName", 0);
                                     activeSheetDocument.Words.DS_WordRemarks = chooseResult.GetValue("U_WordRemarks", 0);
-                                    (activeSheetDocument as UIUDOBean).LoadToForm(form);
+                                    activeSheetDocument.LoadToForm(form);
 
                                     if (form.Mode != BoFormMode.fm_ADD_MODE)
                                     {

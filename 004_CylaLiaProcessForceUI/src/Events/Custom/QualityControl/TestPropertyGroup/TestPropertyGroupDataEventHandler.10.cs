@@ -32,17 +32,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
                    // A fresh document object is built from the form on every event, so validation
                    // always sees the values currently entered.
                    ITestPropertyGroup oObject = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.QC_TestPrpGrp_UDO);
-                    ((API.Core.UIUDOBean) oObject).LoadFromForm(form, true);
+                    oObject.LoadFromForm(form, true);
                     // A false result cancels the add through SetBubbleEvent and shows the object's
                     // own error description.
-                    if (!((API.Core.UIUDOBean) oObject).LoadToFormBeforeAdd(form))
-                        SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", (object) oObject.ErrorDescription));
+                    if (!oObject.LoadToFormBeforeAdd(form))
+                        SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", oObject.ErrorDescription));
                 }
                 catch (System.Exception ex)
                 {
                     // Any exception also cancels the add, so a record is never stored when
                     // validation itself fails.
-                    SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", (object) ex.Message));
+                    SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", ex.Message));
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
                 finally
@@ -91,13 +91,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
                     // reload it; it is not frozen or released here.
                     tempForm = businessObjectInfo.CurrentForm;
                     tempUdo= UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.QC_TestPrpGrp_UDO);
-                    ((API.Core.UIUDOBean) tempUdo).LoadFromForm(tempForm, true);
-                    if (!((API.Core.UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
-                        SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", (object) tempUdo.ErrorDescription));
+                    tempUdo.LoadFromForm(tempForm, true);
+                    if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
+                        SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                 }
                 catch (System.Exception ex)
                 {
-                    SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", (object) ex.Message));
+                    SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message));
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
             }
@@ -117,14 +117,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
             {
                 try
                 {
-                    ((API.Core.UIUDOBean) tempUdo).LoadToForm(tempForm);
+                    tempUdo.LoadToForm(tempForm);
                     
                 }
                 catch (System.Exception ex)
                 {
                     // The update has already been saved at this point, so a failure is reported on
                     // the status bar instead of cancelling the event.
-                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", (object) ex.Message);
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", ex.Message);
                 }
             }
             catch (System.Exception)
@@ -143,15 +143,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
                     form.Freeze(true);
 
                     ITestPropertyGroup oObject = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.QC_TestPrpGrp_UDO);
-                    ((API.Core.UIUDOBean) oObject).LoadFromForm(form, true);
+                    oObject.LoadFromForm(form, true);
                     // Deletion is blocked with a fixed message whenever CanDelete reports the
                     // record cannot be removed; no error detail from the object is shown.
-                    if (!((API.Core.IUDOBean) oObject).CanDelete())
+                    if (!oObject.CanDelete())
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_QualityControl_DataCannotBeDeleted"));
                 }
                 catch (System.Exception ex)
                 {
-                    SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_DeleteError", (object) ex.Message));
+                    SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_DeleteError", ex.Message));
                     ExceptionHandler.RegisterError(ex.Message, true, ex);
                 }
                 finally
@@ -176,8 +176,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
                 {
                     form.Freeze(true);
                     ITestPropertyGroup oObject = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.QC_TestPrpGrp_UDO);
-                    ((API.Core.UIUDOBean) oObject).LoadFromForm(form, true);
-                    ((API.Core.UIUDOBean) oObject).LoadToFormAfterLoad(form);
+                    oObject.LoadFromForm(form, true);
+                    oObject.LoadToFormAfterLoad(form);
 
                     // After loading, an editable form is put into OK mode so the refresh does not
                     // leave it marked as changed; view mode is kept as it is.
@@ -188,7 +188,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
                 {
                     // Load errors are only shown, since a load cannot be cancelled after it has
                     // happened.
-                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_LoadError", (object) ex.Message);
+                    StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_LoadError", ex.Message);
                 }
                 finally
                 {

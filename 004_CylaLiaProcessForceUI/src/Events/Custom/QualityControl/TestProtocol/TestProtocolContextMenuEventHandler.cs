@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
             {
                 FormDataDuplicator.Duplicate(menuEvent.CurrentForm);
                 var testPrcl = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_TestPrcl) as ITestProtocol;
-                (testPrcl as UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                testPrcl.LoadFromForm(menuEvent.CurrentForm);
                 // Appending "_" keeps the copy's code at most 50 characters; a code of 49 or fewer
                 // grows by one, a longer code has its last character replaced, so a 50-character
                 // code stays at 50.
@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     testPrcl.U_TestPrclCode = string.Format("{0}{1}", testPrcl.U_TestPrclCode, "_");
                 else
                     testPrcl.U_TestPrclCode = string.Format("{0}{1}", testPrcl.U_TestPrclCode.Substring(0, testPrcl.U_TestPrclCode.Length - 1), "_");
-                (testPrcl as UIUDOBean).LoadToForm(menuEvent.CurrentForm);
+                testPrcl.LoadToForm(menuEvent.CurrentForm);
             }
             else if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) == MatrixContextMenuManager.ContextMenuEventType.Add)
             {
@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 if (menuEvent.MenuUID.StartsWith("DORBEFEN_BusinessPartnerRel"))
                 {
                     var testPrcl = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.DORBEFEN_TestPrcl) as ITestProtocol;
-                    (testPrcl as UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                    testPrcl.LoadFromForm(menuEvent.CurrentForm);
                     var lineNumber = CylaLia.ProcessForce.UI.Forms.Custom.BusinessPartnerRelations.BusinessPartnerRelationsForm.GetRowNumberMenuEvent(menuEvent);
                     // A row number of 0 means no row was chosen, so no settings are opened.
                     if (lineNumber == 0) return;

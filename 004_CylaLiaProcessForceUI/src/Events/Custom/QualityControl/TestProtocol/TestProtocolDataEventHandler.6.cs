@@ -46,13 +46,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     // Builds a fresh document from the current form contents. It is not kept after
                     // this event.
                     ITestProtocol TestProtocol = (ITestProtocol)UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocol);
-                    ((UIUDOBean)TestProtocol).LoadFromForm(form, true);
+                    TestProtocol.LoadFromForm(form, true);
 
-                    if (!((UIUDOBean)TestProtocol).LoadToFormBeforeAdd(form))
+                    if (!TestProtocol.LoadToFormBeforeAdd(form))
                     {
                         // Passing false cancels the add and shows the document's own error
                         // description.
-                        SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", ((IUDOBean)TestProtocol).ErrorDescription));
+                        SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", TestProtocol.ErrorDescription));
                     }
                 }
                 catch (Exception ex)
@@ -172,11 +172,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     tempForm.Freeze(true);
 
                     this.tempUdo = (ITestProtocol)UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocol);
-                    ((UIUDOBean)tempUdo).LoadFromForm(tempForm, true);
+                    tempUdo.LoadFromForm(tempForm, true);
 
-                    if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                    if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                     {
-                        SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", ((IUDOBean)tempUdo).ErrorDescription));
+                        SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                         // The update is cancelled, so the form is unfrozen right away rather than
                         // waiting for the after-event.
                         tempForm.Freeze(false);
@@ -203,7 +203,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
             {
                 try
                 {
-                    ((UIUDOBean)tempUdo).LoadToForm(tempForm);
+                    tempUdo.LoadToForm(tempForm);
                     // Ends the freeze started in OnFormDataUpdateBefore. The catch below does the
                     // same, so the form is unfrozen on both paths.
                     tempForm.Freeze(false);
@@ -279,9 +279,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     form.Freeze(true);
 
                     ITestProtocol TestProtocol = (ITestProtocol)UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocol);
-                    ((UIUDOBean)TestProtocol).LoadFromForm(form, true);
+                    TestProtocol.LoadFromForm(form, true);
 
-                    if (!((IUDOBean)TestProtocol).CanDelete())
+                    if (!TestProtocol.CanDelete())
                     {
                         SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_QualityControl_DataCannotBeDeleted"));
                     }
@@ -371,9 +371,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     form.Freeze(true);
 
                     ITestProtocol TestProtocol = (ITestProtocol)UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocol);
-                    ((UIUDOBean)TestProtocol).LoadFromForm(form, true);
+                    TestProtocol.LoadFromForm(form, true);
 
-                    ((UIUDOBean)TestProtocol).LoadToFormAfterLoad(form);
+                    TestProtocol.LoadToFormAfterLoad(form);
 
                     // View mode is kept as it is. Any other mode becomes OK, so a freshly loaded
                     // record does not count as changed.

@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 var actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 // The code is cleared before the new one is set, so an assignment
                                 // is made even when the same item is chosen again.
                                 doc.U_ItemCode = "";
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                 // so the written values can match the new choices.
                                 QualityControlTools.SetOperationComboBox(actualform, "trsOprCmb", doc.U_ItemCode, doc.U_RevCode);
                                 QualityControlTools.SetRefersToComboBox(actualform, "frqRefTCmb", doc.U_ItemCode, true);
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 // In add mode the form stays in add mode. Any other mode is
                                 // switched to update mode, so the change can be saved.
                                 if (actualform.Mode == BoFormMode.fm_ADD_MODE) break;
@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 var actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 // The template code is cleared first, so choosing the same
                                 // template again still counts as an assignment.
                                 doc.U_TemplateCode = "";
@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                 // separate query on the same key.
                                 doc.DS_GroupTableCode = QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OTCG", "Code", "U_GrpCode", doc.U_GrpCode);
                                 doc.DS_GroupName = QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OTCG", "U_GrpName", "U_GrpCode", doc.U_GrpCode);
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 break;
                             }
                         case "CFL_WarehouseCode":
@@ -92,7 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                 try
                                 {
                                     var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                    (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                    doc.LoadFromForm(actualform);
                                     // The freeze is undone in the finally block, so an error in
                                     // the reading and writing cannot leave the form frozen.
                                     actualform.Freeze(true);
@@ -105,7 +105,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                     {
                                         doc.U_BinCode = "";
                                     }
-                                    (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                    doc.LoadToForm(actualform);
                                 }
                                 finally
                                 {
@@ -119,9 +119,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 var actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 doc.U_BinCode = cflEvent.SelectedObjects.GetValue("BinCode", 0);
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 if (actualform.Mode == BoFormMode.fm_ADD_MODE) break;
                                 actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 break;
@@ -130,9 +130,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 var actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 doc.U_Project = cflEvent.SelectedObjects.GetValue("PrjCode", 0);
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 if (actualform.Mode == BoFormMode.fm_ADD_MODE) break;
                                 actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 break;
@@ -141,9 +141,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 var actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 doc.U_TrsPurGdsRcptPoBp = cflEvent.SelectedObjects.GetValue("CardCode", 0);
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 // Unlike most cases, update mode is also left as it is here; the
                                 // effect is the same as the shorter check used elsewhere.
                                 if (actualform.Mode == BoFormMode.fm_ADD_MODE || actualform.Mode == BoFormMode.fm_UPDATE_MODE) break;
@@ -154,9 +154,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 var actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 doc.U_TrsMnfPickRcptBp = cflEvent.SelectedObjects.GetValue("CardCode", 0);
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 if (actualform.Mode == BoFormMode.fm_ADD_MODE || actualform.Mode == BoFormMode.fm_UPDATE_MODE) break;
                                 actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 break;
@@ -165,7 +165,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 var actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 doc.Properties.SetCurrentLine(itemEvent.Row - 1);
                                 if (doc.Properties.U_Sequence == 0)
                                 {
@@ -204,7 +204,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                     doc.Properties.DS_UpdateDate = row.Substring(0, Math.Min(10, row.Length));
                                 }
 
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 if (actualform.Mode == BoFormMode.fm_ADD_MODE) break;
                                 actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 break;
@@ -213,12 +213,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 var actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 doc.Properties.SetCurrentLine(itemEvent.Row - 1);
                                 doc.Properties.U_RefCode = cflEvent.SelectedObjects.GetValue("U_WordCode", 0);
                                 doc.Properties.DS_ReferenceTableCode = cflEvent.SelectedObjects.GetValue("Code", 0);
                                 doc.Properties.DS_ReferenceName = cflEvent.SelectedObjects.GetValue("U_WordName", 0);
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 // The row's font colour is refreshed after the write-back, so it
                                 // reflects the new reference.
                                 FormTools.SetFontColorInMatrix(actualform, doc, FormTools.QCMatrixKind.Properties, itemEvent.Row);
@@ -230,7 +230,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 var actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 doc.ItemProperties.SetCurrentLine(itemEvent.Row - 1);
                                 if (doc.ItemProperties.U_Sequence == 0)
                                 {
@@ -258,7 +258,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                     doc.ItemProperties.DS_UpdateDate = row.Substring(0, 10);
                                 }
 
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 if (actualform.Mode == BoFormMode.fm_ADD_MODE) break;
                                 actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 break;
@@ -267,12 +267,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 var actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 doc.ItemProperties.SetCurrentLine(itemEvent.Row - 1);
                                 doc.ItemProperties.U_RefCode = cflEvent.SelectedObjects.GetValue("U_WordCode", 0);
                                 doc.ItemProperties.DS_ReferenceTableCode = cflEvent.SelectedObjects.GetValue("Code", 0);
                                 doc.ItemProperties.DS_ReferenceName = cflEvent.SelectedObjects.GetValue("U_WordName", 0);
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 // The font colour is refreshed for the item properties matrix row
                                 // once the reference has been written.
                                 FormTools.SetFontColorInMatrix(actualform, doc, FormTools.QCMatrixKind.ItemProperties, itemEvent.Row);
@@ -284,7 +284,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 var actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 doc.Resources.SetCurrentLine(itemEvent.Row - 1);
                                 doc.Resources.U_RscCode = cflEvent.SelectedObjects.GetValue("ItemCode", 0);
                                 doc.Resources.DS_ResourceName = cflEvent.SelectedObjects.GetValue("ItemName", 0);
@@ -317,7 +317,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                     Core.UI.Tools.StatusBarTools.DisplayMessage("DORBEFEN_BillOfMaterials_CannotAssignItemWithoutDefaultWarehouse");
                                 }
 
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 if (actualform.Mode == BoFormMode.fm_ADD_MODE) break;
                                 actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 break;
@@ -326,7 +326,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 var actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 doc.Items.SetCurrentLine(itemEvent.Row - 1);
                                 doc.Items.U_ItemCode = cflEvent.SelectedObjects.GetValue("ItemCode", 0);
                                 // A new item row gets quantity 1 and the item's default warehouse.
@@ -357,7 +357,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                     doc.Items.DS_UpdateDate = row.Substring(0, 10);
                                 }
 
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 if (actualform.Mode == BoFormMode.fm_ADD_MODE) break;
                                 actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 break;
@@ -366,10 +366,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 var actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 doc.Items.SetCurrentLine(itemEvent.Row - 1);
                                 doc.Items.U_WhsCode = cflEvent.SelectedObjects.GetValue("WhsCode", 0);
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 if (actualform.Mode == BoFormMode.fm_ADD_MODE) break;
                                 actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 break;
@@ -383,7 +383,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                     // finally block, whether or not the update succeeds.
                                     actualform.Freeze(true);
                                     API.Documents.QualityControl.TestProtocol.ITestProtocol doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol);
-                                    (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                    doc.LoadFromForm(actualform);
                                     doc.FrequencyRules.SetCurrentLine(itemEvent.Row - 1);
                                     var sboObject = cflEvent.SelectedObjects;
                                     try
@@ -406,7 +406,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                         // every value before releasing it.
                                         Memory.ReleaseComObject(sboObject);
                                     }
-                                    (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                    doc.LoadToForm(actualform);
                                     if (actualform.Mode != BoFormMode.fm_ADD_MODE)
                                         actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -426,7 +426,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                 {
                                     actualform.Freeze(true);
                                     API.Documents.QualityControl.TestProtocol.ITestProtocol doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol);
-                                    (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                    doc.LoadFromForm(actualform);
                                     doc.FrequencyRules.SetCurrentLine(itemEvent.Row - 1);
                                     var sboObject = cflEvent.SelectedObjects;
                                     try
@@ -440,7 +440,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                     {
                                         Memory.ReleaseComObject(sboObject);
                                     }
-                                    (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                    doc.LoadToForm(actualform);
                                     if (actualform.Mode != BoFormMode.fm_ADD_MODE)
                                         actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -458,7 +458,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                 {
                                     actualform.Freeze(true);
                                     API.Documents.QualityControl.TestProtocol.ITestProtocol doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol);
-                                    (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                    doc.LoadFromForm(actualform);
                                     doc.FrequencyRules.SetCurrentLine(itemEvent.Row - 1);
                                     var sboObject = cflEvent.SelectedObjects;
                                     try
@@ -473,7 +473,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                     {
                                         Memory.ReleaseComObject(sboObject);
                                     }
-                                    (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                    doc.LoadToForm(actualform);
                                     if (actualform.Mode != BoFormMode.fm_ADD_MODE)
                                         actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -492,7 +492,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                 {
                                     actualform.Freeze(true);
                                     API.Documents.QualityControl.TestProtocol.ITestProtocol doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol);
-                                    (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                    doc.LoadFromForm(actualform);
                                     doc.QualityPlans.SetCurrentLine(itemEvent.Row - 1);
                                     var sboObject = cflEvent.SelectedObjects;
                                     try
@@ -504,7 +504,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                     {
                                         Memory.ReleaseComObject(sboObject);
                                     }
-                                    (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                    doc.LoadToForm(actualform);
                                     if (actualform.Mode != BoFormMode.fm_ADD_MODE)
                                         actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -522,7 +522,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                 {
                                     actualform.Freeze(true);
                                     API.Documents.QualityControl.TestProtocol.ITestProtocol doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol);
-                                    (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                    doc.LoadFromForm(actualform);
                                     doc.QualityPlans.SetCurrentLine(itemEvent.Row - 1);
                                     var sboObject = cflEvent.SelectedObjects;
                                     try
@@ -536,7 +536,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                     {
                                         Memory.ReleaseComObject(sboObject);
                                     }
-                                    (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                    doc.LoadToForm(actualform);
                                     if (actualform.Mode != BoFormMode.fm_ADD_MODE)
                                         actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -554,7 +554,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                 {
                                     actualform.Freeze(true);
                                     API.Documents.QualityControl.TestProtocol.ITestProtocol doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol);
-                                    (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                    doc.LoadFromForm(actualform);
                                     doc.QualityPlans.SetCurrentLine(itemEvent.Row - 1);
                                     var sboObject = cflEvent.SelectedObjects;
                                     try
@@ -566,7 +566,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                     {
                                         Memory.ReleaseComObject(sboObject);
                                     }
-                                    (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                    doc.LoadToForm(actualform);
                                     if (actualform.Mode != BoFormMode.fm_ADD_MODE)
                                         actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 }
@@ -581,10 +581,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             {
                                 SAPbouiCOM.Form actualform = itemEvent.CurrentForm;
                                 var doc = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TestProtocol) as API.Documents.QualityControl.TestProtocol.ITestProtocol;
-                                (doc as API.Core.UIUDOBean).LoadFromForm(actualform);
+                                doc.LoadFromForm(actualform);
                                 doc.Resources.SetCurrentLine(itemEvent.Row - 1);
                                 doc.Resources.U_WhsCode = cflEvent.SelectedObjects.GetValue("WhsCode", 0);
-                                (doc as API.Core.UIUDOBean).LoadToForm(actualform);
+                                doc.LoadToForm(actualform);
                                 // Add mode is kept; any other mode becomes update mode.
                                 if (actualform.Mode != BoFormMode.fm_ADD_MODE) actualform.Mode = BoFormMode.fm_UPDATE_MODE;
                                 break;

@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
         {
             // The form is a COM object obtained per event; the finally block releases it on every
             // path, including after an exception is registered.
-            SAPbouiCOM.Form form = (SAPbouiCOM.Form)itemEvent.CurrentForm;
+            SAPbouiCOM.Form form = itemEvent.CurrentForm;
             try
             {
                 switch (itemEvent.ItemUID)
@@ -124,7 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 ITestProtocol udoTestProtocol = UdoFactoryClass.CreateDocument("", ObjectTypes.Test);
 
 
-                (udoTestProtocol as UIUDOBean).LoadFromForm(form);
+                udoTestProtocol.LoadFromForm(form);
 
                 // Clearing the operation while the operation-only flag is still Yes would leave an
                 // inconsistent header, so the flag is set to No and pushed back to the form. The
@@ -133,7 +133,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     && udoTestProtocol.U_TsrOnly4MorWithOperation == YesNoType.ctYes)
                 {
                     udoTestProtocol.U_TsrOnly4MorWithOperation = YesNoType.ctNo;
-                    (udoTestProtocol as UIUDOBean).LoadToForm(form);
+                    udoTestProtocol.LoadToForm(form);
                 }
 
             // Enabled only when the manufacturing-order flag is Yes and an operation code is
@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 ITestProtocol udoTestProtocol = UdoFactoryClass.CreateDocument("", ObjectTypes.Test);
 
 
-                (udoTestProtocol as UIUDOBean).LoadFromForm(form, true);
+                udoTestProtocol.LoadFromForm(form, true);
 
                 // Matrix rows are 1-based in the event while document lines are 0-based, so row 3
                 // selects line 2.
@@ -168,7 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 // Takes the 1-based matrix row, unlike SetCurrentLine above.
                 FormTools.Set_ValueTo_ColumnAsEditable(form, udoTestProtocol, FormTools.QCMatrixKind.QualityControl, itemEvent.Row);
 
-                (udoTestProtocol as UIUDOBean).LoadToForm(form);
+                udoTestProtocol.LoadToForm(form);
             }
             finally
             {
@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 ITestProtocol udoTestProtocol = UdoFactoryClass.CreateDocument("", ObjectTypes.Test);
 
 
-                (udoTestProtocol as UIUDOBean).LoadFromForm(form, true);
+                udoTestProtocol.LoadFromForm(form, true);
 
                 // Same 1-based to 0-based conversion as for the test properties: row 1 is line 0.
                 udoTestProtocol.ItemProperties.SetCurrentLine(itemEvent.Row - 1);
@@ -195,7 +195,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 
                 FormTools.Set_ValueTo_ColumnAsEditable(form, udoTestProtocol, FormTools.QCMatrixKind.ItemProperties, itemEvent.Row);
 
-                (udoTestProtocol as UIUDOBean).LoadToForm(form);
+                udoTestProtocol.LoadToForm(form);
             }
             finally
             {
@@ -207,7 +207,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
         //In this method you can get information about doubleclick events which appeared after of base event.
         public override void OnDoubleClickAfter(string FormUID, ref PItemEvent itemEvent)
         {
-            SAPbouiCOM.Form form = (SAPbouiCOM.Form)itemEvent.CurrentForm;
+            SAPbouiCOM.Form form = itemEvent.CurrentForm;
             try
             {
                 switch (itemEvent.ItemUID)

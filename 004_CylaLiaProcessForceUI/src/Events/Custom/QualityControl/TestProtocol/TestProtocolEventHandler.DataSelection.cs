@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                         {
                             var testProtocol = (ITestProtocol)UdoFactoryClass.CreateDocument("",
                                 ObjectTypes.pf_OTestProtocol);
-                            ((UIUDOBean)testProtocol).LoadFromForm(form, true);
+                            testProtocol.LoadFromForm(form, true);
                             testProtocol.U_RevCode = (string)data[data.Keys[0]]["U_Code"];
                             // The operation belongs to the previous revision, so it is cleared
                             // before the combo box is refilled for the new one.
@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             // LoadFromForm and the revision assignment.
                             API.Documents.QualityControl.QualityControlTools.SetOperationComboBox(form, "trsOprCmb", testProtocol.U_ItemCode, testProtocol.U_RevCode);
 
-                            ((UIUDOBean)testProtocol).LoadToForm(form);
+                            testProtocol.LoadToForm(form);
                             // A form in add mode stays in add mode; any other mode becomes update
                             // mode so the change can be saved.
                             if (form.Mode != BoFormMode.fm_ADD_MODE)

@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                         // the enabled states below follow what is currently on screen, not what is
                         // stored.
                         ITestProtocol trf = UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocol);
-                        (trf as UIUDOBean).LoadFromForm(form);
+                        trf.LoadFromForm(form);
                         try
                         {
                             // Freezing batches the UI changes into one redraw; the finally block
@@ -54,7 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     case "trsMGRChk":
                     case "trsMOrChk":
                         ITestProtocol mbc = UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocol);
-                        (mbc as UIUDOBean).LoadFromForm(form);
+                        mbc.LoadFromForm(form);
                         try
                         {
                             form.Freeze(true);
@@ -78,7 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     case "trsSRTChk":
                     case "stTranChk":
                         ITestProtocol prc = UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocol);
-                        (prc as UIUDOBean).LoadFromForm(form);
+                        prc.LoadFromForm(form);
                         try
                         {
                             form.Freeze(true);
@@ -100,7 +100,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
 
                     case "UseFRCbx":
                         ITestProtocol frc = UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocol);
-                        (frc as UIUDOBean).LoadFromForm(form);
+                        frc.LoadFromForm(form);
                         try
                         {
                             form.Freeze(true);
@@ -110,7 +110,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             if (frc.U_UseFreqRules == YesNoType.yntYes && frc.U_FrqAutoCreate != YesNoType.yntYes)
                             {
                                 frc.U_FrqAutoCreate = YesNoType.yntYes;
-                                (frc as UIUDOBean).LoadToForm(form);
+                                frc.LoadToForm(form);
                                 // Writing values back through LoadToForm in OK mode would
                                 // otherwise leave the changes unsaved; switching to update mode
                                 // lets the user save them. Find and add modes are left as they

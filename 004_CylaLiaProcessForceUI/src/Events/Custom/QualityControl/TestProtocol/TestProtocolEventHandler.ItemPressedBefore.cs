@@ -70,7 +70,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     // Each branch rebuilds a fresh test protocol from the form's current contents,
                     // so unsaved edits are what gets acted on, not the stored document.
                     var testProtocol = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.TestProtocol) as ITestProtocol;
-                    (testProtocol as UIUDOBean).LoadFromForm(form);
+                    testProtocol.LoadFromForm(form);
                     Matrix matrixAtt = form.Items.Item("tprAttMtx").Specific as Matrix;
                     // Attachments.Count is used as a 1-based matrix row, so it points at the row
                     // after the last attachment. With 3 attachments the focus and double-click
@@ -82,7 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 else if (itemEvent.ItemUID == "attDspBtn")
                 {
                     var testProtocol = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.TestProtocol) as ITestProtocol;
-                    (testProtocol as UIUDOBean).LoadFromForm(form);
+                    testProtocol.LoadFromForm(form);
                     // GetSelectedRow returns a 1-based row, or -1 when nothing is selected. The
                     // attachment collection is 0-based, hence rowNo - 1 below.
                     var rowNo = GetSelectedRow(form, "tprAttMtx");
@@ -113,7 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                         // see it redraw row by row; the finally block always unfreezes it.
                         form.Freeze(true);
                         var testProtocol = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.TestProtocol) as ITestProtocol;
-                        (testProtocol as UIUDOBean).LoadFromForm(form);
+                        testProtocol.LoadFromForm(form);
                         var rowNo = GetSelectedRow(form, "tprAttMtx");
                         if (rowNo != -1)
                         {
@@ -125,7 +125,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                                     // Only rows with a path are deleted. The whole protocol is
                                     // then written back to the form to refresh the matrix.
                                     testProtocol.Attachments.DelRowAtPos(rowNo - 1);
-                                    (testProtocol as UIUDOBean).LoadToForm(form);
+                                    testProtocol.LoadToForm(form);
                                 }
 
                             }
@@ -145,7 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 else if (itemEvent.ItemUID == "tprItCLnk")
                 {
                     var testProtocol = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.TestProtocol) as ITestProtocol;
-                    (testProtocol as UIUDOBean).LoadFromForm(form);
+                    testProtocol.LoadFromForm(form);
                     // The default link-button action is cancelled, because the target form is
                     // chosen here based on whether a bill of materials exists.
                     SetBubbleEvent(false);
@@ -184,7 +184,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 else if (itemEvent.ItemUID == "tprRvCLnk")
                 {
                     var testProtocol = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.TestProtocol) as ITestProtocol;
-                    (testProtocol as UIUDOBean).LoadFromForm(form);
+                    testProtocol.LoadFromForm(form);
                     SetBubbleEvent(false);
                     if (!String.IsNullOrEmpty(testProtocol.U_ItemCode))
                     {
@@ -202,7 +202,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 else if (itemEvent.ItemUID == "tprTCdLnk")
                 {
                     var testProtocol = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.TestProtocol) as ITestProtocol;
-                    (testProtocol as UIUDOBean).LoadFromForm(form);
+                    testProtocol.LoadFromForm(form);
                     SetBubbleEvent(false);
                     // The link target is found by looking up the Code whose field matches the
                     // value on the form. No match or an empty value leaves the link inert.
@@ -215,7 +215,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 else if (itemEvent.ItemUID == "tprGrNLnk")
                 {
                     var testProtocol = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.TestProtocol) as ITestProtocol;
-                    (testProtocol as UIUDOBean).LoadFromForm(form);
+                    testProtocol.LoadFromForm(form);
                     SetBubbleEvent(false);
                     var code = QueryManager.ExecuteSimpleQuery<string>(string.Empty, "@DORBEFEN_OTCG", "Code", "U_GrpCode", testProtocol.U_GrpCode);
                     if (!String.IsNullOrEmpty(code))
@@ -227,7 +227,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 else if (itemEvent.ItemUID == "trsOprLnk")
                 {
                     var testProtocol = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.TestProtocol) as ITestProtocol;
-                    (testProtocol as UIUDOBean).LoadFromForm(form);
+                    testProtocol.LoadFromForm(form);
                     SetBubbleEvent(false);
                     var code = QueryManager.ExecuteSimpleQuery<string>(string.Empty, "@DORBEFEN_OOPR", "Code", "U_OprCode", testProtocol.U_TrsOprCode);
                     if (!String.IsNullOrEmpty(code))
@@ -264,7 +264,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                         {
                             form.Freeze(true);
                             var testProtocol = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.TestProtocol) as ITestProtocol;
-                            (testProtocol as UIUDOBean).LoadFromForm(form);
+                            testProtocol.LoadFromForm(form);
                             // Row is 1-based, so the attachment index is Row - 1. The header and
                             // rows past the last attachment hold no line.
                             if (itemEvent.Row < 1 || itemEvent.Row > testProtocol.Attachments.Count)
@@ -273,7 +273,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             // A filled path reloads the form and leaves the dialog flag untouched.
                             // An empty path sets the flag so the file dialog is shown to pick a
                             // new attachment.
-                            if (!string.IsNullOrEmpty(testProtocol.Attachments.U_FullPath)) { (testProtocol as UIUDOBean).LoadToForm(form); }
+                            if (!string.IsNullOrEmpty(testProtocol.Attachments.U_FullPath)) { testProtocol.LoadToForm(form); }
                             else TestProtocolForm.IsFileDialogDisplayed = true;
 
                         }

@@ -158,7 +158,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
             {
                 // The choose-from-list event is read once; each case sets its conditions or
                 // cancels the event before the list opens.
-                ChooseFromListEvent CFLEvent = (ChooseFromListEvent)itemEvent.CFL_Event;
+                ChooseFromListEvent CFLEvent = itemEvent.CFL_Event;
                 string CFL = CFLEvent.ChooseFromListUID;
                 switch (CFL)
                 {

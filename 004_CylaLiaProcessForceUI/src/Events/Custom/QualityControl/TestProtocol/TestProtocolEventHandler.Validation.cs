@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 // A fresh protocol object is filled from the current form values so the rules
                 // below see every field, not only the one being edited.
                 var frq = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ttTestProtocol) as ITestProtocol;
-                (frq as UIUDOBean).LoadFromForm(form, true);
+                frq.LoadFromForm(form, true);
 
                 switch (itemEvent.ItemUID)
                 {
@@ -152,7 +152,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     SetBubbleEvent(false);
                 }
 
-                (frq as UIUDOBean).LoadToForm(form);
+                frq.LoadToForm(form);
                 Memory.ReleaseComObject(form);
             }
         }
@@ -171,8 +171,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                     try
                     {
                         form.Freeze(true);
-                        (frq as UIUDOBean).LoadFromForm(form, true);
-                        (frq as UIUDOBean).LoadToForm(form);
+                        frq.LoadFromForm(form, true);
+                        frq.LoadToForm(form);
                     }
                     catch (Exception exception)
                     {
@@ -187,7 +187,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 else if (itemEvent.ItemUID == "frqTBTTbx")
                 {
                     var frq = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ttTestProtocol) as ITestProtocol;
-                    (frq as UIUDOBean).LoadFromForm(form, true);
+                    frq.LoadFromForm(form, true);
                     // Assigning an empty value and then the original again makes the setter run on
                     // the same value before it is written back to the form. Empty input is left
                     // untouched.
@@ -199,7 +199,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                             var timebtwn = frq.U_FrqTimeBtwnTests;
                             frq.U_FrqTimeBtwnTests = "";
                             frq.U_FrqTimeBtwnTests = timebtwn;
-                            (frq as UIUDOBean).LoadToForm(form);
+                            frq.LoadToForm(form);
                         }
                         finally
                         {
@@ -211,7 +211,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocol
                 else if (itemEvent.ItemUID == "tprWhCTbx")
                 {
                     var frq = Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.ttTestProtocol) as ITestProtocol;
-                    (frq as UIUDOBean).LoadFromForm(form);
+                    frq.LoadFromForm(form);
                     try
                     {
                         form.Freeze(true);

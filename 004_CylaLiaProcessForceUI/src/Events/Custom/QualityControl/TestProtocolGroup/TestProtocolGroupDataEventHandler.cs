@@ -31,8 +31,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolGroup
                     // the finally block always unfreezes it, even on error.
                     form.Freeze(true);
                     ITestProtocolGroup udo = UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolGroup);
-                    (udo as UIUDOBean).LoadFromForm(form, true);
-                    if (!(udo as UIUDOBean).LoadToFormBeforeAdd(form))
+                    udo.LoadFromForm(form, true);
+                    if (!udo.LoadToFormBeforeAdd(form))
                         this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription));
 
                 }
@@ -72,9 +72,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolGroup
                     tempForm = businessObjectInfo.CurrentForm;
                     tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolGroup);
 
-                    (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                    tempUdo.LoadFromForm(tempForm, true);
 
-                    if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                    if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                         this.SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                 }
                 catch (Exception ex)
@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolGroup
             {
                 try
                 {
-                    (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                    tempUdo.LoadToForm(tempForm);
                     // Update-before never freezes the form, so this unfreeze is the only Freeze
                     // call in the update pair.
                     tempForm.Freeze(false);
@@ -121,7 +121,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolGroup
                     form.Freeze(true);
                     ITestProtocolGroup udo = UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolGroup);
 
-                    (udo as UIUDOBean).LoadFromForm(form, true);
+                    udo.LoadFromForm(form, true);
                     // A group that CanDelete refuses is blocked with a fixed message; only an
                     // exception reports the error text itself.
                     if (!udo.CanDelete())
@@ -150,8 +150,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolGroup
                 {
                     form.Freeze(true);
                     ITestProtocolGroup udo = UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolGroup);
-                    (udo as UIUDOBean).LoadFromForm(form, true);
-                    (udo as UIUDOBean).LoadToFormAfterLoad(form);
+                    udo.LoadFromForm(form, true);
+                    udo.LoadToFormAfterLoad(form);
                     // After loading, the form is set to OK mode so the refresh from
                     // LoadToFormAfterLoad does not count as an unsaved change. View mode is left
                     // as it is.

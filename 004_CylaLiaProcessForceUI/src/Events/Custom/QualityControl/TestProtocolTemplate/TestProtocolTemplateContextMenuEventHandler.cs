@@ -54,7 +54,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 else if (menuEvent.MenuUID.StartsWith("DORBEFEN_BusinessPartnerRel"))
                 {
                     ITestProtocolTemplate testProtocolTemplate = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.oTestProtocolTemplate) as ITestProtocolTemplate;
-                    (testProtocolTemplate as UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                    testProtocolTemplate.LoadFromForm(menuEvent.CurrentForm);
 
                     int lineNumber = BusinessPartnerRelationsForm.GetRowNumberMenuEvent(menuEvent);
                     // A row number of 0 means no row was chosen, so nothing is opened.
@@ -82,7 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                         // copied values. The edited code is then written back into the duplicate.
                         FormDataDuplicator.Duplicate(menuEvent.CurrentForm);
                         ITestProtocolTemplate testProtocolTemplate = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.oTestProtocolTemplate) as ITestProtocolTemplate;
-                        (testProtocolTemplate as UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                        testProtocolTemplate.LoadFromForm(menuEvent.CurrentForm);
                         // Codes of 19 characters or fewer get an underscore appended ("ABC"
                         // becomes "ABC_"). Longer codes have their last non-underscore character replaced
                         // by an underscore, so a 20-character code stays 20 characters long.
@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                             if (lastIndex >= 0)
                                 testProtocolTemplate.U_TemplateCode = string.Format("{0}{1}{2}", testProtocolTemplate.U_TemplateCode.Substring(0, lastIndex), "_", testProtocolTemplate.U_TemplateCode.Substring(lastIndex + 1));
                         }
-                        (testProtocolTemplate as UIUDOBean).LoadToForm(menuEvent.CurrentForm);
+                        testProtocolTemplate.LoadToForm(menuEvent.CurrentForm);
                     }
                     catch (Exception)
                     {

@@ -27,10 +27,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             {
                 form.Freeze(true);
                 ITestProtocolTemplate udo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_TestTempl);
-                (udo as UIUDOBean).LoadFromForm(form, true);
+                udo.LoadFromForm(form, true);
                 // Returning false cancels the add, and the object's ErrorDescription is shown as
                 // the reason.
-                if (!(udo as UIUDOBean).LoadToFormBeforeAdd(form))
+                if (!udo.LoadToFormBeforeAdd(form))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription));
                 }
@@ -96,9 +96,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             {
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_TestTempl);
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
                 // Returning false cancels the update, and ErrorDescription gives the reason.
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
                 }
@@ -114,7 +114,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
         {
             try
             {                        
-                ((UIUDOBean)tempUdo).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 tempForm.Freeze(false);
             }
             catch(Exception ex) 
@@ -171,7 +171,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             {
                 form.Freeze(true);
                 ITestProtocolTemplate udo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_TestTempl);
-                (udo as UIUDOBean).LoadFromForm(form, true);
+                udo.LoadFromForm(form, true);
                 // CanDelete on the loaded object decides whether deletion is blocked, with a
                 // translated message shown to the user.
                 if (!udo.CanDelete())
@@ -223,8 +223,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
             {
                 form.Freeze(true);
                 ITestProtocolTemplate udo = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_TestTempl);
-                (udo as UIUDOBean).LoadFromForm(form, true);
-                (udo as UIUDOBean).LoadToFormAfterLoad(form);
+                udo.LoadFromForm(form, true);
+                udo.LoadToFormAfterLoad(form);
                 // After loading, a form in view mode stays read-only; any other mode is reset to
                 // OK so the loaded record is not shown as changed.
                 if (form.Mode != BoFormMode.fm_VIEW_MODE)

@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                     // A fresh template bean is loaded from the current form state, so the lookup
                     // uses the group code as shown on screen, including unsaved edits.
                     API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate testProtocolTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolTemplate);
-                    (testProtocolTemplate as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    testProtocolTemplate.LoadFromForm(form);
                     // Bubbling is stopped before the lookup, so the default link action never
                     // runs, even when no group is found. Only a non-empty Code opens the group
                     // form.
@@ -75,9 +75,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 Form form = itemEvent.CurrentForm;
                 try {
                     API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate testProtocolTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolTemplate);
-                    (testProtocolTemplate as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                    testProtocolTemplate.LoadFromForm(form);
 
-                    (testProtocolTemplate.Properties as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                    testProtocolTemplate.Properties.SetCurrentLine(itemEvent.Row - 1);
                     if (itemEvent.ColUID == "prpCodCol") {
                         // The default link is suppressed in both link columns. An empty lookup
                         // result opens nothing, so clicking a link with no matching record does
@@ -143,15 +143,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                 try {
                     form.Freeze(true);
                     API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate testProtocolTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolTemplate);
-                    (testProtocolTemplate as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+                    testProtocolTemplate.LoadFromForm(form, true);
 
-                    (testProtocolTemplate.Properties as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                    testProtocolTemplate.Properties.SetCurrentLine(itemEvent.Row - 1);
                     // Changing the expression combo clears the upper range bound before the
                     // ValueTo column's editability is set for this row. The template is then
                     // written back, so the form shows the cleared value.
                     testProtocolTemplate.Properties.U_RangeValueTo = 0;
                     API.UI.Tools.FormTools.Set_ValueTo_ColumnAsEditable(form, testProtocolTemplate, API.UI.Tools.FormTools.QCMatrixKind.Properties, itemEvent.Row);
-                    (testProtocolTemplate as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                    testProtocolTemplate.LoadToForm(form);
                 }
                 catch (Exception e) {
                     CylaLia.Core.Exceptions.ExceptionHandler.RegisterError(e.Message, true, e);
@@ -175,8 +175,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                     // Freezing stops the form from redrawing while fields are rewritten. The
                     // finally block always unfreezes it and releases the form.
                     form.Freeze(true);
-                    (testProtocolTemplate as UIUDOBean).LoadFromForm(form, true);
-                    (testProtocolTemplate as UIUDOBean).LoadToForm(form);
+                    testProtocolTemplate.LoadFromForm(form, true);
+                    testProtocolTemplate.LoadToForm(form);
                 }
                 catch (Exception e) {
                     CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_FormRefreshError", new object[] { e.Message });
@@ -205,12 +205,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                         if (dataRows.Count > 0) {
                             if (cflEvent.ChooseFromListUID == GroupCodeCFL) {
                                 CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate testProtocolTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolTemplate);
-                                (testProtocolTemplate as UIUDOBean).LoadFromForm(form, true);
+                                testProtocolTemplate.LoadFromForm(form, true);
                                 // Only the first selected row is used for a group or reference
                                 // choice. Any other rows in the selection are ignored.
                                 testProtocolTemplate.U_GrpCode = dataTable.GetValue("U_GrpCode", 0);
                                 testProtocolTemplate.DS_TestProtocolGroupName = dataTable.GetValue("U_GrpName", 0);
-                                (testProtocolTemplate as UIUDOBean).LoadToForm(form);
+                                testProtocolTemplate.LoadToForm(form);
                                 // Editing a saved template moves it to update mode so the change
                                 // can be saved. Add mode is kept so that a new record is still
                                 // inserted.
@@ -227,13 +227,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                                 // the grid.
                                 for (int prpItem = 0; prpItem < dsPrpItem.Count; prpItem++) {
                                     CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate testProtocolTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolTemplate);
-                                    (testProtocolTemplate as UIUDOBean).LoadFromForm(form, true);
-                                    (testProtocolTemplate.Properties as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                    testProtocolTemplate.LoadFromForm(form, true);
+                                    testProtocolTemplate.Properties.SetCurrentLine(itemEvent.Row - 1);
                                     if (prpItem > 0) {
-                                        (testProtocolTemplate.Properties as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine((testProtocolTemplate.Properties as CylaLia.ProcessForce.API.Core.IUDOChildBean).Count - 1);
+                                        testProtocolTemplate.Properties.SetCurrentLine(testProtocolTemplate.Properties.Count - 1);
                                     }
                                     else {
-                                        (testProtocolTemplate.Properties as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                        testProtocolTemplate.Properties.SetCurrentLine(itemEvent.Row - 1);
                                     }
                                     testProtocolTemplate.Properties.U_PrpCode = dataTable.GetValue("U_TestPrpCode", prpItem);
                                     testProtocolTemplate.Properties.DS_PropertyTableCode = dataTable.GetValue("Code", prpItem);
@@ -246,11 +246,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                                     if (createDate == DateTime.MinValue || 
                                         createDate.ToString("yyyy-MM-dd") == "1899-12-30")
                                     {
-                                        (testProtocolTemplate as CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate).Properties.DS_CreateDate = "";
+                                        testProtocolTemplate.Properties.DS_CreateDate = "";
                                     }
                                     else
                                     {
-                                        (testProtocolTemplate as CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate).Properties.DS_CreateDate = createDate.ToString("yyyy-MM-dd");
+                                        testProtocolTemplate.Properties.DS_CreateDate = createDate.ToString("yyyy-MM-dd");
                                     }
                                     object updateDate = dataTable.GetValue("UpdateDate", prpItem);
                                     // A null UpdateDate becomes new DateTime(), which equals
@@ -260,13 +260,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                                     if (date == DateTime.MinValue ||
                                         date.ToString("yyyy-MM-dd") == "1899-12-30")
                                     {
-                                        (testProtocolTemplate as CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate).Properties.DS_UpdateDate = "";
+                                        testProtocolTemplate.Properties.DS_UpdateDate = "";
                                     }
                                     else
                                     {
-                                        (testProtocolTemplate as CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate).Properties.DS_UpdateDate = date.ToString("yyyy-MM-dd");
+                                        testProtocolTemplate.Properties.DS_UpdateDate = date.ToString("yyyy-MM-dd");
                                     }
-                                    (testProtocolTemplate as UIUDOBean).LoadToForm(form);
+                                    testProtocolTemplate.LoadToForm(form);
                                     if (form.Mode != BoFormMode.fm_ADD_MODE) {
                                         form.Mode = BoFormMode.fm_UPDATE_MODE;
                                     }
@@ -275,12 +275,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestProtocolTempl
                             }
                             else if (cflEvent.ChooseFromListUID == ReferenceCodeCFL) {
                                 CylaLia.ProcessForce.API.Documents.QualityControl.TestProtocolTemplate.ITestProtocolTemplate testProtocolTemplate = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.TestProtocolTemplate);
-                                (testProtocolTemplate as UIUDOBean).LoadFromForm(form, true);
-                                (testProtocolTemplate.Properties as CylaLia.ProcessForce.API.Core.IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                                testProtocolTemplate.LoadFromForm(form, true);
+                                testProtocolTemplate.Properties.SetCurrentLine(itemEvent.Row - 1);
                                 testProtocolTemplate.Properties.U_RefCode = dataTable.GetValue("U_WordCode", 0);
                                 testProtocolTemplate.Properties.DS_ReferenceTableCode = dataTable.GetValue("Code", 0);
                                 testProtocolTemplate.Properties.DS_ReferenceName = dataTable.GetValue("U_WordName", 0);
-                                (testProtocolTemplate as UIUDOBean).LoadToForm(form);
+                                testProtocolTemplate.LoadToForm(form);
                                 // The font colour is set only after the row is written back, so it
                                 // reflects the newly chosen reference.
                                 API.UI.Tools.FormTools.SetFontColorInMatrix(form, testProtocolTemplate, API.UI.Tools.FormTools.QCMatrixKind.Properties, itemEvent.Row);

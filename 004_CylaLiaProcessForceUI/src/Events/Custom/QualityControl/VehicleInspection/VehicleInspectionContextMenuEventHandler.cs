@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             string cardCode = string.Empty;
             IVehicleInspection vehicleInspection = (IVehicleInspection)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.udoVehicleInspection);
 
-            ((UIUDOBean)vehicleInspection).LoadFromForm(form);
+            vehicleInspection.LoadFromForm(form);
             
             // The supplier is looked up in OPDN by the inspection's DocNum, so this relies on the
             // inspection and the goods receipt sharing the same document number; an empty token is
@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             ActivityReportForm.DocType = "DORBEFEN_VehInsp";
             IVehicleInspection vehicleInspection = (IVehicleInspection)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.udoVehicleInspection);
 
-            ((UIUDOBean)vehicleInspection).LoadFromForm(form);
+            vehicleInspection.LoadFromForm(form);
             ActivityReportForm.DocEntry = vehicleInspection.DocEntry.ToString();
 
             CylaLia.Core.UI.Forms.FormDispatcher.Dispatch("DORBEFEN_ActivRpt").LoadForm(null);

@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     {
                         form = itemEvent.CurrentForm;
                         IVehicleInspection generalDocument = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.VehicleInspection) as IVehicleInspection;
-                        (generalDocument as UIUDOBean).LoadFromForm(form);
+                        generalDocument.LoadFromForm(form);
                         // In find mode the chosen number is left as the search value. Outside find
                         // mode the receipt or delivery number and date are copied in and the
                         // default series is applied.
@@ -75,7 +75,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                             generalDocument.U_Created = DateTime.Parse(cFL_Event.SelectedObjects.GetValue("DocDate", 0).ToString());
                             generalDocument.SetDefaultSeries();
                         }
-                        (generalDocument as UIUDOBean).LoadToForm(form);
+                        generalDocument.LoadToForm(form);
                         // Filling the reference marks an existing record as changed. A form in add
                         // mode is left in add mode, because switching it to update would turn the
                         // new record into an edit.
@@ -109,7 +109,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     {
                         form.Freeze(true);
                         var generalDocument = (IVehicleInspection)UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.VehicleInspection);
-                        (generalDocument as UIUDOBean).LoadFromForm(form);
+                        generalDocument.LoadFromForm(form);
                         SAPbouiCOM.EditText docNumEditText = form.Items.Item("DocNumTbx").Specific as SAPbouiCOM.EditText;
                         // The number is read from the series the document holds after
                         // LoadFromForm, so it reflects the series just picked in the combo.
@@ -130,11 +130,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     {
                         form.Freeze(true);
                         var generalDocument = (IVehicleInspection)UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.VehicleInspection);
-                        (generalDocument as UIUDOBean).LoadFromForm(form);
+                        generalDocument.LoadFromForm(form);
                         // Changing the document type clears the reference, because a number chosen
                         // for the old type would point at the wrong kind of document.
                         generalDocument.U_GRCode = "";
-                        (generalDocument as UIUDOBean).LoadToForm(form);
+                        generalDocument.LoadToForm(form);
                     }
                     catch (Exception ex)
                     {
@@ -196,7 +196,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     {
                         form.Freeze(true);
                         var generalDocument = (IVehicleInspection)UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.VehicleInspection);
-                        (generalDocument as UIUDOBean).LoadFromForm(form);
+                        generalDocument.LoadFromForm(form);
                         // The lookup on GRecTbx is switched before the list opens, so it offers
                         // deliveries or goods receipts according to the document type already
                         // stored on the form.
@@ -229,7 +229,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     {
                         form.Freeze(true);
                         var generalDocument = (IVehicleInspection)UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.VehicleInspection);
-                        (generalDocument as UIUDOBean).LoadFromForm(form);
+                        generalDocument.LoadFromForm(form);
                         // The link target is set just before the press is processed, so the arrow
                         // opens the document type currently stored on the form rather than the one
                         // that was there at load.

@@ -30,13 +30,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 tempForm.Freeze(true);
                 IVehicleInspection tempUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.VehicleInspection);
 
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
+                tempUdo.LoadFromForm(tempForm, true);
                 // A false result cancels the standard add and shows the object's own error
                 // description.
-                if ((tempUdo as UIUDOBean).LoadToFormBeforeAdd(tempForm) == false)//load to form plus managing status
+                if (tempUdo.LoadToFormBeforeAdd(tempForm) == false)//load to form plus managing status
                 {
                     //error occurs
-                    SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", ((IUDOBean)tempUdo).ErrorDescription));//prevent standard data add!
+                    SetBubbleEvent(false, CylaLia.Core.Translations.Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", tempUdo.ErrorDescription));//prevent standard data add!
 
 
                 }
@@ -153,7 +153,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 TempForm.Freeze(true);
                 IVehicleInspection tempUdo = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.VehicleInspection);
 
-                (tempUdo as UIUDOBean).LoadFromForm(TempForm, true);    //we can delete if all we need is PK value on the form              
+                tempUdo.LoadFromForm(TempForm, true);    //we can delete if all we need is PK value on the form              
                 // Only the key values are needed from the form to decide whether the record may be
                 // deleted. A false result cancels the standard delete.
                 if (tempUdo.CanDelete() == false)  //we cannot delete so we cancel the event
@@ -183,10 +183,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 TempForm.Freeze(true);
-                (tempUdo as UIUDOBean).LoadFromForm(TempForm, true); //load key values from form
+                tempUdo.LoadFromForm(TempForm, true); //load key values from form
                 //if object type is null add default object type 20
                 if (string.IsNullOrWhiteSpace(tempUdo.U_ObjType)) { tempUdo.U_ObjType = "20"; }
-                (tempUdo as UIUDOBean).LoadToFormAfterLoad(TempForm);  //load object to form
+                tempUdo.LoadToFormAfterLoad(TempForm);  //load object to form
                 // View mode is kept as it is. Any other mode becomes OK mode after a load.
                 if (TempForm.Mode != BoFormMode.fm_VIEW_MODE) { TempForm.Mode = BoFormMode.fm_OK_MODE; }
             }

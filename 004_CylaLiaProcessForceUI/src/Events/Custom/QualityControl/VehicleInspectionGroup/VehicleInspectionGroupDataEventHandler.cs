@@ -19,13 +19,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
         {
             var form = businessObjectInfo.CurrentForm;
             IVehicleInspectionGroup vig = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.VehicleInspectionGroup) as IVehicleInspectionGroup;
-            (vig as UIUDOBean).LoadFromForm(form);
+            vig.LoadFromForm(form);
 
             try
             {
                 // Whatever LoadToFormBeforeAdd returns decides whether the add goes on, so a false
                 // result stops it.
-                SetBubbleEvent((vig as UIUDOBean).LoadToFormBeforeAdd(form));
+                SetBubbleEvent(vig.LoadToFormBeforeAdd(form));
             }
             catch (Exception ex)
             {
@@ -47,13 +47,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
         {
             var form = businessObjectInfo.CurrentForm;
             IVehicleInspectionGroup vig = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.VehicleInspectionGroup) as IVehicleInspectionGroup;
-            (vig as UIUDOBean).LoadFromForm(form);
+            vig.LoadFromForm(form);
 
             try
             {
                 // The update goes ahead only if LoadToFormBeforeUpdate returns true; a throw shows
                 // the error and blocks the update.
-                SetBubbleEvent((vig as UIUDOBean).LoadToFormBeforeUpdate(form));
+                SetBubbleEvent(vig.LoadToFormBeforeUpdate(form));
             }
             catch (Exception ex)
             {
@@ -80,7 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 form.Freeze(true);
-                (vih as UIUDOBean).LoadFromForm(form);
+                vih.LoadFromForm(form);
                 if (!vih.CanDelete())
                 {
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_QualityControl_DataCannotBeDeleted"));
@@ -103,8 +103,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
         {
             var form = businessObjectInfo.CurrentForm;
             IVehicleInspectionGroup vih = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.VehicleInspectionGroup) as IVehicleInspectionGroup;
-            (vih as UIUDOBean).LoadFromForm(form);
-            (vih as UIUDOBean).LoadToFormAfterLoad(form);
+            vih.LoadFromForm(form);
+            vih.LoadToFormAfterLoad(form);
             // Load-after sets OK mode so filling the form here does not leave it marked as
             // changed, but a form opened in view mode is left as it is.
             if (form.Mode != BoFormMode.fm_VIEW_MODE)

@@ -34,10 +34,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                     form.Freeze(true);
                     var udo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.VehicleInspectionReason) as IVehicleInspectionReason;
 
-                    ((UIUDOBean)udo).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     // A false result cancels the add through the bubble flag, and the message
                     // carries the record's own error description.
-                    if (!((UIUDOBean)udo).LoadToFormBeforeAdd(form))
+                    if (!udo.LoadToFormBeforeAdd(form))
                     {
                         SetBubbleEvent(false,
                             Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError",
@@ -120,8 +120,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.VehicleInspectionReason) as IVehicleInspectionReason;
 
-                ((UIUDOBean)tempUdo).LoadFromForm(tempForm);
-                if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
+                tempUdo.LoadFromForm(tempForm);
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false,
                         Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError",
@@ -141,7 +141,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
         {
             try
             {
-                ((UIUDOBean)tempUdo).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 // Unfreezes the form here even though the before handler never froze it, so the
                 // form is left unfrozen whether or not the reload succeeds.
                 tempForm.Freeze(false);
@@ -171,7 +171,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 {
                     form.Freeze(true);
                     var udo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.VehicleInspectionReason) as IVehicleInspectionReason;
-                    ((UIUDOBean) udo).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     // Deletion is refused while the reason is still in use, and the helper fields
                     // are then left untouched.
                     if (!udo.CanDelete())
@@ -232,8 +232,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 {
                     form.Freeze(true);
                     var udo = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.VehicleInspectionReason) as IVehicleInspectionReason;
-                    ((UIUDOBean)udo).LoadFromForm(form);
-                    ((UIUDOBean)udo).LoadToFormAfterLoad(form);
+                    udo.LoadFromForm(form);
+                    udo.LoadToFormAfterLoad(form);
                     // Records opened in view mode stay read-only; any other mode is reset to OK so
                     // that filling the form during the reload does not mark it as changed.
                     if (form.Mode != BoFormMode.fm_VIEW_MODE)

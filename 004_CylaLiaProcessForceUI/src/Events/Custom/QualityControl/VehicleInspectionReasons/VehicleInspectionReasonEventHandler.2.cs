@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 try
                 {
                     IVehicleInspectionReason vehicleInspectionReason = UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason);
-                    (vehicleInspectionReason as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(currentForm);
+                    vehicleInspectionReason.LoadFromForm(currentForm);
                     // The default action is suppressed before the lookup runs, so it stays
                     // suppressed even if the lookup throws.
                     SetBubbleEvent(false);
@@ -75,14 +75,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                             if (cFL_Event.ChooseFromListUID == "CFL_GroupCode")
                             {
                                 IVehicleInspectionReason vehicleInspectionReason = UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason);
-                                (vehicleInspectionReason as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(currentForm);
+                                vehicleInspectionReason.LoadFromForm(currentForm);
                                 // The group code is stored on the reason, while the name and table
                                 // code only feed the display fields that are cleared after an add
                                 // or delete.
                                 vehicleInspectionReason.U_VGrpCode = selectedObjects.GetValue("U_VGrpCode", 0);
                                 vehicleInspectionReason.DS_GroupName = selectedObjects.GetValue("U_VGrpName", 0);
                                 vehicleInspectionReason.DS_GroupTableCode = selectedObjects.GetValue("Code", 0);
-                                (vehicleInspectionReason as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(currentForm);
+                                vehicleInspectionReason.LoadToForm(currentForm);
                                 // A changed group must mark an existing record as modified so that
                                 // it can be saved. Add and find modes are kept so a new record or a search is not
                                 // switched to update.

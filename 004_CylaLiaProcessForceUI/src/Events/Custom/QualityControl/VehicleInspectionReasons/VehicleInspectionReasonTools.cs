@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 var form = itemEvent.CurrentForm;
                 // The record is filled from the form's current values, not from the database.
                 IVehicleInspectionReason udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.VehicleInspectionReason);
-                (udo as UIUDOBean).LoadFromForm(form);
+                udo.LoadFromForm(form);
                 try
                 {
                     // Freeze with the unfreeze in finally, so the form is never left frozen even
