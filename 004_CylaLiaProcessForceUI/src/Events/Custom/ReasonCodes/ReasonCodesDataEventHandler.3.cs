@@ -34,8 +34,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ReasonCodes
 
                 try
                 {
-                    ((document as UIUDOBean)).LoadFromForm(activeForm);
-                    SetBubbleEvent(((document as UIUDOBean)).LoadToFormBeforeAdd(activeForm));
+                    document.LoadFromForm(activeForm);
+                    SetBubbleEvent(document.LoadToFormBeforeAdd(activeForm));
                 }
                 catch (UDOException exception)
                 {

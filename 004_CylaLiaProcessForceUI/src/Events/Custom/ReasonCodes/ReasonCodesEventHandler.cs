@@ -35,9 +35,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ReasonCodes
                 if (string.IsNullOrEmpty(code)) { return; }
                 var rc = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.typeReasonCodes) as IReasonCode;
                 if (rc == null) { throw new System.NullReferenceException(); }
-                (rc as UIUDOBean).LoadFromForm(frm);
+                rc.LoadFromForm(frm);
                 rc.U_ReasonGroup = code;
-                (rc as UIUDOBean).LoadToForm(frm);
+                rc.LoadToForm(frm);
                 // Writing the group through code does not mark the form as changed, so OK mode is
                 // moved to update mode to enable saving.
                 if (frm.Mode == BoFormMode.fm_OK_MODE) { frm.Mode = BoFormMode.fm_UPDATE_MODE; }

@@ -25,10 +25,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ReasonGroups
                 }
                 try
                 {
-                    (document as UIUDOBean).LoadFromForm(form);
+                    document.LoadFromForm(form);
                     // The add goes ahead only when LoadToFormBeforeAdd returns true, because its
                     // result becomes the bubble flag.
-                    SetBubbleEvent((document as UIUDOBean).LoadToFormBeforeAdd(form));
+                    SetBubbleEvent(document.LoadToFormBeforeAdd(form));
                 }
                 catch (UDOException uex)
                 {

@@ -61,12 +61,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     menuEvent.CurrentForm.ActiveItem = "rscNamBox";
 
                     IResource rsc = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Resource);
-                    (rsc as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm, true);
+                    rsc.LoadFromForm(menuEvent.CurrentForm, true);
                     menuEvent.CurrentForm.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                     // Menu 1282 puts the form into a fresh mode; OnMenuClickBefore clears
                     // GrpNameDS and ORCL_DbCod for it, then the copied values are written back.
                     ConnectionHolder.Application.Menus.Item("1282").Activate();
-                    (rsc as API.Core.UIUDOBean).LoadToFormWithDuplicate(menuEvent.CurrentForm);
+                    rsc.LoadToFormWithDuplicate(menuEvent.CurrentForm);
                 }
                 finally
                 {
@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 try
                 {
                     IResource rsc = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Resource);
-                    (rsc as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                    rsc.LoadFromForm(menuEvent.CurrentForm);
                     var form = FormDispatcher.Dispatch("DORBEFEN_RCVW").LoadForm();
                     // The calendar is filled only when the dispatched form is the calendar view
                     // and the resource has a code; otherwise the opened form is left unfilled.
@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 try
                 {
                     IResource rsc = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Resource);
-                    (rsc as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                    rsc.LoadFromForm(menuEvent.CurrentForm);
                     // Without a resource code there is nothing to filter the costing lookup on, so
                     // the menu does nothing.
                     if (!string.IsNullOrEmpty(rsc.U_RscCode))

@@ -32,13 +32,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             // The resource read here is kept in a field for the after-add handler, which calls
             // AfterAdd on this same object whether or not the add succeeded.
             tempResourceUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource) as IResource;
-            (tempResourceUdo as UIUDOBean).LoadFromForm(form, true);
+            tempResourceUdo.LoadFromForm(form, true);
 
             try
             {
                 // The add goes ahead only when the check returns true, and any exception cancels
                 // it with its message.
-                SetBubbleEvent((tempResourceUdo as UIUDOBean).LoadToFormBeforeAdd(form));
+                SetBubbleEvent(tempResourceUdo.LoadToFormBeforeAdd(form));
             }
             catch (ResourceTimesNotValidException rEx)
             {
@@ -65,7 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             Form form = businessObjectInfo.CurrentForm;
             try
             {
-                (tempResourceUdo as UIUDOBean).AfterAdd(businessObjectInfo.ActionSuccess);
+                tempResourceUdo.AfterAdd(businessObjectInfo.ActionSuccess);
             }
             catch (Exception ex)
             {
@@ -107,13 +107,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             // same handler.
             tempForm = businessObjectInfo.CurrentForm;
             tempResourceUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource) as IResource;
-            (tempResourceUdo as UIUDOBean).LoadFromForm(tempForm, true);
+            tempResourceUdo.LoadFromForm(tempForm, true);
             (tempResourceUdo as global::CylaLia.ProcessForce.API.Documents.Resource.Resource).CorrectResourceGroup(tempForm);
             try
             {
                 // A false result cancels the update and shows the resource's own error
                 // description.
-                if (!(tempResourceUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempResourceUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     SetBubbleEvent(false, tempResourceUdo.ErrorDescription);
                 }
@@ -145,8 +145,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
         {
             try
             {
-                (tempResourceUdo as UIUDOBean).AfterUpdate(businessObjectInfo.ActionSuccess);
-                (tempResourceUdo as UIUDOBean).LoadToForm(tempForm);
+                tempResourceUdo.AfterUpdate(businessObjectInfo.ActionSuccess);
+                tempResourceUdo.LoadToForm(tempForm);
                 try
                 {
                     // Sets the Load data source to 3, creating it first when the form does not
@@ -178,7 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             try
             {
                 form.Freeze(true);
-                (tempResourceUdo as UIUDOBean).LoadFromForm(form);
+                tempResourceUdo.LoadFromForm(form);
 
                 // A resource that fails CanDelete cancels the delete and shows its own error
                 // description instead of an exception message.
@@ -213,7 +213,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
         {
             try
             {
-                (tempResourceUdo as UIUDOBean).AfterDelete(businessObjectInfo.ActionSuccess);
+                tempResourceUdo.AfterDelete(businessObjectInfo.ActionSuccess);
             }
             catch (Exception ex)
             {
@@ -226,7 +226,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
         {
             SAPbouiCOM.Form form = businessObjectInfo.CurrentForm;
             IResource obj = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource) as IResource;
-            (obj as UIUDOBean).LoadFromForm(form);
+            obj.LoadFromForm(form);
             // Outside view mode, a resource that cannot be deleted gets its code and type fields
             // locked, so a record still in use cannot be re-keyed or retyped.
             if (form.Mode != BoFormMode.fm_VIEW_MODE)
@@ -241,7 +241,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     form.Items.Item("RscTpCbx").SetAutoManagedAttribute(BoAutoManagedAttr.ama_Editable, 1, BoModeVisualBehavior.mvb_True);
                 }
             ResourceEventHandler.SetSubcontractingControls(businessObjectInfo.CurrentForm, false, false);
-            (obj as UIUDOBean).LoadToFormAfterLoad(form);
+            obj.LoadToFormAfterLoad(form);
             if (form.Mode != BoFormMode.fm_VIEW_MODE)
             {
                 // Loading fills the form and can flag it as changed, so the mode is put back to

@@ -54,11 +54,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                                 // Writing fields without loading first would overwrite the form
                                 // with an otherwise empty resource.
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
+                                oResourceType.LoadFromForm(oForm, true);
                                 (oResourceType).U_BinAbs = selected.GetValue("AbsEntry", 0);
                                 (oResourceType as API.Documents.Resource.Resource).BinCode = selected.GetValue("BinCode", 0);
 
-                                ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
+                                oResourceType.LoadToForm(oForm);
                                 // A record that has not been saved yet must stay in add mode so
                                 // saving still adds it. An existing record is switched to update
                                 // mode so the change is treated as pending.
@@ -83,11 +83,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
+                                oResourceType.LoadFromForm(oForm, true);
                                 (oResourceType).U_RBinAbs = selected.GetValue("AbsEntry", 0);
                                 (oResourceType as API.Documents.Resource.Resource).RBinCode = selected.GetValue("BinCode", 0);
 
-                                ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
+                                oResourceType.LoadToForm(oForm);
                                 if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                 {
 
@@ -107,12 +107,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
+                                oResourceType.LoadFromForm(oForm, true);
                                 (oResourceType).U_WhsCode = selected.GetValue("WhsCode", 0).ToString();
                                 (oResourceType).U_BinAbs = 0;
                                 (oResourceType as API.Documents.Resource.Resource).BinCode = "";
 
-                                ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
+                                oResourceType.LoadToForm(oForm);
                                 // The bin field is enabled only when a warehouse is set and that
                                 // warehouse is bin-enabled. An empty warehouse code always
                                 // disables it.
@@ -144,12 +144,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
+                                oResourceType.LoadFromForm(oForm, true);
                                 (oResourceType).U_RWhsCode = selected.GetValue("WhsCode", 0).ToString();
                                 (oResourceType).U_RBinAbs = 0;
                                 (oResourceType as API.Documents.Resource.Resource).RBinCode = "";
 
-                                ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
+                                oResourceType.LoadToForm(oForm);
                                 // The receiving bin field follows the same enable rule, checked
                                 // against the receiving warehouse.
                                 if (!string.IsNullOrEmpty(oResourceType.U_RWhsCode) && CylaLia.Core.DI.Tools.ItemUtils.CkeckBinEbabledWarehouse("", oResourceType.U_RWhsCode))
@@ -180,10 +180,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
+                                oResourceType.LoadFromForm(oForm, true);
                                 (oResourceType).U_Project = selected.GetValue("PrjCode", 0).ToString();
 
-                                ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
+                                oResourceType.LoadToForm(oForm);
 
                                 if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                 {
@@ -204,10 +204,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
+                                oResourceType.LoadFromForm(oForm, true);
                                 (oResourceType).U_OcrCode = selected.GetValue("OcrCode", 0).ToString();
 
-                                ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
+                                oResourceType.LoadToForm(oForm);
 
                                 if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                 {
@@ -227,10 +227,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
+                                oResourceType.LoadFromForm(oForm, true);
                                 (oResourceType).U_OcrCode2 = selected.GetValue("OcrCode", 0).ToString();
 
-                                ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
+                                oResourceType.LoadToForm(oForm);
 
                                 if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                 {
@@ -250,10 +250,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
+                                oResourceType.LoadFromForm(oForm, true);
                                 (oResourceType).U_OcrCode3 = selected.GetValue("OcrCode", 0).ToString();
 
-                                ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
+                                oResourceType.LoadToForm(oForm);
 
                                 if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                 {
@@ -273,10 +273,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
+                                oResourceType.LoadFromForm(oForm, true);
                                 (oResourceType).U_OcrCode4 = selected.GetValue("OcrCode", 0).ToString();
 
-                                ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
+                                oResourceType.LoadToForm(oForm);
 
                                 if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                 {
@@ -296,10 +296,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             try
                             {
                                 IResource oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Resource) as IResource);
-                                ((API.Core.UIUDOBean)oResourceType).LoadFromForm(oForm, true);
+                                oResourceType.LoadFromForm(oForm, true);
                                 (oResourceType).U_OcrCode5 = selected.GetValue("OcrCode", 0).ToString();
 
-                                ((API.Core.UIUDOBean)oResourceType).LoadToForm(oForm);
+                                oResourceType.LoadToForm(oForm);
 
                                 if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                 {
@@ -325,10 +325,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 
                             var oForm = itemEvent.CurrentForm;
                             var resource = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Resource) as IResource;
-                            ((UIUDOBean)resource).LoadFromForm(oForm, true);
+                            resource.LoadFromForm(oForm, true);
                             resource.U_RscGrpCode = codeValue;
                             ((API.Documents.Resource.Resource)resource).ResourceGroupName = nameValue;
-                            ((UIUDOBean)resource).LoadToForm(oForm);
+                            resource.LoadToForm(oForm);
                             // Same add-mode rule as the other branches, written as an early
                             // return: an unsaved record is not switched to update mode.
                             if (oForm.Mode == SAPbouiCOM.BoFormMode.fm_ADD_MODE)
@@ -350,14 +350,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             }
                             var oForm = itemEvent.CurrentForm;
                             var resource = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Resource) as IResource;
-                            ((UIUDOBean)resource).LoadFromForm(oForm, true);
+                            resource.LoadFromForm(oForm, true);
 
                             resource.U_VendorCode = code;
                             // The vendor name is set alongside the code so both form fields show
                             // the selection without another lookup.
                             resource.DS_VendorName = name;
 
-                            ((UIUDOBean)resource).LoadToForm(oForm);
+                            resource.LoadToForm(oForm);
                             if (oForm.Mode == SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                             {
                                 return;
@@ -377,10 +377,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                             }
                             var oForm = itemEvent.CurrentForm;
                             var resource = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Resource) as IResource;
-                            ((UIUDOBean)resource).LoadFromForm(oForm, true);
+                            resource.LoadFromForm(oForm, true);
                             resource.U_ItemCode = code;
                             resource.DS_ItemName = name;
-                            ((UIUDOBean)resource).LoadToForm(oForm);
+                            resource.LoadToForm(oForm);
                             if (oForm.Mode == SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                             {
                                 return;
@@ -396,7 +396,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 
                             var oForm = itemEvent.CurrentForm;
                             var oResourceType = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Resource) as IResource);
-                            ((UIUDOBean)oResourceType).LoadFromForm(oForm, true);
+                            oResourceType.LoadFromForm(oForm, true);
 
                             // itemEvent.Row is a 1-based grid row and property lines are 0-based,
                             // hence the "- 1". For example, Row 3 with three selections targets
@@ -454,7 +454,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                                 }
                             }
 
-                            (oResourceType as UIUDOBean).LoadToForm(oForm);
+                            oResourceType.LoadToForm(oForm);
 
                         }
 
@@ -469,7 +469,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                                 var oForm = itemEvent.CurrentForm;
 
                                 var oResourceType = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Resource) as IResource;
-                                (oResourceType as UIUDOBean).LoadFromForm(oForm, true);
+                                oResourceType.LoadFromForm(oForm, true);
 
                                 // Only the tool code of the clicked linked-tool line is replaced.
                                 // The line is 0-based, hence Row - 1.
@@ -477,7 +477,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                                 oResourceType.LinkedTools.U_LinkToolCode = keyValue;
 
 
-                                (oResourceType as UIUDOBean).LoadToForm(oForm);
+                                oResourceType.LoadToForm(oForm);
                                 if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                 {
                                     oForm.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -501,7 +501,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                                 var oForm = itemEvent.CurrentForm;
 
                                 var resource = API.Core.Factory.UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Resource) as IResource;
-                                (resource as UIUDOBean).LoadFromForm(oForm, true);
+                                resource.LoadFromForm(oForm, true);
 
                                 // Words are stored on the properties lines. The clicked row
                                 // selects which property gets the word code and name.
@@ -509,7 +509,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                                 resource.Properties.U_WordCode = keyValue;
                                 resource.Properties.WordName = valueMap;
 
-                                (resource as UIUDOBean).LoadToForm(oForm);
+                                resource.LoadToForm(oForm);
                                 if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE)
                                 {
                                     oForm.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;

@@ -25,7 +25,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 					currentForm.Freeze(true);
 					resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.fsResource_AR);
 					((object)resource as UIUDOBean).LoadFromForm(currentForm, true);
-					((IUDOChildBean)resource.Attachments).SetCurrentLine(itemEvent.Row - 1);
+					resource.Attachments.SetCurrentLine(itemEvent.Row - 1);
 					if (!string.IsNullOrEmpty(resource.Attachments.U_FullPath))
 					{
 						((object)resource as UIUDOBean).LoadToForm(currentForm);
@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 						// Reset first so a later double-click on a filled row is not treated as a
 						// file choice.
 						ResourceForm.IsFileDialogDisplayed = false;
-						((IUDOChildBean)resource.Attachments).SetCurrentLine(itemEvent.Row - 1);
+						resource.Attachments.SetCurrentLine(itemEvent.Row - 1);
 						if (!string.IsNullOrEmpty(resource.Attachments.U_FullPath))
 						{
 							string u_FullPath = resource.Attachments.U_FullPath;
@@ -73,7 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 					}
 					else
 					{
-						((IUDOChildBean)resource.Attachments).SetCurrentLine(itemEvent.Row - 1);
+						resource.Attachments.SetCurrentLine(itemEvent.Row - 1);
 					}
 					((object)resource as UIUDOBean).LoadToForm(currentForm);
 				}

@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 finally
                 {
                     // The form COM wrapper is released on every path, including the early returns.
-                    global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)form);
+                    global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
 
@@ -60,21 +60,21 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     // unfreezes it.
                     form.Freeze(true);
                     IResource document = UdoFactoryClass.CreateDocument("", ObjectTypes.Resource);
-                    ((UIUDOBean)document).LoadFromForm(form, true);
+                    document.LoadFromForm(form, true);
 
-                    ((IUDOChildBean)document.PlanningInformation).SetCurrentLine(itemEvent.Row - 1);
+                    document.PlanningInformation.SetCurrentLine(itemEvent.Row - 1);
 
 
                     // Changing the table invalidates the chosen field, so the field is cleared
                     // before the SQL variable is rebuilt from the new table.
                     document.PlanningInformation.U_Field = "";
                     document.PlanningInformation.SetSqlVariable();
-                    ((UIUDOBean)document).LoadToForm(form);
+                    document.LoadToForm(form);
                 }
                 finally
                 {
                     form.Freeze(false);
-                    global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)form);
+                    global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
 
             }
@@ -86,17 +86,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 
                     form.Freeze(true);
                     IResource document = UdoFactoryClass.CreateDocument("", ObjectTypes.Resource);
-                    ((UIUDOBean)document).LoadFromForm(form, true);
+                    document.LoadFromForm(form, true);
                     // Same rule as the planning table: a new warning table clears the warning
                     // field before its SQL variable is regenerated.
                     document.U_WarningField = "";
                     document.SetWarningSqlVariable();
-                    ((UIUDOBean)document).LoadToForm(form);
+                    document.LoadToForm(form);
                 }
                 finally
                 {
                     form.Freeze(false);
-                    global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)form);
+                    global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
                 }
             }
         }
@@ -132,7 +132,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 {
                 }
             }
-            global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)form);
+            global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
         }
 
         public override bool HandleEvent(ref PItemEvent itemEvent)
@@ -164,7 +164,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                         break;
                     }
             }
-            global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)form);
+            global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
         }
         private void SwitchPanel(ref PItemEvent itemEvent)
         {
@@ -245,7 +245,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             }
             finally
             {
-                global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject((object)form);
+                global::CylaLia.Core.DI.Tools.Memory.ReleaseComObject(form);
             }
         }
 
@@ -263,7 +263,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 {
                     // The first column of the first row is read with no EoF check; when several
                     // property rows share the same code, only the first one is used.
-                    string result = ctRecordset.Fields.Item((Object)0).Value.ToString();
+                    string result = ctRecordset.Fields.Item(0).Value.ToString();
                     return result;
                 }
             }
@@ -379,7 +379,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 
                 IResource sapObject = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource) as IResource;
 
-                ((UIUDOBean)sapObject).LoadFromForm(form, true);
+                sapObject.LoadFromForm(form, true);
 
                 SAPbouiCOM.Item resourceCountItem = items.Item("nbrres");
 
@@ -396,7 +396,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     // LoadToForm that follows when updateData is set.
                     sapObject.U_ResourceCount = 1;
                     if (updateData)
-                        ((UIUDOBean)sapObject).LoadToForm(form);
+                        sapObject.LoadToForm(form);
                 }
                 else
                 {
@@ -438,7 +438,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     sapObject.DS_VendorName = "";
                     sapObject.U_ItemCode = "";
                     sapObject.DS_ItemName = "";
-                    ((UIUDOBean)sapObject).LoadToForm(form);
+                    sapObject.LoadToForm(form);
                 }
             }
             catch (Exception ex)
@@ -485,7 +485,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 
                 IResource sapObject = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource) as IResource;
 
-                ((UIUDOBean)sapObject).LoadFromForm(form, true);
+                sapObject.LoadFromForm(form, true);
 
                 bool sibcontractor = isSibcontractor;
 
@@ -517,7 +517,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     sapObject.DS_VendorName = "";
                     sapObject.U_ItemCode = "";
                     sapObject.DS_ItemName = "";
-                    ((UIUDOBean)sapObject).LoadToForm(form);
+                    sapObject.LoadToForm(form);
                 }
 
             }

@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     // A copy of the resource, with any unsaved edits, is read from this form. That
                     // copy is handed to the child form under the key "Info".
                     IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource);
-                    (resource as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                    resource.LoadFromForm(itemEvent.CurrentForm);
                     ResourcePlanningInfoForm.Init(direct, resource);
                     FormDataHolder.SetResource(direct.UniqueID, "Info", resource);
                     // Records the parent form UID so the planning-info form can find the resource
@@ -95,8 +95,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 {
                     // Matrix rows are 1-based and child lines are 0-based, hence Row - 1.
                     IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource);
-                    (resource as UIUDOBean).LoadFromForm(form, true);
-                    (resource.PlanningInformation as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                    resource.LoadFromForm(form, true);
+                    resource.PlanningInformation.SetCurrentLine(itemEvent.Row - 1);
                     // The SQL query and the table/field choice exclude each other. Turning SQL on
                     // resets the table to resource storage and clears the field. Turning it off
                     // clears the query.
@@ -112,7 +112,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     // SetSqlVariable runs after the table, field or query change and before the
                     // data goes back to the form.
                     resource.PlanningInformation.SetSqlVariable();
-                    (resource as UIUDOBean).LoadToForm(form);
+                    resource.LoadToForm(form);
                     // false selects the planning-information columns. The warning settings use
                     // true.
                     ResourceFormTools.EnablePlanningInformationColumns(form, resource, false);
@@ -131,7 +131,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 try
                 {
                     IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource);
-                    (resource as UIUDOBean).LoadFromForm(form, true);
+                    resource.LoadFromForm(form, true);
                     // The warning settings follow the same either-or rule: SQL query, or table and
                     // field.
                     if (resource.U_IsWarnSqlEnabled == YesNoType.YS)
@@ -145,7 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     }
 
                     resource.SetWarningSqlVariable();
-                    (resource as UIUDOBean).LoadToForm(form);
+                    resource.LoadToForm(form);
                     ResourceFormTools.EnablePlanningInformationColumns(form, resource, true);
                 }
                 finally
@@ -177,7 +177,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             {
                 var form = itemEvent.CurrentForm;
                 IResource rsc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource);
-                (rsc as UIUDOBean).LoadFromForm(form);
+                rsc.LoadFromForm(form);
                 SetBubbleEvent(false);
                 // No resource group form is opened when the group code is empty. The group code
                 // box on the opened form is disabled.
@@ -191,7 +191,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             {
                 var form = itemEvent.CurrentForm;
                 IResource rsc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource);
-                (rsc as UIUDOBean).LoadFromForm(form);
+                rsc.LoadFromForm(form);
                 // In update mode the code is looked up in "@DORBEFEN_ORCL" from the calendar text
                 // box, so the value shown on screen is used. In other modes the code held by the
                 // resource is used.
@@ -242,7 +242,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             {
                 var form = itemEvent.CurrentForm;
                 IResource rsc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource);
-                (rsc as UIUDOBean).LoadFromForm(form);
+                rsc.LoadFromForm(form);
                 if (!string.IsNullOrEmpty(rsc.U_ResActCode))
                 {
                     FormOpener.OpenMasterDataForm("DORBEFEN_ORAC", rsc.U_ResActCode, ObjectTypes.IdResourceActivity);
@@ -255,7 +255,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             {
                 Form form = itemEvent.CurrentForm;
                 IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource);
-                (resource as UIUDOBean).LoadFromForm(form);
+                resource.LoadFromForm(form);
                 Matrix attachmentMatrix = form.Items.Item("rscAttMtx").Specific as Matrix;
                 // Double-clicking the path cell on the row after the last attachment starts
                 // browsing for a new file. isDisplayAttachment is cleared first so the matrix
@@ -263,24 +263,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 isDisplayAttachment = false;
                 // Count is 0-based, so as a 1-based matrix row it points just past the last
                 // attachment line, the empty row for a new entry.
-                attachmentMatrix.SetCellFocus((resource.Attachments as IUDOChildBean).Count, 5);
-                attachmentMatrix.Columns.Item(5).Cells.Item((resource.Attachments as IUDOChildBean).Count).Click(BoCellClickType.ct_Double);
+                attachmentMatrix.SetCellFocus(resource.Attachments.Count, 5);
+                attachmentMatrix.Columns.Item(5).Cells.Item(resource.Attachments.Count).Click(BoCellClickType.ct_Double);
                 return;
             }
             if (itemEvent.ItemUID == "AttDspBtn")
             {
                 Form form = itemEvent.CurrentForm;
                 IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource);
-                (resource as UIUDOBean).LoadFromForm(form);
+                resource.LoadFromForm(form);
                 // GetSelectedRow returns -1 when no row is selected. A row past the attachment
                 // lines is also ignored.
                 int rowID = GetSelectedRow(form, "rscAttMtx");
                 if (rowID != -1)
                 {
 
-                    if (rowID - 1 < (resource.Attachments as IUDOChildBean).Count)
+                    if (rowID - 1 < resource.Attachments.Count)
                     {
-                        (resource.Attachments as IUDOChildBean).SetCurrentLine(rowID - 1);
+                        resource.Attachments.SetCurrentLine(rowID - 1);
                         if (!string.IsNullOrEmpty(resource.Attachments.U_FullPath))
                         {
                             Matrix attachmentMatrix = form.Items.Item("rscAttMtx").Specific as Matrix;
@@ -302,19 +302,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     // unfreeze in finally runs even after the early return.
                     form.Freeze(true);
                     IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource);
-                    (resource as UIUDOBean).LoadFromForm(form, true);
+                    resource.LoadFromForm(form, true);
                     int rowID = GetSelectedRow(form, "rscAttMtx");
                     if (rowID != -1)
                     {
 
-                        if (rowID - 1 < (resource.Attachments as IUDOChildBean).Count)
+                        if (rowID - 1 < resource.Attachments.Count)
                         {
-                            (resource.Attachments as IUDOChildBean).SetCurrentLine(rowID - 1);
+                            resource.Attachments.SetCurrentLine(rowID - 1);
                             // Only rows that have a path are deleted.
                             if (!string.IsNullOrEmpty(resource.Attachments.U_Path))
                             {
-                                (resource.Attachments as IUDOChildBean).DelRowAtPos(rowID - 1);
-                                (resource as UIUDOBean).LoadToForm(form);
+                                resource.Attachments.DelRowAtPos(rowID - 1);
+                                resource.LoadToForm(form);
                             }
                         }
                     }
@@ -363,8 +363,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             {
                 // Matrix rows are 1-based, so Row - 1 selects the matching linked-tool line.
                 var rsc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource) as IResource;
-                (rsc as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
-                (rsc.LinkedTools as IUDOChildBean).SetCurrentLine(itemEvent.Row - 1);
+                rsc.LoadFromForm(itemEvent.CurrentForm);
+                rsc.LinkedTools.SetCurrentLine(itemEvent.Row - 1);
                 var rsc_code = QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_ORSC", "Code", "U_RscCode", rsc.LinkedTools.U_LinkToolCode);
                 FormOpener.OpenMasterDataForm("DORBEFEN_12", rsc_code, ObjectTypes.IdResource);
                 SetBubbleEvent(false);
@@ -396,14 +396,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             { 
                 form.Freeze(true);
                 var rsc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IdResource) as IResource;
-                (rsc as UIUDOBean).LoadFromForm(form, true);
+                rsc.LoadFromForm(form, true);
                 // The resource count is forced to at least 1. A count of 0 or less becomes 1
                 // before the data goes back to the form.
                 if (rsc.U_ResourceCount <= 0)
                 {
                     rsc.U_ResourceCount = 1;
                 }
-                (rsc as UIUDOBean).LoadToForm(form);
+                rsc.LoadToForm(form);
                 // Planning-information columns use false, and the warning SQL items use true.
                 if (itemEvent.ItemUID == "DORBEFEN_RSC3")
                 {

@@ -50,7 +50,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
         private IResource GetResourceUdo(Form form)
         {
             IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource) as IResource;
-            (resource as UIUDOBean).LoadFromForm(form, new[] { "header" });
+            resource.LoadFromForm(form, new[] { "header" });
             return resource;
         }
 
@@ -145,7 +145,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 {
                     IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource) as IResource;
                     Form form = itemEvent.CurrentForm;
-                    (resource as UIUDOBean).LoadFromForm(form);
+                    resource.LoadFromForm(form);
                     resource.Properties.SetCurrentLine(itemEvent.Row - 1);
                     string propCode = resource.Properties.U_PrpCode;
                     List<string> conditions = new List<string>();
@@ -164,7 +164,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 {
                     IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource) as IResource;
                     Form form = itemEvent.CurrentForm;
-                    (resource as UIUDOBean).LoadFromForm(form);
+                    resource.LoadFromForm(form);
                     // Tools already linked are excluded from the selector query, so the same tool
                     // cannot be linked twice.
                     List<string> excludedTools = resource.LinkedTools.Select(a => a.U_LinkToolCode).ToList();
@@ -189,7 +189,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     try
                     {
                         IResource resource = UdoFactoryClass.CreateDocument("", ObjectTypes.Resource);
-                        (resource as UIUDOBean).LoadFromForm(form);
+                        resource.LoadFromForm(form);
                         // Which table the fields come from depends on the planning row being
                         // edited. The row is 1-based, hence the minus one.
                         resource.PlanningInformation.SetCurrentLine(cfl.Row - 1);
@@ -228,7 +228,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     try
                     {
                         IResource resource = UdoFactoryClass.CreateDocument("", ObjectTypes.Resource);
-                        (resource as UIUDOBean).LoadFromForm(form);
+                        resource.LoadFromForm(form);
 
                         // The warning picker uses the header warning table rather than a row, but
                         // it fills the same "PlanInfo" data table as the planning picker.
@@ -303,7 +303,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     Form form = ConnectionHolder.Application.Forms.Item(FormUID);
                     form.Freeze(true);
                     IResource resource = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource);
-                    (resource as UIUDOBean).LoadFromForm(form, true);
+                    resource.LoadFromForm(form, true);
                     try
                     {
 
@@ -331,7 +331,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     }
                     finally
                     {
-                        (resource as UIUDOBean).LoadToForm(form);
+                        resource.LoadToForm(form);
                         // Values set through code do not switch the form out of OK mode on their
                         // own, so update mode is forced here; without it the picked tools could
                         // not be saved.
@@ -350,7 +350,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     {
                         form.Freeze(true);
                         IResource resource = UdoFactoryClass.CreateDocument("", ObjectTypes.Resource);
-                        (resource as UIUDOBean).LoadFromForm(form, true);
+                        resource.LoadFromForm(form, true);
                         resource.PlanningInformation.SetCurrentLine(evargs.Row - 1);
 
                         // Only single selection is allowed for this picker, so only the first
@@ -359,7 +359,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                         // The SQL variable is derived from the chosen field, so it has to be set
                         // after U_Field and before the values are written back to the form.
                         resource.PlanningInformation.SetSqlVariable();
-                        (resource as UIUDOBean).LoadToForm(form);
+                        resource.LoadToForm(form);
                         if (form.Mode == BoFormMode.fm_OK_MODE) form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                     finally
@@ -377,11 +377,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                     {
                         form.Freeze(true);
                         IResource resource = UdoFactoryClass.CreateDocument("", ObjectTypes.Resource);
-                        (resource as UIUDOBean).LoadFromForm(form, true);
+                        resource.LoadFromForm(form, true);
                         
                         resource.U_WarningField = evargs.Values[evargs.Values.Keys[0]]["FieldId"].ToString();
                         resource.SetWarningSqlVariable();
-                        (resource as UIUDOBean).LoadToForm(form);
+                        resource.LoadToForm(form);
                         if (form.Mode == BoFormMode.fm_OK_MODE) form.Mode = BoFormMode.fm_UPDATE_MODE;
                     }
                     finally

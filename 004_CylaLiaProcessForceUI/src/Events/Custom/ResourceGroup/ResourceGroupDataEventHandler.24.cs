@@ -25,12 +25,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 UDT.Form form = businessObjectInfo.CurrentForm;
                 IResourceGroup resourceGroup = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.btResourceGroup)
                     as IResourceGroup;
-                ((resourceGroup as API.Core.UIUDOBean)).LoadFromForm(form);
+                resourceGroup.LoadFromForm(form);
                 try
                 {
                     // The bean's before-add result decides whether the add goes ahead; a false
                     // result cancels it.
-                    SetBubbleEvent(((resourceGroup as API.Core.UIUDOBean)).LoadToFormBeforeAdd(form));
+                    SetBubbleEvent(resourceGroup.LoadToFormBeforeAdd(form));
                 }
                 catch (Exception ex)
                 {
@@ -57,12 +57,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 UDT.Form form = businessObjectInfo.CurrentForm;
                 IResourceGroup resourceGroup = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.btResourceGroup)
                     as IResourceGroup;
-                ((resourceGroup as API.Core.UIUDOBean)).LoadFromForm(form);
+                resourceGroup.LoadFromForm(form);
                 try
                 {
                     // The bean's before-update result decides whether the update goes ahead; a
                     // false result cancels it.
-                    SetBubbleEvent(((resourceGroup as API.Core.UIUDOBean)).LoadToFormBeforeUpdate(form));
+                    SetBubbleEvent(resourceGroup.LoadToFormBeforeUpdate(form));
                 }
                 catch (Exception ex)
                 {
@@ -94,7 +94,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                     // Freeze before loading so the form does not redraw while the bean reads it;
                     // the finally block always unfreezes, even when loading or CanDelete throws.
                     form.Freeze(true);
-                    ((resourceGroup as API.Core.UIUDOBean)).LoadFromForm(form);
+                    resourceGroup.LoadFromForm(form);
                     if (resourceGroup.CanDelete() == false)
                     {
                         // Cancels the delete and shows the bean's own reason; when CanDelete is
@@ -127,8 +127,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 IResourceGroup obj = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.btResourceGroup) 
                     as IResourceGroup;
 
-                ((obj as API.Core.UIUDOBean)).LoadFromForm(form);
-                ((obj as API.Core.UIUDOBean)).LoadToForm(form);
+                obj.LoadFromForm(form);
+                obj.LoadToForm(form);
 
                 // The code field stays editable only while the group can still be deleted, so a
                 // code in use cannot be renamed.

@@ -158,7 +158,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcePlanningInfo
                         // settings and is then written back into the parent form.
                         IResource Info = FormDataHolder.GetResource(itemEvent.FormUID, "Info") as CylaLia.ProcessForce.API.Documents.Resource.IResource;
                         ResourcePlanningInfoForm.Save(itemEvent.CurrentForm, Info);
-                        (Info as API.Core.UIUDOBean).LoadToForm(parentForm);
+                        Info.LoadToForm(parentForm);
                         // The parent is put into update mode so that its own save stores the
                         // changed resource.
                         parentForm.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;

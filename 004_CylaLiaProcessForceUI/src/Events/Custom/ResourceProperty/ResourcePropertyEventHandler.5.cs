@@ -69,9 +69,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                     // the resource code changes.
                     var resProp = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourceProperty)
                         as IResourceProperty;
-                    (resProp as CylaLia.ProcessForce.API.Core.UIUDOBean)
+                    resProp
                         .LoadFromForm(itemEvent.CurrentForm, true);
-                    (resProp as CylaLia.ProcessForce.API.Core.UIUDOBean)
+                    resProp
                         .LoadToForm(itemEvent.CurrentForm);
                 }
             }
@@ -91,7 +91,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 {
                     var resProp = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourceProperty)
                         as IResourceProperty;
-                    (resProp as CylaLia.ProcessForce.API.Core.UIUDOBean)
+                    resProp
                         .LoadFromForm(itemEvent.CurrentForm);
                     // Row is one-based in the event and zero-based in the line collection.
                     resProp.Words.SetCurrentLine(itemEvent.Row - 1);
@@ -128,7 +128,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                     {
                         var resProp = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourceProperty)
                         as IResourceProperty;
-                        (resProp as CylaLia.ProcessForce.API.Core.UIUDOBean)
+                        resProp
                         .LoadFromForm(itemEvent.CurrentForm, true);
                         // The first picked word overwrites the clicked row and each further word
                         // appends a new line, so picking 3 words on row 5 fills row 5 and adds two
@@ -156,7 +156,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                             }
                         }
                        
-                        (resProp as CylaLia.ProcessForce.API.Core.UIUDOBean)
+                        resProp
                         .LoadToForm(itemEvent.CurrentForm);
                     }
                 }

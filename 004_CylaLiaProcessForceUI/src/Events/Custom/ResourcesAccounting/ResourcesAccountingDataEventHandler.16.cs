@@ -30,8 +30,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
             {
                 form.Freeze(true);
                 IResourcesAccounting resAcc = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourcesAccounting) as IResourcesAccounting;
-                (resAcc as UIUDOBean).LoadFromForm(form);
-                if (!(resAcc as UIUDOBean).LoadToFormBeforeAdd(form))
+                resAcc.LoadFromForm(form);
+                if (!resAcc.LoadToFormBeforeAdd(form))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", resAcc.ErrorDescription);
                     // Returning false from the before-add check cancels the add, and the error
@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                 Grid resAcctGrid = form.Items.Item("rscAcct").Specific as Grid;
                 // Only the property list of the Accounts type is needed, so a fresh empty document
                 // is created just to reach that type by reflection.
-                var props = ((object)(UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourcesAccounting) as IResourcesAccounting).Accounts).GetType().GetProperties();
+                var props = (UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourcesAccounting) as IResourcesAccounting).Accounts.GetType().GetProperties();
                 int accountsCount = GetAccountsCount(props);
                 DataTable userDataSource = resAcctGrid.DataTable;
                 // One grid row is added per counted account property, and row i then gets the
@@ -117,8 +117,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
                 // The loaded object is kept in a field so that OnFormDataUpdateAfter can write the
                 // same values back to the form once the update has run.
                 tempUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourcesAccounting) as IResourcesAccounting;
-                (tempUdo as UIUDOBean).LoadFromForm(form);
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(form))
+                tempUdo.LoadFromForm(form);
+                if (!tempUdo.LoadToFormBeforeUpdate(form))
                 {
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
@@ -142,7 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
             form.Freeze(true);
             try
             {
-                (tempUdo as UIUDOBean).LoadToForm(form);
+                tempUdo.LoadToForm(form);
                 form.Freeze(false);
             }
             catch (Exception exc)
@@ -164,7 +164,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
             {
                 form.Freeze(true);
                 IResourcesAccounting resAcc = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourcesAccounting) as IResourcesAccounting;
-                (resAcc as UIUDOBean).LoadFromForm(form);
+                resAcc.LoadFromForm(form);
                 // A delete is blocked when the document refuses it; its ErrorDescription explains
                 // why.
                 if (!resAcc.CanDelete())
@@ -209,8 +209,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcesAccounting
             {
                 form.Freeze(true);
                 IResourcesAccounting resAcc = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.ResourcesAccounting) as IResourcesAccounting;
-                (resAcc as UIUDOBean).LoadFromForm(form, "header");
-                (resAcc as UIUDOBean).LoadToForm(form);
+                resAcc.LoadFromForm(form, "header");
+                resAcc.LoadToForm(form);
                 // View mode is preserved; any other mode becomes OK mode, so the freshly loaded
                 // record does not count as modified.
                 if (form.Mode != BoFormMode.fm_VIEW_MODE)

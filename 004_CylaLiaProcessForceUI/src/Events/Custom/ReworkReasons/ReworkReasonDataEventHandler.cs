@@ -39,8 +39,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ReworkReasons
                     // display fields are refreshed after the load.
                     var reasonCodeUdoBean = Factory.UdoFactoryClass
                                                     .CreateDocument(string.Empty, ObjectTypes.ReworkReason) as IReworkReason;
-                    (reasonCodeUdoBean as UIUDOBean).LoadFromForm(form);
-                    (reasonCodeUdoBean as UIUDOBean).LoadToFormAfterLoad(form);
+                    reasonCodeUdoBean.LoadFromForm(form);
+                    reasonCodeUdoBean.LoadToFormAfterLoad(form);
                 }
             }
             catch (System.Exception e)

@@ -36,11 +36,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ReworkReasons
                     // changes only the group code and name.
                     var reasonCodeUdo = Factory.UdoFactoryClass
                                                 .CreateDocument(string.Empty, ObjectTypes.ReworkReason) as IReworkReason;
-                    (reasonCodeUdo as UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                    reasonCodeUdo.LoadFromForm(itemEvent.CurrentForm);
                     // The code goes to the stored field; the name is shown for display.
                     reasonCodeUdo.U_ReasonGroup = groupCode;
                     reasonCodeUdo.GroupName = groupName;
-                    (reasonCodeUdo as UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                    reasonCodeUdo.LoadToForm(itemEvent.CurrentForm);
                 }
             }
             catch (System.Exception e)

@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                         // A fresh routing object is filled from the form, so rows the user edited
                         // but has not saved are kept before a row is inserted or removed.
                         IRouting ParentObject = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
-                        (ParentObject as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                        ParentObject.LoadFromForm(menuEvent.CurrentForm);
                         if (contextMenuEventType == MatrixContextMenuManager.ContextMenuEventType.AddRow)
                         {
                             // Adding on the last, blank row is ignored because that row already
@@ -73,7 +73,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                                 // clicked row.
                                 ParentObject.Operations.AddRowAtPos(matrixRowNo - 1);
                                 ParentObject.Operations.SetCurrentLine(matrixRowNo - 1);
-                                (ParentObject as API.Core.UIUDOBean).LoadToForm(menuEvent.CurrentForm);
+                                ParentObject.LoadToForm(menuEvent.CurrentForm);
                                 // In add mode the form must stay in add mode, so it is only
                                 // switched to update mode for an existing routing.
                                 if (menuEvent.CurrentForm.Mode != BoFormMode.fm_ADD_MODE)
@@ -88,13 +88,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                             // so the reload does not drop grid edits.
                             RoutingEventHandler.SaveAllGridsToDBDataSource(menuEvent.CurrentForm, true);
                             ParentObject = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
-                            (ParentObject as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                            ParentObject.LoadFromForm(menuEvent.CurrentForm);
                             // Row 0 or the trailing blank row is never deleted. For row 3 of 5,
                             // index 2 is removed.
                             if ((matrixRowNo - 1) >= 0 && matrixRowNo != ParentObject.Operations.Count)
                             {
                                 ParentObject.Operations.DelRowAtPos(matrixRowNo - 1);
-                                (ParentObject as API.Core.UIUDOBean).LoadToForm(menuEvent.CurrentForm);
+                                ParentObject.LoadToForm(menuEvent.CurrentForm);
                                 if (menuEvent.CurrentForm.Mode != BoFormMode.fm_ADD_MODE)
                                 {
                                     RoutingEventHandler.SetUpdateFormModeHelper(menuEvent.CurrentForm);
@@ -113,7 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                         List<string> columnsToSkip = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode"};
                         DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDT, oprPrpDBDS, columnsToSkip, "");
                         IRouting ParentObject = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
-                        (ParentObject as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                        ParentObject.LoadFromForm(menuEvent.CurrentForm);
                         if (contextMenuEventType == MatrixContextMenuManager.ContextMenuEventType.AddRow)
                         {
                             // The last data table row is the blank entry row, so adding is allowed
@@ -140,7 +140,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                                     ParentObject.OperationProperties.U_RtgOprCode = operationCode;
                                     ParentObject.OperationProperties.U_PrpConType = API.Enumerators.ConditionType.Optional;
 
-                                    (ParentObject as API.Core.UIUDOBean).LoadToForm(menuEvent.CurrentForm);
+                                    ParentObject.LoadToForm(menuEvent.CurrentForm);
                                     // The property grid shows only the selected operation's
                                     // properties. After a reload it is rebuilt from the operation row
                                     // that is still selected.
@@ -165,7 +165,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                                 if (operationPropertyRowNo != -1)
                                 {
                                     ParentObject.OperationProperties.DelRowAtPos(operationPropertyRowNo);
-                                    (ParentObject as API.Core.UIUDOBean).LoadToForm(menuEvent.CurrentForm);
+                                    ParentObject.LoadToForm(menuEvent.CurrentForm);
                                     RestoreOperationPropertiesWindow(menuEvent.CurrentForm);
                                     if (menuEvent.CurrentForm.Mode != BoFormMode.fm_ADD_MODE)
                                     {
@@ -178,7 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                     else if (matrixUid == "rtgRscGrd")
                     {
                         IRouting ParentObject = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
-                        (ParentObject as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                        ParentObject.LoadFromForm(menuEvent.CurrentForm);
                         DataTable oprRscDT = menuEvent.CurrentForm.DataSources.DataTables.Item("OprRscDT");
                         if (contextMenuEventType == MatrixContextMenuManager.ContextMenuEventType.AddRow)
                         {
@@ -261,7 +261,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                     else if (matrixUid == "rtgRPrGrd")
                     {
                         IRouting ParentObject = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as API.Documents.Routing.IRouting;
-                        (ParentObject as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                        ParentObject.LoadFromForm(menuEvent.CurrentForm);
                         DataTable oprRPrDT = menuEvent.CurrentForm.DataSources.DataTables.Item("OprRPrDT");
 
                         if (contextMenuEventType == MatrixContextMenuManager.ContextMenuEventType.AddRow)
@@ -367,7 +367,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                         caller.Freeze(true);
                         IRouting Rtg = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
                         RoutingOperationRelationManager manager = new RoutingOperationRelationManager();
-                        (Rtg as API.Core.UIUDOBean).LoadFromForm(menuEvent.CurrentForm, true);
+                        Rtg.LoadFromForm(menuEvent.CurrentForm, true);
 
                         string x = menuEvent.MenuUID.Replace("_RTGOPERReL", "");
                         int index = 1;
@@ -401,13 +401,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                         // comes from the record that is currently open.
                         form.Freeze(true);
                         var Rtg = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
-                        (Rtg as API.Core.UIUDOBean).LoadFromForm(form,true);
+                        Rtg.LoadFromForm(form,true);
                         // The form is forced to OK mode, so menu 1282 switches it to a new record
                         // without prompting about unsaved changes. The captured data is then
                         // written into that new record.
                         form.Mode = SAPbouiCOM.BoFormMode.fm_OK_MODE;
                         ConnectionHolder.Application.Menus.Item("1282").Activate();
-                        (Rtg as API.Core.UIUDOBean).LoadToFormWithDuplicate(form);
+                        Rtg.LoadToFormWithDuplicate(form);
                     }
                     finally
                     {

@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         /// </summary>
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {
-            ChooseFromListEvent oCFLEvento = (ChooseFromListEvent)itemEvent.CFL_Event;
+            ChooseFromListEvent oCFLEvento = itemEvent.CFL_Event;
 
             // A cancelled selection arrives with no selected objects, so nothing is changed and
             // the form is never frozen.
@@ -82,7 +82,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                             int oprRscCodeValue = dt.GetValue("U_RtgOprRscCode", grid.GetDataTableRowIndex(oCFLEvento.Row));
                             string prpCodeValue = dt.GetValue("U_PrpCode", grid.GetDataTableRowIndex(oCFLEvento.Row));
 
-                            ((UIUDOBean)routing).LoadFromForm(oForm);
+                            routing.LoadFromForm(oForm);
 
                             var selectedWords = oCFLEvento.SelectedObjects;
                             itemEvent.CurrentForm.Freeze(true);
@@ -132,7 +132,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                             string prpCodeValue = dtPr.GetValue("U_PrpCode", gridPr.GetDataTableRowIndex(oCFLEvento.Row));
 
 
-                            ((UIUDOBean)routing).LoadFromForm(oForm);
+                            routing.LoadFromForm(oForm);
 
                             var valuesFromDocDT2 = oCFLEvento.SelectedObjects;
                             itemEvent.CurrentForm.Freeze(true);
@@ -221,7 +221,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 
                             var cflData = oCFLEvento.SelectedObjects;
 
-                            ((UIUDOBean)routing).LoadFromForm(oForm);
+                            routing.LoadFromForm(oForm);
                             // The first selected code overwrites the operation on the clicked row,
                             // and every further code appends a new operation line. For example,
                             // picking 3 operations on row 2 replaces line index 1 and adds two
@@ -230,11 +230,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                             {
                                 if (i == 0)
                                 {
-                                    ((IUDOChildBean)routing.Operations).SetCurrentLine(oCFLEvento.Row - 1);
+                                    routing.Operations.SetCurrentLine(oCFLEvento.Row - 1);
                                 }
                                 else
                                 {
-                                    ((IUDOChildBean)routing.Operations).Add();
+                                    routing.Operations.Add();
                                 }
 
                                 var operationCode = cflData.GetValue("U_OprCode", i);
@@ -244,7 +244,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                                 routing.Operations.U_OprCode = operationCode;
                             }
 
-                            ((UIUDOBean)routing).LoadToForm(oForm);
+                            routing.LoadToForm(oForm);
                             if (oForm.Mode != BoFormMode.fm_ADD_MODE)
                                 SetUpdateFormModeHelper(oForm);
 
@@ -256,12 +256,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                     #region  CFL_PROTOCOL_NO
                     case "CFL_PROTOCOL_NO":
                         {
-                            ((UIUDOBean)routing).LoadFromForm(oForm);
-                            ((IUDOChildBean)routing.Operations).SetCurrentLine(oCFLEvento.Row - 1);
+                            routing.LoadFromForm(oForm);
+                            routing.Operations.SetCurrentLine(oCFLEvento.Row - 1);
                             // Only the first selected protocol is used, even if the list returned
                             // several.
                             routing.Operations.U_TestProtocolNo = oCFLEvento.SelectedObjects.GetValue("U_TestPrclCode", 0);
-                            ((UIUDOBean)routing).LoadToForm(oForm);
+                            routing.LoadToForm(oForm);
 
                             if (oForm.Mode != BoFormMode.fm_ADD_MODE)
                                 SetUpdateFormModeHelper(oForm);
@@ -302,7 +302,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                                 isChanged = true;
                             }
 
-                            ((UIUDOBean)routing).LoadFromForm(oForm);
+                            routing.LoadFromForm(oForm);
 
                             for (int i = 0; i < oCFLEvento.SelectedObjects.Rows.Count; i++)
                             {
@@ -317,13 +317,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                                 }
                                 else if (i > 0 & isChanged)
                                 {
-                                    ((IUDOChildBean)routing.OperationProperties).Add();
+                                    routing.OperationProperties.Add();
                                     routing.OperationProperties.U_RtgOprCode = currentRtgOprCode;
                                     routing.OperationProperties.U_PrpCode = oCFLEvento.SelectedObjects.GetValue("U_OprPrpCode", i);
                                 }
 
                             }
-                            ((UIUDOBean)routing).LoadToForm(oForm);
+                            routing.LoadToForm(oForm);
                             Dictionary<string, string> pars = new Dictionary<string, string>();
                             pars.Add("U_RtgOprCode", currentRtgOprCode.ToString());
 
@@ -378,7 +378,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                                 isChanged = true;
                             }
 
-                            ((UIUDOBean)routing).LoadFromForm(oForm);
+                            routing.LoadFromForm(oForm);
 
 
 
@@ -413,7 +413,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                                         }
                                         else
                                         {
-                                            ((IUDOChildBean)routing.OperationResources).SetCurrentLine(itemEvent.Row);
+                                            routing.OperationResources.SetCurrentLine(itemEvent.Row);
                                             routing.OperationResources.U_RtgOprCode = rtgOprCode;
                                             routing.OperationResources.U_RtgOprRscCode = rtgOprRsc;
                                             routing.OperationResources.U_RscCode = oCFLEvento.SelectedObjects.GetValue("U_RscCode", i);
@@ -422,7 +422,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 
                                     else if (i > 0 & isChanged)
                                     {
-                                        ((IUDOChildBean)routing.OperationResources).Add();
+                                        routing.OperationResources.Add();
                                         routing.OperationResources.U_RtgOprCode = rtgOprCode;
                                         routing.OperationResources.U_RtgOprRscCode = rtgOprRsc;
                                         routing.OperationResources.U_RscCode = oCFLEvento.SelectedObjects.GetValue("U_RscCode", i);
@@ -488,7 +488,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                                 isChanged = true;
                             }
 
-                            ((UIUDOBean)routing).LoadFromForm(oForm);
+                            routing.LoadFromForm(oForm);
 
 
 
@@ -509,7 +509,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                                 else if (i > 0 & isChanged)
                                 {
 
-                                    ((IUDOChildBean)routing.OperationResourceProperties).Add();
+                                    routing.OperationResourceProperties.Add();
 
                                     routing.OperationResourceProperties.U_RtgOprCode = _rtgOprCode;
                                     routing.OperationResourceProperties.U_RtgOprRscCode = _rtgOprRscCode;
@@ -545,10 +545,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                         {
                             // Only the first selected operation becomes the overlay code.
                             string OprOverlayCode = oCFLEvento.SelectedObjects.GetValue("U_OprCode", 0);
-                            ((UIUDOBean)routing).LoadFromForm(oForm);
-                            ((IUDOChildBean)routing.Operations).SetCurrentLine(oCFLEvento.Row - 1);
+                            routing.LoadFromForm(oForm);
+                            routing.Operations.SetCurrentLine(oCFLEvento.Row - 1);
                             routing.Operations.U_OprOverlayCode = OprOverlayCode;
-                            ((UIUDOBean)routing).LoadToForm(oForm);
+                            routing.LoadToForm(oForm);
 
                             if (oForm.Mode != BoFormMode.fm_ADD_MODE)
                                 SetUpdateFormModeHelper(oForm);

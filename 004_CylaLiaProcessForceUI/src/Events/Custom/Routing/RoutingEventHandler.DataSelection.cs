@@ -41,7 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                     oform.Freeze(true);
                     (oform.Items.Item(evargs.ItemUID).Specific as Matrix).SelectRow(evargs.Row, true, false);
                     IRouting bean = (IRouting)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.etRouting);
-                    (bean as UIUDOBean).LoadFromForm(oform, "rtgOprMtx");
+                    bean.LoadFromForm(oform, "rtgOprMtx");
                     // Grid rows are 1-based and bean lines 0-based, so grid row 3 maps to line 2;
                     // line 74 uses the same offset.
                     bean.Operations.SetCurrentLine(evargs.Row - 1);
@@ -52,7 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                             bean.Operations.U_OprOverlayId = (int)evargs.Values.First().Value["U_LineNum"];
                             break;
                     }
-                    (bean as UIUDOBean).LoadToForm(oform, "rtgOprMtx");
+                    bean.LoadToForm(oform, "rtgOprMtx");
                 }
                 finally
                 {
@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                 oform.Freeze(true);
 
                 IRouting bean = (IRouting)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.etRouting);
-                (bean as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(oform, "rtgOprMtx");
+                bean.LoadFromForm(oform, "rtgOprMtx");
                 SAPbouiCOM.DataTable t = oform.DataSources.DataTables.Item("OperOverlay");
                 // Rows from an earlier opening are removed before refilling.
                 t.Rows.Clear();

@@ -68,7 +68,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                     // their routing and operation keys.
                     DataTableDbDataSourceTools.CopyDataTableToDBDataSource(origDataTable, scrDataSource, fieldsToCopy);
 
-                    (rtg as UIUDOBean).LoadFromForm(ConnectionHolder.Application.Forms.Item(ParentForm));
+                    rtg.LoadFromForm(ConnectionHolder.Application.Forms.Item(ParentForm));
                     Grid grid = resfrm.Items.Item("rtgRscGrd").Specific as Grid;
 
                     // The grid may be sorted, so the screen row is mapped to its data-table row
@@ -111,7 +111,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             if (itemEvent.ColUID == "oprCodCol" || itemEvent.ColUID == "oprNamCol")
             {
                 IRouting rtg = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
-                (rtg as UIUDOBean).LoadFromForm(mainForm);
+                rtg.LoadFromForm(mainForm);
 
                 var matrix = mainForm.Items.Item("rtgOprMtx").Specific as Matrix;
                 var oprCodCol = matrix.Columns.Item("oprCodCol");
@@ -204,8 +204,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                 if (frm.Mode == BoFormMode.fm_ADD_MODE)
                 {
                     IRouting rtg = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Routing) as IRouting;
-                    (rtg as UIUDOBean).LoadFromForm(frm);
-                    (rtg as UIUDOBean).LoadToForm(frm);
+                    rtg.LoadFromForm(frm);
+                    rtg.LoadToForm(frm);
                 }
 
                 // Editing the distribution code column clears the separate distribution codes

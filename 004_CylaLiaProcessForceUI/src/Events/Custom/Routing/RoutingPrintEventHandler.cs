@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                 // Any failure while creating the routing, loading it from the form or reading its
                 // code cancels the print by setting BubbleEvent to false instead of throwing.
                 routing = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.OperationRouting)) as CylaLia.ProcessForce.API.Documents.Routing.IRouting;
-                (routing as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(activeForm);
+                routing.LoadFromForm(activeForm);
                 // The routing code read from the open screen becomes the print key, so printing
                 // targets the routing on screen.
                 eventInfo.LayoutKey = routing.Code;

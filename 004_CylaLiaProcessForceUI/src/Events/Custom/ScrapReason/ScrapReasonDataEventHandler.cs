@@ -45,8 +45,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ScrapReason
                 // unfreezes, even on failure.
                 form.Freeze(true);
                 IScrapReasons scrapReason = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.pfScrapReasonsColl) as IScrapReasons;
-                ((scrapReason as CylaLia.ProcessForce.API.Core.UIUDOBean)).LoadFromForm(form);
-                ((scrapReason as CylaLia.ProcessForce.API.Core.UIUDOBean)).LoadToFormAfterLoad(form);
+                scrapReason.LoadFromForm(form);
+                scrapReason.LoadToFormAfterLoad(form);
             }
             catch (System.Exception ex)
             {

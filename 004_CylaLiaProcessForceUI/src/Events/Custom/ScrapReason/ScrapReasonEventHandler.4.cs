@@ -52,10 +52,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ScrapReason
                     // The form is read into the document, changed, and written back, so values
                     // typed but not yet saved survive the round trip.
                     Documents.IScrapReasons document = UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.SCReasonCodes) as Documents.IScrapReasons;
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(itemEvent.CurrentForm);
+                    document.LoadFromForm(itemEvent.CurrentForm);
                     document.U_ReasonGroup = reasonGroupCode;
                     document.GroupName = reasonGroupName;
-                    (document as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(itemEvent.CurrentForm);
+                    document.LoadToForm(itemEvent.CurrentForm);
 
                     // Writing values through the document does not by itself mark the record
                     // changed; without this switch the form stays in OK mode and the new group is

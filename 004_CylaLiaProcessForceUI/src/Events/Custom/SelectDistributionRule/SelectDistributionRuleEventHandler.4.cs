@@ -158,7 +158,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
         public override void OnChooseFromListAfter(string FormUID, ref PItemEvent itemEvent)
         {
             this.oForm = itemEvent.CurrentForm;
-            ChooseFromListEvent oCFLEvent = (ChooseFromListEvent)itemEvent.CFL_Event;
+            ChooseFromListEvent oCFLEvent = itemEvent.CFL_Event;
 
             if (itemEvent.ColUID == "Col02")
             {
@@ -327,7 +327,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
                     // Child lines are zero-based while the form row is one-based, so row 1 selects
                     // child line 0.
                     childBeans.SetCurrentLine(row - 1);
-                    childBeans = childBeans.CurrentChild as ChildBeans;
+                    childBeans = childBeans.CurrentChild;
                     // Beans using the new mechanism expose fields through FieldDictionary; other
                     // beans are written through reflection on properties with the same names.
                     if (udoBean.NewMechanism)
@@ -452,7 +452,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
                 ChildBeans childBeans = udoBean.Childs[childConst];
                 // As in the setter, the one-based matrix row maps to a zero-based child line.
                 childBeans.SetCurrentLine(row - 1);
-                childBeans = childBeans.CurrentChild as ChildBeans;
+                childBeans = childBeans.CurrentChild;
 
                 string[] tempdistributionRule;
                 if (udoBean.NewMechanism)
@@ -576,7 +576,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SelectDistributionRule
             ChildBeans childBeans = udoBean.Childs[childConst];
             // The same one-based to zero-based row mapping as in the setters applies.
             childBeans.SetCurrentLine(row - 1);
-            childBeans = childBeans.CurrentChild as ChildBeans;
+            childBeans = childBeans.CurrentChild;
 
             if (udoBean.NewMechanism)
             {

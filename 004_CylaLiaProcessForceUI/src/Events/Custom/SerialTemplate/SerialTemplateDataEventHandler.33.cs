@@ -27,9 +27,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
                 tmpForm.Freeze(true);
 
                 ISerialTemplate udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_UDO_SerialTmpl) as ISerialTemplate;
-                ((udo) as UIUDOBean).LoadFromForm(tmpForm);
+                udo.LoadFromForm(tmpForm);
 
-                if (!((udo) as UIUDOBean).LoadToFormBeforeAdd(tmpForm))
+                if (!udo.LoadToFormBeforeAdd(tmpForm))
                 {
                     SetBubbleEvent(false, udo.ErrorDescription);
                     return;
@@ -60,9 +60,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
                 tmpForm.Freeze(true);
 
                 udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_UDO_SerialTmpl) as ISerialTemplate;
-                ((udo) as UIUDOBean).LoadFromForm(tmpForm);
+                udo.LoadFromForm(tmpForm);
 
-                if (!((udo) as UIUDOBean).LoadToFormBeforeUpdate(tmpForm))
+                if (!udo.LoadToFormBeforeUpdate(tmpForm))
                 {
                     SetBubbleEvent(false, udo.ErrorDescription);
                     return;
@@ -88,7 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
             {
                 tmpForm.Freeze(true);
 
-                ((udo) as UIUDOBean).LoadToForm(tmpForm);
+                udo.LoadToForm(tmpForm);
 
                 try
                 {
@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
             {
                 tmpForm.Freeze(true);
 
-                ((udo) as UIUDOBean).LoadFromForm(tmpForm);
+                udo.LoadFromForm(tmpForm);
 
                 if (!udo.CanDelete())
                 {
@@ -141,8 +141,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
 
                 var udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_UDO_SerialTmpl) as ISerialTemplate;
 
-                ((udo) as UIUDOBean).LoadFromForm(tmpForm);
-                ((udo) as UIUDOBean).LoadToForm(tmpForm);
+                udo.LoadFromForm(tmpForm);
+                udo.LoadToForm(tmpForm);
             }
             catch (Exception e)
             {

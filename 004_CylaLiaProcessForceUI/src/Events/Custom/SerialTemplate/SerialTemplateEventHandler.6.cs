@@ -153,8 +153,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
             SAPbouiCOM.Form frm = itemEvent.CurrentForm;
             // The template is filled from the form's unsaved values, so the check covers what is
             // typed now and not the stored record.
-            ISerialTemplate serialTemplate = (dynamic)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otSerialTemplate);
-            (serialTemplate as UIUDOBean).LoadFromForm(frm);
+            ISerialTemplate serialTemplate = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otSerialTemplate);
+            serialTemplate.LoadFromForm(frm);
             bool validationResult = false;
             switch (itemEvent.ItemUID)
             {
@@ -248,8 +248,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
             // Loading from the form and back lets the template object rewrite the fields after the
             // code changes. Errors are shown on the status bar rather than rethrown.
             ISerialTemplate serialTemplate = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.otSerialTemplate) as ISerialTemplate;
-            (serialTemplate as UIUDOBean).LoadFromForm(frm);
-            (serialTemplate as UIUDOBean).LoadToForm(frm);
+            serialTemplate.LoadFromForm(frm);
+            serialTemplate.LoadToForm(frm);
           }
           catch (Exception ex)
           {

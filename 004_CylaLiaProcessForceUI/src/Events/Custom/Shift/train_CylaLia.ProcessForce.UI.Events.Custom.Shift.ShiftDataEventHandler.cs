@@ -38,13 +38,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
                 // A fresh shift document is built on each event and filled from the form, so it
                 // reflects exactly what the user entered at save time.
                 _shift = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Shift) as IShift;
-                ((_shift as API.Core.UIUDOBean)).LoadFromForm(_form);
+                _shift.LoadFromForm(_form);
                 try 
                 {
                     // The value returned by LoadToFormBeforeAdd becomes the bubble flag, so a
                     // false result cancels the add; if it throws, the add is cancelled as well and
                     // the status bar reports the error.
-                    SetBubbleEvent(((_shift as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(_form)));
+                    SetBubbleEvent(_shift.LoadToFormBeforeAdd(_form));
                 }
                 catch (Exception exc)
                 {
@@ -78,12 +78,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             {
                 _form = businessObjectInfo.CurrentForm;
                 _shift = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Shift) as IShift;
-                ((_shift as API.Core.UIUDOBean)).LoadFromForm(_form);
+                _shift.LoadFromForm(_form);
                 try
                 {
                     // Same rule as for adding: the result decides whether the update goes ahead,
                     // and an exception is reported in the status bar rather than rethrown.
-                    SetBubbleEvent(((_shift as API.Core.UIUDOBean).LoadToFormBeforeUpdate(_form)));
+                    SetBubbleEvent(_shift.LoadToFormBeforeUpdate(_form));
                 }
                 catch (Exception exc)
                 {
@@ -103,8 +103,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Shift
             {
                 Form _form = businessObjectInfo.CurrentForm;
                 IShift _shift = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Shift) as IShift;
-                ((_shift as API.Core.UIUDOBean)).LoadFromForm(_form);
-                (_shift as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(_form);
+                _shift.LoadFromForm(_form);
+                _shift.LoadToForm(_form);
                 
                 // Loading the shift back into the form marks it as changed, so the mode is set to
                 // view mode afterwards; otherwise the form would show as modified right after

@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                         // matrix row 3 is revision line 2.
                         var rowNo = MatrixContextMenuManager.GetMatrixRowNo(menuEvent) - 1;
                         CylaLia.ProcessForce.API.Documents.Inventory.Substitute.ISubstitute oSub = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Substitute);
-                        (oSub as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                        oSub.LoadFromForm(form);
 
                         // The configurations shown on the form are copied into the object first,
                         // so the links checked below include unsaved edits.
@@ -90,7 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                                 oSub.BomConfigurations.DelRowAtPos(i);
                         }
 
-                        (oSub as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                        oSub.LoadToForm(form);
 
                         // After the object is written back, the configuration grid is cleared so
                         // that it does not show rows of the deleted revision.
@@ -151,13 +151,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                             rows.Remove(rowId);
 
                             CylaLia.ProcessForce.API.Documents.Inventory.Substitute.ISubstitute sub = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.Substitute);
-                            (sub as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
+                            sub.LoadFromForm(form);
 
                             // The data table, now without the deleted row, is written into the
                             // object before it is loaded back into the form.
                             Data.SubstituteDataManager.ProcessCurrentBomConfigurations(dataTable, rows, sub);
 
-                            (sub as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                            sub.LoadToForm(form);
                             openMatrix.LoadFromDataSourceEx(false);
 
                             if (form.Mode == BoFormMode.fm_OK_MODE)

@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             if (udo == null)
             {
                 substitute = UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                (substitute as UIUDOBean).LoadFromForm(form);
+                substitute.LoadFromForm(form);
                 udo = substitute;
             }
             else

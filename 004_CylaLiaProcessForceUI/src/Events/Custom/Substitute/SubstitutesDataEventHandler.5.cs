@@ -301,8 +301,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 try
                 {
                     API.Documents.Inventory.Substitute.ISubstitute temp = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Substitute);
-                    (temp as API.Core.UIUDOBean).LoadFromForm(form);
-                    (temp as API.Core.UIUDOBean).LoadToFormAfterLoad(form);
+                    temp.LoadFromForm(form);
+                    temp.LoadToFormAfterLoad(form);
                     // BOM configurations are cleared after LoadToFormAfterLoad so they are not
                     // left over from the previously shown record.
                     Data.SubstituteDataManager.ClearBomConfigurations(form);

@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         {
             var SAPBusinessOneForm = itemEvent.CurrentForm;
             // ReSharper disable once InvalidCast
-            var chooseFormListEvent = (SAPbouiCOM.ChooseFromListEvent)(itemEvent.CFL_Event);
+            var chooseFormListEvent = itemEvent.CFL_Event;
 
             try
             {
@@ -88,7 +88,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                         {
                             SAPBusinessOneForm.Freeze(true);
                             var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                            ((UIUDOBean)formUDO).LoadFromForm(SAPBusinessOneForm);
+                            formUDO.LoadFromForm(SAPBusinessOneForm);
                             // Row is one-based in the event and zero-based in the collection.
                             formUDO.Revisions.SetCurrentLine(itemEvent.Row - 1);
                             DataSelectorForm.FormUid = FormUID;
@@ -115,7 +115,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                         {
                             SAPBusinessOneForm.Freeze(true);
                             var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                            ((UIUDOBean)formUDO).LoadFromForm(SAPBusinessOneForm);
+                            formUDO.LoadFromForm(SAPBusinessOneForm);
                             formUDO.Revisions.SetCurrentLine(itemEvent.Row - 1);
 
                             DataSelectorForm.FormUid = FormUID;
@@ -139,7 +139,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
 
                             var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
 
-                            ((UIUDOBean)formUDO).LoadFromForm(SAPBusinessOneForm);
+                            formUDO.LoadFromForm(SAPBusinessOneForm);
 
                             var matrixItems = SAPBusinessOneForm.Items;
                             var matrixItem = matrixItems.Item("DORBEFEN_SIT1");
@@ -233,7 +233,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
         {
             var SAPBusinessOneForm = itemEvent.CurrentForm;
             // ReSharper disable once InvalidCast
-            var chooseEvent = (SAPbouiCOM.ChooseFromListEvent)(itemEvent.CFL_Event);
+            var chooseEvent = itemEvent.CFL_Event;
 
             var selectedObjects = chooseEvent.SelectedObjects;
 
@@ -254,7 +254,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 if ((chooseEvent.ChooseFromListUID == "CFL_ItemCode" || chooseEvent.ChooseFromListUID == "CFL_ItemName") && (SAPBusinessOneForm.Mode == SAPbouiCOM.BoFormMode.fm_ADD_MODE))
                 {
                     var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                    ((UIUDOBean)formUDO).LoadFromForm(SAPBusinessOneForm, true);
+                    formUDO.LoadFromForm(SAPBusinessOneForm, true);
 
                     var dataSource = SAPBusinessOneForm.DataSources;
                     var dbDataSources = dataSource.DBDataSources;
@@ -283,7 +283,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     }
 
 
-                    ((UIUDOBean)formUDO).LoadToForm(SAPBusinessOneForm);
+                    formUDO.LoadToForm(SAPBusinessOneForm);
 
                     return;
                 }
@@ -291,7 +291,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                 if (chooseEvent.ChooseFromListUID == "CFL_SubstituteCode" || chooseEvent.ChooseFromListUID == "CFL_SubstituteName")
                 {
                     var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                    ((UIUDOBean)formUDO).LoadFromForm(SAPBusinessOneForm);
+                    formUDO.LoadFromForm(SAPBusinessOneForm);
 
                     var itemCode = selectedObjects.GetValue("ItemCode", 0).ToString();
 
@@ -304,7 +304,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     formUDO.Revisions.U_IsDefault = YesNoType.Yes;
                     formUDO.Revisions.U_Ratio = 1;
 
-                    ((UIUDOBean)formUDO).LoadToForm(SAPBusinessOneForm);
+                    formUDO.LoadToForm(SAPBusinessOneForm);
 
                     // Changing data from code does not switch the form out of OK mode by itself.
                     // The switch to Update mode keeps the change from being dropped without a save
@@ -411,14 +411,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     {
                         sapbOneForm.Freeze(true);
                         var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                        ((UIUDOBean)formUDO).LoadFromForm(sapbOneForm, true);
+                        formUDO.LoadFromForm(sapbOneForm, true);
                         formUDO.Revisions.SetCurrentLine(evargs.Row - 1);
 
                         // Only the first selected row is used. Its "U_Code" column comes from the
                         // query in GetDataTableSql.
                         formUDO.Revisions.U_SRevision = evargs.Values.First().Value["U_Code"].ToString();
 
-                        ((UIUDOBean)formUDO).LoadToForm(sapbOneForm);
+                        formUDO.LoadToForm(sapbOneForm);
                         if (sapbOneForm.Mode == SAPbouiCOM.BoFormMode.fm_OK_MODE)
                         {
                             sapbOneForm.Mode = SAPbouiCOM.BoFormMode.fm_UPDATE_MODE;
@@ -436,7 +436,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                     {
                         sapbOneForm.Freeze(true);
                         var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                        ((UIUDOBean)formUDO).LoadFromForm(sapbOneForm, true);
+                        formUDO.LoadFromForm(sapbOneForm, true);
                         formUDO.Revisions.SetCurrentLine(evargs.Row - 1);
 
                         // The line number and the old revision are read before the revision is
@@ -471,7 +471,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                             }
                         }
 
-                        ((UIUDOBean)formUDO).LoadToForm(sapbOneForm);
+                        formUDO.LoadToForm(sapbOneForm);
 
                         var items = sapbOneForm.Items;
                         try
@@ -487,7 +487,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                                 // LoadBomConfigurations then sees the pruned state that the form
                                 // now shows.
                                 formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                                ((UIUDOBean)formUDO).LoadFromForm(sapbOneForm);
+                                formUDO.LoadFromForm(sapbOneForm);
                                 SubstituteDataManager.LoadBomConfigurations(sapbOneForm, item, formUDO, lineNum, newRevision);
                                 matrix.LoadFromDataSourceEx(false);
                             }
@@ -541,7 +541,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                                 try
                                 {
                                     var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                                    ((UIUDOBean)formUDO).LoadFromForm(SAPBusinessOneForm);
+                                    formUDO.LoadFromForm(SAPBusinessOneForm);
                                     formUDO.Revisions.SetCurrentLine(itemEvent.Row - 1);
 
                                     // The item revision link opens the header item. The substitute
@@ -557,7 +557,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                                 try
                                 {
                                     var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                                    ((UIUDOBean)formUDO).LoadFromForm(SAPBusinessOneForm);
+                                    formUDO.LoadFromForm(SAPBusinessOneForm);
                                     formUDO.Revisions.SetCurrentLine(itemEvent.Row - 1);
 
                                     FormOpener.OpenItemDetails(formUDO.Revisions.U_SItemCode);
@@ -687,7 +687,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                             try
                             {
                                 var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                                ((UIUDOBean)formUDO).LoadFromForm(SAPBusinessOneForm);
+                                formUDO.LoadFromForm(SAPBusinessOneForm);
 
                                 // Row 0 is the column header. Rows beyond the revision lines, such
                                 // as the trailing empty line, have no revision to show.
@@ -722,7 +722,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                                     Memory.ReleaseComObject(items);
                                 }
 
-                                ((UIUDOBean)formUDO).LoadToForm(SAPBusinessOneForm);
+                                formUDO.LoadToForm(SAPBusinessOneForm);
                             }
                             finally
                             {
@@ -779,7 +779,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                             try
                             {
                                 var formUDO = (ISubstitute)UdoFactoryClass.CreateDocument("", ObjectTypes.Substitute);
-                                ((UIUDOBean)formUDO).LoadFromForm(SAPBusinessOneForm, true);
+                                formUDO.LoadFromForm(SAPBusinessOneForm, true);
 
                                 // The same bounds apply as for the row-number click, with Row <= 0
                                 // also rejecting negative rows.
@@ -812,7 +812,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
                                     Memory.ReleaseComObject(items);
                                 }
 
-                                ((UIUDOBean)formUDO).LoadToForm(SAPBusinessOneForm);
+                                formUDO.LoadToForm(SAPBusinessOneForm);
                             }
                             finally
                             {

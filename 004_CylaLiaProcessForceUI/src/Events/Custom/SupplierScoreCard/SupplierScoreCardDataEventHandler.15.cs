@@ -31,10 +31,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
             {
                 currentForm.Freeze(true);
                 ISupplierScoreCard tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.obj_SupplierScoreCard);
-                (tempUdo as UIUDOBean).LoadFromForm(currentForm, true);
+                tempUdo.LoadFromForm(currentForm, true);
                 // A false result cancels the add through SetBubbleEvent with a translated message
                 // carrying the business object's error text.
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeAdd(currentForm)) { SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", tempUdo.ErrorDescription)); }
+                if (!tempUdo.LoadToFormBeforeAdd(currentForm)) { SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_AddError", tempUdo.ErrorDescription)); }
             }
             catch (Exception ex)
             {
@@ -65,8 +65,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 // object; that handler assumes this one ran first for the same form.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.obj_SupplierScoreCard);
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm)) { SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription)); }
+                tempUdo.LoadFromForm(tempForm, true);
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm)) { SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription)); }
             }
             catch(Exception ex)
             {
@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
         {
             try
             {
-                (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
                 SupplierScoreCardEventHandler.ExecuteSummaryAndDetailsQueries(businessObjectInfo.CurrentForm);
             }
             catch(Exception ex)
@@ -128,7 +128,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
             {
                 currentForm.Freeze(true);
                 ISupplierScoreCard tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.obj_SupplierScoreCard);
-                (tempUdo as UIUDOBean).LoadFromForm(currentForm, true);
+                tempUdo.LoadFromForm(currentForm, true);
                 // Only the delete-permission check is used here; a false result blocks the delete
                 // with a fixed translated message.
                 if (!tempUdo.CanDelete()) { SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_SupplierScoreCard_DataCannotBeDeleted")); }
@@ -154,8 +154,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
             try
             {
                 currentForm.Freeze(true);
-                (tempUdo as UIUDOBean).LoadFromForm(currentForm, true);
-                (tempUdo as UIUDOBean).LoadToFormAfterLoad(currentForm);
+                tempUdo.LoadFromForm(currentForm, true);
+                tempUdo.LoadToFormAfterLoad(currentForm);
                 SupplierScoreCardEventHandler.ExecuteSummaryAndDetailsQueries(currentForm);
                 // A form opened in view mode stays read-only; any other mode is reset to OK after
                 // loading, so the load itself does not mark the form as changed.

@@ -109,7 +109,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 {
                     SAPbouiCOM.Form form = itemEvent.CurrentForm;
                     ISupplierScoreCard supplierScoreCard = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OSSC) as ISupplierScoreCard);
-                    (supplierScoreCard as UIUDOBean).LoadFromForm(form, true);
+                    supplierScoreCard.LoadFromForm(form, true);
                     // In find mode the pick is not copied into the document, so the search
                     // criteria on the form are left as they are.
                     if (form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
@@ -117,7 +117,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                         supplierScoreCard.U_BpCode = chooseFromListEvent.SelectedObjects.GetValue("CardCode", 0).ToString();
                         supplierScoreCard.DS_BpName = chooseFromListEvent.SelectedObjects.GetValue("CardName", 0).ToString();
                     }
-                    (supplierScoreCard as UIUDOBean).LoadToForm(form);
+                    supplierScoreCard.LoadToForm(form);
                     // Picking a supplier marks an existing record as changed, while a new record
                     // stays in add mode.
                     if (form.Mode != SAPbouiCOM.BoFormMode.fm_ADD_MODE && form.Mode != SAPbouiCOM.BoFormMode.fm_FIND_MODE)
@@ -167,7 +167,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
 
                 ISupplierScoreCard frm = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OSSC) as ISupplierScoreCard);
 
-                (frm as UIUDOBean).LoadFromForm(oForm, true);
+                frm.LoadFromForm(oForm, true);
 
                 int noOfDaysEarly = frm.U_NoOfDaysEarly;
                 int noOfDaysLate = frm.U_NoOfDaysLate;
@@ -403,7 +403,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 try
                 {
                     ISupplierScoreCard supplierScoreCard = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OSSC) as ISupplierScoreCard);
-                    (supplierScoreCard as UIUDOBean).LoadFromForm(form);
+                    supplierScoreCard.LoadFromForm(form);
                     var matrixOfOutbWhs = form.Items.Item("SSCAttMtx").Specific as SAPbouiCOM.Matrix;
                     try
                     {
@@ -411,7 +411,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                         // line. Double-clicking its column 5 reuses the double-click handlers
                         // below to open the file dialog.
                         matrixOfOutbWhs.SetCellFocus(supplierScoreCard.Attachments.Count, 5);
-                        ((SAPbouiCOM.Column)matrixOfOutbWhs.Columns.Item(5)).Cells.Item(supplierScoreCard.Attachments.Count).Click(SAPbouiCOM.BoCellClickType.ct_Double);
+                        matrixOfOutbWhs.Columns.Item(5).Cells.Item(supplierScoreCard.Attachments.Count).Click(SAPbouiCOM.BoCellClickType.ct_Double);
                     }
                     finally
                     {
@@ -431,7 +431,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 try
                 {
                     ISupplierScoreCard supplierScoreCard = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OSSC) as ISupplierScoreCard);
-                    (supplierScoreCard as UIUDOBean).LoadFromForm(form);
+                    supplierScoreCard.LoadFromForm(form);
                     int row = GetSelectedRow(form, "SSCAttMtx");
 
                     // GetSelectedRow returns a 1-based matrix row, while the attachment lines are
@@ -473,7 +473,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 {
                     form.Freeze(true);
                     ISupplierScoreCard supplierScoreCard = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OSSC) as ISupplierScoreCard);
-                    (supplierScoreCard as UIUDOBean).LoadFromForm(form);
+                    supplierScoreCard.LoadFromForm(form);
                     int row = GetSelectedRow(form, "SSCAttMtx");
 
                     if (row != -1 && row - 1 < supplierScoreCard.Attachments.Count)
@@ -485,7 +485,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                         if (!string.IsNullOrEmpty(supplierScoreCard.Attachments.U_Path))
                         {
                             supplierScoreCard.Attachments.DelRowAtPos(row - 1);
-                            (supplierScoreCard as UIUDOBean).LoadToForm(form);
+                            supplierScoreCard.LoadToForm(form);
                         }
                     }
                     // The form goes into update mode whether or not a row was removed, unless it is
@@ -515,13 +515,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 {
                     form.Freeze(true);
                     ISupplierScoreCard supplierScoreCard = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OSSC) as ISupplierScoreCard);
-                    (supplierScoreCard as UIUDOBean).LoadFromForm(form);
+                    supplierScoreCard.LoadFromForm(form);
 
                     // The event row is 1-based and the attachment lines are 0-based.
                     supplierScoreCard.Attachments.SetCurrentLine(itemEvent.Row - 1);
 
                     if (!string.IsNullOrEmpty(supplierScoreCard.Attachments.U_FullPath))
-                        (supplierScoreCard as UIUDOBean).LoadToForm(form);
+                        supplierScoreCard.LoadToForm(form);
                     else
                         SupplierScoreCardForm.IsFileDialogDisplayed = true;
                 }
@@ -544,7 +544,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                 {
                     form.Freeze(true);
                     ISupplierScoreCard supplierScoreCard = (CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OSSC) as ISupplierScoreCard);
-                    (supplierScoreCard as UIUDOBean).LoadFromForm(form);
+                    supplierScoreCard.LoadFromForm(form);
                     // trigger to open directory window
                     if (SupplierScoreCardForm.IsFileDialogDisplayed == true)
                     {
@@ -566,7 +566,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SupplierScoreCard
                     {
                         supplierScoreCard.Attachments.SetCurrentLine(itemEvent.Row - 1);
                     }
-                    (supplierScoreCard as UIUDOBean).LoadToForm(form);
+                    supplierScoreCard.LoadToForm(form);
                 }
                 finally
                 {

@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
                 // duplicated form, so the suffix is applied to the copy.
                 FormDataDuplicator.Duplicate(menuEvent.CurrentForm);
                 ITeam teamUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Team) as ITeam;
-                (teamUdo as UIUDOBean).LoadFromForm(menuEvent.CurrentForm);
+                teamUdo.LoadFromForm(menuEvent.CurrentForm);
                 // Appends "_" so the copy gets a different code from its source. Codes up to 19
                 // characters grow by one; longer codes keep their length because the last
                 // character is replaced. A 25-character code stays at 25.
@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
                 else
                     teamUdo.U_TeamCode = string.Format("{0}{1}", teamUdo.U_TeamCode.Substring(0, teamUdo.U_TeamCode.Length - 1), "_");
 
-                (teamUdo as UIUDOBean).LoadToForm(menuEvent.CurrentForm);
+                teamUdo.LoadToForm(menuEvent.CurrentForm);
             }
             // Handle the Matrix Events
             if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) == MatrixContextMenuManager.ContextMenuEventType.AddRow)
@@ -113,12 +113,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
         {
             SAPbouiCOM.Form BubbleForm = businessObjectInfo.CurrentForm;
             ITeam teamUdo = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Team) as ITeam;
-            (teamUdo as UIUDOBean).LoadFromForm(BubbleForm);
+            teamUdo.LoadFromForm(BubbleForm);
             try
             {
                 // The return value of LoadToFormBeforeAdd decides whether the add continues. On an
                 // exception the add is cancelled and the message is shown.
-                SetBubbleEvent((teamUdo as UIUDOBean).LoadToFormBeforeAdd(BubbleForm));
+                SetBubbleEvent(teamUdo.LoadToFormBeforeAdd(BubbleForm));
             }
             catch (Exception ex)
             {
@@ -148,10 +148,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
         {
             tempForm = businessObjectInfo.CurrentForm;
             tempTeamUdo = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Team) as ITeam;
-            (tempTeamUdo as UIUDOBean).LoadFromForm(tempForm);
+            tempTeamUdo.LoadFromForm(tempForm);
             try
             {
-                SetBubbleEvent((tempTeamUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm));
+                SetBubbleEvent(tempTeamUdo.LoadToFormBeforeUpdate(tempForm));
             }
             catch (Exception ex)
             {
@@ -172,7 +172,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
             {
                 //if the user data source already exists it should be ignored
             };
-            (tempTeamUdo as UIUDOBean).LoadToForm(tempForm);
+            tempTeamUdo.LoadToForm(tempForm);
             // Set after LoadToForm, so code reading "Load" sees that the form was repopulated.
             tempForm.DataSources.UserDataSources.Item("Load").Value = "1";
         }
@@ -180,8 +180,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
         {
             SAPbouiCOM.Form BubbleForm = businessObjectInfo.CurrentForm;
             ITeam teamUdo = UdoFactoryClass.CreateDocument(String.Empty, ObjectTypes.Team) as ITeam;
-            (teamUdo as UIUDOBean).LoadFromForm(BubbleForm);
-            (teamUdo as UIUDOBean).LoadToForm(BubbleForm);
+            teamUdo.LoadFromForm(BubbleForm);
+            teamUdo.LoadToForm(BubbleForm);
             // After a load, edit states are normalised to OK mode, while view mode is kept as it
             // is.
             if (BubbleForm.Mode != BoFormMode.fm_VIEW_MODE)

@@ -77,7 +77,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
                 // Rebuilds the team from the current form so the chargehand id reflects unsaved
                 // edits.
                 var t = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Team) as ITeam;
-                (t as UIUDOBean).LoadFromForm(frm);
+                t.LoadFromForm(frm);
 
                 frm.ChooseFromLists.Item("CFL_CHH_FULLNAME").SetConditions(CreateConditionsForChargehandFullName(frm, t.U_TeamChargehandId));
             }
@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
                 itemEvent.ColUID == "lstNamCol")
             {
                 var t = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Team) as ITeam;
-                (t as UIUDOBean).LoadFromForm(frm);
+                t.LoadFromForm(frm);
                 var mtx = frm.Items.Item("teamMemMtx").Specific as Matrix;
                 var cFName = mtx.Columns.Item("fstNamCol");
                 var cLName = mtx.Columns.Item("lstNamCol");
@@ -121,7 +121,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
             {
                 var frm = itemEvent.CurrentForm;
                 var t = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Team) as ITeam;
-                (t as UIUDOBean).LoadFromForm(frm, true);
+                t.LoadFromForm(frm, true);
                 if (itemEvent.ItemUID == "chhFulBox")
                 {
                     var empNOBox = frm.Items.Item("chhFulBox").Specific as EditText;
@@ -132,7 +132,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
                         t.U_TeamChargehandId = 0;
 
                 }
-                (t as UIUDOBean).LoadToForm(frm);
+                t.LoadToForm(frm);
             }
         }
 
@@ -160,11 +160,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
 
                 var frm = itemEvent.CurrentForm;
                 var t = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Team) as ITeam;
-                (t as UIUDOBean).LoadFromForm(frm, true);
+                t.LoadFromForm(frm, true);
 
                 t.U_TeamChargehandId = r;
 
-                (t as UIUDOBean).LoadToForm(frm);
+                t.LoadToForm(frm);
                 // Clears the filter set in OnChooseFromListBefore so the next opening starts from
                 // fresh conditions.
                 frm.ChooseFromLists.Item("CFL_CHH_FULLNAME").SetConditions(null);
@@ -182,7 +182,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
             {
                 var frm = itemEvent.CurrentForm;
                 var t = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Team) as ITeam;
-                (t as UIUDOBean).LoadFromForm(frm, true);
+                t.LoadFromForm(frm, true);
                 // Row 0 overwrites the member at the clicked row (CFL rows are 1-based, hence Row
                 // - 1); each further selection appends a new member. Picking 3 employees on row 4
                 // sets line 3 and adds two lines.
@@ -198,7 +198,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Team
                     t.Members.U_TeamCode = t.U_TeamCode;
                     t.Members.U_EmpId = r;
                 }
-                (t as UIUDOBean).LoadToForm(frm);
+                t.LoadToForm(frm);
                 if (frm.Mode != BoFormMode.fm_ADD_MODE && frm.Mode != BoFormMode.fm_FIND_MODE)
                     frm.Mode = BoFormMode.fm_UPDATE_MODE;
 

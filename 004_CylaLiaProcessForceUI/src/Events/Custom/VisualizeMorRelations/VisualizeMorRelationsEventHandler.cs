@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.VisualizeMorRelations
                 var task = new Task(() =>
                 {
                     System.Threading.Thread.Sleep(100);
-                    ((System.Windows.Forms.Control)control).Refresh();
+                    control.Refresh();
                 });
 
                 task.Start();
@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.VisualizeMorRelations
                 var task = new Task(() =>
                  {
                      System.Threading.Thread.Sleep(50);
-                     ((System.Windows.Forms.Control)control).Refresh();
+                     control.Refresh();
                  });
 
                 task.Start();

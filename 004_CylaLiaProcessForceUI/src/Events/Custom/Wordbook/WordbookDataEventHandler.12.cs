@@ -21,10 +21,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Wordbook
                 // its fields. The finally block always unfreezes it, even when validation throws.
                 oForm.Freeze(true);
                 IWordbook doc = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PF_Wordbook) as IWordbook;
-                (doc as UIUDOBean).LoadFromForm(oForm);
+                doc.LoadFromForm(oForm);
                 // A false result blocks the add, and ErrorDescription carries the reason shown to
                 // the user.
-                if (!(doc as UIUDOBean).LoadToFormBeforeAdd(oForm))
+                if (!doc.LoadToFormBeforeAdd(oForm))
                 {
                     CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_Wordbook_AddError", doc.ErrorDescription);
                     SetBubbleEvent(false);
@@ -61,10 +61,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Wordbook
             {
                 tempForm = businessObjectInfo.CurrentForm;
                 tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PF_Wordbook) as IWordbook;
-                (tempUdo as UIUDOBean).LoadFromForm(tempForm);
+                tempUdo.LoadFromForm(tempForm);
                 // A false result cancels the update by stopping the event from bubbling, and the
                 // document's ErrorDescription is shown in the status bar.
-                if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
+                if (!tempUdo.LoadToFormBeforeUpdate(tempForm))
                 {
                     CylaLia.Core.UI.Tools.StatusBarTools.DisplayErrorMessage("DORBEFEN_Wordbook_UpdateError", tempUdo.ErrorDescription);
                     SetBubbleEvent(false);
@@ -84,7 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Wordbook
             // the update has already gone through.
             try
             {
-                (tempUdo as UIUDOBean).LoadToForm(tempForm);
+                tempUdo.LoadToForm(tempForm);
             }
             catch (System.Exception ex)
             {
@@ -99,7 +99,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Wordbook
             {
                 oForm.Freeze(true);
                 IWordbook doc = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PF_Wordbook) as IWordbook;
-                (doc as UIUDOBean).LoadFromForm(oForm);
+                doc.LoadFromForm(oForm);
                 // Delete is blocked when CanDelete returns false, and nothing is written back to
                 // the form.
                 if (!doc.CanDelete())
@@ -126,8 +126,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Wordbook
             {
                 oForm.Freeze(true);
                 IWordbook doc = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PF_Wordbook) as IWordbook;
-                (doc as UIUDOBean).LoadFromForm(oForm);
-                (doc as UIUDOBean).LoadToForm(oForm);
+                doc.LoadFromForm(oForm);
+                doc.LoadToForm(oForm);
                 // Redrawing the fields can mark the form as changed, so it is reset to OK mode.
                 // View mode is left alone so a read-only form does not become editable.
                 if (oForm.Mode != SAPbouiCOM.BoFormMode.fm_VIEW_MODE)

@@ -26,10 +26,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                 {
                     form.Freeze(true);
                     var udo = UdoFactoryClass.CreateDocument("", ObjectTypes.WorkRegistration) as IWorkRegistration;
-                    (udo as UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     // A false result means the check failed; udo.ErrorDescription holds the
                     // message and the add is cancelled.
-                    if (!(udo as UIUDOBean).LoadToFormBeforeAdd(form))
+                    if (!udo.LoadToFormBeforeAdd(form))
                     {
                         StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_AddError", udo.ErrorDescription);
                         // Setting bubble to false stops the add from going through.
@@ -66,8 +66,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                 form = businessObjectInfo.CurrentForm;
                 form.Freeze(true);
                 udo = UdoFactoryClass.CreateDocument("", ObjectTypes.WorkRegistration) as IWorkRegistration;
-                (udo as UIUDOBean).LoadFromForm(form);
-                if (!(udo as UIUDOBean).LoadToFormBeforeUpdate(form))
+                udo.LoadFromForm(form);
+                if (!udo.LoadToFormBeforeUpdate(form))
                 {
                     form.Freeze(false);
                     StatusBarTools.DisplayErrorMessage("DORBEFEN_ProcessForceForm_UpdateError", udo.ErrorDescription);
@@ -101,7 +101,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
             // Both paths unfreeze the form, ending the freeze started in Update Before.
             try
             {
-                (udo as UIUDOBean).LoadToForm(form);
+                udo.LoadToForm(form);
                 form.Freeze(false);
             }
             catch (Exception ex)
@@ -130,7 +130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                 {
                     form.Freeze(true);
                     var udo = UdoFactoryClass.CreateDocument("", ObjectTypes.WorkRegistration) as IWorkRegistration;
-                    (udo as UIUDOBean).LoadFromForm(form);
+                    udo.LoadFromForm(form);
                     // Only the loaded document's own CanDelete rule decides; a false result
                     // cancels the delete.
                     if (!udo.CanDelete())
@@ -164,8 +164,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                 {
                     form.Freeze(true);
                     var udo = UdoFactoryClass.CreateDocument("", ObjectTypes.WorkRegistration) as IWorkRegistration;
-                    (udo as UIUDOBean).LoadFromForm(form);
-                    (udo as UIUDOBean).LoadToForm(form);
+                    udo.LoadFromForm(form);
+                    udo.LoadToForm(form);
                     // After reloading, the form is put back to OK mode unless it is in view mode.
                     if (form.Mode != BoFormMode.fm_VIEW_MODE)
                         form.Mode = BoFormMode.fm_OK_MODE;

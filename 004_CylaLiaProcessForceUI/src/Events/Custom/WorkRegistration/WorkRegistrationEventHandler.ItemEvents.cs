@@ -124,7 +124,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
 
                         Form workRegForm = itemEvent.CurrentForm;
                         var workReg = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.WorkRegistration) as IWorkRegistration;
-                        (workReg as UIUDOBean).LoadFromForm(workRegForm);
+                        workReg.LoadFromForm(workRegForm);
                         // Event rows are 1-based while document lines are 0-based, so row 3
                         // selects line index 2.
                         workReg.ManufacturingOrders.SetCurrentLine(itemEvent.Row - 1);
@@ -205,7 +205,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                     {
                         Form workRegForm = itemEvent.CurrentForm;
                         var workReg = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.WorkRegistration) as IWorkRegistration;
-                        (workReg as UIUDOBean).LoadFromForm(workRegForm);
+                        workReg.LoadFromForm(workRegForm);
                         workReg.Employees.SetCurrentLine(itemEvent.Row - 1);
 
                         switch (itemEvent.ColUID)
@@ -214,7 +214,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                             case "empSNmCol":
                             case "empLNmCol":
                                 {
-                                    (((Matrix)workRegForm.Items.Item("wrgEmpMtx").Specific).Columns.Item("empIdCol") as Column).Cells.Item(itemEvent.Row).Click(BoCellClickType.ct_Linked);
+                                    ((Matrix)workRegForm.Items.Item("wrgEmpMtx").Specific).Columns.Item("empIdCol").Cells.Item(itemEvent.Row).Click(BoCellClickType.ct_Linked);
                                     this.SetBubbleEvent(false);
                                 }
 
@@ -253,8 +253,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                         // from and written back to the form; the finally block unfreezes even when
                         // the reload fails.
                         workRegForm.Freeze(true);
-                        (workReg as UIUDOBean).LoadFromForm(workRegForm, true);
-                        (workReg as UIUDOBean).LoadToForm(workRegForm);
+                        workReg.LoadFromForm(workRegForm, true);
+                        workReg.LoadToForm(workRegForm);
                     }
                     catch (Exception exc)
                     {
@@ -348,7 +348,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
             {
                 try
                 {
-                    ChooseFromListEvent tempEvent = itemEvent as ChooseFromListEvent;
+                    ChooseFromListEvent tempEvent = itemEvent;
                     DataTable tempDataTable = tempEvent.SelectedObjects;
 
                     // Only the two known choose-from-list ids are handled; a cancelled selection
@@ -357,7 +357,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                     {
                         Form workRegForm = itemEvent.CurrentForm;
                         var workReg = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.WorkRegistration) as IWorkRegistration;
-                        (workReg as UIUDOBean).LoadFromForm(workRegForm, true);
+                        workReg.LoadFromForm(workRegForm, true);
 
                         switch (tempEvent.ChooseFromListUID)
                         {
@@ -407,7 +407,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                                 break;
                         }
 
-                        (workReg as UIUDOBean).LoadToForm(workRegForm);
+                        workReg.LoadToForm(workRegForm);
 
                         // Add mode must be kept for a new document; any other mode becomes update
                         // so the change is saved.
@@ -452,12 +452,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.WorkRegistration
                             {
                                 Form workRegForm = ConnectionHolder.Application.Forms.Item(FormUid);
                                 var workReg = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.WorkRegistration) as IWorkRegistration;
-                                (workReg as UIUDOBean).LoadFromForm(workRegForm, true);
+                                workReg.LoadFromForm(workRegForm, true);
                                 // The stored row number is 1-based like the event rows, hence the
                                 // minus one.
                                 workReg.ManufacturingOrders.SetCurrentLine(WorkRegistrationForm.MorRowNo - 1);
                                 workReg.ManufacturingOrders.U_RtgOprCode = Convert.ToInt32(data[data.Keys[0]]["U_RtgOprCode"]);
-                                (workReg as UIUDOBean).LoadToForm(workRegForm);
+                                workReg.LoadToForm(workRegForm);
                             }
                         }
                     }

@@ -166,7 +166,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Reports.BillOfMaterialsReport
 
                     var preparedSql = queryManager.GetPreparedSQL();
 
-                    using var recordset = QueryManager.CreateSAPRecordset(string.Empty) as SAPRecordset;
+                    using var recordset = QueryManager.CreateSAPRecordset(string.Empty);
 
                     recordset.DoQuery(preparedSql);
 

@@ -128,7 +128,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Reports.BillOfMaterialsReport
                         // descendants keep their flag, so their earlier state is not restored.
                         string query = string.Format("UPDATE \"{0}\" SET \"FilterFlag\" = 1 WHERE {1} \"view_key\" LIKE '{2}%' AND \"depth\" = {3}", temporaryTableName, conditions, EscapeSqlText(viewKey), (depthStr+1).ToString()); 
                         string queryChange = string.Format("UPDATE \"{0}\" SET \"FilterFlag\" = 2 WHERE {1} \"view_key\" = '{2}'", temporaryTableName, conditions, EscapeSqlText(viewKey));
-                        using (SAPRecordset recordset = QueryManager.CreateSAPRecordset(string.Empty) as SAPRecordset)
+                        using (SAPRecordset recordset = QueryManager.CreateSAPRecordset(string.Empty))
                         {
                             recordset.DoQuery(query);
                             recordset.DoQuery(queryChange);
@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Reports.BillOfMaterialsReport
                         // its depth, and resets the clicked row to flag 1 so it shows "+" again.
                         string query = string.Format("UPDATE \"{0}\" SET \"FilterFlag\" = 0 WHERE {1} \"view_key\" LIKE '{2}%' AND \"depth\" > {3}", temporaryTableName, conditions, EscapeSqlText(viewKey), depthStr.ToString());
                         string queryChange = string.Format("UPDATE \"{0}\" SET \"FilterFlag\" = 1 WHERE {1} \"view_key\" = '{2}'", temporaryTableName, conditions, EscapeSqlText(viewKey));
-                        using (SAPRecordset recordset = QueryManager.CreateSAPRecordset(string.Empty) as SAPRecordset)
+                        using (SAPRecordset recordset = QueryManager.CreateSAPRecordset(string.Empty))
                         {
                             recordset.DoQuery(query);
                             recordset.DoQuery(queryChange);
@@ -318,7 +318,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Reports.BillOfMaterialsReport
             string queryHeader = string.Format( "UPDATE \"{0}\" SET \"FilterFlag\" = 2 where {1}" , temporaryTableName , conditions );
             string query2 = string.Format( "UPDATE \"{0}\" SET \"FilterFlag\" = 1 where {1}" , temporaryTableName , depthConditions );
 
-            using( SAPRecordset recordset = QueryManager.CreateSAPRecordset( string.Empty ) as SAPRecordset )
+            using( SAPRecordset recordset = QueryManager.CreateSAPRecordset( string.Empty ) )
             {
                 // Order matters: every row is reset to 0 first, then shallower rows are marked 2
                 // and boundary rows 1. Running the reset last would hide the whole tree.
@@ -397,13 +397,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Reports.BillOfMaterialsReport
             {
                 // Clears the parent's modality guard before closing so the parent form becomes
                 // usable again.
-                FormDataHolder.SetResource(((SAPbouiCOM.Form)ConnectionHolder.Application.Forms.Item((string)FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "parentForm"))).UniqueID, "modalityGuard", false);
+                FormDataHolder.SetResource(ConnectionHolder.Application.Forms.Item((string)FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "parentForm")).UniqueID, "modalityGuard", false);
 
                 // The guard is true only when closing through BackBtn. A missing resource would
                 // not compare equal to false.
                 if (FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "guardToCloseParentForm") == false)
                 {
-                    ((SAPbouiCOM.Form)ConnectionHolder.Application.Forms.Item((string)FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "parentForm"))).Close();
+                    ConnectionHolder.Application.Forms.Item((string)FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "parentForm")).Close();
                 }
             }
             catch
@@ -427,7 +427,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Reports.BillOfMaterialsReport
                 if (ConnectionHolder.DbType == DatabaseType.dst_HANADB)
                 {
                     string temporaryTableName = (string)FormDataHolder.GetResource(itemEvent.CurrentForm.UniqueID, "temporaryTableUid");
-                    using (SAPRecordset recordset = QueryManager.CreateSAPRecordset(string.Empty) as SAPRecordset)
+                    using (SAPRecordset recordset = QueryManager.CreateSAPRecordset(string.Empty))
                     {
 
                         // The temporary tree table is dropped by a stored procedure only on HANA;
