@@ -206,7 +206,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CloseManufacturingOrders
                 // called TableName. The rows are then read from that table in a second query.
                 var tableName = CreateMorSelectorTable(query);
 
-                rs = QueryManager.CreateSAPRecordset(string.Empty) as SAPRecordset;
+                rs = QueryManager.CreateSAPRecordset(string.Empty);
                 // The table name is placed inside double quotes, so it is used exactly as
                 // returned, including its letter case.
                 rs.DoQuery($@"SELECT * FROM ""{tableName}""");
@@ -539,7 +539,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CloseManufacturingOrders
                 queryManager.SetSimpleWhereFields(new string[] { "DocEntry" });
                 // The DocEntry is passed as a string, and only the first matching row's U_Status
                 // is read.
-                recordSet = (CTRecordset)queryManager.ExecuteSimpleParameters(string.Empty, docEntryValue);
+                recordSet = queryManager.ExecuteSimpleParameters(string.Empty, docEntryValue);
                 var fieldValue = recordSet.Fields.Item("U_Status").Value;
 
                 return fieldValue.ToString();

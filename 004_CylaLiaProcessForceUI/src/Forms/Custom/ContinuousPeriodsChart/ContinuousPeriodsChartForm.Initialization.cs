@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ContinuousPeriodsChart
                 return;
             }
             var cc =UdoFactoryClass.CreateDocument("", ObjectTypes.CapacityCalendar) as ICapacityCalendar;
-            (cc as UIUDOBean).LoadFromForm(ConnectionHolder.Application.Forms.Item(CapacityCalendarFormUids[form.UniqueID]));
+            cc.LoadFromForm(ConnectionHolder.Application.Forms.Item(CapacityCalendarFormUids[form.UniqueID]));
             CapacityCalendarSorter calendarSorter = new CapacityCalendarSorter(cc);
             List < CapacityCalendarPeriod > periodsList = calendarSorter.GetSortedPeriods();
             var box = form.Items.Item("activex").Specific as ActiveX;

@@ -66,8 +66,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.DownTime
 
                 form.Settings.MatrixUID = "Reasons";
 
-                (doc as UIUDOBean).LoadFromForm(form);
-                (doc as UIUDOBean).LoadToForm(form);
+                doc.LoadFromForm(form);
+                doc.LoadToForm(form);
 
                 form.Freeze(true);
                 // The form is never made smaller than its XML size. For example, a form 300 high

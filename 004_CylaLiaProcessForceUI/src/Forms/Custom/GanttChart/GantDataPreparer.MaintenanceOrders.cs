@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             var retVal = new List<MaintenanceOrder>();
             foreach (var rsc in resources)
             {
-                using (var rec = (CTRecordset)CylaLia.ProcessForce.API.Queries.Query.SchedulingQueries.GetLoadAvalibliForResourceFromMO("", rsc.ResourceCode))
+                using (var rec = CylaLia.ProcessForce.API.Queries.Query.SchedulingQueries.GetLoadAvalibliForResourceFromMO("", rsc.ResourceCode))
                 {
                     for (var i = 0; i < rec.RecordCount; i++)
                     {

@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             {
                 // The factory result is cast through dynamic, so a wrong document type fails at
                 // run time rather than at compile time.
-                API.Documents.ManufacturingOrder.IManufacturingOrder document = (dynamic)UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.CT_ProductionOrder);
+                API.Documents.ManufacturingOrder.IManufacturingOrder document = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.CT_ProductionOrder);
                 document.GetByKey(docentry.ToString());
                 // The document passed on is loaded from the database by key; the taskStatuses
                 // argument is not passed on, only the ts list.

@@ -78,7 +78,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                     ItemCode = p.U_ItemCode,
                     ItemName = p.U_ItemName,
                     Quantity = p.U_Quantity,
-                    LineNum = ((IUDOChildBean)p).U_LineNum,
+                    LineNum = p.U_LineNum,
                     SalesOrderDocEntry = p.U_DocEntry,
                     SalesOrderDocNum = Convert.ToInt32(p.U_DocNo),
                     CardCode = salesReference.First(r => r.DocEntry == p.U_DocEntry).CardCode,

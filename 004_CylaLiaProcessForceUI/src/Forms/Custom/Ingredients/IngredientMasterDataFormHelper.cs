@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Ingredients
                 frm.Freeze(true);
 
                 var imd = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProcessForceIngredient) as IIngredientMasterData;
-                (imd as UIUDOBean).LoadFromForm(frm);
+                imd.LoadFromForm(frm);
 
                 imd.Classifications.SetCurrentLine(classificationSelectedLine);
 
@@ -95,7 +95,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Ingredients
             {
                 var imd = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ProcessForceIngredient) as IIngredientMasterData;
                 frm.Freeze(true);
-                (imd as UIUDOBean).LoadFromForm(frm);
+                imd.LoadFromForm(frm);
 
                 var dtCerts = frm.DataSources.DataTables.Item("dtCerts");
 
@@ -201,7 +201,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Ingredients
                     // The grid is cleared before LoadToForm. The caller has to reload the
                     // certificates to show them again.
                     dtCerts.Rows.Clear();
-                    (imd as UIUDOBean).LoadToForm(frm);
+                    imd.LoadToForm(frm);
                 }
             }
             catch (Exception ex)

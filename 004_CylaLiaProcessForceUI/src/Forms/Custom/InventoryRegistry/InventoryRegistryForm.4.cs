@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.InventoryRegistry
                 // The document is created with an empty key, so its data comes from the form
                 // rather than from a stored record.
                 var manager = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.InventoryRegister) as IInventoryRegister;
-                (manager as UIUDOBean).LoadFromForm(form);
+                manager.LoadFromForm(form);
             }
             catch (Exception ex)
             {

@@ -31,7 +31,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.LicensePlate
             // its column widths.
             ResizeColumns(itemsWithColumns);
 
-            ((API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.LicencePlate) as API.Documents.LicencePlate.ILicencePlate) as API.Core.UIUDOBean).LoadToForm(form, "header");
+            (API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.LicencePlate) as API.Documents.LicencePlate.ILicencePlate).LoadToForm(form, "header");
 
             form.Freeze(false);
 

@@ -26,7 +26,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.LicensePlateGroup
             // A new document created with an empty key provides the user-defined fields for this
             // form. The object type must match the licence plate group interface it is cast to.
             // The form is passed by ref, so the initializer can replace it.
-            UDFInitializator.InitializeUserFields((IUDOBean)(UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.LicencePlateGroup) as API.Documents.LicencePlateGroup.ILicencePlateGroup), ref form);
+            UDFInitializator.InitializeUserFields(UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.LicencePlateGroup) as API.Documents.LicencePlateGroup.ILicencePlateGroup, ref form);
         }
     }
 }

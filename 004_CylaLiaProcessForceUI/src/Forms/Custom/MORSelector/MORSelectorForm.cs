@@ -155,7 +155,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.MORSelector
                 // The DI namespace is stripped from the root element so the recordset XML reaches
                 // the time converter and the XSLT with an unqualified Recordset root; the replace
                 // matches that exact opening tag text only.
-                var tVC = new TimeValueConverter(((SAPRecordset) recordSet).
+                var tVC = new TimeValueConverter(recordSet.
                     origRec.GetFixedXML(SAPbobsCOM.RecordsetXMLModeEnum.rxmData).
                     Replace(@"<Recordset xmlns=""http://www.sap.com/SBO/SDK/DI"">",
                         "<Recordset>"));

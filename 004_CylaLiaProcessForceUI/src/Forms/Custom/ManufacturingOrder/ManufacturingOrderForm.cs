@@ -424,7 +424,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrder
                 // A failed tab click is ignored so that sorting setup and resizing still run.
                 try
                 {
-                    ((SAPbouiCOM.Item)(form.Items.Item("tab_2"))).Click();
+                    form.Items.Item("tab_2").Click();
                 }
                 catch
                 {

@@ -28,16 +28,16 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind
         {
             try
             {
-                var LinesBindDt = (SAPbouiCOM.DataTable)form.DataSources.DataTables.Item("Data");
+                var LinesBindDt = form.DataSources.DataTables.Item("Data");
                 var oItem = form.Items.Item("OprGrid");
                 Grid oGrid = (Grid)oItem.Specific;
 
                 // Quantity and Ratio start with automatic totals. FillTheForm later turns these
                 // off when more than one routing is shown.
                 var col = ((EditTextColumn)oGrid.Columns.Item("Quantity"));
-                ((ColumnSetting)col.ColumnSetting).SumType = BoColumnSumType.bst_Auto;
+                col.ColumnSetting.SumType = BoColumnSumType.bst_Auto;
                 col = ((EditTextColumn)oGrid.Columns.Item("Ratio"));
-                ((ColumnSetting)col.ColumnSetting).SumType = BoColumnSumType.bst_Auto;
+                col.ColumnSetting.SumType = BoColumnSumType.bst_Auto;
 
                 // Points the form settings at the operations grid.
                 form.Settings.MatrixUID = oItem.UniqueID;
@@ -135,11 +135,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind
 
                 var quantityCol = ((EditTextColumn)oGrid.Columns.Item("Quantity"));
                 quantityCol.Editable = oneRouting;
-                ((ColumnSetting)quantityCol.ColumnSetting).SumType = oneRouting ? BoColumnSumType.bst_Auto : BoColumnSumType.bst_None;
+                quantityCol.ColumnSetting.SumType = oneRouting ? BoColumnSumType.bst_Auto : BoColumnSumType.bst_None;
 
                 var ratioCol = ((EditTextColumn)oGrid.Columns.Item("Ratio"));
                 ratioCol.Editable = oneRouting;
-                ((ColumnSetting)ratioCol.ColumnSetting).SumType = oneRouting ? BoColumnSumType.bst_Auto : BoColumnSumType.bst_None;
+                ratioCol.ColumnSetting.SumType = oneRouting ? BoColumnSumType.bst_Auto : BoColumnSumType.bst_None;
 
                 // Collapses the grid to its first grouping level after the rows are loaded.
                 oGrid.CollapseLevel = 1;
@@ -223,11 +223,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind
 
                 var quantityCol = ((EditTextColumn)oGrid.Columns.Item("Quantity"));
                 quantityCol.Editable = oneRouting;
-                ((ColumnSetting)quantityCol.ColumnSetting).SumType = oneRouting ? BoColumnSumType.bst_Auto : BoColumnSumType.bst_None;
+                quantityCol.ColumnSetting.SumType = oneRouting ? BoColumnSumType.bst_Auto : BoColumnSumType.bst_None;
 
                 var ratioCol = ((EditTextColumn)oGrid.Columns.Item("Ratio"));
                 ratioCol.Editable = oneRouting;
-                ((ColumnSetting)ratioCol.ColumnSetting).SumType = oneRouting ? BoColumnSumType.bst_Auto : BoColumnSumType.bst_None;
+                ratioCol.ColumnSetting.SumType = oneRouting ? BoColumnSumType.bst_Auto : BoColumnSumType.bst_None;
 
                 oGrid.CollapseLevel = 1;
 

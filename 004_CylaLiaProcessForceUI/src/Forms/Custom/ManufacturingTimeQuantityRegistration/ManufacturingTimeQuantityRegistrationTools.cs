@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingTimeQuantityRegistra
 
                 var head = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.TimeQuantityRegistration) as ITimeQuantityRegistration;
 
-                ((UIUDOBean)head).LoadFromForm(form);
+                head.LoadFromForm(form);
 
                 // Only in add mode are the header fields read from the form controls, and a "*" or
                 // blank value opens a picker instead of loading. In other modes the base entry
@@ -103,7 +103,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingTimeQuantityRegistra
 
                     head.U_BaseEntry = BaseEntryI;
 
-                    ((UIUDOBean)head).LoadToForm(form);
+                    head.LoadToForm(form);
                 }
 
                 // Nothing is loaded without a positive base entry, for example when the order
@@ -185,7 +185,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingTimeQuantityRegistra
                         $"order by t0.\"U_ReasonType\", t0.\"U_Type\"";
 
 
-                    using (var recordSet = QueryManager.CreateSAPRecordset(string.Empty) as SAPRecordset)
+                    using (var recordSet = QueryManager.CreateSAPRecordset(string.Empty))
                     {
                         recordSet.DoQuery(normalFormat);
                         RowCount = recordSet.RecordCount;

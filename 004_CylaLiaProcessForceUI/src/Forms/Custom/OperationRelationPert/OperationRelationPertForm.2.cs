@@ -260,8 +260,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationRelationPert
             SchedulingContainer container = new SchedulingContainer(true);
             // This direct cast throws InvalidCastException when the bill of materials is not an
             // IManufacturingOrderTask, whereas the order overload uses "as".
-            var forwardCalculationPath = ((IPathRetriver)pathRetriver).GetForwardCalculationPathExternal((CylaLia.ProcessForce.Scheduling.Task.IManufacturingOrderTask)retriever, container);
-            var backwardCalculationPath = ((IPathRetriver)pathRetriver).GetBackwardCalculationPathExternal((CylaLia.ProcessForce.Scheduling.Task.IManufacturingOrderTask)retriever, container);
+            var forwardCalculationPath = ((IPathRetriver)pathRetriver).GetForwardCalculationPathExternal(retriever, container);
+            var backwardCalculationPath = ((IPathRetriver)pathRetriver).GetBackwardCalculationPathExternal(retriever, container);
 
             int i = 0;
 

@@ -64,8 +64,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationTimeRecordings
                 }
                 form.Settings.MatrixUID = "lines";
                 SelectDistributionRuleColumnsInitializator.InitDistributionRuleColumns(document, ref form);
-                (document as UIUDOBean).LoadFromForm(form);
-                (document as UIUDOBean).LoadToForm(form);
+                document.LoadFromForm(form);
+                document.LoadToForm(form);
 
 
                 if (!CylaLia.Core.DI.Tools.ItemUtils.BrancheEnabled(string.Empty))

@@ -99,8 +99,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationTimeRecordingsAdjustment
 
                 form.Settings.MatrixUID = "lines";
 
-                (udo as UIUDOBean).LoadFromForm(form);
-                (udo as UIUDOBean).LoadToForm(form);
+                udo.LoadFromForm(form);
+                udo.LoadToForm(form);
 
                 if (!ItemUtils.BrancheEnabled(string.Empty)) (form.Items.Item("lines").Specific as Matrix).Columns.Item("branch").Visible = false;
 

@@ -113,7 +113,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OrderlessProductionDocument
                 // below.
                 form.Settings.MatrixUID = "Lines";
 
-                UIUDOBean uiUDO = mUDO as UIUDOBean;
+                UIUDOBean uiUDO = mUDO;
 
                 // The UDO reads the form first and then writes back to it, so the series and
                 // number set above go through the bean.

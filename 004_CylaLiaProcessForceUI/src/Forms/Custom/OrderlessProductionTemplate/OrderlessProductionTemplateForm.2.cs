@@ -50,8 +50,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OrderlessProductionTemplate
 
                         // Lines is the matrix used for the form's user settings.
                         form.Settings.MatrixUID = "Lines";
-                        (document as UIUDOBean).LoadFromForm(form);
-                        (document as UIUDOBean).LoadToForm(form);
+                        document.LoadFromForm(form);
+                        document.LoadToForm(form);
 
                         // The branch column is shown only when branches are enabled; otherwise it
                         // keeps its XML visibility.

@@ -55,7 +55,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PDCSettings
             {
             }
 
-            UDFInitializator.InitializeUserFields((IUDOBean)(UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OPDCS) as API.Documents.PDCSettings.IPDCSettings), ref newForm);
+            UDFInitializator.InitializeUserFields(UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_OPDCS) as API.Documents.PDCSettings.IPDCSettings, ref newForm);
 
             (UIInitializator.ItemEventRegister.GetProperEvent(FormTypeEx) as ApplicationItemEvent).formresizer.UpdateFromOnLoad(newForm);
             new System.Threading.Thread(() =>

@@ -43,7 +43,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrder
             try
             {
                 form.Freeze(true);
-                Matrix requiredItemMatrix = form.Items.Item((string)Controls.RequiredItemsMatrix.UID).Specific;
+                Matrix requiredItemMatrix = form.Items.Item(Controls.RequiredItemsMatrix.UID).Specific;
                 // The cost segment setting decides which of the two actual-cost columns stays.
                 // Exactly one of them is always hidden.
                 Boolean isCostSegmentLigthEnabled = QueryManager.ExecuteSimpleQuery<string>("", "CINF", "EnbSgmnAct").Equals("Y", StringComparison.InvariantCulture);

@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderPickedItems
                 {
                     var pickOrderForm = ConnectionHolder.Application.Forms.Item(PickOrderFormUid);
                     var pickOrder_UDO = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Document_PickOrder) as IPickOrder;
-                    (pickOrder_UDO as API.Core.UIUDOBean).LoadFromForm(pickOrderForm);
+                    pickOrder_UDO.LoadFromForm(pickOrderForm);
                     var lineNumbersList = ((PickOrderRequiredItems)pickOrder_UDO.RequiredItems).GetPickedItemsLineNumbers(RequiredItemLineNo, pickOrder_UDO.DocEntry);
                     // With no picked lines the form stays empty and only a warning is shown, so
                     // the label and matrix are never filled or bound.
@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderPickedItems
                 {
                     var pickOrderForm = ConnectionHolder.Application.Forms.Item(PickOrderFormUid);
                     var pickOrder_UDO = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Document_PickOrder) as IPickOrder;
-                    (pickOrder_UDO as API.Core.UIUDOBean).LoadFromForm(pickOrderForm);
+                    pickOrder_UDO.LoadFromForm(pickOrderForm);
                     var lineNumbersList = new List<int>();
                     for (int i = 0; i < pickOrder_UDO.RequiredItems.Count; i++)
                     {

@@ -107,8 +107,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceipt
                 // A blank document object supplies the user field and distribution rule layout for
                 // the form, and is then bound to it.
                 var ob = UdoFactoryClass.CreateDocument("", CylaLia.ProcessForce.API.Core.ObjectTypes.PickReceipt) as IPickReceipt;
-                UDFInitializator.InitializeUserFields((ProcessForce.API.Core.IUDOBean)ob, ref form);
-                SelectDistributionRuleColumnsInitializator.InitDistributionRuleColumns((ProcessForce.API.Core.IUDOBean)ob, ref form);
+                UDFInitializator.InitializeUserFields(ob, ref form);
+                SelectDistributionRuleColumnsInitializator.InitDistributionRuleColumns(ob, ref form);
                 SAPbouiCOM.ComboBox comboBoxDocSetup = (SAPbouiCOM.ComboBox)form.Items.Item("preSrsCbx").Specific;
                 comboBoxDocSetup.ExpandType = SAPbouiCOM.BoExpandType.et_DescriptionOnly;
                 var textBoxMatrix1 = form.Items.Item("porDNmBox").Specific;
@@ -143,8 +143,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceipt
 
                 // The matrix UID is set before the document is loaded from and back to the form.
                 form.Settings.MatrixUID = "preRqIMtx";
-                (ob as ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                (ob as ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                ob.LoadFromForm(form);
+                ob.LoadToForm(form);
 
                 SAPbouiCOM.Matrix mtxRequiredReceipt = (SAPbouiCOM.Matrix)form.Items.Item("preRqIMtx").Specific;
                 mtxRequiredReceipt.CommonSetting.EnableArrowKey = true;

@@ -636,7 +636,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlanningCostingOperationDetails
 
                 // If the rate starts with "f" (any case), the planned time is not multiplied by
                 // the number of resources. Otherwise, 3600 s with 2 resources is costed as 7200 s.
-                if (!((String)rate).StartsWith("f", StringComparison.OrdinalIgnoreCase))
+                if (!rate.StartsWith("f", StringComparison.OrdinalIgnoreCase))
                 {
                     timeToRecord = ((double)resourcesCost.TotalTime) * numberOfResources;
                     totalPlannedResCost = CalculateResourceCost(timeToRecord, resourcesCost.Cost);
@@ -673,7 +673,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlanningCostingOperationDetails
 
                 // Actual cost always uses the recorded time, without the number of resources,
                 // whichever branch is taken.
-                if (!((String)rate).StartsWith("f", StringComparison.OrdinalIgnoreCase))
+                if (!rate.StartsWith("f", StringComparison.OrdinalIgnoreCase))
                 {
                     timeToRecord = ((double)resourcesCost.RecordedTime);
                     totalActResCost = CalculateResourceCost(resourcesCost.RecordedTime, resourcesCost.Cost);

@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SalesOrdersSelector
         {
             // The item code is taken from the manufacturing order header that is linked to the
             // open form, so only lines for that item are listed.
-            string itemCode = (string)CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>(string.Empty, "@DORBEFEN_OMOR", "U_ItemCode", "DocEntry", Events.Helpers.SalesOrdersDataTransferer.GetMorDocEntry(Events.Custom.SalesOrdersSelector.SalesOrdersSelectorEventHandler.ManufacturingOrderFormUid));
+            string itemCode = CylaLia.Core.DI.Database.QueryManager.ExecuteSimpleQuery<string>(string.Empty, "@DORBEFEN_OMOR", "U_ItemCode", "DocEntry", Events.Helpers.SalesOrdersDataTransferer.GetMorDocEntry(Events.Custom.SalesOrdersSelector.SalesOrdersSelectorEventHandler.ManufacturingOrderFormUid));
             // Single quotes are doubled because the item code is spliced into a string literal.
             // For example, A'B becomes A''B.
             string safeItemCode = (itemCode ?? string.Empty).Replace("'", "''");

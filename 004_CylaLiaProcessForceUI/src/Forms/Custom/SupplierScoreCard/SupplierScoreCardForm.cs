@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.SupplierScoreCard
         // initializer below.
         var supplierScoreCardDocument = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes._Scorecard) as API.Documents.Other.SupplierScoreCard.ISupplierScoreCard;
 
-        UDFInitializator.InitializeUserFields(supplierScoreCardDocument as API.Core.IUDOBean, ref form);
+        UDFInitializator.InitializeUserFields(supplierScoreCardDocument, ref form);
         Form thisForm = form;
         // The resize runs on its own thread after a short sleep, so it acts once the form has been
         // shown by the finally block below.

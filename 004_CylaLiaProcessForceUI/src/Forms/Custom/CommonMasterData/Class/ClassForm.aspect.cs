@@ -66,11 +66,11 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CommonMasterData.Class
             {
                 // Each COM wrapper obtained above is released in reverse order of acquisition,
                 // even if filling fails, so UI API objects are not held past this call.
-                Memory.ReleaseComObject((object)col);
-                Memory.ReleaseComObject((object)cols);
-                Memory.ReleaseComObject((object)mtx);
-                Memory.ReleaseComObject((object)item);
-                Memory.ReleaseComObject((object)items);
+                Memory.ReleaseComObject(col);
+                Memory.ReleaseComObject(cols);
+                Memory.ReleaseComObject(mtx);
+                Memory.ReleaseComObject(item);
+                Memory.ReleaseComObject(items);
             }
         }
         

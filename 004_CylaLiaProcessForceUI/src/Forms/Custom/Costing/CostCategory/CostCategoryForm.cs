@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.CostCategory
 
                 // Creates a cost category document only so its user-defined fields can be added to
                 // this form.
-                UDFInitializator.InitializeUserFields((IUDOBean)(Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Costing_CostCategory) as ICostCategory), ref form);
+                UDFInitializator.InitializeUserFields(Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Costing_CostCategory) as ICostCategory, ref form);
 
                 // Reopening a window with an existing UniqueID resets its deletion flag instead of
                 // throwing on a duplicate key.

@@ -15,7 +15,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.CostedBillOfMaterialsSave
     /// The first licence value combines ProcessForce and ValueAccounting with a bitwise OR, so both
     /// flags are passed to LoadForm in one value.
     /// </summary>
-    [LoadForm("DORBEFEN_CBMRep", "UI/Forms/Custom/Costing/CostedBillOfMaterialsSavedReport/CostedBillOfMaterialsSavedReportForm.xml", new string[] { "DORBEFEN_CBMSR" }, (CylaLia.Core.UI.Attributes.RequiredLicenceType)(RequiredLicenceType.ProcessForce | RequiredLicenceType.ValueAccounting), (CylaLia.Core.UI.Attributes.RequiredLicenceType)RequiredLicenceType.ValueAccounting)]
+    [LoadForm("DORBEFEN_CBMRep", "UI/Forms/Custom/Costing/CostedBillOfMaterialsSavedReport/CostedBillOfMaterialsSavedReportForm.xml", new string[] { "DORBEFEN_CBMSR" }, RequiredLicenceType.ProcessForce | RequiredLicenceType.ValueAccounting, RequiredLicenceType.ValueAccounting)]
     internal class CostedBillOfMaterialsSavedReportForm : AbstractFormInitializer
     {
         public CostedBillOfMaterialsSavedReportForm(SAPbouiCOM.Application application) : base(application)
@@ -34,7 +34,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.CostedBillOfMaterialsSave
                 // type resolves its own report type.
                 form.ReportType = ReportTypeTools.GetReportType("", form.TypeEx, "ProcessForce");
                 // Takes the form by ref, so the call may hand back a different form reference.
-                UDFInitializator.InitializeUserFields((IUDOBean)costedBillOfMaterials, ref form);
+                UDFInitializator.InitializeUserFields(costedBillOfMaterials, ref form);
             }
             catch (Exception ex)
             {

@@ -103,7 +103,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Costing.ResourceCosting
             var items = form.Items;
             var item = items.Item("RctCstMtx");
             var matrix = item.Specific as Matrix;
-            var commonSetting = (CommonSetting) matrix.CommonSetting;
+            var commonSetting = matrix.CommonSetting;
             try
             {
                 commonSetting.EnableArrowKey = true;

@@ -238,7 +238,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.Batches
                 // Resizing runs on a separate thread after a 10 ms pause, so it happens after
                 // InitializeForm returns and the form has finished loading. Any failure there is
                 // swallowed, so a form that is closed before the thread runs raises no error.
-                new System.Threading.Thread((ThreadStart)(() =>
+                new System.Threading.Thread(() =>
                 {
                     try
                     {
@@ -256,7 +256,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.Batches
                         formr.Freeze(false);
                     }
                     catch { try { formr.Freeze(false); } catch { } }
-                })).Start();
+                }).Start();
             }
             catch (Exception ex)
             {

@@ -479,7 +479,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickOrderSelector.BinAllocations
                     }
                     ((PickOrderRequiredItems)pickOrder.RequiredItems).SetBinAllocations();
 
-                    ((UIUDOBean)pickOrder).LoadToForm(parentForm);
+                    pickOrder.LoadToForm(parentForm);
 
                 }
                 if (currentAllocation.Mode == BinManageType.Batches)

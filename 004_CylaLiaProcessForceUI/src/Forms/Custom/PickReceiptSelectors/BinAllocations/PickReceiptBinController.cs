@@ -628,7 +628,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PickReceiptSelectors.BinAllocatio
                 // is rebuilt.
                 Form parentForm = ConnectionHolder.Application.Forms.Item(_parentFormsUids[binAllocationForm.UniqueID]);
                 if (allocation.Mode == BinManageType.None)
-                    (pick as UIUDOBean).LoadToForm(parentForm);
+                    pick.LoadToForm(parentForm);
 
                 if (allocation.Mode == BinManageType.Batches)
                 {

@@ -45,7 +45,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.InspectionReadin
                 // Findings are filled before the document reads the form, so FindingCmb already
                 // holds its valid values when form data is bound.
                 FillFindingsComboBox(form);
-                (document as UIUDOBean).LoadFromForm(form);
+                document.LoadFromForm(form);
                 global::CylaLia.ProcessForce.API.Documents.PlantMaintenance.InspectionReading.InspectionReading.UISetFormControls(form, document);
             }
             catch (Exception exception)
@@ -225,7 +225,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.InspectionReadin
                 // This builds a fresh document bound to the current form values, so U_CheckCode
                 // holds the checkpoint now on screen rather than the one loaded at form setup.
                 IInspectionReading document = UdoFactoryClass.CreateDocument("", ObjectTypes.DORBEFEN_OINR);
-                (document as UIUDOBean).LoadFromForm(form);
+                document.LoadFromForm(form);
 
                 // A blank or whitespace checkpoint code falls back to the full findings list.
                 // Otherwise only findings of that checkpoint with U_Select = "Y" are offered.

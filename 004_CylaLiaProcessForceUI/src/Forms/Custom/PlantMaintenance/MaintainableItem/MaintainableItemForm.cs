@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MaintainableItem
                 // An empty document is created only to supply the user-field definitions for the
                 // form.
                 IMaintainableItem document = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                UDFInitializator.InitializeUserFields((IUDOBean)document, ref form);
+                UDFInitializator.InitializeUserFields(document, ref form);
                 form.ReportType = ReportTypeTools.GetReportType(string.Empty, form.TypeEx, "ProcessForce");
                 // The details tab is selected before the combos are filled, so the form always
                 // opens on that tab.

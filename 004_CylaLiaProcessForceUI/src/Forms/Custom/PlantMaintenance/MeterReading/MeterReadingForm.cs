@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.MeterReading
                 // The object comes from the factory with an empty argument and is used only to
                 // describe the user fields to add to the form; the cast gives null if it is not an
                 // IMeterReading.
-                UDFInitializator.InitializeUserFields(CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument<IMeterReading>("") as IMeterReading, ref form);
+                UDFInitializator.InitializeUserFields(CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument<IMeterReading>(""), ref form);
                 SetSeriesComboBox(form);
                 // The inheritance tab is selected before the dropdowns are filled, so an error
                 // while filling them still leaves that tab open.

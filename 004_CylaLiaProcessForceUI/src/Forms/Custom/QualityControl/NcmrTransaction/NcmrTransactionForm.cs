@@ -118,7 +118,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.NcmrTransaction
                 // The document is bound to the form first, so user fields, the series list and the
                 // quality test values act on the same object.
                 ncmrTrans = CylaLia.ProcessForce.API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, CylaLia.ProcessForce.API.Core.ObjectTypes.ReasonNcmrTransaction) as API.Documents.QualityControl.NcmrTransaction.INcmrTransaction;
-                (ncmrTrans as API.Core.UIUDOBean).LoadFromForm(form);
+                ncmrTrans.LoadFromForm(form);
                 CylaLia.ProcessForce.API.UI.Tools.UDFInitializator.InitializeUserFields(ncmrTrans, ref form);
                 form.ReportType = CylaLia.Core.UI.Tools.ReportTypeTools.GetReportType(string.Empty, form.TypeEx, "ProcessForce");
                 SelectDefaultFolder(form);
@@ -146,7 +146,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.NcmrTransaction
                         // and its creation date is the company date rather than the machine date.
                         ncmrTrans.U_Status = "CR";
                         ncmrTrans.U_Created = CylaLia.Core.Connection.ConnectionHolder.GetCompanyDate();
-                        (ncmrTrans as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
+                        ncmrTrans.LoadToForm(form);
                         // This is set only when the test values were copied to the form.
                         IsTriggeredByQualityControlTest = true;
 

@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
         form.Freeze(true);
 
         // Initialization of form attributes
-        var dataSourcesDt = (DataTable)form.DataSources.DataTables.Item("docTypeDataTable");
+        var dataSourcesDt = form.DataSources.DataTables.Item("docTypeDataTable");
         // The query must fill the data table before the grid is read, because the columns set up
         // below ("Selected", "DocumentType", "Transaction" and the others) only exist once it has
         // run.
@@ -59,7 +59,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
         SetGridStateDocTypes(DocTypesGrid);
         // Writing "Y" into every row of Selected preselects all document types. This must come
         // after the column has been made a checkbox and the rows have been loaded.
-        SetColumnData((SAPbouiCOM.DataColumn)dataSourcesDt.Columns.Item("Selected"), "Y");
+        SetColumnData(dataSourcesDt.Columns.Item("Selected"), "Y");
         SetGridColumnsTranslation(DocTypesGrid);
         UserDataSources userDataSource = form.DataSources.UserDataSources;
 

@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.TestProperty
         {
             try
             {
-                SAPbouiCOM.Form tForm = (SAPbouiCOM.Form)form;
+                SAPbouiCOM.Form tForm = form;
 
                 try
                 {

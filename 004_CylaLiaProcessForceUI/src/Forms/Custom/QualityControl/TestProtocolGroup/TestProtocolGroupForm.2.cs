@@ -17,7 +17,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.TestProtocolGroup
         {
             try
             {
-                SAPbouiCOM.Form tForm = (SAPbouiCOM.Form)form;
+                SAPbouiCOM.Form tForm = form;
 
                 try
                 {

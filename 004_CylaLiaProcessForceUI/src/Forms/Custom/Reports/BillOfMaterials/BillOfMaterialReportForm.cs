@@ -107,7 +107,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Reports.BillOfMaterials
 
                 // Reads only rows with FilterFlag > 0, ordered by view_key, which gives the tree
                 // order the matrix shows.
-                using (var recordSet = QueryManager.CreateSAPRecordset(string.Empty) as SAPRecordset)
+                using (var recordSet = QueryManager.CreateSAPRecordset(string.Empty))
                 {
                     // The table name comes from form resources and is quoted, with embedded double
                     // quotes doubled by EscapeIdentifier.
@@ -149,7 +149,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Reports.BillOfMaterials
                             // FilterFlag > 0, so the padding list covers every depth in the table,
                             // including filtered rows.
                             var totalDepthQuery = $"SELECT MAX(\"depth\") as MAX from \"{EscapeIdentifier(temporaryTable)}\"";
-                            using (var recordSet2 = QueryManager.CreateSAPRecordset(string.Empty) as SAPRecordset)
+                            using (var recordSet2 = QueryManager.CreateSAPRecordset(string.Empty))
                             {
                                 recordSet2.DoQuery(totalDepthQuery);
                                 int.TryParse(recordSet2.Fields.Item("MAX").Value.ToString(), out totalDepthChars);
@@ -367,7 +367,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.Reports.BillOfMaterials
                 var query = $"SELECT MAX(\"depth\") as MAX from \"{EscapeIdentifier(temporaryTable)}\"";
                 var maxValue = 0;
 
-                using (var recordSet = QueryManager.CreateSAPRecordset(string.Empty) as SAPRecordset)
+                using (var recordSet = QueryManager.CreateSAPRecordset(string.Empty))
                 {
                     recordSet.DoQuery(query);
                     int.TryParse(recordSet.Fields.Item("MAX").Value.ToString(), out maxValue);
