@@ -105,7 +105,7 @@ namespace SAPbouiCOM
                 rows.Clear();
                 foreach (var c in cols.Elements("Column"))
                     columns.Add(new DataColumn(this, (string)c.Attribute("Uid"),
-                        (BoFieldsType)(int?)c.Attribute("Type").OrDefault(1), (int?)c.Attribute("MaxLength").OrDefault(254) ?? 254));
+                        (BoFieldsType)c.Attribute("Type").OrDefault(1), c.Attribute("MaxLength").OrDefault(254) ?? 254));
             }
             var xrows = root.Element("Rows");
             if (xrows == null || XmlSelect == BoDataTableXmlSelect.dxs_MetaData) return;

@@ -460,7 +460,7 @@ namespace SAPbouiCOM
         {
             var s = Attr(e, name);
             if (string.IsNullOrWhiteSpace(s)) return null;
-            return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? (int)Math.Round(d) : (int?)null;
+            return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? (int)Math.Round(d) : null;
         }
 
         private static bool? Bool(XElement e, string name)

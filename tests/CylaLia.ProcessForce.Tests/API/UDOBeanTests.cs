@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.Tests.API
             Assert.Equal("I" + code, read.U_ItemCode);
             Assert.Equal(1, read.Revisions.Count);
             // After a load the current line is the line to come; a loaded line is read once selected.
-            ((IUDOChildBean)read.Revisions).SetCurrentLine(0);
+            read.Revisions.SetCurrentLine(0);
             Assert.Equal("R1", read.Revisions.U_Code);
             Assert.Equal(RevisionStatus.Active, read.Revisions.U_Status);
             Assert.Equal(YesNoType.Yes, read.Revisions.U_Default);
@@ -93,7 +93,7 @@ namespace CylaLia.ProcessForce.Tests.API
             var read = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder) as IManufacturingOrder;
             Assert.True(read.GetByKey(order.DocEntry.ToString()) == 0, read.ErrorDescription);
             Assert.Equal("FG1", read.U_ItemCode);
-            ((IUDOChildBean)read.Items).SetCurrentLine(0);
+            read.Items.SetCurrentLine(0);
             Assert.Equal("RM1", read.Items.U_ItemCode);
             Assert.Equal(0, read.Scraps.Count);
         }

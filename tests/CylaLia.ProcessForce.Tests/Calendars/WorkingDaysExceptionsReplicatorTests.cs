@@ -54,7 +54,7 @@ namespace CylaLia.ProcessForce.Tests.Calendars
             DateTime today = ConnectionHolder.GetCompanyDate("");
             DateTime till = today.AddDays(13);
             Type replicatorType = Type.GetType("CylaLia.ProcessForce.UI.Events.Helpers.WorkingDaysExceptionsReplicator, CylaLia.ProcessForce.UI", true);
-            object replicator = Activator.CreateInstance(replicatorType, new object[] { (ICalendarTemplate)template, till });
+            object replicator = Activator.CreateInstance(replicatorType, new object[] { template, till });
             replicatorType.GetMethod("Replicate", new[] { typeof(ICalendarTemplate) }).Invoke(replicator, new object[] { template });
 
             var exceptions = template.WorkingHoursExceptions.Where(p => p.IsRowFilled()).ToList();

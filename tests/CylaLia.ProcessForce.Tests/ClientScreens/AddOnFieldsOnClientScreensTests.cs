@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
     {
         /// <summary>The values the items of the newest form of the type show, joined by spaces (a check box as Y or N).</summary>
         private static string Shown(ClientUser user, string type, params string[] items) =>
-            string.Join(" ", items.Select(i => user.Form(type).Items.Item(i).Specific).Select(s => s is Gui.CheckBox c ? (c.Checked ? "Y" : "N") : (string)((dynamic)s).Value));
+            string.Join(" ", items.Select(i => user.Form(type).Items.Item(i).Specific).Select(s => s is Gui.CheckBox c ? (c.Checked ? "Y" : "N") : (string)s.Value));
 
         [Fact]
         public void AWrongLeadTimeOnTheSecondAddressRowIsRefused()

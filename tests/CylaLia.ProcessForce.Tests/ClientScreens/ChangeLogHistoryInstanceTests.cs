@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.Tests.ClientScreens
             object handler = Activator.CreateInstance(type, true);
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
             type.GetField("objectType", flags).SetValue(handler, "DORBEFEN_OIOP_CODE");
-            type.GetField("docEntry", flags).SetValue(handler, ((IUDOBean)property).GetType().GetProperty("Code").GetValue(property));
+            type.GetField("docEntry", flags).SetValue(handler, property.GetType().GetProperty("Code").GetValue(property));
             type.GetField("instanceNumber", flags).SetValue(handler, "1");
             type.GetMethod("OpenHistoryInstanceForm", flags).Invoke(handler, new object[] { FormDispatcher.Dispatch("DORBEFEN_18") });
 

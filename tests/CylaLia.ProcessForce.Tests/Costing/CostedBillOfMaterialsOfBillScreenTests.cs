@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 ItemEventRegister.RegisterAllEvents();
 
                 var bom = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BillOfMaterial) as IBillOfMaterial;
-                ((IUDOBean)bom).GetByKey("B1");
+                bom.GetByKey("B1");
                 CostedBillOfMaterialsForm.billOfMaterialsUdo = bom;
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_CostedBOMForm").LoadForm();
 

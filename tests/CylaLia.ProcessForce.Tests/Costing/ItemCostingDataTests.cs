@@ -99,7 +99,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
             Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_CITC").LoadForm();
             var shown = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemCosting) as IItemCosting;
             Assert.True(shown.GetByKey("C1") == 0, shown.ErrorDescription);
-            (shown as UIUDOBean).LoadToForm(form);
+            shown.LoadToForm(form);
 
             Type handlerType = ui.GetType("CylaLia.ProcessForce.UI.Events.Custom.Costing.ItemCosting.ItemCostingDataEventHandler", true);
             object handler = Activator.CreateInstance(handlerType, true);

@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_CITC").LoadForm();
                 var costing = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemCosting) as IItemCosting;
                 Assert.True(costing.GetByKey("C1") == 0, costing.ErrorDescription);
-                (costing as UIUDOBean).LoadToForm(form);
+                costing.LoadToForm(form);
                 form.Mode = Gui.BoFormMode.fm_OK_MODE;
 
                 Gui.RightClickEventHandler pick = (ref Gui.ContextMenuInfo info, out bool bubble) =>

@@ -49,7 +49,7 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_CITC").LoadForm();
                 var shown = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ItemCosting) as IItemCosting;
                 Assert.True(shown.GetByKey("C1") == 0, shown.ErrorDescription);
-                (shown as UIUDOBean).LoadToForm(form);
+                shown.LoadToForm(form);
                 form.Mode = Gui.BoFormMode.fm_OK_MODE;
 
                 typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")

@@ -62,7 +62,7 @@ namespace CylaLia.ProcessForce.Tests.Inventory
             // The client reads the record into the form, then raises the data load event (after).
             void Load(IInventoryRegister register)
             {
-                (register as UIUDOBean).LoadToForm(form);
+                register.LoadToForm(form);
                 var info = new Gui.BusinessObjectInfo();
                 foreach (var value in new System.Collections.Generic.Dictionary<string, object>
                 {

@@ -33,7 +33,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 
             Gui.Form recordingForm = FormDispatcher.Dispatch("DORBEFEN_87").LoadForm();
             var recording = (IOperationTimeRecordingAdjustment)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecordingAdjustment);
-            (recording as UIUDOBean).LoadFromForm(recordingForm);
+            recording.LoadFromForm(recordingForm);
             recording.Lines.SetCurrentLine(0);
             recording.Lines.U_LineNum = 1;
             recording.Lines.U_RscCode = "SAW";
@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 recording.EmployeeTimeRecords.U_TimeTo = new DateTime(1899, 12, 30, employee.Item4, employee.Item5, 0);
                 recording.EmployeeTimeRecords.Add();
             }
-            (recording as UIUDOBean).LoadToForm(recordingForm);
+            recording.LoadToForm(recordingForm);
             ((Gui.Matrix)recordingForm.Items.Item("lines").Specific).SelectRow(1, true, false);
 
             ui.GetType("CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustment.OperationTimeRecordingAdjustmentContextEventHandler")

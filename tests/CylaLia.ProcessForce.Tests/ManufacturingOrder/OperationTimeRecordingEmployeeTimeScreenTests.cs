@@ -36,7 +36,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 
             Gui.Form recordingForm = FormDispatcher.Dispatch("DORBEFEN_86").LoadForm();
             var recording = (IOperationTimeRecording)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecording);
-            (recording as UIUDOBean).LoadFromForm(recordingForm);
+            recording.LoadFromForm(recordingForm);
             recording.Lines.SetCurrentLine(0);
             recording.Lines.U_LineNum = 1;
             recording.Lines.U_RscCode = "SAW";
@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 recording.EmployeeTimeRecords.U_TimeTo = new DateTime(1899, 12, 30, employee.Item4, employee.Item5, 0);
                 recording.EmployeeTimeRecords.Add();
             }
-            (recording as UIUDOBean).LoadToForm(recordingForm);
+            recording.LoadToForm(recordingForm);
             ((Gui.Matrix)recordingForm.Items.Item("lines").Specific).SelectRow(1, true, false);
 
             ui.GetType("CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings.OperationTimeRecordingContextEventHandler")
@@ -89,7 +89,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
 
             recordingForm = FormDispatcher.Dispatch("DORBEFEN_86").LoadForm();
             var recording = (IOperationTimeRecording)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.OperationTimeRecording);
-            (recording as UIUDOBean).LoadFromForm(recordingForm);
+            recording.LoadFromForm(recordingForm);
             recording.Lines.SetCurrentLine(0);
             recording.Lines.U_LineNum = 1;
             recording.Lines.U_RscCode = "SAW";
@@ -97,7 +97,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             recording.Lines.U_StartTime = new DateTime(1899, 12, 30, 8, 0, 0);
             recording.Lines.U_EndDate = new DateTime(2026, 12, 14);
             recording.Lines.U_EndTime = new DateTime(1899, 12, 30, 12, 0, 0);
-            (recording as UIUDOBean).LoadToForm(recordingForm);
+            recording.LoadToForm(recordingForm);
             ((Gui.Matrix)recordingForm.Items.Item("lines").Specific).SelectRow(1, true, false);
 
             ui.GetType("CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings.OperationTimeRecordingContextEventHandler")

@@ -71,7 +71,7 @@ namespace CylaLia.ProcessForce.Tests.Mrp
             forecast.Rows.U_WhsCode = "01";
             forecast.Rows.U_Date = new DateTime(2026, 1, 1);
             forecast.Rows.U_Quantity = 5;
-            ((IUDOChildBean)forecast.Rows).Add();
+            forecast.Rows.Add();
             forecast.Rows.U_ItemCode = "FC-ITEM";
             forecast.Rows.U_RevCode = "R1";
             forecast.Rows.U_WhsCode = "01";

@@ -147,7 +147,7 @@ namespace CylaLia.ProcessForce.Tests.PickGlobal
             string xml = string.Format(PickOrderFormXml, uid);
             ConnectionHolder.Application.LoadBatchActions(ref xml);
             Gui.Form pickOrderForm = ConnectionHolder.Application.Forms.Item("POR" + uid);
-            (pickOrder as UIUDOBean).LoadToForm(pickOrderForm);
+            pickOrder.LoadToForm(pickOrderForm);
 
             Type screen = ui.GetType("CylaLia.ProcessForce.UI.Forms.Custom.PickOrderPickedItems.PickOrderPickedItemsForm");
             screen.GetField("PickOrderFormUid").SetValue(null, pickOrderForm.UniqueID);
@@ -202,7 +202,7 @@ namespace CylaLia.ProcessForce.Tests.PickGlobal
             xml = string.Format(PickOrderFormXml, uid);
             ConnectionHolder.Application.LoadBatchActions(ref xml);
             Gui.Form pickOrderForm = ConnectionHolder.Application.Forms.Item("POR" + uid);
-            (pickOrder as UIUDOBean).LoadToForm(pickOrderForm);
+            pickOrder.LoadToForm(pickOrderForm);
             screen.GetField("PickOrderFormUid").SetValue(null, pickOrderForm.UniqueID);
             screen.GetField("RequiredItemLineNo").SetValue(null, 1);
             Gui.Form form = FormDispatcher.Dispatch("PickOrderPickedItemsForm").LoadForm();

@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
                 "<datasources><dbdatasources><action type=\"add\"><datasource tablename=\"@DORBEFEN_ODEG\"/></action></dbdatasources></datasources>" +
                 "</form></action></forms></Application>";
             ConnectionHolder.Application.LoadBatchActions(ref xml);
-            (group as UIUDOBean).LoadToForm(ConnectionHolder.Application.Forms.Item("FDEG" + id));
+            group.LoadToForm(ConnectionHolder.Application.Forms.Item("FDEG" + id));
 
             Assert.False(ClientRaisesDeleteBefore(ConnectionHolder.Application, "FDEG" + id, "DORBEFEN_DefectGrp"));
 

@@ -84,7 +84,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
                 order.RoutingOperations.U_OperStartDate = day;
                 order.RoutingOperations.U_OperStartTime = day.AddHours(14);
                 line.U_RtgOprCode = 1;
-                ((IUDOChildBean)line).Add();
+                line.Add();
                 var die = (ManufacturingOrderRoutingOperationResources)line;
                 die.U_RtgOprCode = 1;
                 die.U_RscCode = "DIE";

@@ -47,7 +47,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             {
                 if (operation == 2)
                 {
-                    ((IUDOChildBean)order.RoutingOperations).Add();
+                    order.RoutingOperations.Add();
                     ((IUDOChildBean)line).Add();
                 }
                 order.RoutingOperations.U_RtgOprCode = operation;

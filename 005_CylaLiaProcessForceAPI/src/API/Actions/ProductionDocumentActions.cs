@@ -37,7 +37,7 @@ namespace CylaLia.ProcessForce.API.Actions.CreatePickOrderForProductionIssue
     {
         public bool DoAction(out object newDocEntry)
         {
-            newDocEntry = DoAction((System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<int>>)null);
+            newDocEntry = DoAction(null);
             return true;
         }
     }

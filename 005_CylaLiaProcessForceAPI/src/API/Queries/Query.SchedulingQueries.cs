@@ -475,7 +475,7 @@ namespace CylaLia.ProcessForce.API.Queries
                 foreach (int docEntry in entries.Where(d => docEntriesToOmit == null || !docEntriesToOmit.Contains(d)))
                 {
                     var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(token, ObjectTypes.ManufacturingOrder);
-                    if (((IUDOBean)order).GetByKey(docEntry.ToString()) != 0)
+                    if (order.GetByKey(docEntry.ToString()) != 0)
                         continue;
                     if (string.Compare(order.U_ItemCode, itemFrom) < 0 || string.Compare(order.U_ItemCode, itemTo) > 0
                         || order.U_RequiredDate.Date < requiredDateFrom.Date || order.U_RequiredDate.Date > requiredDateTo.Date

@@ -70,7 +70,7 @@ namespace CylaLia.Core.UI.Forms
             loading = true;
             try
             {
-                return LoadForm((string)null);
+                return LoadForm(null);
             }
             finally
             {

@@ -232,7 +232,7 @@ namespace CylaLia.ProcessForce.API.Costing.Performers
                 var row = new object[rs.Fields.Count];
                 for (int j = 0; j < row.Length; j++)
                 {
-                    row[j] = (object)rs.Fields.Item(j).Value;
+                    row[j] = rs.Fields.Item(j).Value;
                 }
                 rows.Add(row);
             }

@@ -261,7 +261,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
                 Lines.SetCurrentLine(Math.Max(0, Lines.Count - 1));
                 Lines.U_BaseEntry = recording.DocEntry;
                 Lines.U_BaseDocNum = recording.DocNum;
-                Lines.U_BaseLineNum = ((IUDOChildBean)line).U_LineNum;
+                Lines.U_BaseLineNum = line.U_LineNum;
                 Lines.U_MORDocEntry = line.U_BaseEntry;
                 Lines.U_MORDocNum = line.U_BaseDocNum;
                 Lines.U_MORLineNum = line.U_BaseLineNum;
@@ -348,7 +348,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecordingAdjustment
                 Lines.SetCurrentLine(Math.Max(0, Lines.Count - 1));
                 Lines.U_BaseEntry = adjustment.DocEntry;
                 Lines.U_BaseDocNum = adjustment.DocNum;
-                Lines.U_BaseLineNum = ((IUDOChildBean)line).U_LineNum;
+                Lines.U_BaseLineNum = line.U_LineNum;
                 Lines.U_MORDocEntry = line.U_MORDocEntry;
                 Lines.U_MORDocNum = line.U_MORDocNum;
                 Lines.U_MORLineNum = line.U_MORLineNum;

@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.API.Documents.SelectDistributionRule
             {
                 ChildBeans lineBeans = udo.Childs[child];
                 lineBeans.SetCurrentLine(row - 1);
-                fields = (lineBeans.CurrentChild as ChildBeans).FieldDictionary;
+                fields = lineBeans.CurrentChild.FieldDictionary;
             }
             for (int i = 0; i < Fields.Length; i++)
             {

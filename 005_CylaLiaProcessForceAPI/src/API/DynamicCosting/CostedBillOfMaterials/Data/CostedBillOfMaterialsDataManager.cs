@@ -103,7 +103,7 @@ namespace CylaLia.ProcessForce.API.DynamicCosting.CostedBillOfMaterials.Data
                 double lineQuantity = Number(line[2]) / bomQuantity;
                 string subCode = GetSelectedBillOfMaterialsCode(token, itemCode, revision);
                 BillOfMaterials sub = string.IsNullOrEmpty(subCode) ? null : Extract(subCode, lineQuantity, multiplier * lineQuantity, null, 0, childRootBatchSize, path);
-                BaseData component = sub ?? (BaseData)NewLine(new RawMaterial(), itemCode, revision, Text(line[3]), lineQuantity);
+                BaseData component = sub ?? NewLine(new RawMaterial(), itemCode, revision, Text(line[3]), lineQuantity);
                 if (sub == null)
                 {
                     double[] unit = GetUnitCost(itemCode, revision, Text(line[3]), UseDynamicCalculations && UseRealRawMaterialsCosts);
@@ -360,7 +360,7 @@ namespace CylaLia.ProcessForce.API.DynamicCosting.CostedBillOfMaterials.Data
                     var row = new object[rs.Fields.Count];
                     for (int j = 0; j < row.Length; j++)
                     {
-                        row[j] = (object)rs.Fields.Item(j).Value;
+                        row[j] = rs.Fields.Item(j).Value;
                     }
                     rows.Add(row);
                 }
