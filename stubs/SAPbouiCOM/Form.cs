@@ -11,7 +11,7 @@ namespace SAPbouiCOM
 }
 
 // Stand-in for the ERP client's UI API (SAPbouiCOM), written from its callers (004
-// src/Events/Custom/ManufacturingOrder/ManufacturingOrderContextMenuEventHandler.2.cs): a form's menus back to
+// src/Events/Custom/ManufacturingOrder/ManufacturingOrderContextMenuEventHandler.OnMenuClickBefore.cs): a form's menus back to
 // their standard state (every menu the add-on turned off with EnableMenu is on again).
 namespace SAPbouiCOM
 {

@@ -1,5 +1,5 @@
 // Replacement of the maker's framework: the nullness annotations of its base layer, written from their
-// callers (004 src/Events/Custom/OperationTimeRecordings/OperationTimeRecordingsEventHandler.5.cs marks
+// callers (004 src/Events/Custom/OperationTimeRecordings/OperationTimeRecordingsEventHandler.ClickValidateAfter.cs marks
 // handler parameters with them). Plain markers: nothing reads them.
 using System;
 

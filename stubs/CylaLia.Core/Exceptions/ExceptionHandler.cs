@@ -43,7 +43,7 @@ namespace CylaLia.Core.Exceptions
 }
 
 // Replacement of the maker's framework (CylaLia.Core), written from its callers (004
-// src/Forms/Custom/GanttChart/GantDataPreparer.8.cs: a failed result is recorded and shown).
+// src/Forms/Custom/GanttChart/GantDataPreparer.MorMapping.cs: a failed result is recorded and shown).
 namespace CylaLia.Core.Exceptions
 {
     public static partial class ExceptionHandler

@@ -18,7 +18,7 @@ namespace CylaLia.Core.UI
     {
         /// <summary>The client's incoming payments screen. No file of the repo names this number (it is the client's own; the
         /// additional journal entries handler's ApplyFilter lists "170" among client screens, unnamed); its one reader
-        /// (JournalEntriesUDFFormEventHandler.6.16) returns whatever it holds.</summary>
+        /// (JournalEntriesUDFFormEventHandler.UpdateAndDeactivate) returns whatever it holds.</summary>
         public const int FORM_TYPE_PAYMENTS_RECEIPTS = 170;
     }
 }

@@ -1,5 +1,5 @@
 // The bill of materials screen's revision list on a phantom line (CFL_PhaRev, now in the form XML on the phantoms'
-// revision column): its choose-from-list handler (BillOfMaterialsEventHandler.4.3) opens the data selector with the
+// revision column): its choose-from-list handler (BillOfMaterialsEventHandler.CflAndCombo) opens the data selector with the
 // revisions of the line's item only, and the revision picked there (.7.2) is the line's revision.
 using System.Collections.Generic;
 using System.Reflection;

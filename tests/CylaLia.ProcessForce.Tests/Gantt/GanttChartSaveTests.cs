@@ -15,7 +15,7 @@ using Gui = SAPbouiCOM;
 namespace CylaLia.ProcessForce.Tests.Gantt
 {
     /// <summary>
-    /// The Gantt chart screen's OK (GanttChartEventHandler.3, .9, .8): the orders the chart hands back
+    /// The Gantt chart screen's OK (GanttChartEventHandler.ItemEvents, .SaveAndLinks, .FillManufacturingOrderFromGantData): the orders the chart hands back
     /// are written into the manufacturing orders: a moved allocation's times and totals into its
     /// resource line, a deleted allocation's line out, the status, and the operation's and order's
     /// start and end from the lines; a tool added to a stored machine; the resource width saved

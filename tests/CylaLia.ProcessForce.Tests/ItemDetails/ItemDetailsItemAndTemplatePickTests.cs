@@ -2,7 +2,7 @@
 // item code box's list (CFL_ItemCode) are shown whole, in OK mode, the revisions' costing default open
 // only for an item valued by standard price; the evaluation template picked in its box's list
 // (CFL_EvalTemplate on ExpETmp) becomes the record's U_ExpTmpl; a planner picked for a new record's revision
-// leaves it in add mode (ItemDetailsEventHandler.10).
+// leaves it in add mode (ItemDetailsEventHandler.OnChooseFromListAfter).
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;

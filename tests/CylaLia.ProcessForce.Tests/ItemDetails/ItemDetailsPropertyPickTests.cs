@@ -1,5 +1,5 @@
 // The item details screen (DORBEFEN_ItemDetails): a property picked from a property line's list
-// becomes the line's property, and its description the line's remarks (ItemDetailsEventHandler.10).
+// becomes the line's property, and its description the line's remarks (ItemDetailsEventHandler.OnChooseFromListAfter).
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,6 +1,6 @@
 // The item details screen (DORBEFEN_ItemDetails): with inventory managed by warehouse, a press on
 // the warehouse grid totals its lines' minimum, maximum and required stock into the inventory
-// fields and into the chosen revision's line (ItemDetailsEventHandler.3.2).
+// fields and into the chosen revision's line (ItemDetailsEventHandler.OnItemPressedAfter).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,5 +1,5 @@
 // The manufacturing order screen's bill of materials list (CFL_OMOR, on its bill of materials box): its
-// choose-from-list handler (ManufacturingOrderEventHandler.3.3) leaves out the
+// choose-from-list handler (ManufacturingOrderEventHandler.OnChooseFromListBefore) leaves out the
 // bills of phantom items, so a phantom bill cannot be picked and another bill can.
 using System.Collections.Generic;
 using System.Reflection;

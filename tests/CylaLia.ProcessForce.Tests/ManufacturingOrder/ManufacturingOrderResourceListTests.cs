@@ -1,5 +1,5 @@
 // The manufacturing order screen's resource list on a task's resource line (RscCflC, now in the form XML on the
-// resource grid's code column): its choose-from-list handler (ManufacturingOrderEventHandler.3.3) offers the selected
+// resource grid's code column): its choose-from-list handler (ManufacturingOrderEventHandler.OnChooseFromListBefore) offers the selected
 // operation's resources (the routing's alternatives, else the operation's own lines, @DORBEFEN_OPR2) that are active,
 // so an inactive resource of the operation is refused, and the resource picked is the line's resource.
 using System.Linq;

@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
 {
     /// <summary>
     /// The pick order screen (menu DORBEFEN_24) on a database of its own: the substitute entry of a right
-    /// click on a saved pick order's line from a manufacturing order (PickOrderContextMenuEventHandler.3)
+    /// click on a saved pick order's line from a manufacturing order (PickOrderContextMenuEventHandler.MenuEvents)
     /// opens the data selector with the line's item's substitute (its ratio 2 times the order line's 4,
     /// its stock in the line's warehouse) and the original item.
     /// </summary>

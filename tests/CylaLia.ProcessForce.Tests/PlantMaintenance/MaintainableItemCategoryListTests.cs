@@ -12,7 +12,7 @@ using Gui = SAPbouiCOM;
 namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 {
     /// <summary>
-    /// The maintainable item screen's choose-from-list piece (MaintainableItemEventHandler.2.2): its category
+    /// The maintainable item screen's choose-from-list piece (MaintainableItemEventHandler.OnChooseFromListBefore): its category
     /// list offers only the maintainable item categories of the item's class.
     /// </summary>
     public class MaintainableItemCategoryListTests

@@ -10,7 +10,7 @@ using Gui = SAPbouiCOM;
 namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 {
     /// <summary>
-    /// The maintainable item screen's link handler (MaintainableItemEventHandler.18): the class link opens
+    /// The maintainable item screen's link handler (MaintainableItemEventHandler.OnItemPressedBefore): the class link opens
     /// the class screen only when the item has a class.
     /// </summary>
     public class MaintainableItemClassLinkTests

@@ -12,7 +12,7 @@ using Gui = SAPbouiCOM;
 namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 {
     /// <summary>
-    /// The maintainable item screen's choose-from-list after handler (MaintainableItemEventHandler.4): a class
+    /// The maintainable item screen's choose-from-list after handler (MaintainableItemEventHandler.OnChooseFromListAfter): a class
     /// picked from its list becomes the item's class and clears the category of the class before.
     /// </summary>
     public class MaintainableItemClassPickTests

@@ -1,5 +1,5 @@
-// The maintainable item screen: the equipment card list offers the cards of the item only (MaintainableItemEventHandler.2.2),
-// and the card picked there puts its serial number into the item's equipment card (MaintainableItemEventHandler.4).
+// The maintainable item screen: the equipment card list offers the cards of the item only (MaintainableItemEventHandler.OnChooseFromListBefore),
+// and the card picked there puts its serial number into the item's equipment card (MaintainableItemEventHandler.OnChooseFromListAfter).
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;

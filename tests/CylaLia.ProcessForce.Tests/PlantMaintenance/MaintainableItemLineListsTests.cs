@@ -1,10 +1,10 @@
-// The maintainable item screen's line lists (MaintainableItemQueries, MaintainableItemEventHandler.2.2), opened
-// from their columns and picked in the data selector onto the item's lines (MaintainableItemEventHandler.15): an
+// The maintainable item screen's line lists (MaintainableItemQueries, MaintainableItemEventHandler.OnChooseFromListBefore), opened
+// from their columns and picked in the data selector onto the item's lines (MaintainableItemEventHandler.OnDataSelectionAfter): an
 // aspect of the row's class, a point of the item not yet paired with the row's aspect; on a points row a point type
 // of the row's class, an output MES inspection point and an item of the row's linked class other than the item.
 // The order template lists of the aspects and aspect points rows, and an aspect point row's aspect taken with its
 // limits and templates from the item's aspects, picked in the data selector; the lists the client fills itself
-// (MaintainableItemEventHandler.4): a fixed asset (items that are no asset refused) and an aspect row's class.
+// (MaintainableItemEventHandler.OnChooseFromListAfter): a fixed asset (items that are no asset refused) and an aspect row's class.
 // A meter row's physical meter list and its physical meter connection offer the items of the meter type's unit.
 using System.Collections.Generic;
 using System.Reflection;

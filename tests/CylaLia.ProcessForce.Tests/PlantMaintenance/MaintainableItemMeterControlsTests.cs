@@ -11,7 +11,7 @@ using Gui = SAPbouiCOM;
 namespace CylaLia.ProcessForce.Tests.PlantMaintenance
 {
     /// <summary>
-    /// The maintainable item screen's item handler (MaintainableItemEventHandler.6.2): with assigned objects
+    /// The maintainable item screen's item handler (MaintainableItemEventHandler.ItemEvents): with assigned objects
     /// ticked and an item set, the item type "used as a resource" opens the meter unit; type None closes it
     /// again, clears the unit and freezes the parameters.
     /// </summary>

@@ -1,5 +1,5 @@
 // The maintainable item screen's right-click New Meter Reading on an effective meter row (its menu handler,
-// MaintainableItemContextMenuEventHandler.3, and PlantMaintenanceTools.6/.7) opens a new meter reading of
+// MaintainableItemContextMenuEventHandler.3, and PlantMaintenanceTools.DataAndConditions/.MeterConnection) opens a new meter reading of
 // that item and meter, calculated from the meter's previous reading.
 using System.Collections.Generic;
 using System.Reflection;

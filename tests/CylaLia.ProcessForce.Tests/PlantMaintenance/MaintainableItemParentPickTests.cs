@@ -1,5 +1,5 @@
 // The maintainable item screen: the parent item's list opens the data selector with the other items, and
-// the item picked there becomes the parent, with its name, type, branch and department (MaintainableItemEventHandler.15).
+// the item picked there becomes the parent, with its name, type, branch and department (MaintainableItemEventHandler.OnDataSelectionAfter).
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;

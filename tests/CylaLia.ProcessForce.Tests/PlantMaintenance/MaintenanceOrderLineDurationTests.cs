@@ -1,4 +1,4 @@
-// The maintenance order screen's validate handler (MaintenanceOrderEventHandler.4) on the line matrices:
+// The maintenance order screen's validate handler (MaintenanceOrderEventHandler.OnValidateBefore) on the line matrices:
 // a duration typed in a task's EstDur cell is converted and written to the task line (whole seconds),
 // one typed in a route order's MODuration cell that is no duration is refused and the cell set to 0:00:00.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// The maintenance order screen's link handler (MaintenanceOrderEventHandler.2.2) on the route orders matrix:
+// The maintenance order screen's link handler (MaintenanceOrderEventHandler.OnMatrixLinkPressedBefore) on the route orders matrix:
 // the link of a route order line's MODoc cell asks for the maintenance order screen's menu entry, to show the
 // order the line names (U_MO) (the entry passes the licence check first, refused by the stand-in licence server).
 using System.Collections.Generic;

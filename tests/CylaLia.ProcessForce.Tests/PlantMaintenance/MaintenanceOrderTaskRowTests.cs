@@ -1,4 +1,4 @@
-// The maintenance order screen's row press (MaintenanceOrderEventHandler.3, on the row number column "RowNo"):
+// The maintenance order screen's row press (MaintenanceOrderEventHandler.ClickEvents, on the row number column "RowNo"):
 // a task row shows its task's checklist lines, a route order row shows the tasks of the order it names; another order
 // found shows no checklist line of the order before; a checklist line edited on a found order is saved under its task,
 // as are the lines typed into the checklist's and route checklist's entry rows and a copy's code; a task code typed

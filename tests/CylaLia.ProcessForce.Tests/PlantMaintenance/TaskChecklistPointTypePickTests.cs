@@ -1,4 +1,4 @@
-// The task screen's checklist point type list (TaskEventHandler.6): a data selector with the point types of
+// The task screen's checklist point type list (TaskEventHandler.ItemEvents): a data selector with the point types of
 // the line item's points; the type picked and its description go into the line.
 using System.Collections.Generic;
 using System.Reflection;

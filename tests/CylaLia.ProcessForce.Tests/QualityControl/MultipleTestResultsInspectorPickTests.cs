@@ -14,7 +14,7 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
     /// <summary>
     /// The multiple test results screen, opened from a QC test's result line: an inspector picked in a row's
     /// inspector list (CFL_InspectorCode on DataMtx's InsCode) becomes the row's inspector with a time of day,
-    /// and the complete row gets a new blank row after it (MultipleTestResultsEventHandler.2.2).
+    /// and the complete row gets a new blank row after it (MultipleTestResultsEventHandler.OnChooseFromListAfter).
     /// </summary>
     public class MultipleTestResultsInspectorPickTests
     {

@@ -1,4 +1,4 @@
-// The QC test screen's combo handler (QualityControlTestEventHandler.3.3): a status picked unlocks that
+// The QC test screen's combo handler (QualityControlTestEventHandler.ComboSelect): a status picked unlocks that
 // status's date alone and stamps it with the company date; a line's pass/fail picked sets the test's own
 // status from its lines (API QualityControlTest2.SetQCTestsStatus).
 using System;

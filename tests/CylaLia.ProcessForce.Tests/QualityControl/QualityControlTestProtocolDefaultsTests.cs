@@ -1,7 +1,7 @@
 // The QC test screen (menu DORBEFEN_OQCT): a test protocol typed on a new test gives it the first status,
-// test status, inventory move and transaction type (QualityControlTestEventHandler.4.2); a protocol picked in
+// test status, inventory move and transaction type (QualityControlTestEventHandler.ItemEvents); a protocol picked in
 // its list does the same and points the transaction document box at the goods receipt POs of that type
-// (QualityControlTestEventHandler.10).
+// (QualityControlTestEventHandler.ChooseFromList).
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;

@@ -13,7 +13,7 @@ using Gui = SAPbouiCOM;
 namespace CylaLia.ProcessForce.Tests.QualityControl
 {
     /// <summary>
-    /// The test protocol screen's choose-from-list handler (TestProtocolEventHandler.6): an item picked on an
+    /// The test protocol screen's choose-from-list handler (TestProtocolEventHandler.ChooseFromListAfter): an item picked on an
     /// item line becomes the line's item with quantity 1 and the item's default warehouse.
     /// </summary>
     public class TestProtocolItemLinePickTests

@@ -14,8 +14,8 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
 {
     /// <summary>
     /// The test protocol screen's warehouse list (CFL_WarehouseCode on tprWhCTbx): the before handler
-    /// (TestProtocolEventHandler.13) offers only the warehouses the protocol's item has, the after handler
-    /// (TestProtocolEventHandler.6) makes the picked one the protocol's and clears a bin the new warehouse lacks.
+    /// (TestProtocolEventHandler.LinksAndLookups) offers only the warehouses the protocol's item has, the after handler
+    /// (TestProtocolEventHandler.ChooseFromListAfter) makes the picked one the protocol's and clears a bin the new warehouse lacks.
     /// </summary>
     public class TestProtocolWarehousePickTests
     {

@@ -1,7 +1,7 @@
 // The resource screen (menu DORBEFEN_12, form DORBEFEN_Resource): the issue bin box (wBhsCod, list
 // DORBEFEN_Bin) offers only the bins of the resource's issue warehouse and does not open for a warehouse
 // without bins; the bin picked becomes the resource's issue bin (U_BinAbs), the receipt bin box (RBwhsCod,
-// DORBEFEN_RBin) likewise by the receipt warehouse (ResourceEventHandler.12, .6).
+// DORBEFEN_RBin) likewise by the receipt warehouse (ResourceEventHandler.LookupsAndSelection, .ChooseFromListAfter).
 using System.Collections.Generic;
 using System.Reflection;
 using CylaLia.Core.Connection;

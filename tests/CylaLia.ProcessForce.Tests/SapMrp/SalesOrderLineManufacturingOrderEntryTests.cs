@@ -1,4 +1,4 @@
-// The sales order's right-click entry "manufacturing order for the line" (morCrtId, SalesOrderContextMenuEventHandler.2):
+// The sales order's right-click entry "manufacturing order for the line" (morCrtId, SalesOrderContextMenuEventHandler.MenuEvents):
 // it makes an order for the line's item from its bill, schedules it through the one-order ScheduleManager.Schedule
 // (forward, as its caller asks, though the order's method is backward) and opens it on the manufacturing order screen.
 using System;

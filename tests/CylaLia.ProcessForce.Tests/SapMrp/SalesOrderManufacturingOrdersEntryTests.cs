@@ -1,4 +1,4 @@
-// The sales order's right-click entry "manufacturing orders for the document" (morCrtDoc, SalesOrderContextMenuEventHandler.2):
+// The sales order's right-click entry "manufacturing orders for the document" (morCrtDoc, SalesOrderContextMenuEventHandler.MenuEvents):
 // on a saved order it makes an unsaved order for each line's item from its bill, with the orders of its semi-products,
 // schedules them and opens the scheduling board with them.
 using System.Linq;

@@ -18,7 +18,7 @@ using Gui = SAPbouiCOM;
 namespace CylaLia.ProcessForce.Tests.Scheduling
 {
     /// <summary>
-    /// The scheduling board's row edits (MORScheduleResultsEventHandler.16 and .4), on orders opened from the
+    /// The scheduling board's row edits (MORScheduleResultsEventHandler.OnValidateAfter and .ModelUpdates), on orders opened from the
     /// MOR selector: with the semi-product quantities locked (the board's default), a scheduled date typed for an
     /// order moves its suborder's too and a quantity typed scales its suborder's; a row's routing list offers only the routings of the order's bill.
     /// </summary>

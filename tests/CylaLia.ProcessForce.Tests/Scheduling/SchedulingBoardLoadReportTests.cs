@@ -18,7 +18,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
 {
     /// <summary>
     /// The scheduling board's load report (LoadReportModel, refreshed by the period choice of
-    /// MORScheduleResultsEventHandler.13, made by the load tab of .4.2): a resource's time taken per day by the board's orders and,
+    /// MORScheduleResultsEventHandler.OnComboSelectAfter, made by the load tab of .4.2): a resource's time taken per day by the board's orders and,
     /// when asked, by the other orders in the database, against its working time from its calendar.
     /// </summary>
     public class SchedulingBoardLoadReportTests
@@ -42,7 +42,7 @@ namespace CylaLia.ProcessForce.Tests.Scheduling
             AddOrder("LOAD-1", ManufacturingOrderStatus.Released, 8, 9, 12);
             AddOrder("LOAD-2", ManufacturingOrderStatus.Scheduled, 13, 13, 15);
             Gui.Form board = OpenBoard(1);
-            // the board's load tab makes the load report (MORScheduleResultsEventHandler.4.2)
+            // the board's load tab makes the load report (MORScheduleResultsEventHandler.ItemPressed)
             board.Items.Item("rscLoadTab").Click();
             Gui.DataTable load = board.DataSources.DataTables.Item("RscLoad");
 

@@ -17,7 +17,7 @@ using Gui = SAPbouiCOM;
 namespace CylaLia.ProcessForce.Tests.Scheduling
 {
     /// <summary>
-    /// The scheduling board's Reschedule button (MORScheduleResultsEventHandler.4.2, .9; the API's
+    /// The scheduling board's Reschedule button (MORScheduleResultsEventHandler.ItemPressed, .FillAndReschedule; the API's
     /// ScheduleManager.Schedule): the ticked order's operations are placed one after the other from
     /// its planned start, each resource line's setup and run on its resource's calendar; OK saves them.
     /// </summary>

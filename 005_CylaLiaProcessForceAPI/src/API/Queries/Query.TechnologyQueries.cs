@@ -322,7 +322,7 @@ namespace CylaLia.ProcessForce.API.Queries
 }
 
 // The product's API (CylaLia.ProcessForce.API), written from its callers in this repo: the sales order's
-// right-click handler (004 SalesOrderContextMenuEventHandler.2).
+// right-click handler (004 SalesOrderContextMenuEventHandler.MenuEvents).
 namespace CylaLia.ProcessForce.API.Queries
 {
     public static partial class Query

@@ -1,5 +1,5 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers (004
-// src/Forms/Custom/GanttChart/GantDataPreparer.9.cs: rows built from a record set's fields).
+// src/Forms/Custom/GanttChart/GantDataPreparer.DataTypes.cs: rows built from a record set's fields).
 
 namespace CylaLia.Core.DI.Database
 {

@@ -1,5 +1,5 @@
 // Replacement of the maker's framework (CylaLia.Core), written from its callers (004
-// src/Forms/Custom/GanttChart/GantDataPreparer.3.cs: a date and a time column read from a query).
+// src/Forms/Custom/GanttChart/GantDataPreparer.MaintenanceOrders.cs: a date and a time column read from a query).
 using System;
 
 namespace CylaLia.Core.DI.Tools

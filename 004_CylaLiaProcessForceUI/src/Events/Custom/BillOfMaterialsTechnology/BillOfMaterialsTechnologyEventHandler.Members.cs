@@ -1,5 +1,5 @@
 // The bill's component quantity as the technology screen's handler reads it (GetFullQuantityOfMOComponent of
-// BillOfMaterialsTechnologyEventHandler.5.2.cs), called on the bill as its context menu calls it.
+// BillOfMaterialsTechnologyEventHandler.BeforeClickEvents.cs), called on the bill as its context menu calls it.
 
 using CylaLia.ProcessForce.API.Documents.BillOfMaterials;
 

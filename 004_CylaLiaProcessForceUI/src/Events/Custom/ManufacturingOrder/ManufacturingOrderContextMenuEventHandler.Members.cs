@@ -1,4 +1,4 @@
-// The fields the manufacturing order's menu handler pieces (.2, .17, .18) share: the order an entry was clicked
+// The fields the manufacturing order's menu handler pieces (.OnMenuClickBefore, .AdjustmentDocuments, .AdjustmentHelpers) share: the order an entry was clicked
 // on, its linked document lines and what an adjustment of one of them reads.
 
 using System.Collections.Generic;
@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
     }
 }
 
-// What the adjustment helpers of the manufacturing order's menu handler (.15) keep of a document line's serial and
+// What the adjustment helpers of the manufacturing order's menu handler (.BatchesAndSerials) keep of a document line's serial and
 // batch numbers (the DI API's fields of the same names), the inventory document kinds they read (a goods receipt
 // or a goods issue) and how an item's stock is managed.
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder

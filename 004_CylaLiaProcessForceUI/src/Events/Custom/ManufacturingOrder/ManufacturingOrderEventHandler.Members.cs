@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    // The handler's state that its pieces .33 and .5.3 read and write, and the object factory .4.3 calls, which no file of the first commit declares.
+    // The handler's state that its pieces .BeforeEvents and .OperationEnabling read and write, and the object factory .PressedAndStatus calls, which no file of the first commit declares.
     internal partial class ManufacturingOrderEventHandler
     {
         /// <summary>Set while the attachments' display button clicks the attachment cell, so that press is let through.</summary>
@@ -63,9 +63,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
-    // The pick in a data selector that the order's choose-from-list handler (.3.3) opens through
+    // The pick in a data selector that the order's choose-from-list handler (.OnChooseFromListBefore) opens through
     // DataSelectorForm.OpenForm: no file of the first commit handles it (.14 and .6.3 take only the
-    // revision selector of item 59, the other overload), and LoadSalesOrdersToMor (.34) had no caller.
+    // revision selector of item 59, the other overload), and LoadSalesOrdersToMor (.PickingAndSequences) had no caller.
     internal partial class ManufacturingOrderEventHandler
     {
         /// <summary>
@@ -139,7 +139,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 {
     // The revision column (col_10) of the line matrices offers the revisions of all their lines' items (the client's combo
-    // column holds one list for its rows): a line keeps to its own item's, as the lines' revision lists (.3.3) offer them.
+    // column holds one list for its rows): a line keeps to its own item's, as the lines' revision lists (.OnChooseFromListBefore) offer them.
     internal partial class ManufacturingOrderEventHandler
     {
         /// <summary>A revision picked for a line that is not one of its item's is not taken: the line keeps the one it had.</summary>

@@ -1,4 +1,4 @@
-// Members of the time recording screen's item handler that its piece .7 (the order-operation selector)
+// Members of the time recording screen's item handler that its piece .CustomSelectors (the order-operation selector)
 // reads and that no copy of the class declares: the selector's lists, written from their caller (the
 // selector's captions and the columns its OnDataSelectionAfter reads by name) on 001's tables.
 

@@ -2,7 +2,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrder
 {
     internal partial class PickOrderContextMenuEventHandler
     {
-        // One row of the substitute selector, as PickOrderContextMenuEventHandler.3 fills and reads it.
+        // One row of the substitute selector, as PickOrderContextMenuEventHandler.MenuEvents fills and reads it.
         internal partial class Substitute
         {
             public string ItemCode { get; set; }

@@ -453,7 +453,7 @@ namespace CylaLia.ProcessForce.API.Documents.ItemDetails
 
 namespace CylaLia.ProcessForce.API.Documents.ItemDetails
 {
-    // The lines the item details screen's choose-from-list picks fill (ItemDetailsEventHandler.10):
+    // The lines the item details screen's choose-from-list picks fill (ItemDetailsEventHandler.OnChooseFromListAfter):
     // classifications (DORBEFEN_IDT3), groups (IDT5), phrases (IDT6) and texts (IDT7), each by its
     // code field as 001's tables name it, and the remarks of a property line (IDT4), which a picked
     // property's description fills.

@@ -1220,7 +1220,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 }
 
 // The product's API (CylaLia.ProcessForce.API), written from its callers in this repo: the scheduling board's
-// row edits (004 MORScheduleResultsEventHandler.4) and model, which take the order as an extended UDO (API.Core.ExtendedUDO).
+// row edits (004 MORScheduleResultsEventHandler.ModelUpdates) and model, which take the order as an extended UDO (API.Core.ExtendedUDO).
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
     public partial interface IManufacturingOrder
@@ -1496,7 +1496,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
     using CylaLia.ProcessForce.API.Documents.Costing.ItemCosting;
     using SAPbouiCOM;
 
-    // Written from the order's right-click handler (ManufacturingOrderContextMenuEventHandler.2): the planned
+    // Written from the order's right-click handler (ManufacturingOrderContextMenuEventHandler.OnMenuClickBefore): the planned
     // costs refreshed from the item costings, and the order screen made ready for a search.
     public partial interface IManufacturingOrder
     {
@@ -2469,7 +2469,7 @@ namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 }
 
 // The product's API (CylaLia.ProcessForce.API), written from its callers in this repo: the sales order's
-// right-click handler (004 SalesOrderContextMenuEventHandler.2), which makes orders for the document's lines.
+// right-click handler (004 SalesOrderContextMenuEventHandler.MenuEvents), which makes orders for the document's lines.
 namespace CylaLia.ProcessForce.API.Documents.ManufacturingOrder
 {
     public partial interface IManufacturingOrder

@@ -312,7 +312,7 @@ namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
 }
 
 // Members of the operation time recording that the time recording screen's item handler
-// (004 OperationTimeRecordingsEventHandler.5 and .7) calls and that no copy of the object declares.
+// (004 OperationTimeRecordingsEventHandler.ClickValidateAfter and .CustomSelectors) calls and that no copy of the object declares.
 namespace CylaLia.ProcessForce.API.Documents.OperationTimeRecording
 {
     public partial interface IOperationTimeRecordingLines

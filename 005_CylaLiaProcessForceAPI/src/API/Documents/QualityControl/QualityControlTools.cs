@@ -324,7 +324,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl
 namespace CylaLia.ProcessForce.API.Documents.QualityControl
 {
     // Written from its caller: the QC test screen's transfers to and from the QC warehouse
-    // (QualityControlTestEventHandler.4.2, CreateTransfer, which its "You can also" entries call), which open
+    // (QualityControlTestEventHandler.ItemEvents, CreateTransfer, which its "You can also" entries call), which open
     // the batch selection when the test names its batches, and warn when a managed item's test names none;
     // the answers are those the transfer selector (InventoryTransferSelectorsManager) reads: Batch, Serial, Item.
     public static partial class QualityControlTools

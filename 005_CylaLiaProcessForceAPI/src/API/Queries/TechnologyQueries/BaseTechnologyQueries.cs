@@ -125,7 +125,7 @@ namespace CylaLia.ProcessForce.API.Queries.TechnologyQueries
 }
 
 // The product's API (CylaLia.ProcessForce.API), written from its callers in this repo: the sales order's
-// right-click handler (004 SalesOrderContextMenuEventHandler.2), which keeps a line made for an order.
+// right-click handler (004 SalesOrderContextMenuEventHandler.MenuEvents), which keeps a line made for an order.
 namespace CylaLia.ProcessForce.API.Queries.TechnologyQueries
 {
     public partial class BaseTechnologyQueries

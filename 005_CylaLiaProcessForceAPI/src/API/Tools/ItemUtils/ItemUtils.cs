@@ -561,7 +561,7 @@ namespace CylaLia.ProcessForce.API.Tools
 }
 
 // The product's API (CylaLia.ProcessForce.API), written from its callers in this repo: the sales order's
-// right-click handler (004 SalesOrderContextMenuEventHandler.2).
+// right-click handler (004 SalesOrderContextMenuEventHandler.MenuEvents).
 namespace CylaLia.ProcessForce.API.Tools
 {
     public static partial class ItemUtils

@@ -250,10 +250,10 @@ namespace CylaLia.ProcessForce.API.UI.Tools
 
 namespace CylaLia.ProcessForce.API.UI.Tools
 {
-    // Written from its callers: the test protocol screen's item handler (TestProtocolEventHandler.4), which
+    // Written from its callers: the test protocol screen's item handler (TestProtocolEventHandler.ComboSelect), which
     // resets a property line's upper value when its expression changes and then lets that value be typed
     // only where the expression uses it: "between" (BT), the one expression the QC results compare with
-    // the upper value too (MultipleTestResultsEventHandler.5, .7).
+    // the upper value too (MultipleTestResultsEventHandler.5, .ColorsAndStatistics).
     public static partial class FormTools
     {
         /// <summary>The property lines a call means: the test properties or the item properties.</summary>
@@ -262,7 +262,7 @@ namespace CylaLia.ProcessForce.API.UI.Tools
             Properties,
             QualityControl = Properties,
             ItemProperties,
-            // The QC test's test result and item property lines (QualityControlTestTools.3).
+            // The QC test's test result and item property lines (QualityControlTestTools.PropertyLines).
             TestResult,
             ItemProperty = ItemProperties,
             // The QC test's choose-from-list handler's names: its testing stage (test result) and
@@ -314,7 +314,7 @@ namespace CylaLia.ProcessForce.API.UI.Tools
 
 namespace CylaLia.ProcessForce.API.UI.Tools
 {
-    // Written from its callers: the QC test tools (QualityControlTestTools.3), which recolour a test
+    // Written from its callers: the QC test tools (QualityControlTestTools.PropertyLines), which recolour a test
     // result or item property line after its result status is set ("so the colour reflects the new
     // result"), and the QC test's context menu handler, which recolours every line (row 0) after a line
     // is added or deleted.
@@ -358,7 +358,7 @@ namespace CylaLia.ProcessForce.API.UI.Tools
 
 namespace CylaLia.ProcessForce.API.UI.Tools
 {
-    // Written from their callers: the QC test screen's item handlers (QualityControlTestEventHandler.4.2, .10),
+    // Written from their callers: the QC test screen's item handlers (QualityControlTestEventHandler.ItemEvents, .ChooseFromList),
     // which recolour a test result or item property line (row 0: every line) and name a transfer's screen
     // by the "You can also" entry that starts it.
     public static partial class FormTools

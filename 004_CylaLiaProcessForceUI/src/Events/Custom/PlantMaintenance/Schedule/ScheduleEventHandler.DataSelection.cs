@@ -12,9 +12,9 @@ using SAPbouiCOM;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
 {
-    // The template picker's return, moved here from ScheduleEventHandler.14.cs, which stays out of the
+    // The template picker's return, moved here from ScheduleEventHandler.ConstructorAndCombo.cs, which stays out of the
     // build (its combo handler needs the schedule's frequency checks and trigger date calculation,
-    // which nothing in the repo describes); the picker opens in ScheduleEventHandler.2.2.cs.
+    // which nothing in the repo describes); the picker opens in ScheduleEventHandler.OnChooseFromListBefore.cs.
     partial class ScheduleEventHandler
     {
         public override void OnDataSelectionAfter(string FormUid, SortedList<int, Dictionary<string, object>> data)

@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
             }
         }
 
-        // Moved here from ScheduleEventHandler.14.cs (not compiling yet), for the data handler that calls them.
+        // Moved here from ScheduleEventHandler.ConstructorAndCombo.cs (not compiling yet), for the data handler that calls them.
         internal static void ClearMaterialListData(Form form)
         {
             var ds = form.DataSources;

@@ -1,7 +1,7 @@
 namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
 {
     // Written from its caller, the QC test screen's "You can also" entries for a stock transfer or a
-    // transfer request to or from the QC warehouse (QualityControlTestEventHandler.3.3), which open
+    // transfer request to or from the QC warehouse (QualityControlTestEventHandler.ComboSelect), which open
     // the QC test's scan screen. That screen (its form XML, what is scanned and which document it
     // makes) is in no file of the repository: the call refuses, and the caller shows the reason.
     internal static class QualityControlTestScanForm

@@ -483,7 +483,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.TestProtocol
                 }
             }
 
-            // The item handler's names of the same controls (TestProtocolEventHandler.4); the
+            // The item handler's names of the same controls (TestProtocolEventHandler.ComboSelect); the
             // "only for MOR with operation" box is the one the transaction flags enable with it.
             internal class TrsOprCmb { internal const string ID = Transactions.OperationComboBoxItemUid; }
             internal class TrsMnfOrdChk { internal const string ID = Transactions.MarkWorkOrderAsOperationCompletedCheckBoxUid; }

@@ -414,7 +414,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
     }
 }
 
-// Members the PM schedule screen's choose-from-list handler (ScheduleEventHandler.3.2) calls and no
+// Members the PM schedule screen's choose-from-list handler (ScheduleEventHandler.OnChooseFromListAfter) calls and no
 // file of the first commit holds, written from that caller.
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
 {
@@ -470,7 +470,7 @@ namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
     }
 }
 
-// Members the PM schedule screen's handlers (ScheduleEventHandler.14, .6.2, .7.2) call and no file of
+// Members the PM schedule screen's handlers (ScheduleEventHandler.ConstructorAndCombo, .ClickEvents, .Validation) call and no file of
 // the first commit holds, written from those callers and the schedule's tables (DORBEFEN_OPMS/PMS1).
 namespace CylaLia.ProcessForce.API.Documents.PlantMaintenance.Schedule
 {

@@ -242,7 +242,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPo
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.QualityControlTestPool
 {
-    // Written from its callers: the pool screen's item handler (QualityControlTestPoolEventHandler.5, .6),
+    // Written from its callers: the pool screen's item handler (QualityControlTestPoolEventHandler.ComboSelect, .ValidateAndResize),
     // which calls it when a transaction type, batch or lot is chosen and shows the pool again.
     public partial class QualityControlTestPool
     {

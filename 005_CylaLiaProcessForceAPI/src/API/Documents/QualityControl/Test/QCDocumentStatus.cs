@@ -1,6 +1,6 @@
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test
 {
-    // Written from its caller: the QC test screen's choose-from-list handler (QualityControlTestEventHandler.10),
+    // Written from its caller: the QC test screen's choose-from-list handler (QualityControlTestEventHandler.ChooseFromList),
     // which stamps the created date while the test is new. The status codes are the QC documents' own
     // (CR created, as the pool's screen gives a new pool).
     public static class QCDocumentStatus

@@ -397,7 +397,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
 {
-    // Written from its callers, the QC test tools (QualityControlTestTools.3), which set the current
+    // Written from its callers, the QC test tools (QualityControlTestTools.PropertyLines), which set the current
     // test result or item property line's result status after its tested value or reference code
     // changes and then colour the line. The rule is the one the multiple test results screen applies
     // to each result (MultipleTestResultsManager.ColorRows / IsPassed): a line with a reference code
@@ -449,7 +449,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
 {
-    // Written from its caller: the QC test screen's choose-from-list handler (QualityControlTestEventHandler.10),
+    // Written from its caller: the QC test screen's choose-from-list handler (QualityControlTestEventHandler.ChooseFromList),
     // which gives each property line it adds the default status.
     public partial interface IQualityControlTest2
     {
@@ -537,7 +537,7 @@ namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlT
 
 namespace CylaLia.ProcessForce.API.Documents.QualityControl.Test.QualityControlTest2
 {
-    // Written from its caller, the QC test screen's combo handler (QualityControlTestEventHandler.3.3),
+    // Written from its caller, the QC test screen's combo handler (QualityControlTestEventHandler.ComboSelect),
     // which calls it after a test result's or item property's pass/fail is picked, to recompute the
     // test's own status from the lines before they are coloured. A judgement, as no file gives the
     // rule: a failed line (F) fails the test (FL); when every line has passed (P) the test passes (PS);
