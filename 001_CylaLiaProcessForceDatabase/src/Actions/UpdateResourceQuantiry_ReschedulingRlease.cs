@@ -58,8 +58,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                 }
                 rs.DoQuery(UpdateRest1);
                 rs.DoQuery(UpdateRest2);
-                var ret = new Result();
-                return ret;
+                return new Result();
             }
             finally
             {

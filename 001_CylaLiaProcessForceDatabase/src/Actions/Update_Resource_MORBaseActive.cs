@@ -25,8 +25,7 @@ namespace CylaLia.ProcessForce.Database.Actions
                 recordset.DoQuery(Query1);
                 recordset.DoQuery(Query2);
                 recordset.DoQuery(Query3);
-                var result = new Result();
-                return result;
+                return new Result();
             }
             finally
             {

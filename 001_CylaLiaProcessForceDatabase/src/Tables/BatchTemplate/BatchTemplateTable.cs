@@ -73,8 +73,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BatchTemplate
 
         private List<IUDOTableKey> CreateKeys()
         {
-            var _nestedTableKeys = new List<IUDOTableKey>();
-            return _nestedTableKeys;
+            return new List<IUDOTableKey>();
         }
         private List<IUDOField> CreateFieldsForHeaderTable()
         {

@@ -86,8 +86,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BranchSeriesConfig
         /// </summary>
         private List<IUDOFindColumn> CreateFindColumnsCollection()
         {
-            List<IUDOFindColumn> udoTableFindColumns = new List<IUDOFindColumn>();
-            return udoTableFindColumns;
+            return new List<IUDOFindColumn>();
         }
     }
 }

@@ -62,8 +62,7 @@ namespace CylaLia.ProcessForce.Database.Tables.BulkChangeScenario
         /// </summary>
         private List<IUDOTableKey> CreateKeys()
         {
-            List<IUDOTableKey> iudoTableKeyList = new List<IUDOTableKey>();
-            return iudoTableKeyList;
+            return new List<IUDOTableKey>();
         }
 
         /// <summary>

@@ -63,8 +63,7 @@ namespace CylaLia.ProcessForce.Database.Tables.DownTime
 		
         private List<IUDOTableKey> CreateKeys()
         {
-            var keys = new List<IUDOTableKey>();
-			return keys;
+            return new List<IUDOTableKey>();
         }
 
         

@@ -70,8 +70,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ExpiryDateEvalTemplate
         /// </summary>
         private List<IUDOTableKey> CreateKeys()
         {
-            var keys = new List<IUDOTableKey>();
-			return keys;
+            return new List<IUDOTableKey>();
         }
 
         

@@ -82,8 +82,7 @@ namespace CylaLia.ProcessForce.Database.Tables.InventoryRegister {
         /// Returns no keys, so several lines may repeat the same item, batch and warehouse.
         /// </summary>
         private List<IUDOTableKey> GetIndexes() {
-            List<IUDOTableKey> l = new List<IUDOTableKey>();
-            return l;
+            return new List<IUDOTableKey>();
         }
     }
 }

@@ -124,8 +124,7 @@ namespace CylaLia.ProcessForce.Database.Tables.InventoryRegister {
         /// No extra keys; uniqueness rests only on the document's own entry and number.
         /// </summary>
         private List<IUDOTableKey> GetIndexes() {
-            List<IUDOTableKey> l = new List<IUDOTableKey>();
-            return l;
+            return new List<IUDOTableKey>();
         }
     }
 }

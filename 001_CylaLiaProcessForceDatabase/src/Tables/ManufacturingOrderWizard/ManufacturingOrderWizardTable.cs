@@ -69,8 +69,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ManufacturingOrderWizard
         /// </summary>
         private List<IUDOTableKey> CreateKeys()
         {
-            var keysList = new List<IUDOTableKey>();
-            return keysList;
+            return new List<IUDOTableKey>();
         }
 
         /// <summary>

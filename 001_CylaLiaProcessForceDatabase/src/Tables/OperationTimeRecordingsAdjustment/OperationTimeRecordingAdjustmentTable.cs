@@ -97,8 +97,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OperationTimeRecordingsAdjustment
         private List<IUDOTableKey> CreateKeys()
         {
             // Returns no keys: the header has no extra index beyond its own entry key.
-            List<IUDOTableKey> result = new List<IUDOTableKey>();
-            return result;
+            return new List<IUDOTableKey>();
         }
 
         private List<IUDOField> CreateFieldsForHeaderTable()

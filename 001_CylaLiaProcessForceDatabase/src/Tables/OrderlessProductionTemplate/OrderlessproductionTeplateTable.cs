@@ -83,8 +83,7 @@ namespace CylaLia.ProcessForce.Database.Tables.OrderlessProductionTemplate
 
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            List<IUDOTableKey> list = new List<IUDOTableKey>();
-            return list;
+            return new List<IUDOTableKey>();
         }
     }
 }

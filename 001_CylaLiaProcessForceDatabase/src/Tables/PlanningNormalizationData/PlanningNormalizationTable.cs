@@ -306,8 +306,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlanningNormalizationData
         /// </summary>
         private List<IUDOFindColumn> GetFindColumns()
         {
-            var columns = new List<IUDOFindColumn>();
-            return columns;
+            return new List<IUDOFindColumn>();
         }
 
         /// <summary>
@@ -315,8 +314,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlanningNormalizationData
         /// </summary>
         private List<IUDOTableKey> GetIndexes()
         {
-            var headerKeys = new List<IUDOTableKey>();
-            return headerKeys;
+            return new List<IUDOTableKey>();
         }
 
         protected override void SetChildTables()

@@ -62,8 +62,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Resources
 
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            var keysCollection = new List<IUDOTableKey>();
-            return keysCollection;
+            return new List<IUDOTableKey>();
         }
     }
 }

@@ -22,8 +22,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Routings
         /// </summary>
         List<IUDOTableKey> CreateKeysCollection()
         {
-            var tableKeys = new List<IUDOTableKey>();
-            return tableKeys;
+            return new List<IUDOTableKey>();
         }
 
         List<IUDOField> CreateFieldsForTable()

@@ -84,8 +84,7 @@ namespace CylaLia.ProcessForce.Database.Tables.SerialTemplate
         /// </summary>
         private List<IUDOTableKey> CreateKeys()
         {
-            var retVal = new List<IUDOTableKey>();
-            return retVal;
+            return new List<IUDOTableKey>();
         }
 
         /// <summary>

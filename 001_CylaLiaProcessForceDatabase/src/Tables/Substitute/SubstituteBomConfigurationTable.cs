@@ -114,8 +114,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Substitute {
     /// Returns an empty list, so no unique keys are created on this table.
     /// </summary>
     private List<IUDOTableKey> CreateKeysCollection() {
-        var res = new List<IUDOTableKey>();
-        return res;
+        return new List<IUDOTableKey>();
     }
 		}
 }

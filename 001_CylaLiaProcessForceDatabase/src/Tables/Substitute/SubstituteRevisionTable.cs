@@ -122,8 +122,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Substitute {
        /// pairs.
        /// </summary>
        private List<IUDOTableKey> CreateKeysCollection() {
-        var res = new List<IUDOTableKey>();
-        return res;
+        return new List<IUDOTableKey>();
     }
         
         

@@ -68,8 +68,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Substitute {
         /// Empty key list, so uniqueness of a substitute rests on Code alone.
         /// </summary>
         private List<IUDOTableKey> CreateKeysCollection() {
-            var res = new List<IUDOTableKey>();
-            return res;
+            return new List<IUDOTableKey>();
         }
     }
 }

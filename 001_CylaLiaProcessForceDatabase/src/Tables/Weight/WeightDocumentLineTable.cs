@@ -59,8 +59,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Weight
 
         private List<IUDOTableKey> CreateKeys()
         {
-            List<IUDOTableKey> keyList = new List<IUDOTableKey>();
-            return keyList;
+            return new List<IUDOTableKey>();
         }
 
 

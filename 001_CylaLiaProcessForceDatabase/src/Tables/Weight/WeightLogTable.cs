@@ -162,8 +162,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Weight
 		/// </summary>
 		private List<IUDOFindColumn> CreateFindColumnsCollection()
 		{
-			var result = new List<IUDOFindColumn>();
-			return result;
+			return new List<IUDOFindColumn>();
 		}
 	}
 }

@@ -147,8 +147,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails.RevisionsHelper
         /// </summary>
         private List<IUDOTableKey> GetHeaderKeys()
         {
-            List<IUDOTableKey> tableKeys = new List<IUDOTableKey>();
-            return tableKeys;
+            return new List<IUDOTableKey>();
         }
     }
 }

@@ -105,8 +105,7 @@ namespace CylaLia.ProcessForce.Database.Tables.MRP.Forecast
         /// </summary>
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            var keys = new List<IUDOTableKey>();
-            return keys;
+            return new List<IUDOTableKey>();
         }
     }
 }

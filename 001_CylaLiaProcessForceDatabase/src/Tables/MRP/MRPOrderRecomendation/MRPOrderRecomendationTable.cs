@@ -357,8 +357,7 @@ namespace CylaLia.ProcessForce.Database.Tables.MRP.MRPOrderRecomendation
         /// </summary>
         private List<IUDOTableKey> GetHeaderKeys()
         {
-            var headerKeys = new List<IUDOTableKey>();
-            return headerKeys;
+            return new List<IUDOTableKey>();
         }
 
     }

@@ -103,8 +103,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.ClosingCode
 
         private List<IUDOTableKey> GetHeaderKeys()
         {
-            var headerKeys = new List<IUDOTableKey>();
-            return headerKeys;
+            return new List<IUDOTableKey>();
         }
     }
 }

@@ -127,8 +127,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.EffectiveMeterTy
 
         private List<IUDOTableKey> GetHeaderKeys()
         {
-            var headerKeys = new List<IUDOTableKey>();
-            return headerKeys;
+            return new List<IUDOTableKey>();
         }
     }
 }

@@ -253,8 +253,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintainableItem
         /// </summary>
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            var results = new List<IUDOTableKey>();
-            return results;
+            return new List<IUDOTableKey>();
         }
 
         #endregion Private methods

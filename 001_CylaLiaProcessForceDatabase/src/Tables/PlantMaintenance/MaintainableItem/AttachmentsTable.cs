@@ -104,8 +104,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintainableItem
 
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            var results = new List<IUDOTableKey>();
-            return results;
+            return new List<IUDOTableKey>();
         }
 
         #endregion Private methods

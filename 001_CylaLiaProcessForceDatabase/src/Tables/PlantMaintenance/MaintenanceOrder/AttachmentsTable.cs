@@ -98,8 +98,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
         /// </summary>
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            var keys = new List<IUDOTableKey>();
-            return keys;
+            return new List<IUDOTableKey>();
         }
     }
 }

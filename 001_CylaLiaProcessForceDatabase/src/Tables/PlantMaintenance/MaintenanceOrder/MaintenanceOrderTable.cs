@@ -785,8 +785,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
         /// </summary>
         private List<IUDOTableKey> GetHeaderKeys()
         {
-            List<IUDOTableKey> retList = new List<IUDOTableKey>();
-            return retList;
+            return new List<IUDOTableKey>();
         }
     }
 }

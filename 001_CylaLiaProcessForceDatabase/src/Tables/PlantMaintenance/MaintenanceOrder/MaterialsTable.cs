@@ -250,8 +250,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
         /// </summary>
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            List<IUDOTableKey> lstTableKeys = new List<IUDOTableKey>();
-            return lstTableKeys;
+            return new List<IUDOTableKey>();
         }
 
     }

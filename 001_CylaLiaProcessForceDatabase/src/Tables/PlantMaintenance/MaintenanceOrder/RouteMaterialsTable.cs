@@ -212,8 +212,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
         /// </summary>
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            List<IUDOTableKey> keys = new List<IUDOTableKey>();
-            return keys;
+            return new List<IUDOTableKey>();
         }
     }
 }

@@ -331,8 +331,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
 		/// </summary>
 		private List<IUDOTableKey> GetHeaderKeys()
 		{
-			var keys = new List<IUDOTableKey>();
-			return keys;
+			return new List<IUDOTableKey>();
 		}
 	}
 }

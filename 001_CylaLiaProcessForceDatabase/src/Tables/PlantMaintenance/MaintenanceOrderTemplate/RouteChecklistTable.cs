@@ -243,8 +243,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
 
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            List<IUDOTableKey> keyList = new List<IUDOTableKey>();
-            return keyList;
+            return new List<IUDOTableKey>();
         }
         #endregion
     }

@@ -214,8 +214,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
         /// </summary>
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            List<IUDOTableKey> keyList = new List<IUDOTableKey>();
-            return keyList;
+            return new List<IUDOTableKey>();
         }
         #endregion
     }

@@ -241,8 +241,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaintenanceOrder
         /// </summary>
         List<IUDOTableKey> CreateKeysCollection()
         {
-            List<IUDOTableKey> key_collection = new List<IUDOTableKey>();
-            return key_collection;
+            return new List<IUDOTableKey>();
         }
     }
 }

@@ -127,8 +127,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaterialList
         /// </summary>
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            var keys = new List<IUDOTableKey>();
-            return keys;
+            return new List<IUDOTableKey>();
         }
     }
 }

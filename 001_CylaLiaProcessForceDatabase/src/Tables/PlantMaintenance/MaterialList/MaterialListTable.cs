@@ -114,8 +114,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MaterialList
         /// </summary>
         private List<IUDOTableKey> GetHeaderKeys()
         {
-            var keys = new List<IUDOTableKey>();
-            return keys;
+            return new List<IUDOTableKey>();
         }
     }
 }

@@ -560,8 +560,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.MeterReading
         /// </summary>
         private List<IUDOTableKey> GetHeaderKeys()
         {
-            var list = new List<IUDOTableKey>();
-            return list;
+            return new List<IUDOTableKey>();
         }
     }
 

@@ -179,8 +179,7 @@ field.SetType(BoFieldTypes.db_Alpha);
 
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            List<IUDOTableKey> keys = new List<IUDOTableKey>();
-            return keys;
+            return new List<IUDOTableKey>();
         }
     }
 }

@@ -103,8 +103,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Schedule
 
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            List<IUDOTableKey> keys = new List<IUDOTableKey>();
-            return keys;
+            return new List<IUDOTableKey>();
         }
     }
 }

@@ -295,8 +295,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.Counter
 
         List<IUDOTableKey> CreateKeysCollection()
         {
-            var keys = new List<IUDOTableKey>();
-            return keys;
+            return new List<IUDOTableKey>();
         }
     }
 }

@@ -107,8 +107,7 @@ namespace CylaLia.ProcessForce.Database.Tables.QualityControl.Qualification
         /// </summary>
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            var result = new List<IUDOTableKey>();
-            return result;
+            return new List<IUDOTableKey>();
         }
 
     }

@@ -72,8 +72,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Inspection.Findi
         }
         private List<IUDOTableKey> CreateKeysCollection()
         {
-            List<IUDOTableKey> tableKeys = new List<IUDOTableKey>();
-            return tableKeys;
+            return new List<IUDOTableKey>();
         }
     }
 }

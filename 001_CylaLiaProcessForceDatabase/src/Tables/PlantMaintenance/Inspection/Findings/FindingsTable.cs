@@ -104,8 +104,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Inspection.Findi
         /// </summary>
         private List<IUDOTableKey> GetHeaderKeys()
         {
-            var rCol1 = new List<IUDOTableKey>();
-            return rCol1;
+            return new List<IUDOTableKey>();
         }
     }
 }

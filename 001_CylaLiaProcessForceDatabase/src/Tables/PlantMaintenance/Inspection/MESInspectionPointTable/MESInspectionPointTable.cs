@@ -176,8 +176,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Inspection.MESIn
         }
         private List<IUDOTableKey> GetHeaderKeys()
         {
-            List<IUDOTableKey> keysCollection = new List<IUDOTableKey>();
-            return keysCollection;
+            return new List<IUDOTableKey>();
         }
     }
 }

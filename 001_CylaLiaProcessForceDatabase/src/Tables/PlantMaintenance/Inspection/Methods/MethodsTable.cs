@@ -97,8 +97,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Inspection.Metho
         /// </summary>
         private List<IUDOTableKey> GetHeaderKeys()
         {
-            List<IUDOTableKey> keysCollection = new List<IUDOTableKey>();
-            return keysCollection;
+            return new List<IUDOTableKey>();
         }
     }
 }

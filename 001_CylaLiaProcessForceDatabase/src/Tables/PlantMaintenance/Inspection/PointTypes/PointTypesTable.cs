@@ -95,8 +95,7 @@ namespace CylaLia.ProcessForce.Database.Tables.PlantMaintenance.Inspection.Point
         }
         private List<IUDOTableKey> GetHeaderKeys()
         {
-            List<IUDOTableKey> keysCollection = new List<IUDOTableKey>();
-            return keysCollection;
+            return new List<IUDOTableKey>();
         }
     }
 }

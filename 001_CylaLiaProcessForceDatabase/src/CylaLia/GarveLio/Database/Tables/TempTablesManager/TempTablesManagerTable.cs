@@ -90,8 +90,7 @@ namespace CylaLia.GarveLio.Database.Tables.TempTablesManager
         /// </summary>
         private List<IUDOFindColumn> CreateFindColumnsCollection()
         {
-            var columns = new List<IUDOFindColumn>();
-            return columns;
+            return new List<IUDOFindColumn>();
         }
 
         #endregion
