@@ -12,8 +12,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Converters
         {
             double startX = workTimeline.GetPosition(start, workingTimeOnly);
             double finishX = workTimeline.GetPosition(finish, workingTimeOnly);
-            var difWidth = finishX - startX;
-            return difWidth;
+            return finishX - startX;
         }
 
         public static double GetDatePosition(TimeIntervalBandCollection workTimeline, DateTime dateTime, bool workingTimeOnly)

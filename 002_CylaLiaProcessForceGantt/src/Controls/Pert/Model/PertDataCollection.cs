@@ -27,8 +27,7 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert.Model
         {
             var sw = new StringReader(xml);
             var ser = new XmlSerializer(typeof(PertDataCollection));
-            var res = (PertDataCollection)ser.Deserialize(sw);
-            return res;
+            return (PertDataCollection)ser.Deserialize(sw);
         }
         public PertDataCollection()
         {

@@ -24,8 +24,7 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert.Model
         {
             var sw = new StringReader(xml);
             var ser = new XmlSerializer(typeof(PertMorRelationDataCollection));
-            var res = (PertMorRelationDataCollection)ser.Deserialize(sw);
-            return res;
+            return (PertMorRelationDataCollection)ser.Deserialize(sw);
         }
         public PertMorRelationDataCollection()
         {

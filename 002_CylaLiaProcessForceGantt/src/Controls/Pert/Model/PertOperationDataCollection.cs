@@ -26,8 +26,7 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert.Model
         {
             var sw = new StringReader(xml);
             var ser = new XmlSerializer(typeof(PertOperationDataCollection));
-            var res = (PertOperationDataCollection)ser.Deserialize(sw);
-            return res;
+            return (PertOperationDataCollection)ser.Deserialize(sw);
         }
         public PertOperationDataCollection()
         {

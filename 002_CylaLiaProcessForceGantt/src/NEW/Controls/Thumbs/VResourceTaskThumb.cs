@@ -222,9 +222,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Controls.Thumbs
 
         private ManufacturingOrderResources GetAlternativeResources()
         {
-            var h = hitTestResult.Where(p => p.VisualHit is FrameworkElement && (p.VisualHit as FrameworkElement).DataContext is ManufacturingOrderResources)
+            return hitTestResult.Where(p => p.VisualHit is FrameworkElement && (p.VisualHit as FrameworkElement).DataContext is ManufacturingOrderResources)
                 .ToArray().Select(p => (p.VisualHit as FrameworkElement).DataContext as ManufacturingOrderResources).FirstOrDefault();
-            return h;
         }
 
         private void VResourceTaskThumb_DragCompleted(object sender, DragCompletedEventArgs e)

@@ -325,8 +325,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
                     // allowed.
                     if (finish <= free.Finish)
                     {
-                        var res = new TimeInterval(newstart, finish);
-                        return res;
+                        return new TimeInterval(newstart, finish);
                     }
                     // not enough
                     date = free.Finish;
@@ -354,8 +353,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Resources
                     var finish = taskschedule.GetFinish(start, effort);
                     if (start >= free.Start)
                     {
-                        var res = new TimeInterval(start, finish);
-                        return res;
+                        return new TimeInterval(start, finish);
                     }
                     // not enough
                     date = free.Start;
