@@ -34,8 +34,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
             stringList.Add(simpleParameters.Fields.Item("Code").Value);
             simpleParameters.MoveNext();
           }
-          List<string> codes = stringList;
-          return codes;
+          return stringList;
         }
       }
       catch (Exception ex)

@@ -150,8 +150,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         public static int GetLineNumForSelectedPickLine(SAPbouiCOM.Form frm, int selectedRow)
         {
             var table = frm.DataSources.DataTables.Item("dtPickItms");
-            int lineNum = table.GetValue("LineNum", selectedRow);
-            return lineNum;
+            return table.GetValue("LineNum", selectedRow);
         }
     }
 }

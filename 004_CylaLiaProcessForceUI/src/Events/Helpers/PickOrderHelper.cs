@@ -71,8 +71,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 int series = 0;
                 // The result is taken from the return value; the series passed by reference is not
                 // read afterwards.
-                int intSeries = DocumentsHelper.GetDefaultSeriesForDocument(CylaLia.Core.Connection.ConnectionHolder.GetCompany(string.Empty), "DORBEFEN_PickOrder", ref series);
-                return intSeries;
+                return DocumentsHelper.GetDefaultSeriesForDocument(CylaLia.Core.Connection.ConnectionHolder.GetCompany(string.Empty), "DORBEFEN_PickOrder", ref series);
             }
             catch (Exception ex)
             {

@@ -86,8 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                     // Freezing keeps the form from redrawing between adding the row and setting
                     // cell editability; the finally block unfreezes it even if adding throws.
                     form.Freeze(true);
-                    bool res = AddNewRowToTable(dtSerials, grdSerials, binEnabled);
-                    return res;
+                    return AddNewRowToTable(dtSerials, grdSerials, binEnabled);
                 }
                 finally
                 {

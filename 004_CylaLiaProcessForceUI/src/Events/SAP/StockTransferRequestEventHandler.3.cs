@@ -27,8 +27,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP
             {
                 // Events from other screen types return false, so this handler acts only on the
                 // screen type it declares.
-                var ret = itemEvent.FormTypeEx == this.FormType;
-                return ret;
+                return itemEvent.FormTypeEx == this.FormType;
             }
             catch (Exception ex)
             {

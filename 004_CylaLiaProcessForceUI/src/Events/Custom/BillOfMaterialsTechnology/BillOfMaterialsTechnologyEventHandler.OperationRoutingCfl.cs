@@ -223,8 +223,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 
         public static string GetOperationPropertyName(string propertiesCode)
         {
-            var result = ItemUtils.Technology.GetOperationPropertyName(string.Empty, propertiesCode);
-            return result;
+            return ItemUtils.Technology.GetOperationPropertyName(string.Empty, propertiesCode);
         }
     }
 }

@@ -243,8 +243,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrders
         private IManufacturingOrder GetManufacturingOrderUdo()
         {
             var container = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
-            var morUdo = container as IManufacturingOrder;
-            return morUdo;
+            return container as IManufacturingOrder;
         }
 
         /// <summary>

@@ -84,8 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CloseManufacturingOrdersSummary
 
         private string ConvertDynamicToString(dynamic dynamicParameter)
         {
-            string convertedString = dynamicParameter.ToString();
-            return convertedString;
+            return dynamicParameter.ToString();
         }
     }
 }

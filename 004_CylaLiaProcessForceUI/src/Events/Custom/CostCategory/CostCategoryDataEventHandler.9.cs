@@ -41,8 +41,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CostCategory
         [Log(AttributeExclude = true)]
         public override bool HandleEvent(ref PBusinessObjectInfo businessObjectInfo)
         {
-            var result = businessObjectInfo.FormTypeEx.Equals("CT_PC_OCCT");
-            return result;
+            return businessObjectInfo.FormTypeEx.Equals("CT_PC_OCCT");
         }
     }
 }

@@ -36,8 +36,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CostedProductionProcess
         {
             // The match is exact and case-sensitive, so the handler runs only for this form type
             // and not for forms derived from it.
-            var result = itemEvent.FormTypeEx.Equals("DORBEFEN_CostedProductionProcess");
-            return result;
+            return itemEvent.FormTypeEx.Equals("DORBEFEN_CostedProductionProcess");
         }
     }
 }

@@ -64,8 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.CostingConfiguration
             {
                 // Only events from the costing setup form type are routed here; the comparison is
                 // exact and case-sensitive.
-                bool result = itemEvent.FormTypeEx.Equals("CT_PC_OCCF");
-                return result;
+                return itemEvent.FormTypeEx.Equals("CT_PC_OCCF");
             }
             catch (System.Exception e) 
             { throw; }

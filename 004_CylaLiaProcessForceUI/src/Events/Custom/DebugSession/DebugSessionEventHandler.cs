@@ -86,8 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DebugSession
         [Log]
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            var result = itemEvent.FormTypeEx.Equals("DebugSession");
-            return result;
+            return itemEvent.FormTypeEx.Equals("DebugSession");
         }
     }
 }

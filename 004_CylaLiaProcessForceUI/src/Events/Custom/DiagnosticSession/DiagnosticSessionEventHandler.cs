@@ -143,8 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DiagnosticSession
         public override bool HandleEvent(ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
         {
             // Only events from forms of type DiagSession are handled here.
-            var res = itemEvent.FormTypeEx.Equals("DiagSession");
-            return res;
+            return itemEvent.FormTypeEx.Equals("DiagSession");
         }
     }
 }

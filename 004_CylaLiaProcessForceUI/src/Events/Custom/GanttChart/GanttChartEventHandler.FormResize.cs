@@ -39,8 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
             // Claims only events whose form type matches this handler's form type.
-            bool val = itemEvent.FormTypeEx == FormType;
-            return val;
+            return itemEvent.FormTypeEx == FormType;
         }
     }
 }

@@ -435,8 +435,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
         public override bool HandleEvent(ref Core.UI.Events.PItemEvent itemEvent)
         {
             // Only events from the batch generator form type are handled.
-            bool isSAP = "DORBEFEN_GenBtch" == itemEvent.FormTypeEx;
-            return isSAP;
+            return "DORBEFEN_GenBtch" == itemEvent.FormTypeEx;
         }
     }
 }

@@ -170,8 +170,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
         /// </summary>
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            var isApplicationFormTypeEx = itemEvent.FormTypeEx == FormType;
-            return isApplicationFormTypeEx;
+            return itemEvent.FormTypeEx == FormType;
         }
 
     }

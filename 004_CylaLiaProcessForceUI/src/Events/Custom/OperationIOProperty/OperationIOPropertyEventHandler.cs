@@ -15,8 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationIOProperty
         public override bool HandleEvent(ref global::CylaLia.Core.UI.Events.PItemEvent itemEvent)
         {
             // Only the operation input/output property form is handled here.
-            bool flag = itemEvent.FormTypeEx == "DORBEFEN_OIOP_CODE";
-            return flag;
+            return itemEvent.FormTypeEx == "DORBEFEN_OIOP_CODE";
         }
 
         [Log]

@@ -293,8 +293,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
         {
             try
             {
-               var result= (itemEvent.FormTypeEx == "DORBEFEN_ReasTimeRec");
-                return result;
+               return (itemEvent.FormTypeEx == "DORBEFEN_ReasTimeRec");
             }
             catch (Exception ex)
             {

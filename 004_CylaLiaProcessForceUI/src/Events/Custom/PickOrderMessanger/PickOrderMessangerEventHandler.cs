@@ -464,8 +464,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderMessanger
         /// </summary>
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            bool retVal = itemEvent.FormTypeEx == "DORBEFEN_DCF";
-            return retVal;
+            return itemEvent.FormTypeEx == "DORBEFEN_DCF";
         }
     }
 }

@@ -47,8 +47,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
 
         public override bool HandleEvent(ref LayoutKeyInfo eventInfo)
         {
-            var result = ConnectionHolder.Application.Forms.Item(eventInfo.FormUID).TypeEx == "DORBEFEN_PickReceipt";
-            return result;
+            return ConnectionHolder.Application.Forms.Item(eventInfo.FormUID).TypeEx == "DORBEFEN_PickReceipt";
         }
     }
 }

@@ -301,8 +301,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
             try
             {
                 // Only events from the PreferredVendorsForm form type are handled by this class.
-                bool result = businessObjectInfo.FormTypeEx == "PreferredVendorsForm";
-                return result;
+                return businessObjectInfo.FormTypeEx == "PreferredVendorsForm";
             }
             catch
             {

@@ -240,8 +240,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PreferredVendors
             {
                 // Only the preferred vendors form is handled; events from every other form type
                 // are passed by.
-                bool result = (itemEvent.FormTypeEx == "PreferredVendorsForm");
-                return result;
+                return (itemEvent.FormTypeEx == "PreferredVendorsForm");
             }
             catch
             {

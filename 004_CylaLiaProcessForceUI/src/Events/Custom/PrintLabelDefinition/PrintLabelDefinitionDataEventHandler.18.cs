@@ -161,8 +161,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PrintLabelDefinition
         public override bool HandleEvent(ref PBusinessObjectInfo businessObjectInfo)
         {
             // Only forms with the DORBEFEN_PrintLblDef type are handled here.
-            var tempRet = businessObjectInfo.FormTypeEx == PrintLabelDefinitionFormType;
-            return tempRet;
+            return businessObjectInfo.FormTypeEx == PrintLabelDefinitionFormType;
         }
     }
 }

@@ -263,8 +263,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
                 {
                     // The first column of the first row is read with no EoF check; when several
                     // property rows share the same code, only the first one is used.
-                    string result = ctRecordset.Fields.Item(0).Value.ToString();
-                    return result;
+                    return ctRecordset.Fields.Item(0).Value.ToString();
                 }
             }
             else

@@ -31,8 +31,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceBalancingBlockageForm
         {
             // The handler accepts events by the form type named in the attribute above, the
             // type the form's XML gives it.
-            bool val = (itemEvent.FormTypeEx == "DORBEFEN_RscBlcBlock");
-            return val;
+            return (itemEvent.FormTypeEx == "DORBEFEN_RscBlcBlock");
         }
         
         public override void OnMatrixLinkPressedBefore(string FormUID, ref PItemEvent itemEvent)

@@ -183,8 +183,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourcePlanningInfo
             try
             {
                 // Only events from forms of type "DORBEFEN_RscPlParam" are handled here.
-                bool res = itemEvent.FormTypeEx == "DORBEFEN_RscPlParam";
-                return res;
+                return itemEvent.FormTypeEx == "DORBEFEN_RscPlParam";
             }
             catch (Exception)
             {

@@ -52,8 +52,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         {
             // Only events from the DORBEFEN_Routing form type are handled; every other form is passed
             // over.
-            var handled = itemEvent.FormTypeEx == "DORBEFEN_Routing";
-            return handled;
+            return itemEvent.FormTypeEx == "DORBEFEN_Routing";
         }
 
         private void SwitchPanel(ref PItemEvent itemEvent)
@@ -206,8 +205,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
                 using (var recordSet = queryManager.ExecuteSimpleParameters("", oprCode))
                 {
                     // Only the Code of the first returned record is read.
-                    string code = recordSet.Fields.Item("Code").Value;
-                    return code;
+                    return recordSet.Fields.Item("Code").Value;
                 }
             }
             else
@@ -227,8 +225,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 
                 using (var recordSet = queryManager.ExecuteSimpleParameters("", oprPrpCode))
                 {
-                    string code = recordSet.Fields.Item("Code").Value;
-                    return code;
+                    return recordSet.Fields.Item("Code").Value;
                 }
             }
             else
@@ -248,8 +245,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 
                 using (var recordSet = queryManager.ExecuteSimpleParameters("", rscCode))
                 {
-                    string code = recordSet.Fields.Item("Code").Value;
-                    return code;
+                    return recordSet.Fields.Item("Code").Value;
                 }
             }
             else
@@ -269,8 +265,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 
                 using (var recordSet = queryManager.ExecuteSimpleParameters("", rscPrpCode))
                 {
-                    string code = recordSet.Fields.Item("Code").Value;
-                    return code;
+                    return recordSet.Fields.Item("Code").Value;
                 }
             }
             else

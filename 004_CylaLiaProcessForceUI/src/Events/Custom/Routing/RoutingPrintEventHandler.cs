@@ -56,8 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             {
                 // Filters events by the form's TypeEx, the same value named in the EnableEvent
                 // attribute.
-                bool result = (Core.Connection.ConnectionHolder.Application.Forms.Item(eventInfo.FormUID).TypeEx.Equals("DORBEFEN_Routing"));
-                return result;
+                return (Core.Connection.ConnectionHolder.Application.Forms.Item(eventInfo.FormUID).TypeEx.Equals("DORBEFEN_Routing"));
             }
             catch (Exception ex)
             {

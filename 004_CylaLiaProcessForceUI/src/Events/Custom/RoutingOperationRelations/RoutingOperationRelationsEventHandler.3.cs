@@ -18,8 +18,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.RoutingOperationRelations {
     [EnableEvent("DORBEFEN_RtgOprRel")]
     public class RoutingOperationRelationsEventHandler : ApplicationItemEvent {
         internal RoutingOperationRelationManager GetManager(string FormUID) {
-            RoutingOperationRelationManager manager = FormDataHolder.GetResource(FormUID, "RtgRelManager") as RoutingOperationRelationManager;
-            return manager;
+            return FormDataHolder.GetResource(FormUID, "RtgRelManager") as RoutingOperationRelationManager;
         }
 
         public override void OnChooseFromListBefore(string FormUID, ref PItemEvent itemEvent) {

@@ -364,8 +364,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
       try
       {
         // Only events from forms of type DORBEFEN_SerialTemplate reach this handler.
-        bool boolHandleEvent = itemEvent.FormTypeEx == "DORBEFEN_SerialTemplate";
-        return boolHandleEvent;
+        return itemEvent.FormTypeEx == "DORBEFEN_SerialTemplate";
       }
       catch (Exception exception)
       {

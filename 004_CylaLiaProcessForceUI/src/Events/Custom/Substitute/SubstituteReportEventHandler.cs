@@ -55,8 +55,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Substitute
             try
             {
                 // Only events from the substitute report form are routed to this handler.
-                var handled = itemEvent.FormTypeEx == "DORBEFEN_SubRep";
-                return handled;
+                return itemEvent.FormTypeEx == "DORBEFEN_SubRep";
             }
             catch
             {

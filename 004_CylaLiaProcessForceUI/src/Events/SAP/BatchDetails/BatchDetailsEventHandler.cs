@@ -147,8 +147,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchDetails
         {
             // Only forms of type 65053 are handled, matching the EnableEvent attribute on the
             // class.
-            var r = itemEvent.FormTypeEx == "65053";
-            return r;
+            return itemEvent.FormTypeEx == "65053";
         }
 
         public override void OnComboSelectAfter(string FormUID, ref PItemEvent itemEvent)

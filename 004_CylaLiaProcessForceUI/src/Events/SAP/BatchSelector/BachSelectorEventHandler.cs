@@ -375,8 +375,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
             // Only form type 41 is handled, which matches the EnableEvent attribute.
-            var result = itemEvent.FormType == 41;
-            return result;
+            return itemEvent.FormType == 41;
         }
 
         /// <summary>

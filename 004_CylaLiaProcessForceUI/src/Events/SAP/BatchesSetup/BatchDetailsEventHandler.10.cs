@@ -233,8 +233,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchesSetup
                 var row = matrix.GetNextSelectedRow();
                 if (row < 1)
                     return _CurrItemCode;
-                var itemCode = dbBatchesHeader.GetValue("ItemCode", row - 1);
-                return itemCode;
+                return dbBatchesHeader.GetValue("ItemCode", row - 1);
             }
             finally
             {

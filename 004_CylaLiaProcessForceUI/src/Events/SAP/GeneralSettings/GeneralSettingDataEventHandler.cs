@@ -537,8 +537,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.GeneralSettings
         {
             GeneralDataParams generalKey = (GeneralDataParams)gs.GetDataInterface(GeneralServiceDataInterfaces.gsGeneralDataParams);
             generalKey.SetProperty("Code", "1");
-            GeneralData gd = gs.GetByParams(generalKey);
-            return gd;
+            return gs.GetByParams(generalKey);
         }
 
         /// <summary>

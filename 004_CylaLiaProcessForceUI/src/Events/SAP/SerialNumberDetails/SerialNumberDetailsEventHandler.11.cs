@@ -163,8 +163,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.SerialNumberDetails
                 {
                 // Only forms of type 65051 reach this handler, which matches the EnableEvent
                 // attribute.
-                var retValue = itemEvent.FormTypeEx == "65051";
-                return retValue;
+                return itemEvent.FormTypeEx == "65051";
                 }
             catch(Exception)
                 {

@@ -19,8 +19,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CostedBillOfMaterials
         }
         public static string GetAuxData(XElement element)
         {
-             var headerValue = element.Descendants("ColumnUid").Where(x => x.Value == "aux").Select(x => x.Parent).Elements("Value").First().Value;
-            return headerValue;
+             return element.Descendants("ColumnUid").Where(x => x.Value == "aux").Select(x => x.Parent).Elements("Value").First().Value;
         }
         public static XElement GetParent(XElement childNode,NodeType parentType)
         {

@@ -258,7 +258,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CostedBillOfMaterials
             {
                 // The ColumnUid names must match the grid's column ids. Each row gets a fresh
                 // GUID, so building the same data twice gives rows that never compare equal by id.
-                XElement record = new XElement("Row",
+                return new XElement("Row",
                      new XElement("Cells",
                                 new XElement("Cell",
                                     new XElement("ColumnUid", "guid"),
@@ -305,7 +305,6 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.CostedBillOfMaterials
                                 new XElement("Cell",
                                     new XElement("ColumnUid", "aux"),
                                     new XElement("Value", aux))));
-                return record;
             }
             catch (Exception)
             {

@@ -29,8 +29,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             // GetAllResources skips.
             using (var recordset = API.Queries.Query.SchedulingQueries.GEtAllWorkResources(""))
             {
-                int result = recordset.RecordCount;
-                return result;
+                return recordset.RecordCount;
             }
         }
         /// <summary>
@@ -76,8 +75,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             IResource rsc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.oResource);
             rsc.GetByRscCode(rsccode);
 
-            var resource = GEtResourceExchange(rsc);
-           return resource;
+            return GEtResourceExchange(rsc);
         }
 
         internal static CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks.ExchangeData.EResource GetRessourceExcchangeByCode(string code)
@@ -86,8 +84,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             IResource rsc = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.oResource);
             rsc.GetByKey(code);
 
-            var resource = GEtResourceExchange(rsc);
-            return resource; 
+            return GEtResourceExchange(rsc); 
         }
 
         private static void FillPlanningInformation(Gantt.NEW.Data.Gantt.Tasks.ExchangeData.EResource resource, IResource rsc)

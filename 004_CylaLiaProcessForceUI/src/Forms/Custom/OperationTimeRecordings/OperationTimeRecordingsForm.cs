@@ -104,8 +104,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.OperationTimeRecordings
             try
             {
                 int defaultNumAt = 0;
-                int currentSeries = CylaLia.Core.DI.Tools.DocumentsHelper.GetDefaultSeriesForDocument(CylaLia.Core.Connection.ConnectionHolder.GetCompany(string.Empty), "DORBEFEN_OperTimeRec", ref defaultNumAt);
-                return currentSeries;
+                return CylaLia.Core.DI.Tools.DocumentsHelper.GetDefaultSeriesForDocument(CylaLia.Core.Connection.ConnectionHolder.GetCompany(string.Empty), "DORBEFEN_OperTimeRec", ref defaultNumAt);
             }
             catch (Exception ex)
             {

@@ -12,8 +12,7 @@ namespace CylaLia.ProcessForce.Tools.FormUpdater
         {
             // The layout path is relative, so the delivery XML must resolve from the working
             // location.
-            var success = Engine.FormUpdater.UpdateForm(form, formTypeEx, @"UI/Forms/SAP/delivery/DORBEFEN_DeliveryForm.xml");
-            return success;
+            return Engine.FormUpdater.UpdateForm(form, formTypeEx, @"UI/Forms/SAP/delivery/DORBEFEN_DeliveryForm.xml");
         }
     }
 }

@@ -9,8 +9,7 @@ namespace CylaLia.ProcessForce.Tools.FormUpdater
         {
             // Unlike the other screens this uses UpdateFormEx with an extra "Settings" argument,
             // so its layout is applied differently; keep both together.
-            var success = Engine.FormUpdater.UpdateFormEx(form, formTypeEx, @"UI/Forms/SAP/GeneralSettings/DORBEFEN_GeneralSettingsForm.xml", "Settings");
-            return success;
+            return Engine.FormUpdater.UpdateFormEx(form, formTypeEx, @"UI/Forms/SAP/GeneralSettings/DORBEFEN_GeneralSettingsForm.xml", "Settings");
         }
     }
 }

@@ -8,8 +8,7 @@ namespace CylaLia.ProcessForce.Tools.FormUpdater
         public bool UpdateForm(SAPbouiCOM.Form form, string formTypeEx)
         {
             // Uses the plain goods receipt layout, not the PO one; swapping paths mixes screens.
-            var success = Engine.FormUpdater.UpdateForm(form, formTypeEx, @"UI/Forms/SAP/GoodsReceipt/DORBEFEN_GoodsReceiptForm.xml");
-            return success;
+            return Engine.FormUpdater.UpdateForm(form, formTypeEx, @"UI/Forms/SAP/GoodsReceipt/DORBEFEN_GoodsReceiptForm.xml");
         }
     }
 }

@@ -8,8 +8,7 @@ namespace CylaLia.ProcessForce.Tools.FormUpdater
         public bool UpdateForm(SAPbouiCOM.Form form, string formTypeEx)
         {
             // Goods receipt PO has its own layout file, separate from plain goods receipt.
-            var success = Engine.FormUpdater.UpdateForm(form, formTypeEx, @"UI/Forms/SAP/GoodsReceiptPo/DORBEFEN_GoodsReceiptPoForm.xml");
-            return success;
+            return Engine.FormUpdater.UpdateForm(form, formTypeEx, @"UI/Forms/SAP/GoodsReceiptPo/DORBEFEN_GoodsReceiptPoForm.xml");
         }
     }
 }

@@ -16,10 +16,9 @@ namespace CylaLia.ProcessForce.Tools.MORSelector
         {
             // Deferred query: the filter runs when enumerated, and every Field element at any
             // depth below the root is tested.
-            var result = from field in input.Root.Descendants("Field")
+            return from field in input.Root.Descendants("Field")
                         where extractor(field)
                         select field;
-            return result;
         }
 
         [Log]

@@ -687,8 +687,7 @@ namespace CylaLia.ProcessForce.Tools.MultipleTestResults
       int minutes = time%100;
 
       DateTime dateWithHours = date.AddHours(hours);
-      DateTime dateWithHoursWithMinutes = dateWithHours.AddMinutes(minutes);
-      return dateWithHoursWithMinutes;
+      return dateWithHours.AddMinutes(minutes);
     }
 
     private List<TestResultRow> LoadData()

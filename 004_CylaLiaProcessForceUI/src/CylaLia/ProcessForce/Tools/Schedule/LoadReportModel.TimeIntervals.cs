@@ -63,8 +63,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
         /// </summary>
         public static DateTime GetDateTime(DateTime date, DateTime time)
         {
-            DateTime resultTime = new DateTime(date.Year, date.Month, date.Day, time.Hour, time.Minute, 0);
-            return resultTime;
+            return new DateTime(date.Year, date.Month, date.Day, time.Hour, time.Minute, 0);
         }
 
         /// <summary>

@@ -98,8 +98,7 @@ namespace CylaLia.ProcessForce.Tools.Schedule
         /// </summary>
         public static int GetQtyDecimalPlaces()
         {
-            var accuracy = ConnectionHolder.Company.GetCompanyService().GetAdminInfo().AccuracyofQuantities;
-            return accuracy;
+            return ConnectionHolder.Company.GetCompanyService().GetAdminInfo().AccuracyofQuantities;
         }
         /// <summary>
         /// Fills the ParentData table with one row per parent order. Each starts unsplit: one order

@@ -135,8 +135,7 @@ namespace CylaLia.ProcessForce.Tools.Validators
                     // Value is read as dynamic and converted with ToString, so a numeric DocEntry
                     // such as 42 comes back as "42".
                     dynamic value = field.Value;
-                    string result = value.ToString();
-                    return result;
+                    return value.ToString();
                 }
                 finally
                 {

@@ -249,8 +249,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
         {
             // Only events from forms of type DORBEFEN_CalTemplate are handled; all others are passed
             // by.
-            bool resault = businessObjectInfo.FormTypeEx == "DORBEFEN_CalTemplate";
-            return resault;
+            return businessObjectInfo.FormTypeEx == "DORBEFEN_CalTemplate";
         }
     }
 }

@@ -108,8 +108,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostCategory
 
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            var result = (itemEvent.FormTypeEx == "DORBEFEN_CostCategory");
-            return result;
+            return (itemEvent.FormTypeEx == "DORBEFEN_CostCategory");
         }
     }
 }

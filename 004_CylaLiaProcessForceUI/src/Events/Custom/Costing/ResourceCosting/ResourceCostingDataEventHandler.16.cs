@@ -312,8 +312,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.ResourceCosting
             try
             {
                 // Only events from forms of type DORBEFEN_RscCost are handled by this class.
-                var retValue = (businessObjectInfo.FormTypeEx == "DORBEFEN_RscCost");
-                return retValue;
+                return (businessObjectInfo.FormTypeEx == "DORBEFEN_RscCost");
             }
             catch (Exception)
             {

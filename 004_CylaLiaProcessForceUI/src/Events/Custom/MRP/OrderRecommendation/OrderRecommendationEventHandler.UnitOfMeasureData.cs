@@ -102,8 +102,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
             SAPbouiCOM.DataTable dt = dts.Item("OrdRecDT");
             try
             {
-                string defaultGroupCode = dt.GetValue("DefUnitGrp", rowNo).ToString();
-                return defaultGroupCode;
+                return dt.GetValue("DefUnitGrp", rowNo).ToString();
             }
             finally
             {

@@ -387,11 +387,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                 matrixColumnIndexes = FormDataHolder.GetResource(form.UniqueID, "curentChecklistColumnIndexes");
             }
             // Throws if cellName is not a known column of the cached indexes.
-            var cell = new System.Xml.Linq.XElement("Cell",
+            return new System.Xml.Linq.XElement("Cell",
                 new System.Xml.Linq.XAttribute("colNum", matrixColumnIndexes.Columns[cellName]),
                 new System.Xml.Linq.XAttribute("editable", editable)
                 );
-            return cell;
         }
 
         internal static void SetEntryTypeEnabledAccessOnEffectiveMeterstMatrix(Form form, IMaintainableItem udo)

@@ -233,8 +233,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
         /// </summary>
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            var result = itemEvent.FormTypeEx == FormType;
-            return result;
+            return itemEvent.FormTypeEx == FormType;
         }
 
         public MaintainableItemsStructureReport()

@@ -43,8 +43,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                 // The grid row and the document line are matched by U_LineNum, not by position, so
                 // a grid in another order still maps right; FindIndex gives -1 when no line
                 // matches.
-                var index = udo.RouteMaterials.ToList().FindIndex(x => x.U_LineNum == lineNo);
-                return index;
+                return udo.RouteMaterials.ToList().FindIndex(x => x.U_LineNum == lineNo);
             }
             catch (Exception)
             {
@@ -87,8 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
 
                 int lineNo = routeMaterialsDt.GetValue("LineNo", routeToolsMtxRowNum - 1);
 
-                var index = udo.RouteTools.ToList().FindIndex(x => x.U_LineNum == lineNo);
-                return index;
+                return udo.RouteTools.ToList().FindIndex(x => x.U_LineNum == lineNo);
             }
             catch (Exception)
             {

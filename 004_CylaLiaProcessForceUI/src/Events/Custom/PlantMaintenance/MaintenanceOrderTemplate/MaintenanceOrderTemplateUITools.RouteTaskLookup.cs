@@ -49,8 +49,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     int lineNo = dataTableUdo.GetValue("TemplateLineNo", taskMtxRowNumber - 1);
                     // The result is a position in the loaded RouteTemplates list, not a line
                     // number; FindIndex gives -1 when no template carries this line number.
-                    var index = document.RouteTemplates.ToList().FindIndex(x => x.U_LineNum == lineNo);
-                    return index;
+                    return document.RouteTemplates.ToList().FindIndex(x => x.U_LineNum == lineNo);
                 }
                 catch (Exception)
                 {
@@ -105,8 +104,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // the matrix row to its task.
                     int taskLineNo = dataTableUdo.GetValue("TaskLineNo", routeTasksMtxRowNum - 1);
                     // FindIndex returns -1 when no task in the document has this line number.
-                    var index = document.RouteTasks.ToList().FindIndex(x => x.U_LineNum == taskLineNo);
-                    return index;
+                    return document.RouteTasks.ToList().FindIndex(x => x.U_LineNum == taskLineNo);
                 }
                 catch (Exception)
                 {
@@ -159,8 +157,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     // this looks in RouteTasks, not in a checklist collection.
                     int taskLineNo = dataTableUdo.GetValue("TaskLineNo", routeChecklisMtxRowNum - 1);
                     // The result is a position in the RouteTasks list, or -1 when no task matches.
-                    var index = document.RouteTasks.ToList().FindIndex(x => x.U_LineNum == taskLineNo);
-                    return index;
+                    return document.RouteTasks.ToList().FindIndex(x => x.U_LineNum == taskLineNo);
                 }
                 catch (Exception)
                 {

@@ -89,8 +89,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                     int id = orderTemplate.Checklists.U_TaskLineNum;
                     // FindIndex yields -1 when no task has that line number, so -1 means both "not
                     // found" and "failed".
-                    var routeTasksLineNum = orderTemplate.Tasks.ToList().FindIndex(x => x.U_LineNum == id);
-                    return routeTasksLineNum;
+                    return orderTemplate.Tasks.ToList().FindIndex(x => x.U_LineNum == id);
                 }
                 catch (Exception)
                 {
@@ -121,8 +120,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintenanceOrde
                         orderTemplate.LoadFromForm(form);
                         orderTemplate.RouteTasks.SetCurrentLine(routeTasksLineNum);
                         int id = orderTemplate.RouteTasks.U_TemplateLineNo;
-                        var templatesTasksLineNum = orderTemplate.RouteTemplates.ToList().FindIndex(x => x.U_LineNum == id);
-                        return templatesTasksLineNum;
+                        return orderTemplate.RouteTemplates.ToList().FindIndex(x => x.U_LineNum == id);
                     }
                     catch (Exception)
                     {

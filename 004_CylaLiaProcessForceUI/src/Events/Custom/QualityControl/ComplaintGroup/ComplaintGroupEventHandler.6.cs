@@ -17,8 +17,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintGroup
         {
             // Passes the event on only when it comes from the complaint group form type, so item
             // events raised on any other form are stopped here.
-            var bubbleEvent = itemEvent.FormTypeEx == "DORBEFEN_ComplaintGrp";
-            return bubbleEvent;
+            return itemEvent.FormTypeEx == "DORBEFEN_ComplaintGrp";
         }
 
         private const string FormTypeEx = "DORBEFEN_ComplaintGrp";

@@ -96,8 +96,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ComplaintReason
         /// </summary>
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
-            bool result = itemEvent.FormTypeEx == "DORBEFEN_ComplaintRsn";
-            return result;
+            return itemEvent.FormTypeEx == "DORBEFEN_ComplaintRsn";
         }
     }
 }

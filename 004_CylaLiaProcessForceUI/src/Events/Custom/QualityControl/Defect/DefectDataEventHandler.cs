@@ -259,8 +259,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Defect
         public override bool HandleEvent(ref PBusinessObjectInfo businessObjectInfo)
         {
             // Only the defect form's events are handled; every other form type is ignored.
-            var result = businessObjectInfo.FormTypeEx == "DORBEFEN_Defect";
-            return result;
+            return businessObjectInfo.FormTypeEx == "DORBEFEN_Defect";
         }
 
         #endregion HandleEvent

@@ -170,8 +170,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlRep
         public override bool HandleEvent(ref PItemEvent itemEvent)
         {
             // Events are handled only for the DORBEFEN_QCTREP selection form.
-            bool bBubbleEvent = (itemEvent.FormTypeEx == "DORBEFEN_QCTREP");
-            return bBubbleEvent;
+            return (itemEvent.FormTypeEx == "DORBEFEN_QCTREP");
         }
 
         private UserDataSource GetUserDataSourceByItemUid(string userDataSourceUid, Form form)

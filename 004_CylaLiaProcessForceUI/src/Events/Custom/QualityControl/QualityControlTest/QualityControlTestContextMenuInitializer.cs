@@ -222,8 +222,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             using (var rs = qm.ExecuteSimpleParameters("", prpCode))
             {
                 // An unknown property code gives an empty name rather than failing.
-                string ret = rs.RecordCount == 0 ? "" : rs.Fields.Item("U_TestPrpName").Value;
-                return ret;
+                return rs.RecordCount == 0 ? "" : rs.Fields.Item("U_TestPrpName").Value;
             }
         }
 
@@ -235,8 +234,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             qm.SetSimpleWhereFields("U_PrpCode");
             using (var rs = qm.ExecuteSimpleParameters("", prpCode))
             {
-                string ret = rs.RecordCount == 0 ? "" : rs.Fields.Item("U_PrpName").Value;
-                return ret;
+                return rs.RecordCount == 0 ? "" : rs.Fields.Item("U_PrpName").Value;
             }
         }
 
@@ -248,8 +246,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             qm.SetSimpleWhereFields("U_PrpCode");
             using (var rs = qm.ExecuteSimpleParameters("", prpCode))
             {
-                string ret = rs.RecordCount == 0 ? "" : rs.Fields.Item("U_UoM").Value;
-                return ret;
+                return rs.RecordCount == 0 ? "" : rs.Fields.Item("U_UoM").Value;
             }
         }
 
@@ -306,8 +303,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             {
                 // Only an exact "Y" in the first config record enables the feature; no record, an
                 // empty value or any other value means disabled.
-                var ret =  (rs.RecordCount == 0 ? false : (rs.Fields.Item("U_EnableMultiTestRes").Value.ToString() == null || rs.Fields.Item("U_EnableMultiTestRes").Value.ToString()=="" ? false : (rs.Fields.Item("U_EnableMultiTestRes").Value.ToString() == "Y" ? true : false)));
-                return ret;
+                return (rs.RecordCount == 0 ? false : (rs.Fields.Item("U_EnableMultiTestRes").Value.ToString() == null || rs.Fields.Item("U_EnableMultiTestRes").Value.ToString()=="" ? false : (rs.Fields.Item("U_EnableMultiTestRes").Value.ToString() == "Y" ? true : false)));
             }
         }
 

@@ -254,8 +254,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityPlan
         public override bool HandleEvent(ref CylaLia.Core.UI.Events.PItemEvent itemEvent)
         {
             // Only forms of type DORBEFEN_QualityPlan reach the handlers in this class.
-            var result = itemEvent.FormTypeEx == "DORBEFEN_QualityPlan";
-            return result;
+            return itemEvent.FormTypeEx == "DORBEFEN_QualityPlan";
         }
 
         #endregion

@@ -283,8 +283,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Reason
         /// </summary>
         public override bool HandleEvent(ref CylaLia.Core.UI.Events.PBusinessObjectInfo businessObjectInfo)
         {
-            bool retVal = (businessObjectInfo.FormTypeEx == "DORBEFEN_Reason");
-            return retVal;
+            return (businessObjectInfo.FormTypeEx == "DORBEFEN_Reason");
         }
     }
 }

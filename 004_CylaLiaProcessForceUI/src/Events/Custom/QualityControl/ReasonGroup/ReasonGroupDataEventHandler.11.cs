@@ -192,8 +192,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonGroup
         /// </summary>
         public override bool HandleEvent(ref PBusinessObjectInfo businessObjectInfo)
         {
-            bool result = (businessObjectInfo.FormTypeEx == "DORBEFEN_ReasonGrp");
-            return result;
+            return (businessObjectInfo.FormTypeEx == "DORBEFEN_ReasonGrp");
         }
 
     }

@@ -240,8 +240,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.ReasonNcmr
         {
             // The handler acts only on forms whose FormTypeEx matches the form type named in the
             // EnableEvent attribute.
-            bool handleEvent = businessObjectInfo.FormTypeEx == "DORBEFEN_ReasonNcmr";
-            return handleEvent;
+            return businessObjectInfo.FormTypeEx == "DORBEFEN_ReasonNcmr";
         }
 
     }

@@ -15,8 +15,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.TestPropertyGroup
         {
             // Returns true only for events whose form type is the test property group form. Keep
             // this string identical to the one in EnableEvent.
-            var returnValue = itemEvent.FormTypeEx == "DORBEFEN_TestPrpGrp";
-            return returnValue;
+            return itemEvent.FormTypeEx == "DORBEFEN_TestPrpGrp";
         }
     }
 }

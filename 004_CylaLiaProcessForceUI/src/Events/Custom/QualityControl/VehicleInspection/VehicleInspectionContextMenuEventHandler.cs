@@ -48,8 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 {
                     if (rs.RecordCount == 0)
                         return string.Empty;
-                    string cc = rs.Fields.Item("CardCode").Value.ToString();
-                    return cc;
+                    return rs.Fields.Item("CardCode").Value.ToString();
                 }
             }
             catch (Exception)

@@ -345,8 +345,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 // This handler only takes events from forms of type DORBEFEN_VehInsp.
-                var handled = itemEvent.FormTypeEx == "DORBEFEN_VehInsp";
-                return handled;
+                return itemEvent.FormTypeEx == "DORBEFEN_VehInsp";
             }
             catch (Exception ex)
             {

@@ -380,8 +380,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Reports.BillOfMaterialsReport
         /// <param name="revision">Revision for given item</param>
         private bool IsItemBillOfMaterials(string itemCode, string revision)
         {
-            var result = ItemUtils.Technology.BillOfMaterialExists(string.Empty,itemCode,revision, false);
-            return result;
+            return ItemUtils.Technology.BillOfMaterialExists(string.Empty,itemCode,revision, false);
         }
         #endregion
 

@@ -98,8 +98,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.QualityControl.QualityControlTest
         // Returns an empty list, so the resizer gets no scaling rules for this form.
         public override List<CylaLia.Core.UI.Resizing.Control> GetScalingData()
         {
-	        List<CylaLia.Core.UI.Resizing.Control> patternData = new List<CylaLia.Core.UI.Resizing.Control>(1);
-	        return patternData;
+	        return new List<CylaLia.Core.UI.Resizing.Control>(1);
         }
         
         // All columns become read-only and sortable, because the exception list is empty.

@@ -206,14 +206,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Aspec
                         }
                         else
                         {
-                            var translatedMessage = Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeDeletedError", entry.Code);
-                            return translatedMessage;
+                            return Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeDeletedError", entry.Code);
                         }
                     }
                     else
                     {
-                        var translatedMessage = Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeLoadedError", entry.Code);
-                        return translatedMessage;
+                        return Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeLoadedError", entry.Code);
                     }
                 }
             }
@@ -252,14 +250,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Aspec
                             doc.U_RandomResult = entry.RandomResult;
                             if (doc.Add() != 0)
                             {
-                                var translatedMessage = Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeAddedError", entry.Code);
-                                return translatedMessage;
+                                return Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeAddedError", entry.Code);
                             }
                         }
                         catch (Exception e)
                         {
-                            var translatedMessage = Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeAddedException", e.Message, entry.Code);
-                            return translatedMessage;
+                            return Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeAddedException", e.Message, entry.Code);
                         }
                     }
                     else
@@ -269,16 +265,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Aspec
                         {
                             if (doc.GetByKey(entry.OriginalCode) != 0)
                             {
-                                var translatedMessage = Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeLoadedError", entry.OriginalCode);
-                                return translatedMessage;
+                                return Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeLoadedError", entry.OriginalCode);
                             }
                             // A code change cannot be saved as an update. The record is looked up
                             // by OriginalCode first, so a missing record is reported before a
                             // changed code is.
                             if (entry.Code != entry.OriginalCode)
                             {
-                                var translatedMessage = Translation.GetTranslatedMessage("DORBEFEN_Aspect_CodeCannotBeChangedError", entry.Code, entry.OriginalCode);
-                                return translatedMessage;
+                                return Translation.GetTranslatedMessage("DORBEFEN_Aspect_CodeCannotBeChangedError", entry.Code, entry.OriginalCode);
                             }
                             doc.Code = entry.Code;
                             doc.Name = entry.Code;
@@ -291,14 +285,12 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.PlantMaintenance.Inspection.Aspec
                             doc.U_RandomResult = entry.RandomResult;
                             if (doc.Update() != 0)
                             {
-                                var translatedMessage = Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeUpdatedError", entry.Code);
-                                return translatedMessage;
+                                return Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeUpdatedError", entry.Code);
                             }
                         }
                         catch (Exception e)
                         {
-                            var translatedMessage = Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeUpdatedException", e.Message, entry.Code);
-                            return translatedMessage;
+                            return Translation.GetTranslatedMessage("DORBEFEN_Aspect_DataCouldNotBeUpdatedException", e.Message, entry.Code);
                         }
 
                     }
