@@ -285,7 +285,7 @@ namespace CylaLia.ProcessForce.API.UI
         public static Form OpenBinMasterData(string binCode)
         {
             int? absEntry = QueryManager.ExecuteSimpleQuery<int?>(string.Empty, "OBIN", "AbsEntry", "BinCode", binCode);
-            return ConnectionHolder.Application.OpenForm((BoFormObjectEnum)10000206, string.Empty, absEntry?.ToString() ?? string.Empty);
+            return ConnectionHolder.Application.OpenForm(BinLocationObject, string.Empty, absEntry?.ToString() ?? string.Empty);
         }
     }
 }

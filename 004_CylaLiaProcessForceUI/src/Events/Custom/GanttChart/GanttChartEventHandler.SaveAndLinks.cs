@@ -252,10 +252,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GanttChart
                         ConnectionHolder.Application.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_PurchaseOrder, "", DocEntry);
                         break;
                     case "540000006":
-                        ConnectionHolder.Application.OpenForm((SAPbouiCOM.BoFormObjectEnum)540000006, "", DocEntry);
+                        ConnectionHolder.Application.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_PurchaseQuotation, "", DocEntry);
                         break;
                     case "1470000113":
-                        ConnectionHolder.Application.OpenForm((SAPbouiCOM.BoFormObjectEnum)1470000113, "", DocEntry);
+                        ConnectionHolder.Application.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_PurchaseRequest, "", DocEntry);
                         break;
                     case "23":
                         ConnectionHolder.Application.OpenForm(SAPbouiCOM.BoFormObjectEnum.fo_Quotation, "", DocEntry);
