@@ -40,8 +40,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.DownTime
                         var dn = API.Core.Factory.UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.Document_DownTime) as API.Documents.DownTime.IDownTime;
                         dn.LoadFromForm(itemEvent.CurrentForm, true);
                         dn.U_RscCode = ev.SelectedObjects.GetValue("U_RscCode", 0);
-                        // The resource name is copied only when the event's form mode is not 0.
-                        if (ev.FormMode != 0)
+                        // The resource name is copied only when the form is not in find mode.
+                        if (ev.FormMode != (int)SAPbouiCOM.BoFormMode.fm_FIND_MODE)
                         {
                             (dn as API.Documents.DownTime.DownTime).ResourceName = ev.SelectedObjects.GetValue("U_RscName", 0);
                         }

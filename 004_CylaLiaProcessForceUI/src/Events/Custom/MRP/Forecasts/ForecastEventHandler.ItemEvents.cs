@@ -665,8 +665,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.Forecasts
         public override void OnValidateAfter(string FormUID, ref PItemEvent itemEvent)
         {
             // Only the listed fields trigger a rebuild, and only when the value really changed.
-            // Mode 0 is find mode, where the fields hold search criteria and not data.
-            if (itemEvent.ItemChanged && _validateItems.Contains(itemEvent.ItemUID) && itemEvent.FormMode != 0)
+            // In find mode the fields hold search criteria and not data.
+            if (itemEvent.ItemChanged && _validateItems.Contains(itemEvent.ItemUID) && itemEvent.FormMode != (int)BoFormMode.fm_FIND_MODE)
             {
                 var form = itemEvent.CurrentForm;
 
