@@ -50,21 +50,21 @@ namespace CylaLia.ProcessForce.Database.Actions
                     {
                         // Sets the column to 250 in both size arguments. After one failure the DI
                         // connection is reconnected and the change retried once.
-                        bool flag2 = ColumnOperationsTools.ChangeParameterOfSomeColumn("", item.Item1, item.Item2, 0, 0, 250, 250);
-                        if (!flag2)
+                        bool columnChanged = ColumnOperationsTools.ChangeParameterOfSomeColumn("", item.Item1, item.Item2, 0, 0, 250, 250);
+                        if (!columnChanged)
                         {
                             CylaLia.Core.Connection.ConnectionHolder.UIDIConnection.ReconnectDI();
-                            flag2 = ColumnOperationsTools.ChangeParameterOfSomeColumn("", item.Item1, item.Item2, 0, 0, 250, 250);
+                            columnChanged = ColumnOperationsTools.ChangeParameterOfSomeColumn("", item.Item1, item.Item2, 0, 0, 250, 250);
                         }
-                        if (!flag2)
+                        if (!columnChanged)
                             throw new Exception(string.Format("Parameters table {0} of column have been not changed.", item.Item1));
                         // Joins path and file name with a backslash, e.g. "C:\docs" and "a.pdf"
                         // become "C:\docs\a.pdf". A null part follows the database's concat rules.
-                        string str2 = "update \"{0}\" set \"U_FullPath\" = concat(concat(\"U_{1}\", '\\'), \"U_{2}\")";
+                        string queryFormat = "update \"{0}\" set \"U_FullPath\" = concat(concat(\"U_{1}\", '\\'), \"U_{2}\")";
                         dynamic obj = CylaLia.Core.Connection.ConnectionHolder.GetCompany(string.Empty).GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
                         try
                         {
-                            string query = string.Format(str2, item.Item1, item.Item2, item.Item3);
+                            string query = string.Format(queryFormat, item.Item1, item.Item2, item.Item3);
                             obj.DoQuery(query);
                         }
                         finally
