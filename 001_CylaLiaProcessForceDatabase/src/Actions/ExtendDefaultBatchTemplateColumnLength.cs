@@ -33,13 +33,13 @@ namespace CylaLia.ProcessForce.Database.Actions
                     CylaLia.Core.Connection.ConnectionHolder.UIDIConnection.ReconnectDI();
                     // The -1 arguments are passed alongside the type value 1; the other column
                     // parameters are given as -1 here.
-                    bool flag2 = ColumnOperationsTools.ChangeParameterOfSomeColumn("", "@DORBEFEN_OBTM", "Template", 1, -1, -1, -1);
-                    if (!flag2)
+                    bool columnChanged = ColumnOperationsTools.ChangeParameterOfSomeColumn("", "@DORBEFEN_OBTM", "Template", 1, -1, -1, -1);
+                    if (!columnChanged)
                     {
                         CylaLia.Core.Connection.ConnectionHolder.UIDIConnection.ReconnectDI();
-                        flag2 = ColumnOperationsTools.ChangeParameterOfSomeColumn("", "@DORBEFEN_OBTM", "Template", 1, -1, -1, -1);
+                        columnChanged = ColumnOperationsTools.ChangeParameterOfSomeColumn("", "@DORBEFEN_OBTM", "Template", 1, -1, -1, -1);
                     }
-                    if (!flag2)
+                    if (!columnChanged)
                         throw new Exception("Parameters of column have been not changed.");
                     return new Result();
                 }
