@@ -134,7 +134,7 @@ namespace CylaLia.ProcessForce.Database.Tables.Location.Location
           // nonzero code that is ignored; any exception is swallowed as well, so the upgrade
           // continues either way.
           userObjectsMD.GetByKey("DORBEFEN_Localization");
-          int num = userObjectsMD.Remove();
+          int removeResult = userObjectsMD.Remove();
         }
         catch
         {
