@@ -34,20 +34,20 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
       });
       using (CTRecordset ctRecordset = queryManager.ExecuteSimpleParameters(token, "1"))
       {
-        bool flag;
+        bool createVendorRow;
         if (ctRecordset.RecordCount == 0)
         {
-          flag = false;
+          createVendorRow = false;
         }
         else
         {
           string str = ctRecordset.Fields.Item("U_MrpCreateVendorRow").Value;
           if (string.IsNullOrEmpty(str))
-            flag = false;
+            createVendorRow = false;
           else
-            flag = str == "Y";
+            createVendorRow = str == "Y";
         }
-        return flag;
+        return createVendorRow;
       }
     }
 
@@ -78,35 +78,35 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
         int num = 0;
         while (num < recordCount)
         {
-          dynamic obj1 = itemVendors.Fields.Item("U_VendorCode").Value;
-          dynamic obj2 = itemVendors.Fields.Item("U_Percentage").Value;
+          dynamic vendorCode = itemVendors.Fields.Item("U_VendorCode").Value;
+          dynamic percentage = itemVendors.Fields.Item("U_Percentage").Value;
           // With no default vendor set, the first row of the item's vendor list becomes the
           // default and takes its own percentage. Example: vendors A 60 and B 40 with no default
           // give A as default at 60 and B at 40.
           if (num == 0 && string.IsNullOrEmpty(defaultVendorCode))
           {
             VendorData vendorData = new VendorData();
-            vendorData.Code = obj1;
+            vendorData.Code = vendorCode;
             vendorData.IsDefault = true;
-            vendorData.Percentage = obj2;
+            vendorData.Percentage = percentage;
             vendorDataList.Add(vendorData);
           }
           else
           {
-            if (!string.IsNullOrEmpty(defaultVendorCode) && obj1 == defaultVendorCode)
+            if (!string.IsNullOrEmpty(defaultVendorCode) && vendorCode == defaultVendorCode)
             {
               // Only reached when a default vendor code was found earlier, so the entry from the
               // default-vendor query gets this row's share instead of a second entry being added.
               VendorData vendorData = vendorDataList.Where<VendorData>(x => x.Code == defaultVendorCode).FirstOrDefault<VendorData>();
               if (vendorData != null)
-                vendorData.Percentage = obj2;
+                vendorData.Percentage = percentage;
             }
             else
             {
               VendorData vendorData = new VendorData();
-              vendorData.Code = obj1;
+              vendorData.Code = vendorCode;
               vendorData.IsDefault = false;
-              vendorData.Percentage = obj2;
+              vendorData.Percentage = percentage;
               vendorDataList.Add(vendorData);
             }
           }
@@ -145,11 +145,11 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
     {
       XDocument data = XDocument.Parse(this.source.SerializeAsXML(BoMatrixXmlSelect.mxs_All));
       // Row keys count up from 1 in the order rows appear in the XML.
-      int num = 1;
+      int rowKey = 1;
       Dictionary<int, Dictionary<MrpColumn, string>> dictionary = new Dictionary<int, Dictionary<MrpColumn, string>>(1);
       foreach (XElement xelement1 in data.Descendants((XName) "Row").Select<XElement, XElement>(node => node).ToList<XElement>())
       {
-        dictionary.Add(num, new Dictionary<MrpColumn, string>(1));
+        dictionary.Add(rowKey, new Dictionary<MrpColumn, string>(1));
         foreach (XElement element in xelement1.Descendants((XName) "Column").Select<XElement, XElement>(node => node))
         {
           // Columns whose ID starts with "U_" are skipped, so user-defined fields never reach the
@@ -166,17 +166,17 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
               if ((MrpColumn) element.Element((XName) "ID").Value == MrpColumn.ReleaseDate || (MrpColumn) element.Element((XName) "ID").Value == MrpColumn.DueDate || (MrpColumn) element.Element((XName) "ID").Value == MrpColumn.FirstRequestDate)
               {
                 DateTime date = AdministrationTools.ConvertToDate(element.Element((XName) "Value").Value, true);
-                dictionary[num].Add((MrpColumn) element.Element((XName) "ID").Value, date.ToString("yyyyMMdd"));
+                dictionary[rowKey].Add((MrpColumn) element.Element((XName) "ID").Value, date.ToString("yyyyMMdd"));
               }
               else
-                dictionary[num].Add((MrpColumn) element.Element((XName) "ID").Value, element.Element((XName) "Value").Value);
+                dictionary[rowKey].Add((MrpColumn) element.Element((XName) "ID").Value, element.Element((XName) "Value").Value);
             }
             catch
             {
             }
           }
         }
-        ++num;
+        ++rowKey;
       }
       IEnumerable<int> ints = dictionary.Keys;
       List<MrpRow> mrpRowList = new List<MrpRow>(1);
