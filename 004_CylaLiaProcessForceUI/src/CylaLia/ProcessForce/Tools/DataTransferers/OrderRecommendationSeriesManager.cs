@@ -57,12 +57,12 @@ namespace CylaLia.ProcessForce.Tools.DataTransferers
             var seriesIds = new List<string>() { PurchaseRequestSeriesId, PurchaseQuotationSeriesId, PurchaseOrderSeriesId, InventoryTransferRequestSeriesId, ManufacturingOrderSeriesId };
             using (var seriesRs = new MRPBaseQueries().GetUserSeries("", seriesIds, UserPermissions))
             {
-                var num = seriesRs.RecordCount;
+                var recordCount = seriesRs.RecordCount;
                 // No rows leaves UserSeries as it was, so earlier entries are kept rather than
                 // cleared.
-                if (num == 0)
+                if (recordCount == 0)
                     return;
-                for (int i = 0; i < num; i++)
+                for (int i = 0; i < recordCount; i++)
                 {
                     // Object codes outside the five constants all land under Unknown, so such rows
                     // share one inner dictionary.
