@@ -47,8 +47,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.HelpConfig
                             // The matrix is flushed so the CSV holds edits the user has not yet
                             // written back to the data table.
                             helpCfgMtx.FlushToDataSource();
-                            bool flag = HelpConfiguratorTools.ExportToCsv(folderName, helpCfgDt);
-                            if (!flag)
+                            bool exported = HelpConfiguratorTools.ExportToCsv(folderName, helpCfgDt);
+                            if (!exported)
                             {
                                 StatusBarTools.DisplayErrorMessage("DORBEFEN_HelpConfig_CsvExportError");
                             }
@@ -77,9 +77,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.HelpConfig
                                 var mtx = frm.Items.Item("hlpFlsMtx").Specific as Matrix;
                                 // The import writes straight into helpCfgDt. The matrix only shows
                                 // it after LoadFromDataSource.
-                                bool flag = HelpConfiguratorTools.ImportCsvFile(fileName, helpCfgDt);
+                                bool imported = HelpConfiguratorTools.ImportCsvFile(fileName, helpCfgDt);
 
-                                if (flag == false)
+                                if (imported == false)
                                 {
                                     StatusBarTools.DisplayErrorMessage("DORBEFEN_HelpConfig_ImportCsvError");
                                 }
