@@ -119,11 +119,11 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         helpConfig.GetByKey(code);
         // The new row is the last one, and row numbers shown are 1-based, so the index 0 row shows
         // 1.
-        int num = dataTable.Rows.Count - 1;
-        dataTable.SetValue("rowNoCol", num, num + 1);
-        dataTable.SetValue("frmTypCol", num, helpConfig.U_FormType);
-        dataTable.SetValue("itmUIdCol", num, helpConfig.U_ItemUniqueId);
-        dataTable.SetValue("hlpFPhCol", num, helpConfig.U_HelpFilePath);
+        int rowNo = dataTable.Rows.Count - 1;
+        dataTable.SetValue("rowNoCol", rowNo, rowNo + 1);
+        dataTable.SetValue("frmTypCol", rowNo, helpConfig.U_FormType);
+        dataTable.SetValue("itmUIdCol", rowNo, helpConfig.U_ItemUniqueId);
+        dataTable.SetValue("hlpFPhCol", rowNo, helpConfig.U_HelpFilePath);
         return true;
       }
       catch (Exception ex)
@@ -397,15 +397,15 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
         // Existing rows are replaced, not merged; the table then holds only the imported lines
         // plus one blank row at the end.
         dataTable.Rows.Clear();
-        int num = 0;
+        int rowNo = 0;
         foreach (HelpConfiguratorTools.HelpConfig helpConfig in configList)
         {
           dataTable.Rows.Add(1);
-          dataTable.SetValue("rowNoCol", num, num + 1);
-          dataTable.SetValue("frmTypCol", num, helpConfig.FormType);
-          dataTable.SetValue("itmUIdCol", num, helpConfig.ItemUniqueId);
-          dataTable.SetValue("hlpFPhCol", num, helpConfig.HelpFilePath);
-          ++num;
+          dataTable.SetValue("rowNoCol", rowNo, rowNo + 1);
+          dataTable.SetValue("frmTypCol", rowNo, helpConfig.FormType);
+          dataTable.SetValue("itmUIdCol", rowNo, helpConfig.ItemUniqueId);
+          dataTable.SetValue("hlpFPhCol", rowNo, helpConfig.HelpFilePath);
+          ++rowNo;
         }
         // A blank row is kept at the end for new entries, as after loading.
         dataTable.Rows.Add(1);
