@@ -167,8 +167,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
             condition1.Alias = "DocEntry";
             condition1.Operation = BoConditionOperation.co_EQUAL;
             Condition condition2 = condition1;
-            int num = inputFiles[index];
-            string str = num.ToString();
+            int docEntry = inputFiles[index];
+            string str = docEntry.ToString();
             condition2.CondVal = str;
             condition1.BracketCloseNum = 1;
             if (index == inputFiles.Count - 1)
