@@ -137,8 +137,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                                 EditText testNum = form.Items.Item("SeriesTbx").Specific as EditText;
                                 // Looked up for the series just chosen. Reselecting a series
                                 // fetches a fresh number and replaces whatever the field held.
-                                int num = CylaLia.ProcessForce.UI.Events.Helpers.DocumentSeriesTools.GetNextDocumentNumber("DORBEFEN_QCPool", test.Series);
-                                testNum.Value = num.ToString();
+                                int newDocNum = CylaLia.ProcessForce.UI.Events.Helpers.DocumentSeriesTools.GetNextDocumentNumber("DORBEFEN_QCPool", test.Series);
+                                testNum.Value = newDocNum.ToString();
 
                             }
                             catch (Exception ex)
