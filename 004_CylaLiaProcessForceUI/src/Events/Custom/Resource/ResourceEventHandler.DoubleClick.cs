@@ -104,8 +104,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 				currentForm.Freeze(true);
 				// Gap between the two dimension labels; e.g. Dim1 Top 40, Height 14, Dim2 Top 60
 				// gives 6, so DisRuleLbl goes to Top 20.
-				int num = item3.Top - item2.Top - item2.Height;
-				item.Top = item2.Top - item2.Height - num;
+				int labelGap = item3.Top - item2.Top - item2.Height;
+				item.Top = item2.Top - item2.Height - labelGap;
 				item4.Left = 10;
 			}
 			finally
