@@ -39,7 +39,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Activity
                 {
                     var oclg = itemEvent.CurrentForm.DataSources.DBDataSources.Item("OCLG");
                     string type = oclg.GetValue("U_DocType", 0).Trim();
-                    string num = oclg.GetValue("U_DocNum", 0).Trim();
+                    string docNum = oclg.GetValue("U_DocNum", 0).Trim();
                     string key = oclg.GetValue("U_DocKey", 0).Trim();
                     // Each branch compares against an exact type string. A type that matches no
                     // branch opens nothing, but the default link handling is still stopped below.
@@ -291,8 +291,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.Activity
                         var sources = source.DBDataSources;
                         var oclg = sources.Item("OCLG");
                         string docType = oclg.GetValue("U_DocType", 0).Trim();
-                        string num = oclg.GetValue("U_DocNum", 0).Trim();
-                        if (docType == "DORBEFEN_ManufacOrd" && !string.IsNullOrEmpty(num))
+                        string docNum = oclg.GetValue("U_DocNum", 0).Trim();
+                        if (docType == "DORBEFEN_ManufacOrd" && !string.IsNullOrEmpty(docNum))
                         {
                             // SetBubbleEvent(false) is called whatever the result. The selector
                             // opens only if the query was prepared, which OpenResourceCFL refuses
