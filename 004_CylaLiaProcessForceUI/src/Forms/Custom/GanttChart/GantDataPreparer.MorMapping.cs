@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             // Orders without a routing code have no operations to chart and yield null instead of
             // an empty entry.
             if (String.IsNullOrEmpty(mor.U_RtgCode)) return null;
-            bool flag = false;
+            bool loadedBookedTimes = false;
             try
             {
                 if (_bookedTimeList == null)
@@ -38,7 +38,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                     // fetched; the flag marks that this call owns the list so it is cleared at the
                     // end and a later call does not reuse stale single-order data.
                     _bookedTimeList = GetBookedTimes(new int[] { mor.DocEntry });
-                    flag = true;
+                    loadedBookedTimes = true;
                 }
                 // Only bookings for this order are kept, so the per-resource lookups below match
                 // on line and resource code alone.
@@ -213,7 +213,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
                 }
                 // Clears the bookings only when this call loaded them, so a list preloaded by the
                 // caller for several orders stays available for the next order.
-                if (flag) { ClearTimeBookings(); flag = false; }
+                if (loadedBookedTimes) { ClearTimeBookings(); loadedBookedTimes = false; }
                 // Validate runs on the finished order, so anything it throws is caught below and
                 // the order is skipped.
                 inst.Validate();
@@ -221,7 +221,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.GanttChart
             }
             catch (Exception exc)
             {
-                if (flag) ClearTimeBookings();
+                if (loadedBookedTimes) ClearTimeBookings();
                 StatusBarTools.DisplayErrorMessage("DORBEFEN_GantLoadMORError", mor.DocNum, exc.Message);
                 ExceptionHandler.RegisterError(Translation.GetTranslatedMessage("DORBEFEN_GantLoadMORError", mor.DocNum, exc.Message), true, exc);
 
