@@ -86,34 +86,34 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                     case "MaintenanceRegistry":
                         // Each report and plugin action builds a fresh item object from the form's
                         // current values, so unsaved edits are passed along as well.
-                        IMaintainableItem obj1 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        obj1.LoadFromForm(form);
-                        PlantMaintenanceTools.MaintenanceRegistry(obj1.Code, obj1.U_Description);
+                        IMaintainableItem miRegistry = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
+                        miRegistry.LoadFromForm(form);
+                        PlantMaintenanceTools.MaintenanceRegistry(miRegistry.Code, miRegistry.U_Description);
                         break;
                     case "MaintenanceOrdersReport":
-                        IMaintainableItem obj2 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        obj2.LoadFromForm(form);
-                        PlantMaintenanceTools.MaintenanceOrdersReport(obj2.Code, obj2.U_Description, "", "", 0);
+                        IMaintainableItem miOrdersReport = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
+                        miOrdersReport.LoadFromForm(form);
+                        PlantMaintenanceTools.MaintenanceOrdersReport(miOrdersReport.Code, miOrdersReport.U_Description, "", "", 0);
                         break;
                     case "PMSchedulesReport":
-                        IMaintainableItem obj3 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        obj3.LoadFromForm(form);
-                        PlantMaintenanceTools.PMSchedulesReportReport(obj3.Code, obj3.U_Description, "", "", 0);
+                        IMaintainableItem miSchedulesReport = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
+                        miSchedulesReport.LoadFromForm(form);
+                        PlantMaintenanceTools.PMSchedulesReportReport(miSchedulesReport.Code, miSchedulesReport.U_Description, "", "", 0);
                         break;
                     case "ReleaseMaintenanceOrders":
-                        IMaintainableItem obj4 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        obj4.LoadFromForm(form);
-                        PlantMaintenanceTools.ReleaseMaintenanceOrders(obj4.Code , obj4.U_MIClass , obj4.U_MICategory);
+                        IMaintainableItem miReleaseOrders = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
+                        miReleaseOrders.LoadFromForm(form);
+                        PlantMaintenanceTools.ReleaseMaintenanceOrders(miReleaseOrders.Code , miReleaseOrders.U_MIClass , miReleaseOrders.U_MICategory);
                         break;
                     case "MaintainableItemsStructureReport":
-                        IMaintainableItem obj5 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        obj5.LoadFromForm(form);
-                        PlantMaintenanceTools.MaintainableItemsStructureReport(obj5.Code, obj5.U_Description);
+                        IMaintainableItem miStructureReport = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
+                        miStructureReport.LoadFromForm(form);
+                        PlantMaintenanceTools.MaintainableItemsStructureReport(miStructureReport.Code, miStructureReport.U_Description);
                         break;
                     case "MaintainableItemAE_MI360":
-                        IMaintainableItem obj6 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        obj6.LoadFromForm(form);
-                        string miCode = obj6.Code;
+                        IMaintainableItem mi360 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
+                        mi360.LoadFromForm(form);
+                        string miCode = mi360.Code;
                         // A plugin view opens only when the item has a code; on a new, empty item
                         // the menu click does nothing.
                         if (!string.IsNullOrEmpty(miCode))
@@ -123,18 +123,18 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
 
                        break;
                     case "MaintainableItemAE_MI360WebBrowser":
-                        IMaintainableItem obj7 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        obj7.LoadFromForm(form);
-                        string miCodeWB = obj7.Code;
+                        IMaintainableItem mi360WB = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
+                        mi360WB.LoadFromForm(form);
+                        string miCodeWB = mi360WB.Code;
                         if (!string.IsNullOrEmpty(miCodeWB))
                         {
                             FormOpener.OpenAppEnginePluginForm("CT_MI_MAIN_wb", new Dictionary<string, string> { { "Code", miCodeWB } });
                         }
                         break;
                     case "MaintainableItemAE_MIGraph":
-                        IMaintainableItem obj8 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        obj8.LoadFromForm(form);
-                        string miCodeGraph = obj8.Code;
+                        IMaintainableItem miGraph = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
+                        miGraph.LoadFromForm(form);
+                        string miCodeGraph = miGraph.Code;
                         if (!string.IsNullOrEmpty(miCodeGraph))
                         {
                             // The graph views take the code under the key U_MICode, while the 360
@@ -143,9 +143,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.MaintainableIte
                         }
                         break;
                     case "MaintainableItemAE_MIGraphWebBrowser":
-                        IMaintainableItem obj9 = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
-                        obj9.LoadFromForm(form);
-                        string miCodeGraphWB = obj9.Code;
+                        IMaintainableItem miGraphWB = UdoFactoryClass.CreateDocument("", ObjectTypes.MaintainableItem);
+                        miGraphWB.LoadFromForm(form);
+                        string miCodeGraphWB = miGraphWB.Code;
                         if (!string.IsNullOrEmpty(miCodeGraphWB))
                         {
                             FormOpener.OpenAppEnginePluginForm("CT_MI_Graph_wb", new Dictionary<string, string> { { "U_MICode", miCodeGraphWB } });
