@@ -83,11 +83,11 @@ namespace CylaLia.ProcessForce.API.DynamicCosting.Common
         /// <summary>Takes the lock for the run (its flag; the manual and other runs, the roll-up's) for this connection.</summary>
         public void SetStatus(TransactionEngineType engine)
         {
-            string flag = engine == TransactionEngineType.RollOver ? "U_IsRollOverRunning"
+            string flagColumn = engine == TransactionEngineType.RollOver ? "U_IsRollOverRunning"
                 : engine == TransactionEngineType.ItemCostingRestoration ? "U_IsItemRestRunning"
                 : engine == TransactionEngineType.ResourceCostingRestoration ? "U_IsResRestRunning" : "U_IsRollUpRunning";
             EraseStatus();
-            QueryManager.CreateRecordset(token).DoQuery("UPDATE \"@DORBEFEN_CONFIG\" SET \"" + flag + "\" = 'Y', \"U_ConnectionId\" = @p0, \"U_ConnectionHostName\" = @p1 WHERE \"Code\" = @p2",
+            QueryManager.CreateRecordset(token).DoQuery("UPDATE \"@DORBEFEN_CONFIG\" SET \"" + flagColumn + "\" = 'Y', \"U_ConnectionId\" = @p0, \"U_ConnectionHostName\" = @p1 WHERE \"Code\" = @p2",
                 Process.GetCurrentProcess().Id.ToString(), System.Environment.MachineName, "1");
         }
 
