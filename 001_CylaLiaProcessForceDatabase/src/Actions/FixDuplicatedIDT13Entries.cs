@@ -17,11 +17,11 @@ namespace CylaLia.ProcessForce.Database.Actions
     {
         /// <summary>
         /// Rows are numbered per group, and any row that matches a numbered row past the first on
-        /// all five columns is deleted.
+        /// all five columns, LineId among them, is deleted.
         /// </summary>
         private const string SQlQuery =
             @"WITH CTE AS (
-    SELECT ""Code"", ""U_ParentItemCode"", ""U_RevisionCode"", ""U_WhsCode"", ""U_LineNum"",
+    SELECT ""Code"", ""U_ParentItemCode"", ""U_RevisionCode"", ""U_WhsCode"", ""LineId"",
            ROW_NUMBER() OVER (PARTITION BY ""Code"", ""U_ParentItemCode"", ""U_RevisionCode"", ""U_WhsCode"" ORDER BY ""Code"") as ""row_num""
     FROM ""@DORBEFEN_IDT13""
 )
@@ -33,18 +33,19 @@ WHERE EXISTS (
       AND CTE.""U_ParentItemCode"" = ""@DORBEFEN_IDT13"".""U_ParentItemCode""
       AND CTE.""U_RevisionCode"" = ""@DORBEFEN_IDT13"".""U_RevisionCode""
       AND CTE.""U_WhsCode"" = ""@DORBEFEN_IDT13"".""U_WhsCode""
-      AND CTE.""U_LineNum"" = ""@DORBEFEN_IDT13"".""U_LineNum""
+      AND CTE.""LineId"" = ""@DORBEFEN_IDT13"".""LineId""
       AND CTE.""row_num"" > 1
 )";
 
         /// <summary>
-        /// HANA form that matches the five columns as a tuple against rows numbered past the first.
+        /// HANA form that matches the five columns, LineId among them, as a tuple against rows
+        /// numbered past the first.
         /// </summary>
         private const string HanaQuery = @"DELETE FROM ""@DORBEFEN_IDT13""
-WHERE (""Code"", ""U_ParentItemCode"", ""U_RevisionCode"", ""U_WhsCode"", ""U_LineNum"") IN (
-    SELECT ""Code"", ""U_ParentItemCode"", ""U_RevisionCode"", ""U_WhsCode"", ""U_LineNum""
+WHERE (""Code"", ""U_ParentItemCode"", ""U_RevisionCode"", ""U_WhsCode"", ""LineId"") IN (
+    SELECT ""Code"", ""U_ParentItemCode"", ""U_RevisionCode"", ""U_WhsCode"", ""LineId""
     FROM (
-             SELECT ""Code"", ""U_ParentItemCode"", ""U_RevisionCode"", ""U_WhsCode"", ""U_LineNum"",
+             SELECT ""Code"", ""U_ParentItemCode"", ""U_RevisionCode"", ""U_WhsCode"", ""LineId"",
                     ROW_NUMBER() OVER (PARTITION BY ""Code"", ""U_ParentItemCode"", ""U_RevisionCode"", ""U_WhsCode"" ORDER BY ""Code"") as ""row_num""
              FROM ""@DORBEFEN_IDT13""
          ) AS SubQuery
