@@ -155,8 +155,8 @@ else 'N' end [Lock] , 'SC' [IT]
         }
 
         /// <summary>
-        /// Loads the whole manufacturing order, rewrites U_Locked on every item, coproduct and
-        /// scrap line through its XML, and saves the document once.
+        /// Loads the whole manufacturing order, sets U_Locked on the item, coproduct and scrap lines
+        /// the query returned through its XML, and saves the document once.
         /// </summary>
         private void UpdateDocument(KeyValuePair<int, Dictionary<string, Dictionary<int, bool>>> representation, ref GeneralService srv)
         {
@@ -169,15 +169,14 @@ else 'N' end [Lock] , 'SC' [IT]
                 data = srv.GetByParams(dataParams);
                 var document = XDocument.Parse(data.ToXMLString());
                 var mor3Docs = document.Descendants().Where(p => p.Name.LocalName == "DORBEFEN_MOR3");
-                // A document with no pending lines of this type still gets every line set to N.
+                // A document with no pending lines of this type keeps its lines' values.
                 Dictionary<int, bool> mor3 = representation.Value.ContainsKey("IT") ? representation.Value["IT"] : new Dictionary<int, bool>();
                 foreach (var mor3Doc in mor3Docs)
                 {
                     int lineNum = Convert.ToInt32(mor3Doc.Descendants().First(p => p.Name.LocalName == "U_LineNum").Value);
                     var lockedDoc = mor3Doc.Descendants().First(p => p.Name.LocalName == "U_Locked");
-                    var val = "N";
-                    // Lines not returned by the query, including those already holding a value,
-                    // are overwritten with N here.
+                    var val = lockedDoc.Value;
+                    // Lines not returned by the query already hold a value, which they keep.
                     if (mor3.ContainsKey(lineNum))
                     {
                         val = mor3[lineNum] ? "Y" : "N";
@@ -198,7 +197,7 @@ else 'N' end [Lock] , 'SC' [IT]
                 {
                     int lineNum = Convert.ToInt32(mor1Doc.Descendants().First(p => p.Name.LocalName == "U_LineNum").Value);
                     var lockedDoc = mor1Doc.Descendants().First(p => p.Name.LocalName == "U_Locked");
-                    var val = "N";
+                    var val = lockedDoc.Value;
                     if (mor1.ContainsKey(lineNum))
                     {
                         val = mor1[lineNum] ? "Y" : "N";
@@ -218,7 +217,7 @@ else 'N' end [Lock] , 'SC' [IT]
                 {
                     int lineNum = Convert.ToInt32(mor4Doc.Descendants().First(p => p.Name.LocalName == "U_LineNum").Value);
                     var lockedDoc = mor4Doc.Descendants().First(p => p.Name.LocalName == "U_Locked");
-                    var val = "N";
+                    var val = lockedDoc.Value;
                     if (mor4.ContainsKey(lineNum))
                     {
                         val = mor4[lineNum] ? "Y" : "N";
