@@ -467,8 +467,6 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
       var qM = new QueryManager();
       qM.SimpleTableName = "@DORBEFEN_OIDT";
       qM.SetSimpleResultFields("Code");
-      // A where field is named here but no parameter value is passed to ExecuteSimpleParameters.
-      qM.SetSimpleWhereFields("ItemCode");
 
       // The recordset is disposed when the block exits, including when the read loop throws, and
       // the list is returned from inside the block after all rows are read.
@@ -480,7 +478,7 @@ namespace CylaLia.ProcessForce.Database.Tables.ItemDetails
         {
           // Only the first result field, Code, is read from each row, matching the single result
           // field set above.
-          result.Add(records.Fields.Item(0).ToString());
+          result.Add(records.Fields.Item(0).Value.ToString());
 
           records.MoveNext();
         }
