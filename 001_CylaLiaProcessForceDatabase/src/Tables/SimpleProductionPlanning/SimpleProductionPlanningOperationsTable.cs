@@ -63,8 +63,7 @@ namespace CylaLia.ProcessForce.Database.Tables.SimpleProductionPlanning
 			IUDOField field;
 
 			field = new UDOTableField();
-			// SppCode repeats the header's plan code on each line; it is also part of the unique
-			// key.
+			// SppCode repeats the header's plan code on each line; it is also part of the key.
 			field.SetName("SppCode");
 			field.SetDescription("Code");
 			field.SetType(BoFieldTypes.db_Alpha);
@@ -107,10 +106,10 @@ namespace CylaLia.ProcessForce.Database.Tables.SimpleProductionPlanning
 		private List<IUDOTableKey> CreateKeysCollection()
 		{
 			var result = new List<IUDOTableKey>();
-			// A plan can list an operation of a given order once; the same operation code is
-			// allowed again for another order or another plan.
+			// Not unique: plans may share a plan code (the header's key also takes resource and
+			// date), so the same operation of an order may be listed by several plans.
 			var uniqueKey = new UDOTableKey("Index", TableName, "SppCode", "MorDocEntry", "OprCode");
-			uniqueKey.Unique = SAPbobsCOM.BoYesNoEnum.tYES;
+			uniqueKey.Unique = SAPbobsCOM.BoYesNoEnum.tNO;
 			result.Add(uniqueKey);
 			return result;
 		}
