@@ -363,10 +363,9 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                     var cals = new List<Callendar>();
                     foreach (var v in list)
                     {
-                        // This needs an assignment on every row in the group. A machine or linked
-                        // row that fell into the no-dictionary branch has none, so First() throws
-                        // here and is not caught.
-                        cals.Add(((v.Assignments.First() as AssigmentItem).ResourceItem as Resource).ResourceCallendar);
+                        // A machine or linked row that fell into the no-dictionary branch has no
+                        // assignment and adds no calendar (the combined calendar skips nulls).
+                        cals.Add(((v.Assignments.FirstOrDefault() as AssigmentItem)?.ResourceItem as Resource)?.ResourceCallendar);
                     }
                     Callendar callendar = new Callendar(cals);
 
@@ -374,7 +373,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
 
                     // Linked, non-machine rows copy the run rate, receipted quantity, completed
                     // run effort, cycle data and resource count from the machine, so they run at
-                    // the machine's pace.
+                    // the machine's pace; a machine row with no resource gives them nothing.
                     TaskItem machineItem = list.FirstOrDefault(x => x.IsMachine == true) as TaskItem;
                     double quantity = machineItem == null ? 0 : machineItem.ReceiptedQuantity;
                     foreach (var v in list)
@@ -382,7 +381,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                         v.ToolManagmentAffected = true;
                         v.RelatedTools = list;
                         v.Schedule = schedule;
-                        if (v.IsMachine) continue;
+                        if (v.IsMachine || machineItem == null) continue;
                         v.RunRate = machineItem.RunRate;
                         v.RunValue = machineItem.RunValue;
                         v.ReceiptedQuantity = quantity;
