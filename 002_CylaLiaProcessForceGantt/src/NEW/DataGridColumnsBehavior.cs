@@ -216,17 +216,18 @@ namespace CylaLia.ProcessForce.Gantt.NEW
                             {
                                 column.IsReadOnly = !resourceColumnElem.IsActive;
                                 string controlName = string.Empty;
-                                // Any column other than "Freeze" toggles the checkbox named
-                                // lockCheckBox.
+                                // The "Freeze" column toggles the checkbox named freezeCheckBox and
+                                // the "LockWholeMO" column the one named lockCheckBox; other
+                                // columns toggle none.
                                 if (resourceColumnElem.ColumnName == "Freeze")
                                 {
                                     controlName = "freezeCheckBox";
                                 }
-                                else
+                                else if (resourceColumnElem.ColumnName == "LockWholeMO")
                                 {
                                     controlName = "lockCheckBox";
                                 }
-                                var checkbox = UIHelper.FindChild<CheckBox>(dataGrid, controlName);
+                                var checkbox = controlName == string.Empty ? null : UIHelper.FindChild<CheckBox>(dataGrid, controlName);
                                 if (checkbox != null)
                                 {
                                     checkbox.IsEnabled = resourceColumnElem.IsActive;
