@@ -40,7 +40,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
                 // Freezing stops the form redrawing while it is read and written. The finally
                 // block always unfreezes it, even if an exception is thrown.
                 tempForm.Freeze(true);
-                IIngredientCategory tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_TPlannedStopCategory) as IIngredientCategory;
+                IIngredientCategory tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientCategory) as IIngredientCategory;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
 
                 // When this returns false the object's ErrorDescription holds the reason, and that
@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
                 // OnFormDataUpdateAfter can refresh the form from the same object that was checked
                 // here.
                 tempForm = businessObjectInfo.CurrentForm;
-                tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_TPlannedStopCategory) as IIngredientCategory;
+                tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientCategory) as IIngredientCategory;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
 
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
@@ -159,7 +159,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
             try
             {
                 tempForm.Freeze(true);
-                IIngredientCategory tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_TPlannedStopCategory) as IIngredientCategory;
+                IIngredientCategory tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientCategory) as IIngredientCategory;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
 
                 // The delete goes ahead only when the record reports that it can be deleted.
@@ -188,7 +188,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
             try
             {
                 tempForm.Freeze(true);
-                IIngredientCategory tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_TPlannedStopCategory) as IIngredientCategory;
+                IIngredientCategory tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientCategory) as IIngredientCategory;
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm);
                 (tempUdo as UIUDOBean).LoadToForm(tempForm);
                 // Writing the record back to the form can leave it marked as changed. It is
