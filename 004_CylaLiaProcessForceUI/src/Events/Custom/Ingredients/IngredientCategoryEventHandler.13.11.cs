@@ -57,12 +57,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
         public override void OnFormDataLoadAfter(string FormUID, ref PItemEvent itemEvent)
         {
             (formModel as IngredientCategoryObjectModel).TakeOutValues();
-            // A loaded record gets its fields cleared between the same unpack and repack steps
+            // A loaded record gets its fields filled between the same unpack and repack steps
             // used for saving.
             try
             {
                 if (BubbleEvent)
-                    (formModel as IngredientCategoryObjectModel)?.ClearFields();
+                    (formModel as IngredientCategoryObjectModel)?.LoadFormData();
             }
             finally
             {
