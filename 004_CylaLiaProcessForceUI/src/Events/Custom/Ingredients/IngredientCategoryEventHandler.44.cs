@@ -30,9 +30,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
         {
             if (itemEvent.ItemUID != Code.Forms.IdgCategory.Items.OpenReceipeBtn)
                 return;
-            // Only acts when an operation sheet form is registered under this form UID; otherwise
+            // Only acts when an ingredient category form is registered under this form UID; otherwise
             // the double-click is ignored.
-            var Model = FormsBase.GetBaseFormBy(FormUID, Code.Forms.OperationSheet.Type) as Forms.OperationSheet.OperationSheet;
+            var Model = FormsBase.GetBaseFormBy(FormUID, Code.Forms.IdgCategory.Type) as Forms.IdgCategory.IdgCategory;
             if (Model == null)
                 return;
 
