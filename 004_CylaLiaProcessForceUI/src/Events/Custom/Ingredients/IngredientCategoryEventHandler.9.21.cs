@@ -54,10 +54,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
                 // value actually changed.
                 if (validatingControls.Contains(itemEvent.ItemUID))
                 {
-                    // The bean is created as ObjectTypes.BoMO and cast to IIngredientCategory; if
+                    // The bean is created as ObjectTypes.IngredientCategory and cast to IIngredientCategory; if
                     // the cast yields null, the calls below throw and the error is reported by the
                     // catch block.
-                    var docBean = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BoMO) as API.Documents.Ingredients.IIngredientCategory;
+                    var docBean = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientCategory) as API.Documents.Ingredients.IIngredientCategory;
                     try
                     {
                         // Freezing stops the form repainting while it is read and rewritten; the

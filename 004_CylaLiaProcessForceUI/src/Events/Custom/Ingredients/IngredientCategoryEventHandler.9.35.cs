@@ -57,7 +57,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients
                 {
                     // A fresh category document is created on each validation; it only carries
                     // values from the form and back again.
-                    var dataProvider = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Ingredients) as IIngredientCategory;
+                    var dataProvider = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.IngredientCategory) as IIngredientCategory;
                     try
                     {
                         // Freezing keeps the form from repainting while every field is read and
