@@ -4,6 +4,7 @@ using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.Ingredients;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using SAPbouiCOM;
+using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
 {
@@ -47,7 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                             form.Freeze(true);
 
                             var dt = menuEvent.CurrentForm.DataSources.DataTables.Item("dtCerts");
-                            // colLineId holds the line position in the document, or -1 for a row
+                            // colLineId holds the line's id in the document, or -1 for a row
                             // that exists only in the grid.
                             var changeType = dt.GetValue("colLineId", rowIndex);
                             var pos = (int) changeType;
@@ -60,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                             else
                             {
                                 (ingredientData as API.Core.UIUDOBean).LoadFromForm(form);
-                                ingredientData.Certificates.DelRowAtPos(pos);
+                                ingredientData.Certificates.DelRowAtPos(ingredientData.Certificates.ToList().FindIndex(c => c.U_LineNum == pos));
                                 dt.Rows.Remove(rowIndex);
                                 (ingredientData as API.Core.UIUDOBean).LoadToForm(form);
                                 // Only OK mode is promoted to update mode, so the form shows

@@ -6,6 +6,7 @@ using CylaLia.ProcessForce.API.Documents.Ingredients;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using PostSharp.Patterns.Diagnostics;
 using SAPbouiCOM;
+using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
 {
@@ -64,7 +65,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                             else
                             {
                                 (itemIngredientData as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form);
-                                itemIngredientData.Certificates.DelRowAtPos(pos);
+                                itemIngredientData.Certificates.DelRowAtPos(itemIngredientData.Certificates.ToList().FindIndex(c => c.U_LineNum == pos));
                                 dataTable.Rows.Remove(rowNo);
                                 (itemIngredientData as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToForm(form);
                                 // Only OK mode is switched; in add mode the change is saved with

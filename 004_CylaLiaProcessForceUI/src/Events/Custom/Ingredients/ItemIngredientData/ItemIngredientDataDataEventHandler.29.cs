@@ -7,6 +7,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
     using CylaLia.ProcessForce.API.Core.Lib;
     using CylaLia.ProcessForce.UI.Forms.Custom.Ingredients.ItemIngredientData;
     using System;
+    using System.Linq;
     using System.Runtime.InteropServices;
 
     [EnableEvent("DORBEFEN_ItmIgdData")]
@@ -61,10 +62,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.ItemIngredientData
                             }
 
                             ItemIngredientData.LoadFromForm(Form);
-                            // Saved rows are removed from the document by their line id, not their
-                            // grid position, then the grid row is dropped and the form is rebuilt
-                            // from the document.
-                            ItemIngredientData.Certificates.DelRowAtPos(id);
+                            // Saved rows are removed from the document at the position of their line
+                            // id, not their grid position, then the grid row is dropped and the form
+                            // is rebuilt from the document.
+                            ItemIngredientData.Certificates.DelRowAtPos(ItemIngredientData.Certificates.ToList().FindIndex(c => c.U_LineNum == id));
                             dt.Rows.Remove(rowNo);
                             ItemIngredientData.LoadToForm(Form);
 
