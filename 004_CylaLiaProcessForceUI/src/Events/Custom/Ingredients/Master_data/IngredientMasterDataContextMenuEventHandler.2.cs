@@ -9,6 +9,7 @@ using CylaLia.ProcessForce.API.Documents.Ingredients;
 using CylaLia.ProcessForce.UI.Events.Helpers;
 using Factory = CylaLia.ProcessForce.API.Core.Factory;
 using System;
+using System.Linq;
 
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
@@ -71,10 +72,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                             else
                             {
                                 udo.LoadFromForm(form);
-                                // Saved certificates are deleted from the document by line number
-                                // first, then from the table, and then the document is written
-                                // back to the form.
-                                udo.Certificates.DelRowAtPos(certId);
+                                // Saved certificates are deleted from the document at the position
+                                // of their line number first, then from the table, and then the
+                                // document is written back to the form.
+                                udo.Certificates.DelRowAtPos(udo.Certificates.ToList().FindIndex(c => c.U_LineNum == certId));
                                 dt.Rows.Remove(rowNo);
 
                                 udo.LoadToForm(form);

@@ -8,6 +8,7 @@ using CylaLia.ProcessForce.UI.Events.Helpers;
 using SAPbouiCOM;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
 {
@@ -66,7 +67,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                                 form.Freeze(true);
 
                                 DataTable dataTable = menuEvent.CurrentForm.DataSources.DataTables.Item("dtCerts");
-                                // U_LineNum gives the row's position in the document's certificate
+                                // U_LineNum gives the row's line number in the document's certificate
                                 // lines. A value of -1 marks a grid row not yet in the document,
                                 // so only the grid row is dropped.
                                 int index = dataTable.GetValue("U_LineNum", rowNo);
@@ -77,7 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Ingredients.Master_data
                                 else
                                 {
                                     (documentToDeleteFrom as API.Core.UIUDOBean).LoadFromForm(form);
-                                    documentToDeleteFrom.Certificates.DelRowAtPos(index);
+                                    documentToDeleteFrom.Certificates.DelRowAtPos(documentToDeleteFrom.Certificates.ToList().FindIndex(c => c.U_LineNum == index));
                                     dataTable.Rows.Remove(rowNo);
                                     (documentToDeleteFrom as API.Core.UIUDOBean).LoadToForm(form);
                                     // The form is switched to update mode only from OK mode, so
