@@ -47,5 +47,41 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
                 company.Disconnect();
             }
         }
+
+        [Fact]
+        public void AQuantityTypedOnABindingRowTheBillDoesNotHoldGivesTheRowItsRatio()
+        {
+            const string database = "sbo_test_bomt_bindrow";
+            var company = FreshDatabase.Make(database, "BillOfMaterials");
+            try
+            {
+                BillOfMaterialsTechnologyRoutingChoiceTests.Insert(database, @"INSERT INTO ""@DORBEFEN_OBOM"" (""Code"", ""Name"", ""U_ItemCode"", ""U_Quantity"") VALUES ('B1', 'B1', 'BOMT-CAKE', 1);
+                    INSERT INTO ""@DORBEFEN_BOM1"" (""Code"", ""LineId"", ""U_LineNum"", ""U_ItemCode"", ""U_Quantity"", ""U_Result"") VALUES ('B1', 1, 1, 'FLOUR', 4, 4)");
+                var application = BillOfMaterialsTechnologyRoutingChoiceTests.Start(out var run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_81").LoadForm();
+                void Do(params string[] action) => run.Invoke(null, new object[] { application, action[0], new List<string>(action).GetRange(1, action.Length - 1) });
+                application.ActivateMenuItem("1281");
+                Do("set", form.UniqueID, "7", "BOMT-CAKE");
+                Do("press", form.UniqueID, "1");
+                Do("press", form.UniqueID, "tab_4");
+
+                var inputs = form.DataSources.DataTables.Item("OBSelIN");
+                inputs.Rows.Add(1);
+                inputs.SetValue("U_ItemType", 0, "IT");
+                inputs.SetValue("U_ItemCode", 0, "FLOUR");
+                inputs.SetValue("U_BaseLine", 0, 1);
+                inputs.SetValue("U_RtgCode", 0, "RTG-CUT");
+                inputs.SetValue("U_RtgOprCode", 0, 1);
+                inputs.SetValue("U_IOOprCode", 0, 1);
+                inputs.SetValue("U_Direction", 0, "I");
+                Do("cell", form.UniqueID, "OBSelInGrd", "U_Quantity", "0", "1");
+
+                Assert.Equal(0.25, (double)inputs.GetValue("U_Ratio", 0));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }

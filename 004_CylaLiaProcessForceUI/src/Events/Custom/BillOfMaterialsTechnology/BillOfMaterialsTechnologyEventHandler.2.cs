@@ -76,8 +76,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             // converted to the enum first because the grid holds it as a string.
                             var RowOperation = BOM.RoutingsOperationInputOutput.FirstOrDefault(p => p.U_RtgCode == rtgCode && p.U_RtgOprCode.ToString().Equals(rtgoprcode) && p.U_Direction == ManufacturingOrderOperationBindEventHandler.GetItemDirectionFormString(direction) && p.U_IOOprCode.ToString().Equals(iOOPRcode));
 
-                            // A missing match leaves the document unchanged here, but the
-                            // recalculation further down still dereferences the row.
+                            // A missing match leaves the document unchanged here; the
+                            // recalculation further down then writes only the grid.
                             if (RowOperation != null)
                             {
                                 if (itemEvent.ColUID == "U_Quantity")
@@ -145,14 +145,16 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                                     if (itemEvent.ColUID == "U_Quantity")
                                     {
                                         var newRatio = newValue / fullQuantity;
-                                        RowOperation.U_Ratio = (double)newRatio;
-                                        DT.SetValue("U_Ratio", rowIndex, RowOperation.U_Ratio);
+                                        if (RowOperation != null)
+                                            RowOperation.U_Ratio = (double)newRatio;
+                                        DT.SetValue("U_Ratio", rowIndex, (double)newRatio);
                                     }
                                     else
                                     {
                                         var newquantity = newValue * fullQuantity;
-                                        RowOperation.U_Quantity = (double)newquantity;
-                                        DT.SetValue("U_Quantity", rowIndex, RowOperation.U_Quantity);
+                                        if (RowOperation != null)
+                                            RowOperation.U_Quantity = (double)newquantity;
+                                        DT.SetValue("U_Quantity", rowIndex, (double)newquantity);
                                     }
 
                                 }
@@ -176,7 +178,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                                 {
                                     // The message box returns 1 for the first button, so only the
                                     // Yes caption opens every bound operation.
-                                    if (ConnectionHolder.Application.MessageBox(Translation.GetTranslatedMessage("DORBEFEN_DoYouWantOpenAllBindedOperationForThisItem"),2, Translation.GetTranslatedMessage("DORBEFEN_ButtonYesCaption"), Translation.GetTranslatedMessage("DORBEFEN_ButtonNoCaption")) == 1)
+                                    if (RowOperation != null && ConnectionHolder.Application.MessageBox(Translation.GetTranslatedMessage("DORBEFEN_DoYouWantOpenAllBindedOperationForThisItem"),2, Translation.GetTranslatedMessage("DORBEFEN_ButtonYesCaption"), Translation.GetTranslatedMessage("DORBEFEN_ButtonNoCaption")) == 1)
                                     {
                                         OpenAllOperationsForComponentReport(itemEvent.CurrentForm.UniqueID, fullQuantity, itemEvent.ItemUID, rowIndex, BOM,  RowOperation.U_IOOprCode, baseLineInt, manufacturingComponentType, rtgCode);
                                     }

@@ -150,16 +150,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                                     // 0.5 gives a quantity of 20.
                                     if (itemEvent.ColUID == "U_Quantity")
                                     {
-                                        // Reached only when the row was found. If it is null, the
-                                        // property set throws.
+                                        // Without a matching row only the grid is recalculated.
                                         double ratio = change / fullQuantity;
-                                        RoutingsOperationInputOutput.U_Ratio = ratio;
-                                        dt.SetValue("U_Ratio", eventRowUDT, RoutingsOperationInputOutput.U_Ratio);
+                                        if (RoutingsOperationInputOutput != null)
+                                            RoutingsOperationInputOutput.U_Ratio = ratio;
+                                        dt.SetValue("U_Ratio", eventRowUDT, ratio);
                                     }
                                     else
                                     {
                                         double quantity = change * fullQuantity;
-                                        RoutingsOperationInputOutput.U_Quantity = quantity;
+                                        if (RoutingsOperationInputOutput != null)
+                                            RoutingsOperationInputOutput.U_Quantity = quantity;
                                         dt.SetValue("U_Quantity", eventRowUDT, quantity);
                                     }
                                 }
@@ -171,7 +172,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                                 if (BOM.RoutingsOperationInputOutput.Where(x => (x.U_ItemType == ctype && x.U_BaseLine == baseLine)).Sum(x => x.U_Ratio) < 0.99 || BOM.RoutingsOperationInputOutput.Where(x => (x.U_ItemType == ctype && x.U_BaseLine == baseLine)).Sum(x => x.U_Ratio) > 1.01
                                         || BOM.RoutingsOperationInputOutput.Where(x => (x.U_ItemType == ctype && x.U_BaseLine == baseLine)).Sum(x => x.U_Quantity) < fullQuantity * 0.99 || BOM.RoutingsOperationInputOutput.Where(x => (x.U_ItemType == ctype && x.U_BaseLine == baseLine)).Sum(x => x.U_Quantity) > fullQuantity * 1.01)
                                 {
-                                    if (Connection.ConnectionHolder.Application.MessageBox(Translation.GetTranslatedMessage("DORBEFEN_DoYouWantOpenAllBindedOperationForThisItem"), 2, Translation.GetTranslatedMessage("DORBEFEN_ButtonYesCaption"), Translation.GetTranslatedMessage("DORBEFEN_ButtonNoCaption")) == 1)
+                                    if (RoutingsOperationInputOutput != null && Connection.ConnectionHolder.Application.MessageBox(Translation.GetTranslatedMessage("DORBEFEN_DoYouWantOpenAllBindedOperationForThisItem"), 2, Translation.GetTranslatedMessage("DORBEFEN_ButtonYesCaption"), Translation.GetTranslatedMessage("DORBEFEN_ButtonNoCaption")) == 1)
                                     {
                                         // Errors while opening or filling the bind form are
                                         // registered and do not reach the event pipeline.
