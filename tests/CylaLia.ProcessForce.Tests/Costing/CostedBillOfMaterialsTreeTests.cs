@@ -64,6 +64,46 @@ namespace CylaLia.ProcessForce.Tests.Costing
         }
 
         [Fact]
+        public void TheItemLinkOfARoutingOperationOrResourceRowAsksForThatRowsOwnScreen()
+        {
+            Company company = Make("sbo_test_costing_rowlink");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_ORTG\" (\"Code\", \"Name\", \"U_RtgCode\") VALUES ('10', '10', 'RT1')");
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"Name\", \"U_OprCode\") VALUES ('20', '20', 'OP1')");
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_ORSC\" (\"Code\", \"Name\", \"U_RscCode\") VALUES ('30', '30', 'RES1')");
+                Gui.Application application = Start(company);
+                MethodInfo raise = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.UserActions").GetMethod("Raise", BindingFlags.Static | BindingFlags.NonPublic);
+                Gui.Form criteria = FormDispatcher.Dispatch("CostedBomC").LoadForm();
+                criteria.DataSources.UserDataSources.Item("ItemCode").ValueEx = "FG";
+                raise.Invoke(null, new object[] { criteria, Gui.BoEventTypes.et_ITEM_PRESSED, true, "1", "", -1, false, true, null });
+                Gui.Form form = application.Forms.Cast<Gui.Form>().Last(f => f.TypeEx == "DORBEFEN_CstdBlMts");
+
+                string menus = "<Application><Menus><action type=\"add\">" + string.Concat(new[] { "DORBEFEN_12", "DORBEFEN_13", "DORBEFEN_14", "DORBEFEN_81" }
+                    .Select(m => "<Menu UniqueID=\"" + m + "\" FatherUID=\"4352\" String=\"" + m + "\"/>")) + "</action></Menus></Application>";
+                application.LoadBatchActions(ref menus);
+                var asked = new System.Collections.Generic.List<string>();
+                application.MenuEvent += (ref Gui.MenuEvent menu, out bool bubble) =>
+                {
+                    bubble = true;
+                    if (menu.BeforeAction && menu.MenuUID.StartsWith("DORBEFEN_"))
+                        asked.Add(menu.MenuUID);
+                };
+                MethodInfo run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+                foreach (string row in new[] { "3", "4", "5" })
+                    run.Invoke(null, new object[] { application, "link", new System.Collections.Generic.List<string> { form.UniqueID, "DataMtx", "ItemCode", row } });
+
+                Assert.Equal(new[] { "DORBEFEN_13", "DORBEFEN_14", "DORBEFEN_12" }, asked);
+            }
+            finally
+            {
+                CloseTrees();
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
         public void CostsComparisonEntryOpensTheTreeForTheExampleBatchSize()
         {
             Company company = Make("sbo_test_costing_cmp");

@@ -108,16 +108,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
                     {
                         try
                         {
-                            // Returns null when no manager is registered for this form. In that
-                            // case nothing opens, but the default link is still cancelled.
-                            CostedBillOfMaterialsGuiManager manager = CostedBillOfMaterialsGuiManager.GetInstance(FormUID);
-                            if (manager != null)
-                            {
-                                string code = CostedBillOfMaterialsDataManager.GetSelectedBillOfMaterialsCode("", manager.ItemCode, manager.RevisionCode);
-                                if (string.IsNullOrEmpty(code))
-                                    return;
-                                FormOpener.OpenMasterDataForm("DORBEFEN_81", code);
-                            }
+                            // The row's own operation, resource or routing opens in its master
+                            // data form; a code not found there opens nothing.
+                            string code = type == ItemType.Operation ? GetOperationCode(form, itemEvent.Row - 1) : type == ItemType.Resource ? GetResourceCode(form, itemEvent.Row - 1) : GetRoutingCode(form, itemEvent.Row - 1);
+                            if (string.IsNullOrEmpty(code))
+                                return;
+                            FormOpener.OpenMasterDataForm(type == ItemType.Operation ? "DORBEFEN_14" : type == ItemType.Resource ? "DORBEFEN_12" : "DORBEFEN_13", code);
                         }
                         finally
                         {

@@ -103,20 +103,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
                     {
                         try
                         {
-                            // Operation, resource and routing rows all open the bill of materials
-                            // selected for the screen's own item and revision, not anything taken
-                            // from the clicked row.
-                            CostedBillOfMaterialsGuiManager cm = CostedBillOfMaterialsGuiManager.GetInstance(FormUID);
-                            if (cm != null)
+                            // Operation, resource and routing rows open the clicked row's own
+                            // operation, resource or routing.
+                            string code = type == ItemType.Operation ? this.GetOperationCode(form, itemEvent.Row - 1) : type == ItemType.Resource ? this.GetResourceCode(form, itemEvent.Row - 1) : this.GetRoutingCode(form, itemEvent.Row - 1);
+                            if (string.IsNullOrEmpty(code))
                             {
-                                string bomCode = CostedBillOfMaterialsDataManager.GetSelectedBillOfMaterialsCode("", cm.ItemCode, cm.RevisionCode);
-                                if (string.IsNullOrEmpty(bomCode))
-                                {
-                                    return;
-                                }
-
-                                FormOpener.OpenMasterDataForm("DORBEFEN_81", bomCode, ObjectTypes.BillOfMaterials, false);
+                                return;
                             }
+
+                            FormOpener.OpenMasterDataForm(type == ItemType.Operation ? "DORBEFEN_14" : type == ItemType.Resource ? "DORBEFEN_12" : "DORBEFEN_13", code);
                         }
                         finally
                         {

@@ -59,8 +59,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
                 {
                     // The row's Type decides what the link opens. Final and semi goods open
                     // another costed BOM report. Raw materials, coproducts and scrap open the
-                    // standard item master. Operations, resources and routings open this report's
-                    // bill of materials.
+                    // standard item master. Operations, resources and routings open their own
+                    // master data.
                     ItemType itemType = GetType(form, itemEvent.Row - 1);
                     if (itemType == ItemType.FinalGood || itemType == ItemType.SemiGood)
                     {
@@ -97,16 +97,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Costing.CostedBillOfMaterials
                     if (itemType == ItemType.Operation || itemType == ItemType.Resource || itemType == ItemType.Routing)
                     {
                         SetBubbleEvent(false);
-                        // The bill of materials comes from the report's own item and revision, not
-                        // from the clicked row.
-                        CostedBillOfMaterialsGuiManager guiManager = CostedBillOfMaterialsGuiManager.GetInstance(FormUID);
-                        if (guiManager != null)
-                        {
-                            string bomUID = CostedBillOfMaterialsDataManager.GetSelectedBillOfMaterialsCode(string.Empty, guiManager.ItemCode, guiManager.RevisionCode);
-                            if (string.IsNullOrEmpty(bomUID))
-                                return;
-                            FormOpener.OpenMasterDataForm("DORBEFEN_81", bomUID, ObjectTypes.BillOfMaterials, false);
-                        }
+                        // The clicked row's own operation, resource or routing opens.
+                        string rowCode = GetCode(form, itemEvent.Row - 1);
+                        string code = itemType == ItemType.Operation ? BillOfMaterialsExtractor.GetOperationCode(string.Empty, rowCode) : itemType == ItemType.Resource ? BillOfMaterialsExtractor.GetResourceCode(string.Empty, rowCode) : BillOfMaterialsExtractor.GetRoutingCode(string.Empty, rowCode);
+                        if (string.IsNullOrEmpty(code))
+                            return;
+                        FormOpener.OpenMasterDataForm(itemType == ItemType.Operation ? "DORBEFEN_14" : itemType == ItemType.Resource ? "DORBEFEN_12" : "DORBEFEN_13", code);
                     }
                 }
                 finally
