@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemClassification
 							return;
 
 						FormOpener.OpenMasterDataForm("DORBEFEN_31",
-							code, ObjectTypes.ProcessForceSerialGroup, false);
+							code, ObjectTypes.ItemClassificationGroup, false);
 					}
 					catch (Exception e)
 					{
