@@ -74,8 +74,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                 var itemImageBox = items.Item("3");
                 try
                 {
-                    // Keeps a 10-pixel margin around the image, e.g. a 32×32 image gives a 42×42
-                    // button.
+                    // Item "4" is the frame around grid "3", kept 10 pixels taller and wider,
+                    // e.g. a 580×150 grid gives a 590×160 frame.
                     itemAlertButton.Height = itemImageBox.Height + 10;
                     itemAlertButton.Width = itemImageBox.Width + 10;
                 }
