@@ -228,6 +228,33 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
         }
 
         [Fact]
+        public void PressingANewOperationRowUnlocksTheIssueType()
+        {
+            Company company = FreshDatabase.Make("sbo_test_manufacturingorder_oprnew", "ManufacturingOrder", "Resources");
+            ClientUser.Rows(company, @"INSERT INTO ""@DORBEFEN_OMOR"" (""DocEntry"", ""DocNum"", ""U_ItemCode"", ""U_Quantity"", ""U_Status"") VALUES (1, 1, 'FG', 5, 'RL');
+                INSERT INTO ""@DORBEFEN_MOR12"" (""DocEntry"", ""LineId"", ""U_LineNum"", ""U_RtgCode"", ""U_RtgOprCode"", ""U_OprCode"", ""U_Status"") VALUES (1, 1, 1, 'RTG', 1, 'CUT', 'NS');
+                INSERT INTO ""@DORBEFEN_MOR14"" (""DocEntry"", ""LineId"", ""U_RtgOprCode"", ""U_InTimeCalc"") VALUES (1, 1, 1, 'Y')");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_6");
+            try
+            {
+                user.Do("menu", "1281", form);
+                user.Do("set", form, "docEntry", "1");
+                user.Do("press", form, "1");
+                user.Do("press", form, "tab_6");
+                user.Do("rclick", form, "Operation", "U_OprCode", "1");
+                user.Do("menu", "1292", form);
+                user.Do("press", form, "Operation", "1");
+                user.Do("press", form, "Operation", "2");
+                Assert.True(((Gui.Grid)user.Application.Forms.Item(form).Items.Item("OprRscGrd").Specific).Columns.Item("U_IssueType").Editable);
+            }
+            finally
+            {
+                user.Application.Forms.Item(form).Close();
+            }
+        }
+
+        [Fact]
         public void AnOrderFoundIsFlaggedByWhetherItHasRelations()
         {
             Company company = FreshDatabase.Make("sbo_test_manufacturingorder_morrel", "ManufacturingOrder", "ManufacturingRelations");

@@ -198,7 +198,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
                     var grid = (form.Items.Item("OprRscGrd").Specific as Grid);
                     VisualisationResourceGrid(form, grid, copyDataTableToDBDataSource);
                     //visualization if operation contains form any header
-                    EnableDisableResourceIssueType(form, Convert.ToInt32(queryValuesSubfilter["U_RtgOprCode"]), copyDataTableToDBDataSource);
+                    EnableDisableResourceIssueType(form, int.TryParse(queryValuesSubfilter["U_RtgOprCode"], out int rtgOprCode) ? rtgOprCode : 0, copyDataTableToDBDataSource);
 
                 }
                 else

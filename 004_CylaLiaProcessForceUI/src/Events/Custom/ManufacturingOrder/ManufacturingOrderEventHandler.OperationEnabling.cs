@@ -109,11 +109,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrder
 
                     VisualisationResourceGrid(form, ResourcesGrid, resourceDocument);
 
-                    // Convert.ToInt32 throws if U_RtgOprCode is empty or not numeric, so a
-                    // selected row without a routing-operation code ends the method with an
-                    // exception after the grid was filled. The finally block still unfreezes the
-                    // form.
-                    EnableDisableResourceIssueType(form, Convert.ToInt32(con["U_RtgOprCode"]), resourceDocument);
+                    // A selected row without a routing-operation code (a new row) is taken as
+                    // code 0.
+                    EnableDisableResourceIssueType(form, int.TryParse(con["U_RtgOprCode"], out int rtgOprCode) ? rtgOprCode : 0, resourceDocument);
                 }
                 else
                 {
