@@ -131,7 +131,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                                     // The ratio is the quantity's share of the total. For example,
                                     // 50 of 200 gives 0.25.
                                     double z_ratio = value / fulQty;
-                                    line.U_Ratio = z_ratio;
+                                    if (line != null)
+                                        line.U_Ratio = z_ratio;
                                     dt.SetValue("Ratio", row, z_ratio);
                                 }
                                 else
@@ -139,7 +140,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                                     // The quantity is the ratio applied to the total. For example,
                                     // 0.25 of 200 gives 50.
                                     double z_qty = value * fulQty;
-                                    line.U_Quantity = z_qty;
+                                    if (line != null)
+                                        line.U_Quantity = z_qty;
                                     dt.SetValue("Quantity", row, z_qty);
                                 }
                             }
