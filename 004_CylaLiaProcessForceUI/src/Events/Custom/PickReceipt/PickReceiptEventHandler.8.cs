@@ -136,9 +136,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                     }
                     else if (oCFLEvento.ChooseFromListUID == "CFL_Item_Code_Multi")
                     {
-                        // Only the current row is ever set, so when several items are selected,
-                        // each one in turn overwrites the same line. The last valid item is the
-                        // one that stays.
+                        // The first item selected is set on the current row; each further one
+                        // gets a line of its own after it.
                         for (int i = 0; i < oCFLEvento.SelectedObjects.Rows.Count; ++i)
                         {
                             string strIsLicensePlate;
@@ -158,7 +157,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                             if (!String.IsNullOrEmpty(strItemCode))
                             {
                                 (udo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(oForm);
-                                udo.RequiredItems.SetCurrentLine(oCFLEvento.Row - 1);
+                                if (i > 0)
+                                    udo.RequiredItems.AddRowAtPos(oCFLEvento.Row - 1 + i);
+                                udo.RequiredItems.SetCurrentLine(oCFLEvento.Row - 1 + i);
                                 // The quantities are cleared only when the item really changes.
                                 // Choosing the same item again keeps its planned, receipted and
                                 // picked quantities.

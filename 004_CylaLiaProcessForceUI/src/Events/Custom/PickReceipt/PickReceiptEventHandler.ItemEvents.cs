@@ -1629,7 +1629,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
                             if (!string.IsNullOrEmpty(value))
                             {
                                 udo.LoadFromForm(frm, true);
-                                udo.RequiredItems.SetCurrentLine(chf.Row - 1);
+                                // Each further item selected gets a line of its own after the row.
+                                if (selectedItemsRowsIndex > 0)
+                                    udo.RequiredItems.AddRowAtPos(chf.Row - 1 + selectedItemsRowsIndex);
+                                udo.RequiredItems.SetCurrentLine(chf.Row - 1 + selectedItemsRowsIndex);
 
                                 // A change of item clears planned, receipted and picked
                                 // quantities; picking the same item keeps them.
