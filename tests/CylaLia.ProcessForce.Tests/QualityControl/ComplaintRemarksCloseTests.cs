@@ -48,6 +48,9 @@ namespace CylaLia.ProcessForce.Tests.QualityControl
             remarks.Close();
 
             Assert.Equal("", complaint.DataSources.UserDataSources.Item("ChildUID").ValueEx);
+            // The right-click menu closes, as the user's next action closes it, before the complaint does.
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.UserActions")
+                .GetMethod("CloseMenu", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { application });
             complaint.Close();
         }
     }
