@@ -37,8 +37,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
         {
             SAPbouiCOM.DBDataSource dbds = frm.DataSources.DBDataSources.Item("@DORBEFEN_OSTM");
             // An empty field name means the placeholder goes into the template of the visible
-            // pane. Pane 1 maps to the distribution template, 2 to the lot template and 3 to the
-            // manufacturing template. Any other pane level leaves fieldName empty.
+            // pane. Pane 1 maps to the distribution template, 2 to the manufacturing template and
+            // 3 to the lot template. Any other pane level leaves fieldName empty.
             if(String.IsNullOrEmpty(fieldName))
             {
                 switch(frm.PaneLevel)
@@ -47,10 +47,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
                         fieldName = "U_DistTempl";
                         break;
                     case 2:
-                        fieldName = "U_LotTempl";
+                        fieldName = "U_MnfTempl";
                         break;
                     case 3:
-                        fieldName = "U_MnfTempl";
+                        fieldName = "U_LotTempl";
                         break;
                 }
             }

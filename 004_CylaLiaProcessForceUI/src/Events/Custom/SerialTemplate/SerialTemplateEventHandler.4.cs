@@ -53,7 +53,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
             if (string.IsNullOrEmpty(fieldName))
             {
                 // An empty field name picks the template from the visible pane: 1 gives
-                // U_DistTempl, 2 gives U_LotTempl, 3 gives U_MnfTempl. Any other pane level leaves
+                // U_DistTempl, 2 gives U_MnfTempl, 3 gives U_LotTempl. Any other pane level leaves
                 // the field name empty.
                 switch (frm.PaneLevel)
                 {
@@ -61,10 +61,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
                         fieldName = "U_DistTempl";
                         break;
                     case 2:
-                        fieldName = "U_LotTempl";
+                        fieldName = "U_MnfTempl";
                         break;
                     case 3:
-                        fieldName = "U_MnfTempl";
+                        fieldName = "U_LotTempl";
                         break;
                 }
 
