@@ -27,31 +27,30 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             //No Need to catch exceptions - thrown exceptions are handled on higher level
             var form = businessObjectInfo.CurrentForm;
             form.Freeze(true);
-
-            var currentRouting = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting);
-
-            //Copy Data to Datasources
-            var operationResourcePropertiesTable = form.DataSources.DataTables.Item("OprRPrDT");
-            var routingOperationResourcePropertiesDbDs = form.DataSources.DBDataSources.Item(IRoutingOperationResourceProperty.TableNameWithDbPrefix);
-            var RoutingOperationResourcePropertiesUdoColumns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            // Only the listed UDO columns are copied; a column added to the table must also be
-            // added to this list to be saved.
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationResourcePropertiesTable, routingOperationResourcePropertiesDbDs, RoutingOperationResourcePropertiesUdoColumns);
-
-            var operationResourcesTable = form.DataSources.DataTables.Item("OprRscDT");
-            var routingOperationResourcesDbDs = form.DataSources.DBDataSources.Item(IRoutingOperationResource.TableNameWithDbPrefix);
-            var RoutingOperationResourcesUdoColumns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationResourcesTable, routingOperationResourcesDbDs, RoutingOperationResourcesUdoColumns);
-
-            var operationPropertiesTable = form.DataSources.DataTables.Item("OprPrpDT");
-            var routingOperationPropertiesDbDs = form.DataSources.DBDataSources.Item(IRoutingOperationProperty.TableNameWithDbPrefix);
-            var RoutingOperationPropertiesUdoColumns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationPropertiesTable, routingOperationPropertiesDbDs, RoutingOperationPropertiesUdoColumns);
-
-            (currentRouting as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
-
             try
             {
+                var currentRouting = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting);
+
+                //Copy Data to Datasources
+                var operationResourcePropertiesTable = form.DataSources.DataTables.Item("OprRPrDT");
+                var routingOperationResourcePropertiesDbDs = form.DataSources.DBDataSources.Item(IRoutingOperationResourceProperty.TableNameWithDbPrefix);
+                var RoutingOperationResourcePropertiesUdoColumns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                // Only the listed UDO columns are copied; a column added to the table must also be
+                // added to this list to be saved.
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationResourcePropertiesTable, routingOperationResourcePropertiesDbDs, RoutingOperationResourcePropertiesUdoColumns);
+
+                var operationResourcesTable = form.DataSources.DataTables.Item("OprRscDT");
+                var routingOperationResourcesDbDs = form.DataSources.DBDataSources.Item(IRoutingOperationResource.TableNameWithDbPrefix);
+                var RoutingOperationResourcesUdoColumns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationResourcesTable, routingOperationResourcesDbDs, RoutingOperationResourcesUdoColumns);
+
+                var operationPropertiesTable = form.DataSources.DataTables.Item("OprPrpDT");
+                var routingOperationPropertiesDbDs = form.DataSources.DBDataSources.Item(IRoutingOperationProperty.TableNameWithDbPrefix);
+                var RoutingOperationPropertiesUdoColumns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationPropertiesTable, routingOperationPropertiesDbDs, RoutingOperationPropertiesUdoColumns);
+
+                (currentRouting as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(form, true);
+
                 // A false result or any exception cancels the add through SetBubbleEvent, and the
                 // status message shown is the error description or exception text.
                 if (!(currentRouting as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeAdd(form))

@@ -30,29 +30,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         {
             Form form = businessObjectInfo.CurrentForm;
             form.Freeze(true);
-
-            var udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
-            var dataTable = form.DataSources.DataTables.Item("OprRPrDT");
-            var pDbDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            // These key columns are left out of the copy, so the grid data does not overwrite the
-            // link codes in the document rows.
-            List<String> skipFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable, pDbDataSource, skipFields);
-
-            var dataTable2 = form.DataSources.DataTables.Item("OprRscDT");
-            var pDbDataSource2 = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            List<String> skipFields2 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable2, pDbDataSource2, skipFields2);
-
-            var dataTable3 = form.DataSources.DataTables.Item("OprPrpDT");
-            var pDbDataSource3 = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            // The property table has no resource-line code, so its skip list has one entry fewer
-            // than the other two.
-            List<String> skipFields3 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable3, pDbDataSource3, skipFields3);
-            (udo as UIUDOBean).LoadFromForm(form, true);
             try
             {
+                var udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
+                var dataTable = form.DataSources.DataTables.Item("OprRPrDT");
+                var pDbDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                // These key columns are left out of the copy, so the grid data does not overwrite the
+                // link codes in the document rows.
+                List<String> skipFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable, pDbDataSource, skipFields);
+
+                var dataTable2 = form.DataSources.DataTables.Item("OprRscDT");
+                var pDbDataSource2 = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                List<String> skipFields2 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable2, pDbDataSource2, skipFields2);
+
+                var dataTable3 = form.DataSources.DataTables.Item("OprPrpDT");
+                var pDbDataSource3 = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                // The property table has no resource-line code, so its skip list has one entry fewer
+                // than the other two.
+                List<String> skipFields3 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable3, pDbDataSource3, skipFields3);
+                (udo as UIUDOBean).LoadFromForm(form, true);
                 // check validation
                 if (!(udo as UIUDOBean).LoadToFormBeforeAdd(form))
                 {

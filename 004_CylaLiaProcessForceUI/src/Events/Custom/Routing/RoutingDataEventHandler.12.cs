@@ -27,32 +27,32 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         {
             Form form = businessObjectInfo.CurrentForm;
             form.Freeze(true);
-            IRouting rtg = UdoFactoryClass.CreateDocument(string.Empty,API.Core.ObjectTypes.ptRouting) as IRouting;
-            
-            // The grids edit their own data tables, so each one is copied into its DB data source
-            // before the routing object reads the form; without this, grid edits would not reach
-            // the document being saved.
-            var dt = form.DataSources.DataTables.Item("OprRPrDT");
-            var dbd = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            // Only these columns are copied from the grid into the data source.
-            List<string> columns = new List<string>() { "U_RtgCode", "U_RtgOprCode","U_RtgOprRscCode","U_PrpCode" };
-            dt.CopyDataTableToDBDataSource(dbd, columns);
-
-
-            dt = form.DataSources.DataTables.Item("OprRscDT");
-            dbd = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");//DORBEFEN_RTG3
-            columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            dt.CopyDataTableToDBDataSource(dbd, columns);
-
-
-            dt = form.DataSources.DataTables.Item("OprPrpDT");
-            dbd = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode"};
-            dt.CopyDataTableToDBDataSource(dbd, columns);
-
-            (rtg as UIUDOBean).LoadFromForm(form,true);
             try
             {
+                IRouting rtg = UdoFactoryClass.CreateDocument(string.Empty,API.Core.ObjectTypes.ptRouting) as IRouting;
+            
+                // The grids edit their own data tables, so each one is copied into its DB data source
+                // before the routing object reads the form; without this, grid edits would not reach
+                // the document being saved.
+                var dt = form.DataSources.DataTables.Item("OprRPrDT");
+                var dbd = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                // Only these columns are copied from the grid into the data source.
+                List<string> columns = new List<string>() { "U_RtgCode", "U_RtgOprCode","U_RtgOprRscCode","U_PrpCode" };
+                dt.CopyDataTableToDBDataSource(dbd, columns);
+
+
+                dt = form.DataSources.DataTables.Item("OprRscDT");
+                dbd = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");//DORBEFEN_RTG3
+                columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                dt.CopyDataTableToDBDataSource(dbd, columns);
+
+
+                dt = form.DataSources.DataTables.Item("OprPrpDT");
+                dbd = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode"};
+                dt.CopyDataTableToDBDataSource(dbd, columns);
+
+                (rtg as UIUDOBean).LoadFromForm(form,true);
                 // A false result or any exception cancels the add through SetBubbleEvent, so the
                 // record is not saved and the message is shown to the user.
                 if(! (rtg as UIUDOBean).LoadToFormBeforeAdd(form))

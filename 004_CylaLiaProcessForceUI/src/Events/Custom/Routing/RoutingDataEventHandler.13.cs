@@ -116,6 +116,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             catch (Exception exc)
 
             {
+                businessObjectInfo.CurrentForm.Freeze(false);
                 throw;
             }
         }

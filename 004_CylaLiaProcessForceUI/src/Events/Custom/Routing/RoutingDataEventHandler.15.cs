@@ -23,29 +23,29 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         {
             var tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-            var tmpRtgUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
-
-            var actDT = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            var operationResourceProductsDT = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            var operationResourceProductsDestinationTableColumnNames = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            // The three grids live in form data tables, so their rows are copied into the matching
-            // DB data sources before the routing reads the form; otherwise edits made in the grids
-            // would not reach the record.
-            actDT.CopyDataTableToDBDataSource(operationResourceProductsDT, operationResourceProductsDestinationTableColumnNames);
-
-            var oprRscDt = tmpForm.DataSources.DataTables.Item("OprRscDT");
-            var oprRscDBSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            var oprRscDestinationTableColumnNames = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            oprRscDt.CopyDataTableToDBDataSource(oprRscDBSource, oprRscDestinationTableColumnNames);
-
-            var oprPrpDt = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            var oprPrpDBSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            var oprPrpDestinationTableColumnNames = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            oprPrpDt.CopyDataTableToDBDataSource(oprPrpDBSource, oprPrpDestinationTableColumnNames);
-
-            (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
             try
             {
+                var tmpRtgUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
+
+                var actDT = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                var operationResourceProductsDT = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                var operationResourceProductsDestinationTableColumnNames = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                // The three grids live in form data tables, so their rows are copied into the matching
+                // DB data sources before the routing reads the form; otherwise edits made in the grids
+                // would not reach the record.
+                actDT.CopyDataTableToDBDataSource(operationResourceProductsDT, operationResourceProductsDestinationTableColumnNames);
+
+                var oprRscDt = tmpForm.DataSources.DataTables.Item("OprRscDT");
+                var oprRscDBSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                var oprRscDestinationTableColumnNames = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                oprRscDt.CopyDataTableToDBDataSource(oprRscDBSource, oprRscDestinationTableColumnNames);
+
+                var oprPrpDt = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                var oprPrpDBSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                var oprPrpDestinationTableColumnNames = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                oprPrpDt.CopyDataTableToDBDataSource(oprPrpDBSource, oprPrpDestinationTableColumnNames);
+
+                (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
                 // A false result blocks the add and shows the routing's own error description;
                 // every exception below also blocks it with its message, so no failure lets the
                 // add go through.

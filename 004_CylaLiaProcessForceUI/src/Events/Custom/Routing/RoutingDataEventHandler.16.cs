@@ -18,33 +18,33 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         {
             Form sapForm = businessObjectInfo.CurrentForm;
             sapForm.Freeze(true);
-            IRouting tmpRtgUDO = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Documents.Routing) as IRouting;
-          
-            // NEW COPY DataTable TO DBDataSource
-            DataTable dt_OprDT = sapForm.DataSources.DataTables.Item("OprRPrDT");
-            // The grid DataTables are copied into their DBDataSources before LoadFromForm, so the
-            // routing object reads the current grid rows and not stale rows. The same three copies
-            // are repeated in OnFormDataUpdateBefore and must stay in step with them.
-            DBDataSource dbDs_OprDT = sapForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            // Listed field names must exist both as DataTable columns and as fields of the target
-            // table. U_PrpCode and U_RscCode tell the property and resource rows apart.
-            System.Collections.Generic.List<string> OprDTDbFieldCollection = new System.Collections.Generic.List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt_OprDT, dbDs_OprDT, OprDTDbFieldCollection);
-
-            DataTable dt_RscDT = sapForm.DataSources.DataTables.Item("OprRscDT");
-            DBDataSource dbDs_RscDT = sapForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            System.Collections.Generic.List<string> RscDTDbFieldCollection = new System.Collections.Generic.List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt_RscDT, dbDs_RscDT, RscDTDbFieldCollection);
-
-            DataTable dt_PrpDT = sapForm.DataSources.DataTables.Item("OprPrpDT");
-            DBDataSource dbDs_PrpDT = sapForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            System.Collections.Generic.List<string> PrpDTDbFieldCollection = new System.Collections.Generic.List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt_PrpDT, dbDs_PrpDT, PrpDTDbFieldCollection);
-
-            (tmpRtgUDO as API.Core.UIUDOBean).LoadFromForm(sapForm, true);
-
             try
             {
+                IRouting tmpRtgUDO = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Documents.Routing) as IRouting;
+          
+                // NEW COPY DataTable TO DBDataSource
+                DataTable dt_OprDT = sapForm.DataSources.DataTables.Item("OprRPrDT");
+                // The grid DataTables are copied into their DBDataSources before LoadFromForm, so the
+                // routing object reads the current grid rows and not stale rows. The same three copies
+                // are repeated in OnFormDataUpdateBefore and must stay in step with them.
+                DBDataSource dbDs_OprDT = sapForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                // Listed field names must exist both as DataTable columns and as fields of the target
+                // table. U_PrpCode and U_RscCode tell the property and resource rows apart.
+                System.Collections.Generic.List<string> OprDTDbFieldCollection = new System.Collections.Generic.List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt_OprDT, dbDs_OprDT, OprDTDbFieldCollection);
+
+                DataTable dt_RscDT = sapForm.DataSources.DataTables.Item("OprRscDT");
+                DBDataSource dbDs_RscDT = sapForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                System.Collections.Generic.List<string> RscDTDbFieldCollection = new System.Collections.Generic.List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt_RscDT, dbDs_RscDT, RscDTDbFieldCollection);
+
+                DataTable dt_PrpDT = sapForm.DataSources.DataTables.Item("OprPrpDT");
+                DBDataSource dbDs_PrpDT = sapForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                System.Collections.Generic.List<string> PrpDTDbFieldCollection = new System.Collections.Generic.List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt_PrpDT, dbDs_PrpDT, PrpDTDbFieldCollection);
+
+                (tmpRtgUDO as API.Core.UIUDOBean).LoadFromForm(sapForm, true);
+
                 // A false return means validation failed. Setting BubbleEvent to false cancels the
                 // add and shows the object's ErrorDescription.
                 if (!(tmpRtgUDO as API.Core.UIUDOBean).LoadToFormBeforeAdd(sapForm))

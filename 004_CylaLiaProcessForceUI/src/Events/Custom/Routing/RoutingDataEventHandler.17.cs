@@ -33,31 +33,31 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         {
             var frm = businessObjectInfo.CurrentForm;
             frm.Freeze(true);
-            var udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
-
-            // The grid rows live in data tables, so they are copied into the document's DB data
-            // sources first. LoadFromForm only reads the DB data sources, so without this copy the
-            // business object would not see grid edits.
-            var dt = frm.DataSources.DataTables.Item("OprRPrDT");
-            var ds = frm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            // Only these columns are copied. A new grid column has to be added to this list and to
-            // the matching list in OnFormDataUpdateBefore.
-            var columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, ds, columns);
-
-            dt = frm.DataSources.DataTables.Item("OprRscDT");
-            ds = frm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, ds, columns);
-
-            dt = frm.DataSources.DataTables.Item("OprPrpDT");
-            ds = frm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, ds, columns);
-
-            ((UIUDOBean)udo).LoadFromForm(frm, true);
             try
             {
+                var udo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
+
+                // The grid rows live in data tables, so they are copied into the document's DB data
+                // sources first. LoadFromForm only reads the DB data sources, so without this copy the
+                // business object would not see grid edits.
+                var dt = frm.DataSources.DataTables.Item("OprRPrDT");
+                var ds = frm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                // Only these columns are copied. A new grid column has to be added to this list and to
+                // the matching list in OnFormDataUpdateBefore.
+                var columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, ds, columns);
+
+                dt = frm.DataSources.DataTables.Item("OprRscDT");
+                ds = frm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, ds, columns);
+
+                dt = frm.DataSources.DataTables.Item("OprPrpDT");
+                ds = frm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, ds, columns);
+
+                ((UIUDOBean)udo).LoadFromForm(frm, true);
                 // A false result cancels the add and shows the object's own error text. Every
                 // exception below also cancels it, so a failed check never saves.
                 if (!((UIUDOBean)udo).LoadToFormBeforeAdd(frm))

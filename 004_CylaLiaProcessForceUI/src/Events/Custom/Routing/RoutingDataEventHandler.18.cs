@@ -33,26 +33,25 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // The finally block always unfreezes, so the form never stays frozen whether the add
             // is cancelled or proceeds.
             tmpForm.Freeze(true);
-
-            IRouting tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
-            DataTable dt = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            DBDataSource dbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            List<string> bindFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbDataSource, bindFields);
-
-            dt = tmpForm.DataSources.DataTables.Item("OprRscDT");
-            dbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            bindFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbDataSource, bindFields);
-
-            dt = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            dbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            bindFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbDataSource, bindFields);
-
-            (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
             try
             {
+                IRouting tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
+                DataTable dt = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                DBDataSource dbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                List<string> bindFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbDataSource, bindFields);
+
+                dt = tmpForm.DataSources.DataTables.Item("OprRscDT");
+                dbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                bindFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbDataSource, bindFields);
+
+                dt = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                dbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                bindFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbDataSource, bindFields);
+
+                (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
                 // LoadToFormBeforeAdd returning false cancels the add and shows ErrorDescription;
                 // any exception below also cancels it, with the exception message as the reason.
                 if (!(tmpRtgUdo as UIUDOBean).LoadToFormBeforeAdd(tmpForm))

@@ -23,31 +23,31 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             Form form = businessObjectInfo.CurrentForm;
 
             form.Freeze(true);
-            IRouting routing = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
-            DataTable oprRPrpDataTable = form.DataSources.DataTables.Item("OprRPrDT");
-            // Innermost level: preparations per resource per operation, keyed by routing,
-            // operation and operation-resource codes.
-            DBDataSource routingOperationResourcePreperation = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            List<string> columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRPrpDataTable, routingOperationResourcePreperation, columns);
-
-            DataTable oprRscDataTable = form.DataSources.DataTables.Item("OprRscDT");
-            // Resources per operation, which share the operation-resource code with the
-            // preparation rows above.
-            DBDataSource routingOperationResource = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            List<string> columns1 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDataTable, routingOperationResource, columns1);
-
-            DataTable oprPrpDataTable = form.DataSources.DataTables.Item("OprPrpDT");
-            // Preparations at operation level, keyed by routing and operation codes only.
-            DBDataSource routingOperationPreperation = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            List<string> columns2 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDataTable, routingOperationPreperation, columns2);
-
-            (routing as API.Core.UIUDOBean).LoadFromForm(form);
-
             try
             {
+                IRouting routing = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
+                DataTable oprRPrpDataTable = form.DataSources.DataTables.Item("OprRPrDT");
+                // Innermost level: preparations per resource per operation, keyed by routing,
+                // operation and operation-resource codes.
+                DBDataSource routingOperationResourcePreperation = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                List<string> columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRPrpDataTable, routingOperationResourcePreperation, columns);
+
+                DataTable oprRscDataTable = form.DataSources.DataTables.Item("OprRscDT");
+                // Resources per operation, which share the operation-resource code with the
+                // preparation rows above.
+                DBDataSource routingOperationResource = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                List<string> columns1 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDataTable, routingOperationResource, columns1);
+
+                DataTable oprPrpDataTable = form.DataSources.DataTables.Item("OprPrpDT");
+                // Preparations at operation level, keyed by routing and operation codes only.
+                DBDataSource routingOperationPreperation = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                List<string> columns2 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDataTable, routingOperationPreperation, columns2);
+
+                (routing as API.Core.UIUDOBean).LoadFromForm(form);
+
                 // A false result cancels the add with the document's own error text. Any thrown
                 // exception also cancels it, and only its message is shown.
                 if (!(routing as API.Core.UIUDOBean).LoadToFormBeforeAdd(form))

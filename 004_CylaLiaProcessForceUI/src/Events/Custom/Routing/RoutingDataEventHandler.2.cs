@@ -23,30 +23,30 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         {
             var form = businessObjectInfo.CurrentForm;
             form.Freeze(true);
-            var udo = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting);
-            //DataBind Lines
-
-            var dtProcess = form.DataSources.DataTables.Item("OprRPrDT");
-            var dbProcess = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            // Each list holds the key columns passed to the copy helper for that table; process
-            // and resource lines are keyed down to the operation resource, property lines only
-            // down to the operation.
-            List<string> strListProcess = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dtProcess, dbProcess, strListProcess);
-
-            var dtResource = form.DataSources.DataTables.Item("OprRscDT");
-            var dbResource = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            List<string> strListResource = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dtResource, dbResource, strListResource);
-
-            var dtProperty = form.DataSources.DataTables.Item("OprPrpDT");
-            var dbProperty = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            List<string> strListProperty = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dtProperty, dbProperty, strListProperty);
-
-            (udo as UIUDOBean).LoadFromForm(form, true);
             try
             {
+                var udo = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting);
+                //DataBind Lines
+
+                var dtProcess = form.DataSources.DataTables.Item("OprRPrDT");
+                var dbProcess = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                // Each list holds the key columns passed to the copy helper for that table; process
+                // and resource lines are keyed down to the operation resource, property lines only
+                // down to the operation.
+                List<string> strListProcess = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dtProcess, dbProcess, strListProcess);
+
+                var dtResource = form.DataSources.DataTables.Item("OprRscDT");
+                var dbResource = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                List<string> strListResource = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dtResource, dbResource, strListResource);
+
+                var dtProperty = form.DataSources.DataTables.Item("OprPrpDT");
+                var dbProperty = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                List<string> strListProperty = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dtProperty, dbProperty, strListProperty);
+
+                (udo as UIUDOBean).LoadFromForm(form, true);
                 // A false result blocks the add with the document's error text; an exception of
                 // any type also blocks it with its message.
                 if (!(udo as UIUDOBean).LoadToFormBeforeAdd(form))

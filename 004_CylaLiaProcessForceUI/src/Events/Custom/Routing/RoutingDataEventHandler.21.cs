@@ -32,28 +32,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
     {
       var form = businessObjectInfo.CurrentForm;
       form.Freeze(true);
-      var doc =
-        UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BomDoc) as IRouting;
-      // The three grids live in DataTables, so their rows are copied into the matching DB data
-      // sources first. LoadFromForm can only see the lines once they are in those sources.
-      DataTable operationsDataTable = form.DataSources.DataTables.Item("OprRPrDT");
-      var oprPrpdbDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-      // Only these columns are copied. The table keys rows by routing, operation and
-      // operation-resource codes plus the property code.
-      List<string> oprPrpColumns=new List<string>(){"U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode"};
-      DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationsDataTable, oprPrpdbDataSource, oprPrpColumns);
-      DataTable resDataTable = form.DataSources.DataTables.Item("OprRscDT");
-      var resDBds = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-      List<string> resDtColumns=new List<string>(){"U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode"};
-      DataTableDbDataSourceTools.CopyDataTableToDBDataSource(resDataTable, resDBds, resDtColumns);
-      DataTable prpDataTable = form.DataSources.DataTables.Item("OprPrpDT");
-      var oprPrpDbDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-      List<string> prpColumns=new List<string>(){"U_RtgCode", "U_RtgOprCode", "U_PrpCode"};
-      DataTableDbDataSourceTools.CopyDataTableToDBDataSource(prpDataTable, oprPrpDbDataSource, prpColumns);
-
-      (doc as UIUDOBean).LoadFromForm(form);
       try
       {
+        var doc =
+          UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BomDoc) as IRouting;
+        // The three grids live in DataTables, so their rows are copied into the matching DB data
+        // sources first. LoadFromForm can only see the lines once they are in those sources.
+        DataTable operationsDataTable = form.DataSources.DataTables.Item("OprRPrDT");
+        var oprPrpdbDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+        // Only these columns are copied. The table keys rows by routing, operation and
+        // operation-resource codes plus the property code.
+        List<string> oprPrpColumns=new List<string>(){"U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode"};
+        DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationsDataTable, oprPrpdbDataSource, oprPrpColumns);
+        DataTable resDataTable = form.DataSources.DataTables.Item("OprRscDT");
+        var resDBds = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+        List<string> resDtColumns=new List<string>(){"U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode"};
+        DataTableDbDataSourceTools.CopyDataTableToDBDataSource(resDataTable, resDBds, resDtColumns);
+        DataTable prpDataTable = form.DataSources.DataTables.Item("OprPrpDT");
+        var oprPrpDbDataSource = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+        List<string> prpColumns=new List<string>(){"U_RtgCode", "U_RtgOprCode", "U_PrpCode"};
+        DataTableDbDataSourceTools.CopyDataTableToDBDataSource(prpDataTable, oprPrpDbDataSource, prpColumns);
+
+        (doc as UIUDOBean).LoadFromForm(form);
         // The add goes ahead only when validation passes. Any exception thrown here also cancels
         // it.
         if (!(doc as UIUDOBean).LoadToFormBeforeAdd(form))

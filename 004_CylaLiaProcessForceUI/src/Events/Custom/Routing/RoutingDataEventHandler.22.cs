@@ -80,6 +80,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             }
             catch (Exception ex)
             {
+                businessObjectInfo.CurrentForm.Freeze(false);
                 throw;
             }
         }

@@ -92,6 +92,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             }
             catch (Exception)
             {
+                businessObjectInfo.CurrentForm.Freeze(false);
                 throw;
             }
         }

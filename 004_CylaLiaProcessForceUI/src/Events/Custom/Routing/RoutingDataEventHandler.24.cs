@@ -30,37 +30,37 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // The form stays frozen while grids are copied and the record is checked; the finally
             // block always unfreezes it, even on an early return.
             vForm.Freeze(true);
-            var Rtg = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
-
-            //table 4 of routing
-            oprRPrDt = vForm.DataSources.DataTables.Item("OprRPrDT");
-
-            SAPbouiCOM.DBDataSource rtgPropertyDatasource = vForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-
-            // table 3
-            oprRscDt = vForm.DataSources.DataTables.Item("OprRscDT");
-
-            SAPbouiCOM.DBDataSource rtgResourceDataDataSource = vForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-
-            // table 2
-            oprPrpDt = vForm.DataSources.DataTables.Item("OprPrpDT");
-
-            SAPbouiCOM.DBDataSource rtgOprDatasource = vForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-
-
-            // Each list names the columns copied from the grid into its table; the order of the
-            // three copies below is table 4, then 3, then 2.
-            List<string> OPRRPRFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            List<string> OprRscFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            List<string> OprPrpFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRPrDt, rtgPropertyDatasource, OPRRPRFields);
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDt, rtgResourceDataDataSource, OprRscFields);
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDt, rtgOprDatasource, OprPrpFields);
-
-            (Rtg as UIUDOBean).LoadFromForm(vForm);
             try
             {
+                var Rtg = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
+
+                //table 4 of routing
+                oprRPrDt = vForm.DataSources.DataTables.Item("OprRPrDT");
+
+                SAPbouiCOM.DBDataSource rtgPropertyDatasource = vForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+
+                // table 3
+                oprRscDt = vForm.DataSources.DataTables.Item("OprRscDT");
+
+                SAPbouiCOM.DBDataSource rtgResourceDataDataSource = vForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+
+                // table 2
+                oprPrpDt = vForm.DataSources.DataTables.Item("OprPrpDT");
+
+                SAPbouiCOM.DBDataSource rtgOprDatasource = vForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+
+
+                // Each list names the columns copied from the grid into its table; the order of the
+                // three copies below is table 4, then 3, then 2.
+                List<string> OPRRPRFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                List<string> OprRscFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                List<string> OprPrpFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRPrDt, rtgPropertyDatasource, OPRRPRFields);
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDt, rtgResourceDataDataSource, OprRscFields);
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDt, rtgOprDatasource, OprPrpFields);
+
+                (Rtg as UIUDOBean).LoadFromForm(vForm);
                 // A false result stops the add and shows the record's error text.
                 if (!(Rtg as UIUDOBean).LoadToFormBeforeAdd(vForm))
                 {

@@ -81,6 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             }
             catch
             {
+                businessObjectInfo.CurrentForm.Freeze(false);
                 throw;
             }
         }

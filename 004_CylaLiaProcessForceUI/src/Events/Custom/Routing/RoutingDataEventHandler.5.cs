@@ -31,32 +31,32 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // Every exit from this method reaches the finally, which unfreezes the form whether
             // the add goes ahead or not.
             form.Freeze(true);
-            var rtgUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
-            //----------------------------------assigning data--------------------------------------------
-            //operation resource properties
-            var oprRscPrpDT = form.DataSources.DataTables.Item("OprRPrDT");
-            // Same copy as in the update path: operation resource properties, then resources, then
-            // operation properties, all before LoadFromForm.
-            var oprRscPrpDBDS = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            var oprRscPrpToCopy = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscPrpDT, oprRscPrpDBDS, oprRscPrpToCopy);
-
-			//operation resource
-            var oprRscDT = form.DataSources.DataTables.Item("OprRscDT");
-            var oprRscDBDS = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            var oprRscToCopy = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDT, oprRscDBDS, oprRscToCopy);
-
-            //operation properties
-            var oprPrpDT = form.DataSources.DataTables.Item("OprPrpDT");
-            var oprPrpDBDS = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            var oprPrpToCopy = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDT, oprPrpDBDS, oprPrpToCopy);
-            ((UIUDOBean)rtgUdo).LoadFromForm(form, setDefaults: true);
-            //-------------------------------------------------------------------------------------------
-            
             try
             {
+                var rtgUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
+                //----------------------------------assigning data--------------------------------------------
+                //operation resource properties
+                var oprRscPrpDT = form.DataSources.DataTables.Item("OprRPrDT");
+                // Same copy as in the update path: operation resource properties, then resources, then
+                // operation properties, all before LoadFromForm.
+                var oprRscPrpDBDS = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                var oprRscPrpToCopy = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscPrpDT, oprRscPrpDBDS, oprRscPrpToCopy);
+
+    			//operation resource
+                var oprRscDT = form.DataSources.DataTables.Item("OprRscDT");
+                var oprRscDBDS = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                var oprRscToCopy = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDT, oprRscDBDS, oprRscToCopy);
+
+                //operation properties
+                var oprPrpDT = form.DataSources.DataTables.Item("OprPrpDT");
+                var oprPrpDBDS = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                var oprPrpToCopy = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDT, oprPrpDBDS, oprPrpToCopy);
+                ((UIUDOBean)rtgUdo).LoadFromForm(form, setDefaults: true);
+                //-------------------------------------------------------------------------------------------
+            
                 // A false result, or any exception below, cancels the add by clearing the bubble
                 // flag. The user then sees the object's error text or the exception message.
                 if (!((UIUDOBean)rtgUdo).LoadToFormBeforeAdd(form))

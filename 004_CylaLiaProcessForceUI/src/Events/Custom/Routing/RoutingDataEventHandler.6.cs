@@ -78,6 +78,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             }
             catch (System.Exception)
             {
+                businessObjectInfo.CurrentForm.Freeze(false);
                 throw;
             }
         }

@@ -20,27 +20,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         {
             Form tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-            API.Documents.Routing.IRouting tmpRtgUDO = Factory.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as API.Documents.Routing.IRouting;
-            DBDataSource tmpDBDataSource;
-            List<string> columnList;
-            // The grid data tables must be copied into their DB data sources before LoadFromForm
-            // reads them. Otherwise the saved child tables keep whatever rows they held before the
-            // user edited the grids.
-            var dataTable = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            tmpDBDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            columnList = new List<string>{ "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable, tmpDBDataSource, columnList);
-            var oprRscDataTable = tmpForm.DataSources.DataTables.Item("OprRscDT");
-            tmpDBDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            columnList = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDataTable, tmpDBDataSource, columnList);
-            var oprPrpDataTable = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            tmpDBDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            columnList = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDataTable, tmpDBDataSource, columnList);
-            (tmpRtgUDO as API.Core.UIUDOBean).LoadFromForm(tmpForm, true);
             try
             {
+                API.Documents.Routing.IRouting tmpRtgUDO = Factory.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as API.Documents.Routing.IRouting;
+                DBDataSource tmpDBDataSource;
+                List<string> columnList;
+                // The grid data tables must be copied into their DB data sources before LoadFromForm
+                // reads them. Otherwise the saved child tables keep whatever rows they held before the
+                // user edited the grids.
+                var dataTable = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                tmpDBDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                columnList = new List<string>{ "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable, tmpDBDataSource, columnList);
+                var oprRscDataTable = tmpForm.DataSources.DataTables.Item("OprRscDT");
+                tmpDBDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                columnList = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDataTable, tmpDBDataSource, columnList);
+                var oprPrpDataTable = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                tmpDBDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                columnList = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDataTable, tmpDBDataSource, columnList);
+                (tmpRtgUDO as API.Core.UIUDOBean).LoadFromForm(tmpForm, true);
                 if (!(tmpRtgUDO as API.Core.UIUDOBean).LoadToFormBeforeAdd(tmpForm))
                 {
                     this.SetBubbleEvent(false, ((API.Core.IUDOBean)tmpRtgUDO).ErrorDescription);

@@ -23,28 +23,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         {
             SAPbouiCOM.Form form = businessObjectInfo.CurrentForm;
             form.Freeze(true);
-            IRouting udo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.RTG) as IRouting;
-
-            // Copies the operation-resource-property, operation-resource and operation-property
-            // grids into their DB data sources, so the record read next includes the grid rows.
-            SAPbouiCOM.DataTable oprRPrDt = form.DataSources.DataTables.Item("OprRPrDT");
-            SAPbouiCOM.DBDataSource oprRPrDs = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            List<string> oprRPrColumns = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRPrDt, oprRPrDs, oprRPrColumns);
-
-            SAPbouiCOM.DataTable oprRscDt = form.DataSources.DataTables.Item("OprRscDT");
-            SAPbouiCOM.DBDataSource oprRscDs = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            List<string> oprRscColumns = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDt, oprRscDs, oprRscColumns);
-
-            SAPbouiCOM.DataTable oprPrpDt = form.DataSources.DataTables.Item("OprPrpDT");
-            SAPbouiCOM.DBDataSource oprPrpDs = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            List<string> oprPrpColumns = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDt, oprPrpDs, oprPrpColumns);
-
-            (udo as API.Core.UIUDOBean).LoadFromForm(form, true);
             try
             {
+                IRouting udo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.RTG) as IRouting;
+
+                // Copies the operation-resource-property, operation-resource and operation-property
+                // grids into their DB data sources, so the record read next includes the grid rows.
+                SAPbouiCOM.DataTable oprRPrDt = form.DataSources.DataTables.Item("OprRPrDT");
+                SAPbouiCOM.DBDataSource oprRPrDs = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                List<string> oprRPrColumns = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRPrDt, oprRPrDs, oprRPrColumns);
+
+                SAPbouiCOM.DataTable oprRscDt = form.DataSources.DataTables.Item("OprRscDT");
+                SAPbouiCOM.DBDataSource oprRscDs = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                List<string> oprRscColumns = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDt, oprRscDs, oprRscColumns);
+
+                SAPbouiCOM.DataTable oprPrpDt = form.DataSources.DataTables.Item("OprPrpDT");
+                SAPbouiCOM.DBDataSource oprPrpDs = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                List<string> oprPrpColumns = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDt, oprPrpDs, oprPrpColumns);
+
+                (udo as API.Core.UIUDOBean).LoadFromForm(form, true);
                 if (!(udo as API.Core.UIUDOBean).LoadToFormBeforeAdd(form))
                 {
                     SetBubbleEvent(false, udo.ErrorDescription);

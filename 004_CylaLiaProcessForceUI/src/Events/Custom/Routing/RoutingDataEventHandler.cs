@@ -32,54 +32,54 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         {
             SAPbouiCOM.Form form = businessObjectInfo.CurrentForm;
             form.Freeze(true);
-            var rtgDocObj = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_RTG0) as IRouting;
-
-            #region Initialize Data Sources
-            // Grid rows live in DataTables; they are copied into the DB data sources first so
-            // LoadFromForm picks up the edited resource and property rows.
-            DataTable OprDT = form.DataSources.DataTables.Item("OprRPrDT");
-            DBDataSource OprRPrDBDS = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            // Key columns identifying a row of @DORBEFEN_RTG4: routing, operation, operation resource
-            // and property.
-            var keyList = new List<string>()
-            {
-               "U_RtgCode",
-               "U_RtgOprCode",
-               "U_RtgOprRscCode",
-               "U_PrpCode"
-            };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(OprDT, OprRPrDBDS, keyList, "");
-
-            DataTable OprRscDT = form.DataSources.DataTables.Item("OprRscDT");
-            DBDataSource OprRscDBDS = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            // Key columns for @DORBEFEN_RTG3 rows: routing, operation, operation resource and
-            // resource.
-            var keyList1 = new List<string>()
-            {
-                "U_RtgCode",
-                "U_RtgOprCode",
-                "U_RtgOprRscCode",
-                "U_RscCode"
-            };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(OprRscDT, OprRscDBDS, keyList1, "");
-
-            DataTable OprPrpDT = form.DataSources.DataTables.Item("OprPrpDT");
-            DBDataSource OprPrpDBDS = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            // Key columns for @DORBEFEN_RTG2 rows, which have no resource level: routing, operation
-            // and property.
-            var keyList2 = new List<string>()
-            {
-                "U_RtgCode",
-                "U_RtgOprCode",
-                "U_PrpCode"
-            };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(OprPrpDT, OprPrpDBDS, keyList2, "");
-
-            #endregion
-            (rtgDocObj as UIUDOBean).LoadFromForm(form, true);
-
             try
             {
+                var rtgDocObj = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_RTG0) as IRouting;
+
+                #region Initialize Data Sources
+                // Grid rows live in DataTables; they are copied into the DB data sources first so
+                // LoadFromForm picks up the edited resource and property rows.
+                DataTable OprDT = form.DataSources.DataTables.Item("OprRPrDT");
+                DBDataSource OprRPrDBDS = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                // Key columns identifying a row of @DORBEFEN_RTG4: routing, operation, operation resource
+                // and property.
+                var keyList = new List<string>()
+                {
+                   "U_RtgCode",
+                   "U_RtgOprCode",
+                   "U_RtgOprRscCode",
+                   "U_PrpCode"
+                };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(OprDT, OprRPrDBDS, keyList, "");
+
+                DataTable OprRscDT = form.DataSources.DataTables.Item("OprRscDT");
+                DBDataSource OprRscDBDS = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                // Key columns for @DORBEFEN_RTG3 rows: routing, operation, operation resource and
+                // resource.
+                var keyList1 = new List<string>()
+                {
+                    "U_RtgCode",
+                    "U_RtgOprCode",
+                    "U_RtgOprRscCode",
+                    "U_RscCode"
+                };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(OprRscDT, OprRscDBDS, keyList1, "");
+
+                DataTable OprPrpDT = form.DataSources.DataTables.Item("OprPrpDT");
+                DBDataSource OprPrpDBDS = form.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                // Key columns for @DORBEFEN_RTG2 rows, which have no resource level: routing, operation
+                // and property.
+                var keyList2 = new List<string>()
+                {
+                    "U_RtgCode",
+                    "U_RtgOprCode",
+                    "U_PrpCode"
+                };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(OprPrpDT, OprPrpDBDS, keyList2, "");
+
+                #endregion
+                (rtgDocObj as UIUDOBean).LoadFromForm(form, true);
+
                 // A false result or any exception cancels the add and shows the message; the form
                 // is always unfrozen in finally.
                 if (!(rtgDocObj as UIUDOBean).LoadToFormBeforeAdd(form))
