@@ -45,21 +45,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Trade
                     {
                         form.Freeze(false);
                     }
+                }
 
-                    // The row add and delete steps run only inside the "Duplicate" branch, after
-                    // the duplicated data is already on the form.
-                    if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) ==
-                        MatrixContextMenuManager.ContextMenuEventType.Add)
-                    {
-                        MatrixContextMenuManager.AddRow(menuEvent, UdoFactoryClass.CreateDocument("", ObjectTypes.Trade));
-                        MatrixContextMenuManager.DisposeContextMenu(menuEvent);
-                    }
-                    else if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) ==
-                             MatrixContextMenuManager.ContextMenuEventType.Delete)
-                    {
-                        MatrixContextMenuManager.DeleteRow(menuEvent, UdoFactoryClass.CreateDocument("", ObjectTypes.Trade));
-                        MatrixContextMenuManager.DisposeContextMenu(menuEvent);
-                    }
+                // The row add and delete steps act on a click of a grid's add or delete row entry.
+                if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) ==
+                    MatrixContextMenuManager.ContextMenuEventType.Add)
+                {
+                    MatrixContextMenuManager.AddRow(menuEvent, UdoFactoryClass.CreateDocument("", ObjectTypes.Trade));
+                    MatrixContextMenuManager.DisposeContextMenu(menuEvent);
+                }
+                else if (MatrixContextMenuManager.GetContextMenuEventType(menuEvent) ==
+                         MatrixContextMenuManager.ContextMenuEventType.Delete)
+                {
+                    MatrixContextMenuManager.DeleteRow(menuEvent, UdoFactoryClass.CreateDocument("", ObjectTypes.Trade));
+                    MatrixContextMenuManager.DisposeContextMenu(menuEvent);
                 }
             }
             finally
