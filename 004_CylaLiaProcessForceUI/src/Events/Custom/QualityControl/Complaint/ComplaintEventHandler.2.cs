@@ -84,7 +84,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                                 string reasonCode = QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OCRS", "Code", "U_RsnCode", complaints.Reasons.U_RsnCode);
                                 if (!string.IsNullOrEmpty(reasonCode))
                                 {
-                                    FormOpener.OpenMasterDataForm("DORBEFEN_CRS", reasonCode,ObjectTypes.DORBEFEN_Code);
+                                    FormOpener.OpenMasterDataForm("DORBEFEN_CRS", reasonCode,ObjectTypes.ComplaintReason);
                                 }
                             }
                         }

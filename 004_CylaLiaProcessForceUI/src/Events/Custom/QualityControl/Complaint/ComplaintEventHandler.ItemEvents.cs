@@ -405,7 +405,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.Complaint
                                 FormOpener.OpenMasterDataForm(
                                     "DORBEFEN_CRS"
                                     , listOfReasonsCode
-                                    , ObjectTypes.ListOfReasons
+                                    , ObjectTypes.ComplaintReason
                                     , false);
                             }
                         }
