@@ -237,7 +237,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
 
                         if (!string.IsNullOrEmpty(code))
                         {
-                            FormOpener.OpenMasterDataForm("DORBEFEN_14", code, CylaLia.ProcessForce.API.Core.ObjectTypes.PPManufacturingOrder, false);
+                            FormOpener.OpenMasterDataForm("DORBEFEN_14", code, CylaLia.ProcessForce.API.Core.ObjectTypes.Operation, false);
                         }
                         // Unlike the other links, bubbling is cancelled only after the form opens,
                         // so an exception before this point lets the default link handling run
