@@ -67,7 +67,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.QualityControlTes
                             // Only the first selected complaint is opened, even when several rows
                             // are selected.
                             var openComplaintData = values.First();
-                            FormOpener.OpenDocumentForm(openComplaintType, openComplaintData.Value["DocEntry"].ToString(), ObjectTypes.OpenComplaint);
+                            FormOpener.OpenDocumentForm(openComplaintType, openComplaintData.Value["DocEntry"].ToString(), ObjectTypes.Complaint);
 
                             break;
 
