@@ -25,10 +25,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 var form = businessObjectInfo.CurrentForm;
-                // The bean is created from the DORBEFEN_QC_DifferenceToProduction object type and
-                // cast to IVehicleInspectionGroup; if that cast yields null, the following
-                // UIUDOBean call throws.
-                var differenceToProduction = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_QC_DifferenceToProduction) as IVehicleInspectionGroup;
+                // The bean is created from the VehicleInspectionGroup object type and cast to
+                // IVehicleInspectionGroup; if that cast yields null, the following UIUDOBean call
+                // throws.
+                var differenceToProduction = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.VehicleInspectionGroup) as IVehicleInspectionGroup;
                 ((object)differenceToProduction as UIUDOBean).LoadFromForm(form);
                 try
                 {
@@ -56,7 +56,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 var form = businessObjectInfo.CurrentForm;
-                var differenceToProduction = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_QC_DifferenceToProduction) as IVehicleInspectionGroup;
+                var differenceToProduction = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.VehicleInspectionGroup) as IVehicleInspectionGroup;
                 ((object)differenceToProduction as UIUDOBean).LoadFromForm(form);
                 try
                 {
@@ -86,7 +86,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 // Deletion reads from the active form rather than businessObjectInfo.CurrentForm,
                 // so it assumes the form being deleted has focus.
                 Form f = ConnectionHolder.Application.Forms.ActiveForm;
-                IVehicleInspectionGroup differenceToProduction = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_QC_DifferenceToProduction);
+                IVehicleInspectionGroup differenceToProduction = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.VehicleInspectionGroup);
                 try
                 {
                     // Freezing stops redraws while the bean reads the form; the finally block
@@ -118,7 +118,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 var form = businessObjectInfo.CurrentForm;
-                var differenceToProduction = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.DORBEFEN_QC_DifferenceToProduction) as IVehicleInspectionGroup;
+                var differenceToProduction = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.VehicleInspectionGroup) as IVehicleInspectionGroup;
                 ((object)differenceToProduction as UIUDOBean).LoadFromForm(form);
                 ((object)differenceToProduction as UIUDOBean).LoadToFormAfterLoad(form);
                 // Loading is shown as unchanged (OK mode) unless the form is read-only, so the
