@@ -31,10 +31,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 try
                 {
                     Form.Freeze(true);
-                    // The object type passed here is Route, not a vehicle inspection reason type;
-                    // the result is used only through IVehicleInspectionReason and UIUDOBean.
+                    // The result is used only through IVehicleInspectionReason and UIUDOBean.
                     IVehicleInspectionReason UDO =
-                        UdoFactoryClass.CreateDocument("", ObjectTypes.Route);
+                        UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason);
 
                     (UDO as UIUDOBean).LoadFromForm(Form, true);
 
@@ -114,7 +113,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 if (tempForm != null)
                     Memory.ReleaseComObject(tempForm);
                 tempForm = businessObjectInfo.CurrentForm;
-                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Route);
+                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
 
                 // A false result cancels the update; otherwise the loaded object is reused in
@@ -169,7 +168,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 try
                 {
                     Form.Freeze(true);
-                    IVehicleInspectionReason UDO = UdoFactoryClass.CreateDocument("", ObjectTypes.Route);
+                    IVehicleInspectionReason UDO = UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason);
                     (UDO as UIUDOBean).LoadFromForm(Form, true);
 
 
@@ -226,7 +225,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 {
                     Form.Freeze(true);
                     IVehicleInspectionReason UDO =
-                        UdoFactoryClass.CreateDocument("", ObjectTypes.Route);
+                        UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason);
                     (UDO as UIUDOBean).LoadFromForm(Form, true);
                     (UDO as UIUDOBean).LoadToFormAfterLoad(Form);
 

@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 tempForm.Freeze(true);
                 // A new object is built from the current form contents for each event, so no state
                 // is carried between add attempts.
-                IVehicleInspectionReason tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.otStage);
+                IVehicleInspectionReason tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 // A false result stops the add, and the object's ErrorDescription is shown inside
                 // the translated add-error message.
@@ -87,7 +87,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 // tempForm and tempUdo are fields of this partial class, not locals, so
                 // OnFormDataUpdateAfter can reuse the same form and object that were loaded here.
                 tempForm = businessObjectInfo.CurrentForm;
-                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.otStage);
+                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                     SetBubbleEvent(false, Translation.GetTranslatedMessage("DORBEFEN_ProcessForceForm_UpdateError", tempUdo.ErrorDescription));
@@ -126,7 +126,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 tempForm.Freeze(true);
-                IVehicleInspectionReason tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.otStage);
+                IVehicleInspectionReason tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 // Deletion is blocked with a translated message when CanDelete returns false. The
                 // helper fields are only cleared when the delete is allowed to go ahead.
@@ -169,7 +169,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 tempForm.Freeze(true);
-                IVehicleInspectionReason tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.otStage);
+                IVehicleInspectionReason tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 (tempUdo as UIUDOBean).LoadToFormAfterLoad(tempForm);
                 // The form is set to OK mode after loading so that filling in the helper fields

@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 tempForm.Freeze(true);
-                IVehicleInspectionReason tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Reason); //instancja nowego obiektu w pamięci.
+                IVehicleInspectionReason tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason); //instancja nowego obiektu w pamięci.
 
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeAdd(tempForm))
@@ -90,7 +90,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
                 // tempForm and tempUdo are instance fields shared with OnFormDataUpdateAfter,
                 // which reuses them, so this handler must run first for the same form.
                 tempForm = businessObjectInfo.CurrentForm;
-                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Reason);
+                tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason);
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
                 {
@@ -130,7 +130,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 tempForm.Freeze(true);
-                IVehicleInspectionReason tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Reason); //instancja nowego obiektu w pamięci.
+                IVehicleInspectionReason tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason); //instancja nowego obiektu w pamięci.
 
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 // When the reason is still referenced, vetoing the event cancels the delete and
@@ -182,7 +182,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.QualityControl.VehicleInspection
             try
             {
                 tempForm.Freeze(true);
-                IVehicleInspectionReason tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.Reason); //instancja nowego obiektu w pamięci.
+                IVehicleInspectionReason tempUdo = UdoFactoryClass.CreateDocument("", ObjectTypes.VehicleInspectionReason); //instancja nowego obiektu w pamięci.
                 (tempUdo as UIUDOBean).LoadFromForm(tempForm, true);
                 (tempUdo as UIUDOBean).LoadToFormAfterLoad(tempForm);
                 // View mode is kept; any other mode is set to OK so freshly loaded data is not
