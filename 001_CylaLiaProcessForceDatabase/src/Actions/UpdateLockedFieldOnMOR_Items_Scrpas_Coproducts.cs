@@ -19,11 +19,11 @@ namespace CylaLia.ProcessForce.Database.Actions
         /// <summary>
         /// Each branch yields DocEntry, line number, a Y/N lock flag and a type tag (IT, CP or SC)
         /// for lines whose U_Locked is still null. A line locks when it has an actual quantity, or
-        /// when it is manual issue and a base line of type 999000001 with the same tag and line
+        /// when it is manual issue and a base line of type 999000001 of the same order, tag and line
         /// number exists.
         /// </summary>
         const string query = @"select t1.DocEntry,t1.U_LineNum,CASE  When (t1.U_ActualQty+t1.U_ResidualQty) >0 then 'Y'  when t1.U_IssueType='M' and 
-exists (select * from [@DORBEFEN_Por1] t0 where t0.U_BaseType='999000001' and t0.U_BaseRef='IT' and t0.U_BaseLineNo= t1.U_LineNum)
+exists (select * from [@DORBEFEN_Por1] t0 where t0.U_BaseType='999000001' and t0.U_BaseEntry= t1.DocEntry and t0.U_BaseRef='IT' and t0.U_BaseLineNo= t1.U_LineNum)
 then 'Y' 
 
 else 'N' end [Lock] , 'IT' [IT]
@@ -31,13 +31,13 @@ else 'N' end [Lock] , 'IT' [IT]
  --order by t1.DocEntry,t1.LineId
 union
 select t1.DocEntry,t1.U_LineNum,CASE  When (t1.U_ActualQty) >0 then 'Y'  when t1.U_IssueType='M' and 
-exists (select * from [@DORBEFEN_Pre1] t0 where t0.U_BaseType='999000001' and t0.U_BaseRef='CP' and t0.U_BaseLineNo= t1.U_LineNum)
+exists (select * from [@DORBEFEN_Pre1] t0 where t0.U_BaseType='999000001' and t0.U_BaseEntry= t1.DocEntry and t0.U_BaseRef='CP' and t0.U_BaseLineNo= t1.U_LineNum)
 then 'Y'  
 else 'N' end [Lock] , 'CP' [IT]
  from [@DORBEFEN_MOR1] t1  where t1.U_Locked is null
  union
 select t1.DocEntry,t1.U_LineNum,CASE  When (t1.U_ActualQty) >0 then 'Y'  when t1.U_IssueType='M' and 
-exists (select * from [@DORBEFEN_Pre1] t0 where t0.U_BaseType='999000001' and t0.U_BaseRef='SC' and t0.U_BaseLineNo= t1.U_LineNum)
+exists (select * from [@DORBEFEN_Pre1] t0 where t0.U_BaseType='999000001' and t0.U_BaseEntry= t1.DocEntry and t0.U_BaseRef='SC' and t0.U_BaseLineNo= t1.U_LineNum)
 then 'Y'  
 else 'N' end [Lock] , 'SC' [IT]
  from [@DORBEFEN_MOR4] t1  where t1.U_Locked is null
