@@ -98,5 +98,23 @@ namespace CylaLia.ProcessForce.Tests.CommonMasterData
                 company.Disconnect();
             }
         }
+
+        [Fact]
+        public void AReasonCodeIsAddedWithADescriptionLongerThanItsCode()
+        {
+            Company company = FreshDatabase.Make("sbo_test_masterdata_reasondesc", "ReasonGroups", "ReasonCodes");
+            try
+            {
+                Gui.Form form = Open("DORBEFEN_79");
+                Run("set", form.UniqueID, "RsnCodeTxt", "R1");
+                Run("set", form.UniqueID, "RsnDescTxt", "Scratched surface");
+                Run("press", form.UniqueID, "1");
+                Assert.Equal("R1 Scratched surface", Rows(company, "DORBEFEN_ORSCD", "\"U_ReasonCode\", \"U_ReasonDesc\""));
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }

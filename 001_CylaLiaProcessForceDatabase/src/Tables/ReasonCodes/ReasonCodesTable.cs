@@ -76,13 +76,12 @@ namespace CylaLia.ProcessForce.Database.Tables.ReasonCodes
             field1.SetEditSize(8);
             fieldList.Add(field1);
 
-            // ReasonDesc is limited to 8 characters, the same as the code, so a longer description
-            // will not fit.
+            // ReasonDesc holds up to 254 characters, the same as the reason group's description.
             IUDOField field2 = new UDOTableField();
             field2.SetName("ReasonDesc");
             field2.SetDescription("ReasonDescription");
             field2.SetType(BoFieldTypes.db_Alpha);
-            field2.SetEditSize(8);
+            field2.SetEditSize(254);
             fieldList.Add(field2);
             
             // ReasonGroup holds a group code; its size of 8 matches ReasonGrpCode in the reason
