@@ -44,7 +44,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchNumberTransactionsReport
                 var Code = QueryManager.ExecuteSimpleQuery<string>("", "@DORBEFEN_OABT", "Code", new string[] { "U_ItemCode", "U_SysNumber" }, new object[] {ItemCode,SysNumber });
                if(!string.IsNullOrEmpty(Code))
                 {
-                    CylaLia.ProcessForce.API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_85", Code, CylaLia.ProcessForce.API.Core.ObjectTypes.oBatchNumberTransactions, false);
+                    CylaLia.ProcessForce.API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_85", Code, CylaLia.ProcessForce.API.Core.ObjectTypes.AdditionalBatchDetails, false);
                     // The standard link handling is cancelled only when a matching record was
                     // found. If no record matches, the grid's own link behaviour still runs.
                     SetBubbleEvent(false);

@@ -48,8 +48,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
 
                 if (!string.IsNullOrEmpty(ChildUID))
                 {
-                    SetBubbleEvent(false);
                     ConnectionHolder.Application.Forms.Item(ChildUID).Select();
+                    SetBubbleEvent(false);
                 }
             }
             catch

@@ -31,8 +31,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
                 var childUid = itemEvent.CurrentForm.DataSources.UserDataSources.Item("ChildUID").Value;
                 if (!string.IsNullOrEmpty(childUid))
                 {
-                    SetBubbleEvent(false);
                     ConnectionHolder.Application.Forms.Item(childUid).Select();
+                    SetBubbleEvent(false);
 
                 }
             }

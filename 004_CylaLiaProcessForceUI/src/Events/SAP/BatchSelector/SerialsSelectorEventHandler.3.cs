@@ -35,8 +35,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
         var childFormUID = itemEvent.CurrentForm.DataSources.UserDataSources.Item("ChildUID").Value;
         if (!string.IsNullOrEmpty(childFormUID))
         {
-          SetBubbleEvent(false);
           ConnectionHolder.Application.Forms.Item(childFormUID).Select();
+          SetBubbleEvent(false);
         }
       }
       catch

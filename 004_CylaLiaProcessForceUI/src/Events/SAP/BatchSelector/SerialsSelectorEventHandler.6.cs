@@ -36,8 +36,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
                 var childUID = itemEvent.CurrentForm.DataSources.UserDataSources.Item("ChildUID").Value;
                 if (!string.IsNullOrEmpty(childUID))
                 {
-                    SetBubbleEvent(false);
                     ConnectionHolder.Application.Forms.Item(childUID).Select();
+                    SetBubbleEvent(false);
                 }
             }
             catch

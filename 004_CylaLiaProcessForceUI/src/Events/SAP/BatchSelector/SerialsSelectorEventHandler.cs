@@ -33,8 +33,8 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BatchSelector
                 string ChildUID = itemEvent.CurrentForm.DataSources.UserDataSources.Item("ChildUID").Value;
                 if (!String.IsNullOrEmpty(ChildUID))
                 {
-                    SetBubbleEvent(false);
                     ConnectionHolder.Application.Forms.Item(ChildUID).Select();
+                    SetBubbleEvent(false);
                 }
             }
             catch (Exception exception)

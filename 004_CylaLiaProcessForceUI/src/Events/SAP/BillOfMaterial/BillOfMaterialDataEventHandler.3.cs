@@ -61,7 +61,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.BillOfMaterial
                 // still suppressed and closed.
                 if(!string.IsNullOrEmpty(bomcode))
                 {
-                    CylaLia.ProcessForce.API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_2", bomcode, ObjectTypes.Resource, false);
+                    CylaLia.ProcessForce.API.UI.FormOpener.OpenMasterDataForm("DORBEFEN_2", bomcode, ObjectTypes.BillOfMaterial, false);
                 }
                
                 SetBubbleEvent(false);

@@ -29,7 +29,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.InventoryRevaluation
                     {
                         // A found BOM code opens the custom master data form instead of the
                         // standard item record.
-                        FormOpener.OpenMasterDataForm("DORBEFEN_2", bomCode, CylaLia.ProcessForce.API.Core.ObjectTypes.WorkCenter, false);
+                        FormOpener.OpenMasterDataForm("DORBEFEN_2", bomCode, CylaLia.ProcessForce.API.Core.ObjectTypes.BillOfMaterial, false);
                     }
                     else
                     {

@@ -297,9 +297,9 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.IssueBatchSelector
                         colorsList.Add(Tuple.Create<int, int>(i + 1, red));
 
                     }
-                    else if (isGreen || !isGray && !isRed)
+                    else
                     {
-                        colorsList.Add(Tuple.Create<int, int>(i + 1, green));
+                        colorsList.Add(Tuple.Create<int, int>(i + 1, isGreen ? green : 0));
                     }
                 }
 
@@ -395,8 +395,7 @@ namespace CylaLia.ProcessForce.UI.Events.SAP.IssueBatchSelector
                 DateTime wExDate2 = string.IsNullOrEmpty(wExDateString) ? DateTime.MinValue : DateTime.ParseExact(wExDateString, "yyyyMMdd", CultureInfo.InvariantCulture);
 
                 // A waiting-for-completion or waiting-for-expiry date after the company date
-                // leaves the row not green. The caller still colours it green, because it is
-                // neither gray nor red.
+                // leaves the row not green; the caller then gives it colour 0 (black).
                 if ((wCoDate2 != DateTime.MinValue && wCoDate2 > companyDate) || wExDate2 != DateTime.MinValue && wExDate2 > companyDate)
                 {
                     isGreen = false;
