@@ -28,9 +28,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemGroup
         // allocation panel takes it as an argument and builds on it.
         public override void InitializeForm(SAPbouiCOM.Form form)
         {
-            // Records are keyed on the item code field from the item master data queries rather
-            // than on the table's own code.
-            IGenericTemplateForm genericBaseForm = CreateGenericBaseForm(form, ItemGroups.TableName, TableKeyField: Queries.ItemMasterData.ItemCode);
+            // Records are keyed on the group code, the table's own unique key.
+            IGenericTemplateForm genericBaseForm = CreateGenericBaseForm(form, ItemGroups.TableName, TableKeyField: "U_GrpCode");
             AddForm(genericBaseForm);
             AddForm(new AllocationForm(form, genericBaseForm));
         }

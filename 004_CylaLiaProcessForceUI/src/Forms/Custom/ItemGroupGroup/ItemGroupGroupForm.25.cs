@@ -28,9 +28,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ItemGroupGroup
         // panel receives it directly.
         public override void InitializeForm(SAPbouiCOM.Form form)
         {
-            // As on the item group screen, the key field is the item code, so rows are matched by
-            // item code.
-            IGenericTemplateForm genericBaseForm = CreateGenericBaseForm(form, ItemGroupGroups.TableName, TableKeyField: Queries.ItemMasterData.ItemCode);
+            // As on the item group screen, the key field is the group code, the table's own unique key.
+            IGenericTemplateForm genericBaseForm = CreateGenericBaseForm(form, ItemGroupGroups.TableName, TableKeyField: "U_GrpCode");
             AddForm(genericBaseForm);
             // The variants panel is told to read item ids from the first user-defined table, which
             // makes it depend on that table's layout in the base form.
