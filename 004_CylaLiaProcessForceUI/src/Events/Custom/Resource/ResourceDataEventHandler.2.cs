@@ -36,10 +36,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
 
             tempResourceUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource) as IResource;
 
-            (tempResourceUdo as UIUDOBean).LoadFromForm(form, true);
-
             try
             {
+                (tempResourceUdo as UIUDOBean).LoadFromForm(form, true);
                 // The bubble result is the check's own result. Any exception cancels the add and
                 // shows the exception message.
                 SetBubbleEvent((tempResourceUdo as UIUDOBean).LoadToFormBeforeAdd(form));

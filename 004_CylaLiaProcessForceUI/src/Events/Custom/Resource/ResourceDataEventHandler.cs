@@ -32,10 +32,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Resource
             // The resource read here is kept in a field for the after-add handler, which calls
             // AfterAdd on this same object whether or not the add succeeded.
             tempResourceUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Resource) as IResource;
-            tempResourceUdo.LoadFromForm(form, true);
 
             try
             {
+                tempResourceUdo.LoadFromForm(form, true);
                 // The add goes ahead only when the check returns true, and any exception cancels
                 // it with its message.
                 SetBubbleEvent(tempResourceUdo.LoadToFormBeforeAdd(form));
