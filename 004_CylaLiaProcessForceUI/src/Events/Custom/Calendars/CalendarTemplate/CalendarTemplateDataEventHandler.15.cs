@@ -30,7 +30,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 try
                 {
                     form.Freeze(true);
-                    CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Calendar) as CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate;
+                    CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate) as CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate;
                     ((UIUDOBean)tempUdo).LoadFromForm(form);
                     // LoadToFormBeforeAdd returns false when validation fails. The add is then
                     // cancelled and the document's ErrorDescription is shown.
@@ -72,7 +72,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 // method having run first for the same form.
                 tempForm = businessObjectInfo.CurrentForm;
                 tempForm.Freeze(true);
-                tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Calendar) as CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate;
+                tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate) as CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate;
                 ((UIUDOBean)tempUdo).LoadFromForm(tempForm);
                 if (!((UIUDOBean)tempUdo).LoadToFormBeforeUpdate(tempForm))
                 {
@@ -142,7 +142,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 try
                 {
                     form.Freeze(true);
-                    CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Calendar) as CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate;
+                    CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate) as CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate;
 
                     ((UIUDOBean)tempUdo).LoadFromForm(form);
                     // Delete is refused when the loaded document reports that it cannot be
@@ -205,7 +205,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Calendars.CalendarTemplate
                 try
                 {
                     form.Freeze(true);
-                    CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Calendar) as CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate;
+                    CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate tempUdo = Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.CalendarTemplate) as CylaLia.ProcessForce.API.Documents.Calendars.CalendarTemplate.ICalendarTemplate;
                     ((UIUDOBean)tempUdo).LoadFromForm(form);
                     ((UIUDOBean)tempUdo).LoadToForm(form);
 
