@@ -32,7 +32,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
             // even after an exception.
             tempForm.Freeze(true);
 
-            var tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.SimpleBinCountingForm) as IInventoryRegister;
+            var tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.InventoryRegister) as IInventoryRegister;
             (tempUdo as UIUDOBean).LoadFromForm(tempForm);
 
             if (!(tempUdo as UIUDOBean).LoadToFormBeforeAdd(tempForm))
@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
          {
             tempForm = businessObjectInfo.CurrentForm;
 
-            tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.SimpleBinCountingForm) as IInventoryRegister;
+            tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.InventoryRegister) as IInventoryRegister;
             (tempUdo as UIUDOBean).LoadFromForm(tempForm);
 
             if (!(tempUdo as UIUDOBean).LoadToFormBeforeUpdate(tempForm))
@@ -123,7 +123,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
          {
             tempForm.Freeze(true);
 
-            var tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.SimpleBinCountingForm) as IInventoryRegister;
+            var tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.InventoryRegister) as IInventoryRegister;
             (tempUdo as UIUDOBean).LoadFromForm(tempForm);
 
             if (!tempUdo.CanDelete())
@@ -154,7 +154,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.InventoryRegister
          {
             tempForm.Freeze(true);
 
-            var tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.SimpleBinCountingForm) as IInventoryRegister;
+            var tempUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.InventoryRegister) as IInventoryRegister;
             (tempUdo as UIUDOBean).LoadFromForm(tempForm);
             (tempUdo as UIUDOBean).LoadToForm(tempForm);
             if (tempUdo.U_Status == InventoryRegisterStatus.Closed)
