@@ -106,7 +106,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemDetails
                 CylaLia.ProcessForce.UI.Events.Custom.BusinessPartnerRelations.BusinessPartnerRelationsThirdLevelModel<IItemDetails, API.Documents.BusinessPartnerRelations.IBusinessPartnerRelationsThridLevel> odprRelManager =
                     new CylaLia.ProcessForce.UI.Events.Custom.BusinessPartnerRelations.BusinessPartnerRelationsThirdLevelModel<IItemDetails, API.Documents.BusinessPartnerRelations.IBusinessPartnerRelationsThridLevel>(
                             menuEvent.CurrentForm,
-                            ObjectTypes.BusinessPartnerRelation,
+                            ObjectTypes.BusinessPartnerRelationsThirdLevel,
                             slave.BusinessPartnerRelations,
                             slave.Properties.U_LineNum);
                 odprRelManager.Initialize(null, null);
