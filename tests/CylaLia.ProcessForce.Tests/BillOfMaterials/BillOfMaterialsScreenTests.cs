@@ -181,5 +181,32 @@ namespace CylaLia.ProcessForce.Tests.BillOfMaterials
                 company.Disconnect();
             }
         }
+
+        // Two lines exchanging their sequences, one cell at a time, keep the formula references on their lines.
+        [Fact]
+        public void ExchangedSequencesKeepEachFormulaReferenceOnItsLine()
+        {
+            const string database = "sbo_test_bom_seqswap";
+            var company = FreshDatabase.Make(database, "BillOfMaterials", "ItemDetails");
+            try
+            {
+                BillOfMaterialsTechnologyRoutingChoiceTests.Insert(database, @"INSERT INTO ""@DORBEFEN_OBOM"" (""Code"", ""Name"", ""U_ItemCode"", ""U_Revision"", ""U_Quantity"") VALUES ('B1', 'B1', 'CAKE', 'R1', 1);
+                    INSERT INTO ""@DORBEFEN_BOM1"" (""Code"", ""LineId"", ""U_LineNum"", ""U_Sequence"", ""U_ItemCode"", ""U_Formula"") VALUES ('B1', 1, 1, 10, 'FLOUR', '(20)'), ('B1', 2, 2, 20, 'SUGAR', '(10)')");
+                Gui.Application application = BillOfMaterialsTechnologyRoutingChoiceTests.Start(out MethodInfo run);
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_2").LoadForm();
+                application.ActivateMenuItem("1281");
+                ((Gui.EditText)form.Items.Item("7").Specific).Value = "CAKE";
+                form.Items.Item("1").Click();
+                run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "Items", "col_0", "1", "20" } });
+                run.Invoke(null, new object[] { application, "cell", new List<string> { form.UniqueID, "Items", "col_0", "2", "10" } });
+
+                var matrix = (Gui.Matrix)form.Items.Item("Items").Specific;
+                Assert.Equal("(10) (20)", ((Gui.EditText)matrix.Columns.Item("formula").Cells.Item(1).Specific).Value + " " + ((Gui.EditText)matrix.Columns.Item("formula").Cells.Item(2).Specific).Value);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }

@@ -103,6 +103,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
 
                 // find the sequence number of the row which is changed (the one which was changed)
                 int changedSequenceNumber = -1;
+
+                // The old and the new number trade places in one pass, so the references to a line
+                // that held the new number keep apart from those of this line: an exchange of two
+                // lines' numbers, one line at a time, leaves each reference on its own line.
+                Func<string, string> exchangeReferences = formula => formula.Replace(string.Format("({0})", previousSequenceNumber), "\0").Replace(string.Format("({0})", changedSequenceNumber), string.Format("({0})", previousSequenceNumber)).Replace("\0", string.Format("({0})", changedSequenceNumber));
                 if (matrixId == "Items")
                 {
                     int count = udo.Items.Count;
@@ -132,10 +137,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                         udo.Items.SetCurrentLine(index);
 
                         // Every row's formula is rewritten, including the changed row's own. If
-                        // the line moved from sequence 10 to 20, each "(10)" becomes "(20)". Only
-                        // the parenthesised form is matched, so a bare 10 elsewhere in a formula
-                        // is left as it is.
-                        udo.Items.U_Formula = udo.Items.U_Formula.Replace(string.Format("({0})", previousSequenceNumber), string.Format("({0})", changedSequenceNumber));
+                        // the line moved from sequence 10 to 20, each "(10)" becomes "(20)" and
+                        // each "(20)" becomes "(10)". Only the parenthesised form is matched, so a
+                        // bare 10 elsewhere in a formula is left as it is.
+                        udo.Items.U_Formula = exchangeReferences(udo.Items.U_Formula);
                     }
                 }
                 else if (matrixId == "CoProducts")
@@ -162,7 +167,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     {
                         udo.CoProducts.SetCurrentLine(index);
 
-                        udo.CoProducts.U_Formula = udo.CoProducts.U_Formula.Replace(string.Format("({0})", previousSequenceNumber), string.Format("({0})", changedSequenceNumber));
+                        udo.CoProducts.U_Formula = exchangeReferences(udo.CoProducts.U_Formula);
                     }
                 }
                 else if (matrixId == "Scraps")
@@ -189,7 +194,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     {
                         udo.Scraps.SetCurrentLine(index);
                         
-                        udo.Scraps.U_Formula = udo.Scraps.U_Formula.Replace(string.Format("({0})", previousSequenceNumber), string.Format("({0})", changedSequenceNumber));
+                        udo.Scraps.U_Formula = exchangeReferences(udo.Scraps.U_Formula);
                     }
                 }
                 else if (matrixId == "Phantoms")
@@ -216,12 +221,17 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterials
                     {
                         udo.Phantoms.SetCurrentLine(index);
 
-                        udo.Phantoms.U_Formula = udo.Phantoms.U_Formula.Replace(string.Format("({0})", previousSequenceNumber), string.Format("({0})", changedSequenceNumber));
+                        udo.Phantoms.U_Formula = exchangeReferences(udo.Phantoms.U_Formula);
                     }
                 }
 
                 if (previousSequenceNumber != -1 && changedSequenceNumber != -1)
                 {
+                    // A line whose references held the new number now has them under the old one.
+                    foreach (int otherLineNo in PreviousSequenceNumbers[formId][matrixId].Where(p => p.Key != lineNo && p.Value == changedSequenceNumber).Select(p => p.Key).ToList())
+                    {
+                        PreviousSequenceNumbers[formId][matrixId][otherLineNo] = previousSequenceNumber;
+                    }
                     // Saving the new number only after the formulas are rewritten means the next
                     // change to this line searches for the number the formulas now hold. So a move
                     // from 10 to 20 and then to 30 rewrites "(10)" to "(20)", then "(20)" to
