@@ -126,7 +126,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
                             var dt = grid.DataTable;
                             // The cycle capacity cell is editable only while the row's U_HasCycles
                             // value is "Y".
-                            var isChecked = dt.GetValue("U_HasCycles", itemEvent.Row) == "Y";
+                            var isChecked = dt.GetValue("U_HasCycles", grid.GetDataTableRowIndex(currentRow)) == "Y";
 
                             var cycleCalcColumn = GetGridColumnNumber(grid,"U_CycleCap");
                             // SetCellEditable counts rows from 1 while the grid event row counts

@@ -80,11 +80,13 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.BillOfMaterialsTechnology
 						else
 						{
 							var table = grid.DataTable;
-							var cycle = table.GetValue("U_HasCycles", itemEvent.Row) == "Y";
+							var cycle = table.GetValue("U_HasCycles", grid.GetDataTableRowIndex(row)) == "Y";
 							var capPos = GetGridColumnNumber(grid, "U_CycleCap");
-							// SetCellEditable counts rows from 1 while DataTable.GetValue counts
-							// from 0, so the row is shifted by one here; the cycle-capacity cell
-							// is editable only when U_HasCycles reads "Y".
+							// The flag is read from the data table row the grid row shows (they
+							// differ once the grid is sorted). SetCellEditable counts grid rows
+							// from 1 while the event row counts from 0, so the row is shifted by
+							// one here; the cycle-capacity cell is editable only when U_HasCycles
+							// reads "Y".
 							grid.CommonSetting.SetCellEditable(row + 1, capPos, cycle);
 						}
 					}
