@@ -91,5 +91,40 @@ namespace CylaLia.ProcessForce.Tests.Costing
                 company.Disconnect();
             }
         }
+
+        [Fact]
+        public void MaterialCostVarianceLeavesOutThePlannedOverheads()
+        {
+            Company company = FreshDatabase.Make("sbo_test_costing_mor_var", "ManufacturingOrder", "Operations", "Resources",
+                "Costing.ResourceCosting", "OperationTimeRecordings");
+            try
+            {
+                var rs = (Recordset)company.GetBusinessObject(BoObjectTypes.BoRecordset);
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\", \"U_Quantity\") VALUES (1, 1, 'FG', 1)");
+                rs.DoQuery("INSERT INTO \"@DORBEFEN_MOR3\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_ItemCode\", \"U_PlannedQty\", \"U_ItemCost\", \"U_FixedCost\", \"U_ActCost\") " +
+                    "VALUES (1, 1, 1, 'RM', 1, 2, 0.5, 2)");
+
+                var api = new Gui.SboGuiApi();
+                api.Connect("0");
+                ConnectionHolder.Application = api.GetApplication();
+                Assembly ui = Assembly.Load("CylaLia.ProcessForce.UI");
+                EventRegisterHelper.Register();
+                ItemEventRegister.RegisterAllEvents();
+
+                Gui.Form form = FormDispatcher.Dispatch("DORBEFEN_CostedMor").LoadForm();
+                Type type = ui.GetType("CylaLia.ProcessForce.Tools.CostedManufacturingOrder.Data.DataManager", true);
+                object manager = Activator.CreateInstance(type, "", 1);
+                type.GetMethod("Retrieve").Invoke(manager, null);
+                type.GetMethod("Load").Invoke(manager, new object[] { form });
+
+                // Planned cost 2 and actual cost 2: no cost variance, whatever the overhead.
+                Assert.Equal(0.0, (double)form.DataSources.DataTables.Item("MatData").GetValue("VarCst", 0), 6);
+                Assert.Equal("0", form.DataSources.UserDataSources.Item("VarMCst").ValueEx);
+            }
+            finally
+            {
+                company.Disconnect();
+            }
+        }
     }
 }

@@ -25,10 +25,9 @@ namespace CylaLia.ProcessForce.Tools.CostedManufacturingOrder.Data
         public double PlannedCost { get; set; }
         public double ActualCost { get; set; }
         /// <summary>
-        /// Unlike the other variances this subtracts the actual cost from the planned total cost,
-        /// not from the planned cost; e.g. planned total 120, actual 100 gives 20.
+        /// Positive when the actual cost is below the planned cost; e.g. planned 120, actual 100 gives 20.
         /// </summary>
-        public double CostVariance { get { return this.PlannedTotalCost - this.ActualCost; } }
+        public double CostVariance { get { return this.PlannedCost - this.ActualCost; } }
         public double PlannedFixedOverheadCost { get; set; }
         public double PlannedVariableOverheadCost { get; set; }
         public double PlannedTotalCost { get; set; }
