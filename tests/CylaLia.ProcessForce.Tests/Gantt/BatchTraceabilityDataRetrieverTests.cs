@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using CylaLia.Core.Connection;
 using CylaLia.Core.DI.Database;
+using CylaLia.ProcessForce.Gantt.Controls.Pert.Model;
 using CylaLia.ProcessForce.Tests.API;
 using CylaLia.ProcessForce.Tools.BatchTraceability;
 using Xunit;
@@ -52,6 +53,16 @@ namespace CylaLia.ProcessForce.Tests.Gantt
             Assert.Equal(10, bread.Quantity);
             Assert.Equal("Bread", bread.ItemName);
             Assert.Equal("B-1", bread.SupplierBatch);
+        }
+
+        [Fact]
+        public void NodeKeepsItsFullNameThroughTheChartXml()
+        {
+            const string name = "Wholemeal rye flour, stone ground";
+            var sent = new PertDataCollection { Data = new[] { new PertData("F1", "F", name, 4, "kg", "B", "F-1", "", "", "0", "", "") } };
+            var loaded = PertDataCollection.Deserialize(PertDataCollection.Serialize(sent));
+            Assert.Contains("<ItemName>" + name + "</ItemName>", PertDataCollection.Serialize(loaded));
+            Assert.Equal(name.Substring(0, 20) + "...", loaded.Data[0].ItemName);
         }
 
         // One document line naming the order (U_BaseType/U_BaseEntry) and its inventory log entry

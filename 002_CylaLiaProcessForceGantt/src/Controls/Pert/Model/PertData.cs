@@ -218,12 +218,11 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert.Model
         /// plus "...", e.g. a 25-character name shows as 20 characters and "...". The full name
         /// stays in the field.
         /// </summary>
+        [XmlIgnore]
         public string ItemName
         {
             get
             {
-                // Because the getter truncates, serializing writes the shortened name, so a save
-                // and load loses the tail.
                 if (string.IsNullOrEmpty(_itemName))
                 {
                     return "";
@@ -243,6 +242,16 @@ namespace CylaLia.ProcessForce.Gantt.Controls.Pert.Model
                 _itemName = value;
                 OnPropertyChanged("ItemName");
             }
+        }
+
+        /// <summary>
+        /// The XML form of ItemName: the full name from the field, so a save and load keeps it.
+        /// </summary>
+        [XmlElement("ItemName")]
+        public string XmlItemName
+        {
+            get { return _itemName; }
+            set { ItemName = value; }
         }
 
         public double Quantity
