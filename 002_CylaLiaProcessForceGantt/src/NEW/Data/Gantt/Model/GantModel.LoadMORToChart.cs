@@ -167,7 +167,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                 // A historical operation with no resources is shown as a milestone.
                 if (secondlevel.Count == 0)
                     tdhis.IsMilestone = true;
-                if (tdhis.Childs.Any(x => (x.ExchangeData as ManufacturingOrderResources).AdditionalTaskData.Any(z => z.IsEditable != EditingMode.None)))
+                if (tdhis.Childs.Any(x => (x.ExchangeData as ManufacturingOrderResources).AdditionalTaskData?.Any(z => z.IsEditable != EditingMode.None) == true))
                     tdhis.HasAdditionalDynamicFields = true;
             }
 
@@ -392,7 +392,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Model
                     }
                 }
                 td2.Childs = task_second_level_subtask;
-                if (td2.Childs.Any(x => (x.ExchangeData as ManufacturingOrderResources).AdditionalTaskData.Any(z => z.IsEditable != EditingMode.None)))
+                if (td2.Childs.Any(x => (x.ExchangeData as ManufacturingOrderResources).AdditionalTaskData?.Any(z => z.IsEditable != EditingMode.None) == true))
                     td2.HasAdditionalDynamicFields = true;
             }
             // The order's children are the current operations followed by the historical ones.
