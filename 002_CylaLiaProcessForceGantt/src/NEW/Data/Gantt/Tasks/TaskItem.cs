@@ -376,7 +376,7 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
                                 // Latest start of this resource so that its stock ends by the
                                 // limit, minus its queue. The lowest value among parallel
                                 // resources governs the operation.
-                                var tsapstCalculation = task.CurrentSchedule.GetStart(securedFinish - task.StockDuration, task.Effort) - task.QueueDuration;
+                                var tsapstCalculation = task.CurrentSchedule.GetStart(startFromOperationFinish - task.StockDuration, task.Effort) - task.QueueDuration;
                                 if (tsapstCalculation < currentMinimumDate)
                                 {
                                     currentMinimumDate = tsapstCalculation;
