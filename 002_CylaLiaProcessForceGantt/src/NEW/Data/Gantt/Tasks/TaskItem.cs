@@ -374,8 +374,8 @@ namespace CylaLia.ProcessForce.Gantt.NEW.Data.Gantt.Tasks
                             foreach (var task in tasks)
                             {
                                 // Latest start of this resource so that its stock ends by the
-                                // limit, minus its queue. The lowest value among parallel
-                                // resources governs the operation.
+                                // limit carried back along the path, minus its queue. The lowest
+                                // value among parallel resources governs the operation.
                                 var tsapstCalculation = task.CurrentSchedule.GetStart(startFromOperationFinish - task.StockDuration, task.Effort) - task.QueueDuration;
                                 if (tsapstCalculation < currentMinimumDate)
                                 {
