@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ItemPhrasesGroup
                     // shown.
                     f.Freeze(true);
                     var pg = UdoFactoryClass.CreateDocument(string.Empty,
-                        ObjectTypes.DORBEFEN_OITT) as IItemPhraseGroup;
+                        ObjectTypes.PF_ItemPhraseGroup) as IItemPhraseGroup;
                     
                     ((UIUDOBean)pg).LoadFromForm(f);
                     ((UIUDOBean)pg).LoadToForm(f);
