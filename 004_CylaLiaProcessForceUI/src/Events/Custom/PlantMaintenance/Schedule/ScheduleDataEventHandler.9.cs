@@ -27,9 +27,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
         public override void OnFormDataAddBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
-            // The document is created with the process-order object type; the cast to ISchedule
-            // depends on what the factory returns for that type.
-            TemporaryUdo = (ISchedule)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.odlProcessOrder);
+            // The document is created with the schedule object type.
+            TemporaryUdo = (ISchedule)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PMSchedule);
             try
             {
                 // The form stays frozen from here until the After handler's finally block.
@@ -77,7 +76,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
         public override void OnFormDataUpdateBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
-            TemporaryUdo = (ISchedule)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.odlProcessOrder);
+            TemporaryUdo = (ISchedule)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PMSchedule);
             try
             {
                 TemporaryForm.Freeze(true);
@@ -152,7 +151,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
         public override void OnFormDataDeleteBefore(ref PBusinessObjectInfo businessObjectInfo)
         {
             TemporaryForm = businessObjectInfo.CurrentForm;
-            TemporaryUdo = (ISchedule)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.odlProcessOrder);
+            TemporaryUdo = (ISchedule)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PMSchedule);
             try
             {
                 TemporaryForm.Freeze(true);
@@ -199,7 +198,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.Schedule
         public override void OnFormDataLoadAfter(ref PBusinessObjectInfo businessObjectInfo)
         {
             Form form = businessObjectInfo.CurrentForm;
-            var schedule = (ISchedule) UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.odlProcessOrder);
+            var schedule = (ISchedule) UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.PMSchedule);
             try
             {
                 form.Freeze(true);
