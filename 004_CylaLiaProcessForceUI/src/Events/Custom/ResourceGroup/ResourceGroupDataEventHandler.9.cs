@@ -28,7 +28,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             {
                 SAPbouiCOM.Form form = businessObjectInfo.CurrentForm;
 
-                IResourceGroup doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Document) as IResourceGroup;
+                IResourceGroup doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.btResourceGroup) as IResourceGroup;
                 (doc as UIUDOBean).LoadFromForm(businessObjectInfo.CurrentForm);
 
                 try
@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             {
                 SAPbouiCOM.Form form = businessObjectInfo.CurrentForm;
 
-                IResourceGroup doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Document) as IResourceGroup;
+                IResourceGroup doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.btResourceGroup) as IResourceGroup;
                 (doc as UIUDOBean).LoadFromForm(businessObjectInfo.CurrentForm);
 
                 try
@@ -108,7 +108,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
                 // the event info.
                 SAPbouiCOM.Form form = ConnectionHolder.Application.Forms.ActiveForm;
 
-                IResourceGroup doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Document);
+                IResourceGroup doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.btResourceGroup);
                 try
                 {
                     // The form is frozen before loading so the read does not repaint it; the
@@ -143,7 +143,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceGroup
             {
                 SAPbouiCOM.Form form = businessObjectInfo.CurrentForm;
 
-                IResourceGroup doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Document) as IResourceGroup;
+                IResourceGroup doc = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.btResourceGroup) as IResourceGroup;
                 (doc as UIUDOBean).LoadFromForm(businessObjectInfo.CurrentForm);
                 (doc as UIUDOBean).LoadToForm(businessObjectInfo.CurrentForm);
                 // The group code field is made read-only in ok mode when the group is in use,
