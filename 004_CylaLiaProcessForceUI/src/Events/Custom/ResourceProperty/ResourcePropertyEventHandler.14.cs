@@ -46,7 +46,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 // the form with values for the validated resource code.
                 var obj =
                     API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty,
-                        API.Core.ObjectTypes.BO) as IResourceProperty;
+                        API.Core.ObjectTypes.ResourceProperty) as IResourceProperty;
                 ((obj as CylaLia.ProcessForce.API.Core.UIUDOBean)).LoadFromForm(itemEvent.CurrentForm);
                 ((obj as CylaLia.ProcessForce.API.Core.UIUDOBean)).LoadToForm(itemEvent.CurrentForm);
             }
@@ -58,7 +58,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
             if (itemEvent.ItemUID == "iprWrdMtx" && itemEvent.ColUID == "wrdCodCol")
             {
                 var obj = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty,
-                    API.Core.ObjectTypes.BO) as IResourceProperty;
+                    API.Core.ObjectTypes.ResourceProperty) as IResourceProperty;
                 ((obj as CylaLia.ProcessForce.API.Core.UIUDOBean)).LoadFromForm(itemEvent.CurrentForm);
                 // Grid rows are 1-based and word lines are 0-based, hence the minus one.
                 obj.Words.SetCurrentLine(itemEvent.Row - 1);
@@ -83,7 +83,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ResourceProperty
                 {
                     var obj =
                         API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty,
-                            API.Core.ObjectTypes.BO) as IResourceProperty;
+                            API.Core.ObjectTypes.ResourceProperty) as IResourceProperty;
                     ((obj as CylaLia.ProcessForce.API.Core.UIUDOBean)).LoadFromForm(itemEvent.CurrentForm);
 
                     for (int i = 0; i < cfl.SelectedObjects.Rows.Count; i++)
