@@ -16,7 +16,7 @@ namespace CylaLia.ProcessForce.Tests.Pick
     /// The pick order screen (menu DORBEFEN_24) on a database of its own: Copy From, Manufacturing Order,
     /// and an order picked in its list fill a new pick order with the order's manually issued item line
     /// (its open 5 of 8 planned, 3 issued, from its warehouse, based on the order's line); Add saves it,
-    /// and the next order shows the series' next number.
+    /// and the next order shows the series' next number. Copying from an order's operations lists its operation to pick.
     /// </summary>
     public class PickOrderCopyFromManufacturingOrderTests
     {
@@ -82,6 +82,26 @@ namespace CylaLia.ProcessForce.Tests.Pick
             // The next order, blank after the add, gets the default series and its next number again.
             Assert.Equal("2", ((Gui.EditText)form.Items.Item("porDNmBox").Specific).Value);
             form.Close();
+            company.Disconnect();
+        }
+
+        [Fact]
+        public void CopyFromAManufacturingOrdersOperationsListsItsOperation()
+        {
+            var company = FreshDatabase.Make(Database + "opr", "PickOrder", "ManufacturingOrder", "Configuration", "Operations");
+            ((SAPbobsCOM.Recordset)company.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset)).DoQuery(
+                "INSERT INTO \"@DORBEFEN_OMOR\" (\"DocEntry\", \"DocNum\", \"U_ItemCode\") VALUES (7, 7, 'PROD'); " +
+                "INSERT INTO \"@DORBEFEN_OOPR\" (\"Code\", \"Name\", \"U_OprCode\", \"U_OprName\") VALUES ('CUT', 'CUT', 'CUT', 'Cutting'); " +
+                "INSERT INTO \"@DORBEFEN_MOR12\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_OprCode\", \"U_RtgOprCode\", \"U_Status\", \"U_OprSequence\") VALUES (7, 1, 1, 'CUT', 1, 'NS', 1); " +
+                "INSERT INTO \"@DORBEFEN_MOR14\" (\"DocEntry\", \"LineId\", \"U_OprCode\", \"U_RtgOprCode\", \"U_Direction\", \"U_ItemType\", \"U_BaseLine\", \"U_ItemCode\") VALUES (7, 1, 'CUT', 1, 'I', 'IT', 1, 'POC24'); " +
+                "INSERT INTO \"@DORBEFEN_MOR3\" (\"DocEntry\", \"LineId\", \"U_LineNum\", \"U_ItemCode\", \"U_PlannedQty\", \"U_Result\", \"U_ActualQty\", \"U_IssueType\") VALUES (7, 1, 1, 'POC24', 8, 8, 3, 'M')");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_24");
+            user.Do("set", form, "CpyFrom", "MOROpr");
+            user.Do("choose", form, "HidCFLBtn", "7");
+
+            Gui.DataTable operations = user.Form("DORBEFEN_DataSelector").DataSources.DataTables.Item("dataTable");
+            Assert.Equal("7 CUT Cutting", operations.GetValue(0, 0) + " " + operations.GetValue(3, 0) + " " + operations.GetValue(4, 0));
             company.Disconnect();
         }
     }

@@ -1164,7 +1164,7 @@ inner join ""@DORBEFEN_OMOR"" t1 on t0.""DocEntry""=t1.""DocEntry""
 inner join ""@DORBEFEN_OOPR"" t2 on t0.""U_OprCode""=t2.""U_OprCode""
 inner join ""@DORBEFEN_MOR14"" t3 on t0.""DocEntry""=t3.""DocEntry"" and t0.""U_OprCode""=t3.""U_OprCode"" and t3.""U_Direction""='I' and t0.""U_RtgOprCode""=t3.""U_RtgOprCode""
 inner join ""@DORBEFEN_MOR3"" t4 on t0.""DocEntry""=t4.""DocEntry"" and t3.""U_ItemType""='IT' and t3.""U_BaseLine""=t4.""U_LineNum"" and t3.""U_ItemCode""=t4.""U_ItemCode""
-left outer join ""@DORBEFEN_POR1"" t5 on t4.""DocEntry""=t5.""U_BaseEntry"" and T5.""U_BaseLineNo""=t4.""U_LineNum"" and t5.U_BaseRef='IT'
+left outer join ""@DORBEFEN_POR1"" t5 on t4.""DocEntry""=t5.""U_BaseEntry"" and T5.""U_BaseLineNo""=t4.""U_LineNum"" and t5.""U_BaseRef""='IT'
 where t0.""U_Status""<>'FI' and t4.""U_IssueType""='M'  and t0.""DocEntry"" in ({0})
 group by t1.""DocNum"",t0.""DocEntry"",t0.""U_LineNum"", t0.""U_OprCode"",t2.""U_OprName"",t0.""U_Status"",t0.""U_OprSequence""   ";
             if (ConnectionHolder.DbType == DatabaseType.HANA)
