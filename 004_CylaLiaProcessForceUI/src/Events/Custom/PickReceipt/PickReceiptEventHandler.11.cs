@@ -24,7 +24,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickReceipt
     {
         #region Methods
 
-        public override void OnItemPressedBefore(string FormUID, ref PItemEvent itemEvent)
+        public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)
         {
             var form = itemEvent.CurrentForm;
 
