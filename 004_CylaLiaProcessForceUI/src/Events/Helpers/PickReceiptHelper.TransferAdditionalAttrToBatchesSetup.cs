@@ -39,14 +39,15 @@ namespace CylaLia.ProcessForce.UI.Events.Helpers
                 dtBatches.SetValue("Location", pos, loc);
 
             // Each pair maps a batch column (Item1) to a source column (Item2) in
-            // dtAdditionalAttr. User-defined values are always copied as strings, including
-            // null-free conversions of dates and numbers.
+            // dtAdditionalAttr. User-defined values are copied as strings, dates and numbers
+            // included; a null value leaves the batch column as it is, like the fields above.
             List<Tuple<string, string>> lst = FormDataHolder.GetResource(genFrm.UniqueID, "UDFGenBatch");
             if (dtAdditionalAttr == null)
                 return;
             foreach (var user in lst)
             {
-                dtBatches.SetValue(user.Item1, pos, dtAdditionalAttr.GetValue(user.Item2, 0).ToString());
+                if (dtAdditionalAttr.GetValue(user.Item2, 0) != null)
+                    dtBatches.SetValue(user.Item1, pos, dtAdditionalAttr.GetValue(user.Item2, 0).ToString());
             }
         }
     }

@@ -244,7 +244,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.GenerateBatches
                 var udfs = new List<Tuple<string, string>>();
                 foreach (var attribute in attributes)
                 {
-                    udfs.Add(new Tuple<string, string>(attribute.Item1, attrDt.GetValue(attribute.Item2, 0).ToString()));
+                    if (attrDt.GetValue(attribute.Item2, 0) != null)
+                        udfs.Add(new Tuple<string, string>(attribute.Item1, attrDt.GetValue(attribute.Item2, 0).ToString()));
                 }
 
                 // All attribute values are read before the generator form is closed, because its
