@@ -1,6 +1,6 @@
 // The template checkpoint screen (form type DORBEFEN_TempCheck): its Duplicate menu entry opens a new
-// checkpoint in add mode with the header and the coded findings lines of the checkpoint on screen, and
-// closes that one. The screen is opened behind the licence check, as its menu entry would open it once
+// checkpoint in add mode with the header (but not the code) and the coded findings lines of the checkpoint
+// on screen, and closes that one; the copy is added under a code of its own. The screen is opened behind the licence check, as its menu entry would open it once
 // the licence is granted.
 using System;
 using System.Linq;
@@ -69,7 +69,7 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
             Assert.Equal("DORBEFEN_TempCheck", copy.TypeEx);
             Assert.Equal(Gui.BoFormMode.fm_ADD_MODE, copy.Mode);
             Gui.DBDataSource copyHeader = copy.DataSources.DBDataSources.Item("@DORBEFEN_OTCH");
-            Assert.Equal("OIL", copyHeader.GetValue("Code", 0).Trim());
+            Assert.Equal("", copyHeader.GetValue("Code", 0).Trim());
             Assert.Equal("PUMP", copyHeader.GetValue("U_MIClass", 0).Trim());
             Assert.Equal("Check the oil level", copyHeader.GetValue("U_CheckScope", 0).Trim());
             Gui.DBDataSource copyFindings = copy.DataSources.DBDataSources.Item("@DORBEFEN_TCH1");
@@ -77,6 +77,26 @@ namespace CylaLia.ProcessForce.Tests.PlantMaintenance
                 .Select(i => copyFindings.GetValue("U_FindCode", i).Trim() + "/" + copyFindings.GetValue("U_Description", i).Trim() + "/" + copyFindings.GetValue("U_Select", i).Trim())
                 .ToList();
             Assert.Equal(new[] { "LEAK/Oil leak/Y", "LOW/Level low/N" }, lines.Where(l => !l.StartsWith("/")));
+        }
+
+        [Fact]
+        public void ADuplicatedCheckpointIsAddedAsANewCheckpoint()
+        {
+            // A database of its own: the client reads one database of a name at a time.
+            Company own = FreshDatabase.Make("sbo_test_pm_tchadd", "PlantMaintenance.TemplateCheckpoint");
+            ((Recordset)own.GetBusinessObject(BoObjectTypes.BoRecordset)).DoQuery(
+                "INSERT INTO \"@DORBEFEN_OTCH\" (\"Code\", \"Name\", \"U_CheckScope\") VALUES ('1', '1', 'Check the oil level')");
+            var user = new ClientUser();
+            string menus = "<Application><Menus><action type=\"add\"><Menu UniqueID=\"Duplicate\" FatherUID=\"1280\" String=\"Duplicate\"/></action></Menus></Application>";
+            user.Application.LoadBatchActions(ref menus);
+            string form = user.Open("DORBEFEN_TempCheck");
+            user.Do("menu", "1290", form);
+            user.Do("menu", "Duplicate", form);
+            user.Do("press", user.Form("DORBEFEN_TempCheck").UniqueID, "1");
+
+            Assert.Equal("1 Check the oil level | 2 Check the oil level",
+                ClientUser.Rows(own, "SELECT \"Code\", \"U_CheckScope\" FROM \"@DORBEFEN_OTCH\" ORDER BY \"Code\""));
+            own.Disconnect();
         }
     }
 }

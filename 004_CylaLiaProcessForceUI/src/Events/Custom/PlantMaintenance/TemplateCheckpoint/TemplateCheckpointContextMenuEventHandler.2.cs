@@ -33,9 +33,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         newForm.Mode = SAPbouiCOM.BoFormMode.fm_ADD_MODE;
                         API.Documents.PlantMaintenance.TemplateCheckpoint.ITemplateCheckpoint newDocument = UdoFactoryClass.CreateDocument("", API.Core.ObjectTypes.TemplateCheckpoint);
                         newDocument.LoadFromForm(newForm);
-                        // Code is copied as well, so the new template starts with the source's
-                        // code in add mode.
-                        newDocument.Code = document.Code;
+                        // Code is left empty, so the new template gets the next free code when
+                        // it is added.
+                        newDocument.Code = string.Empty;
                         newDocument.U_Type = document.U_Type;
                         newDocument.U_MIClass = document.U_MIClass;
                         newDocument.U_MICategory = document.U_MICategory;

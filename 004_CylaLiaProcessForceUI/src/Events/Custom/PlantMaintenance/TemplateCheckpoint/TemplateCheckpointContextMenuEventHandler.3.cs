@@ -38,9 +38,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                         newForm.Mode = SAPbouiCOM.BoFormMode.fm_ADD_MODE;
                         var newDocument = (ITemplateCheckpoint)UdoFactoryClass.CreateDocument("", ObjectTypes.PlantMaintenance_TemplateCheckpoint);
                         ((UIUDOBean)newDocument).LoadFromForm(newForm);
-                        // The source Code is copied as well, so the duplicate starts with the same
-                        // Code as the original.
-                        newDocument.Code = sourceUDO.Code;
+                        // Code is left empty, so the duplicate gets the next free Code when it is
+                        // added.
+                        newDocument.Code = string.Empty;
                         newDocument.U_Type = sourceUDO.U_Type;
                         newDocument.U_MIClass = sourceUDO.U_MIClass;
                         newDocument.U_MICategory = sourceUDO.U_MICategory;
