@@ -48,7 +48,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PlantMaintenance.TemplateCheckpo
                 // delete-row fall through the switch untouched.
                 switch (MatrixContextMenuManager.GetContextMenuEventType(menuEvent))
                 {
-                    case MatrixContextMenuManager.ContextMenuEventType.Default:
+                    case MatrixContextMenuManager.ContextMenuEventType.Add:
                         MatrixContextMenuManager.AddRow(menuEvent, UdoFactoryClass.CreateDocument("", ObjectTypes.TemplateCheckpoint));
                         MatrixContextMenuManager.DisposeContextMenu(menuEvent);
                         break;
