@@ -132,35 +132,32 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // first for the same form.
             tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-            
-            tmpRtgUdo =
-                Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
-
-            //----------------------------------assigning data--------------------------------------------
-            //operation resource properties
-            var oprRscPrpDT = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            var oprRscPrpDBDS = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            var oprRscPrpToCopy = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscPrpDT, oprRscPrpDBDS, oprRscPrpToCopy);
-
-            //operation resource
-            var oprRscDT = tmpForm.DataSources.DataTables.Item("OprRscDT");
-            var oprRscDBDS = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            var oprRscToCopy = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDT, oprRscDBDS, oprRscToCopy);
-
-            //operation properties
-            var oprPrpDT = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            var oprPrpDBDS = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            var oprPrpToCopy = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDT, oprPrpDBDS, oprPrpToCopy);
-
-            ((UIUDOBean)tmpRtgUdo).LoadFromForm(tmpForm, setDefaults: true);
-            //-------------------------------------------------------------------------------------------
-
-
             try
             {
+                tmpRtgUdo =
+                    Factory.UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
+
+                //----------------------------------assigning data--------------------------------------------
+                //operation resource properties
+                var oprRscPrpDT = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                var oprRscPrpDBDS = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                var oprRscPrpToCopy = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscPrpDT, oprRscPrpDBDS, oprRscPrpToCopy);
+
+                //operation resource
+                var oprRscDT = tmpForm.DataSources.DataTables.Item("OprRscDT");
+                var oprRscDBDS = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                var oprRscToCopy = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDT, oprRscDBDS, oprRscToCopy);
+
+                //operation properties
+                var oprPrpDT = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                var oprPrpDBDS = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                var oprPrpToCopy = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDT, oprPrpDBDS, oprPrpToCopy);
+
+                ((UIUDOBean)tmpRtgUdo).LoadFromForm(tmpForm, setDefaults: true);
+                //-------------------------------------------------------------------------------------------
                 if (!((UIUDOBean)tmpRtgUdo).LoadToFormBeforeUpdate(tmpForm))
                     SetBubbleEvent(false,
                         tmpRtgUdo.ErrorDescription);
