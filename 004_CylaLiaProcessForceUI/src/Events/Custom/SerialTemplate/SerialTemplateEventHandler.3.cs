@@ -221,9 +221,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
         public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)
         {
             SwitchPanel(ref itemEvent);
-            // Item "1" is the standard OK/Add button. After it is pressed, the same defaults as
-            // for a new record are written back into the data source.
-            if (itemEvent.ItemUID == "1")
+            // Item "1" is the standard OK/Add button. After a successful add the same defaults as
+            // for a new record are written back into the data source; a found record keeps its own.
+            if (itemEvent.ItemUID == "1" && itemEvent.ActionSuccess && itemEvent.CurrentForm.Mode == SAPbouiCOM.BoFormMode.fm_ADD_MODE)
             {
                 SAPbouiCOM.DBDataSource dataSource = itemEvent.CurrentForm.DataSources.DBDataSources.Item("@DORBEFEN_OSTM");
                 dataSource.SetValue("U_DistDtFr", 0, "yyyy-MM-dd");
