@@ -226,9 +226,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
             {
                 this.SwitchPanel(ref itemEvent);
 
-                // After item "1" is pressed, the same defaults are written again, so the next
-                // record starts from them.
-                if (itemEvent.ItemUID == "1")
+                // After a successful add with item "1", the same defaults are written again, so the
+                // next record starts from them; a found record keeps its own.
+                if (itemEvent.ItemUID == "1" && itemEvent.ActionSuccess && itemEvent.CurrentForm.Mode == BoFormMode.fm_ADD_MODE)
                 {
                     SAPbouiCOM.DBDataSource cbDS = itemEvent.CurrentForm.DataSources.DBDataSources.Item("@DORBEFEN_OSTM");
                     cbDS.SetValue("U_DistDtFr", 0, "yyyy-MM-dd");
