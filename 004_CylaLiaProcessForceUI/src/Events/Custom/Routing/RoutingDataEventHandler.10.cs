@@ -127,29 +127,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             //No Need to catch exceptions - thrown exceptions are handled on higher level
             tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-
-            tmpRtgUdo = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting);
-
-            //Copy Data to Datasources
-            var operationResourcePropertiesTable = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            var routingOperationResourcePropertiesDbDs = tmpForm.DataSources.DBDataSources.Item(IRoutingOperationResourceProperty.TableNameWithDbPrefix);
-            var RoutingOperationResourcePropertiesUdoColumns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationResourcePropertiesTable, routingOperationResourcePropertiesDbDs, RoutingOperationResourcePropertiesUdoColumns);
-
-            var operationResourcesTable = tmpForm.DataSources.DataTables.Item("OprRscDT");
-            var routingOperationResourcesDbDs = tmpForm.DataSources.DBDataSources.Item(IRoutingOperationResource.TableNameWithDbPrefix);
-            var RoutingOperationResourcesUdoColumns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationResourcesTable, routingOperationResourcesDbDs, RoutingOperationResourcesUdoColumns);
-
-            var operationPropertiesTable = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            var routingOperationPropertiesDbDs = tmpForm.DataSources.DBDataSources.Item(IRoutingOperationProperty.TableNameWithDbPrefix);
-            var RoutingOperationPropertiesUdoColumns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationPropertiesTable, routingOperationPropertiesDbDs, RoutingOperationPropertiesUdoColumns);
-
-            (tmpRtgUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tmpForm, true);
-
             try
             {
+                tmpRtgUdo = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting);
+
+                //Copy Data to Datasources
+                var operationResourcePropertiesTable = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                var routingOperationResourcePropertiesDbDs = tmpForm.DataSources.DBDataSources.Item(IRoutingOperationResourceProperty.TableNameWithDbPrefix);
+                var RoutingOperationResourcePropertiesUdoColumns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationResourcePropertiesTable, routingOperationResourcePropertiesDbDs, RoutingOperationResourcePropertiesUdoColumns);
+
+                var operationResourcesTable = tmpForm.DataSources.DataTables.Item("OprRscDT");
+                var routingOperationResourcesDbDs = tmpForm.DataSources.DBDataSources.Item(IRoutingOperationResource.TableNameWithDbPrefix);
+                var RoutingOperationResourcesUdoColumns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationResourcesTable, routingOperationResourcesDbDs, RoutingOperationResourcesUdoColumns);
+
+                var operationPropertiesTable = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                var routingOperationPropertiesDbDs = tmpForm.DataSources.DBDataSources.Item(IRoutingOperationProperty.TableNameWithDbPrefix);
+                var RoutingOperationPropertiesUdoColumns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationPropertiesTable, routingOperationPropertiesDbDs, RoutingOperationPropertiesUdoColumns);
+
+                (tmpRtgUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadFromForm(tmpForm, true);
                 if (!(tmpRtgUdo as CylaLia.ProcessForce.API.Core.UIUDOBean).LoadToFormBeforeUpdate(tmpForm))
                     SetBubbleEvent(false, tmpRtgUdo.ErrorDescription);
             }

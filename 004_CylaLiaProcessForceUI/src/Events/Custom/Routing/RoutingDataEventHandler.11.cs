@@ -121,29 +121,28 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // document object and form after the update runs.
             tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-
-            tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
-            // The three grid data tables must be copied into their DB data sources before
-            // LoadFromForm, or the document would be built from stale line tables.
-            var dataTable = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            var pDbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            List<String> skipFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable, pDbDataSource, skipFields);
-
-            var dataTable2 = tmpForm.DataSources.DataTables.Item("OprRscDT");
-            var pDbDataSource2 = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            List<String> skipFields2 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable2, pDbDataSource2, skipFields2);
-
-            var dataTable3 = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            var pDbDataSource3 = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            List<String> skipFields3 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable3, pDbDataSource3, skipFields3);
-
-
-            (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
             try
             {
+                tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
+                // The three grid data tables must be copied into their DB data sources before
+                // LoadFromForm, or the document would be built from stale line tables.
+                var dataTable = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                var pDbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                List<String> skipFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable, pDbDataSource, skipFields);
+
+                var dataTable2 = tmpForm.DataSources.DataTables.Item("OprRscDT");
+                var pDbDataSource2 = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                List<String> skipFields2 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable2, pDbDataSource2, skipFields2);
+
+                var dataTable3 = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                var pDbDataSource3 = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                List<String> skipFields3 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable3, pDbDataSource3, skipFields3);
+
+
+                (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
                 // check validation
                 if (!(tmpRtgUdo as UIUDOBean).LoadToFormBeforeUpdate(tmpForm))
                 {

@@ -117,7 +117,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // same routing object for AfterUpdate and LoadToForm.
             tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-            tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty,API.Core.ObjectTypes.ptRouting) as IRouting;
+            try
+            {
+                tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty,API.Core.ObjectTypes.ptRouting) as IRouting;
                 var dt = tmpForm.DataSources.DataTables.Item("OprRPrDT");
                 var dbd = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
                 List<string> columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
@@ -138,9 +140,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
 
 
 
-            (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
-            try
-            {
+                (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
                 if (!(tmpRtgUdo as UIUDOBean).LoadToFormBeforeUpdate(tmpForm))
                 {
                     SetBubbleEvent(false, tmpRtgUdo.ErrorDescription);

@@ -115,26 +115,26 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         {
             tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-            tmpRtgUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
-
-            var operationResourceProductDataSource = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            var oprRscPrpDBSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            var operationResourceProductDestinationTableColumnNames = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            operationResourceProductDataSource.CopyDataTableToDBDataSource(oprRscPrpDBSource, operationResourceProductDestinationTableColumnNames);
-
-            var operationResourceDataSource = tmpForm.DataSources.DataTables.Item("OprRscDT");
-            var rtgOprRscDBSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            var operationResourceDestinationTableColumnNames = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            operationResourceDataSource.CopyDataTableToDBDataSource(rtgOprRscDBSource, operationResourceDestinationTableColumnNames);
-
-            var rtgOprPrpDt = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            var rtgOprPrpDBSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            var rtgOprPrpDestinationTableColumnNames = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            rtgOprPrpDt.CopyDataTableToDBDataSource(rtgOprPrpDBSource, rtgOprPrpDestinationTableColumnNames);
-
-            (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
             try
             {
+                tmpRtgUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
+
+                var operationResourceProductDataSource = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                var oprRscPrpDBSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                var operationResourceProductDestinationTableColumnNames = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                operationResourceProductDataSource.CopyDataTableToDBDataSource(oprRscPrpDBSource, operationResourceProductDestinationTableColumnNames);
+
+                var operationResourceDataSource = tmpForm.DataSources.DataTables.Item("OprRscDT");
+                var rtgOprRscDBSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                var operationResourceDestinationTableColumnNames = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                operationResourceDataSource.CopyDataTableToDBDataSource(rtgOprRscDBSource, operationResourceDestinationTableColumnNames);
+
+                var rtgOprPrpDt = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                var rtgOprPrpDBSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                var rtgOprPrpDestinationTableColumnNames = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                rtgOprPrpDt.CopyDataTableToDBDataSource(rtgOprPrpDBSource, rtgOprPrpDestinationTableColumnNames);
+
+                (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
                 if (!(tmpRtgUdo as UIUDOBean).LoadToFormBeforeUpdate(tmpForm))
                 {
                     SetBubbleEvent(false, tmpRtgUdo.ErrorDescription);

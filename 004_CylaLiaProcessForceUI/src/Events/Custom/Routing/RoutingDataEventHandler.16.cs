@@ -118,29 +118,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // reuses the same routing object and form that this before-event filled.
             tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-          
-            tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Documents.Routing) as IRouting;
-
-            // NEW COPY DataTable TO DBDataSource
-            DataTable dt_OprDT = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            DBDataSource dbDs_OprDT = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            System.Collections.Generic.List<string> OprDTDbFieldCollection = new System.Collections.Generic.List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt_OprDT, dbDs_OprDT, OprDTDbFieldCollection);
-
-            DataTable dt_RscDT = tmpForm.DataSources.DataTables.Item("OprRscDT");
-            DBDataSource dbDs_RscDT = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            System.Collections.Generic.List<string> RscDTDbFieldCollection = new System.Collections.Generic.List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt_RscDT, dbDs_RscDT, RscDTDbFieldCollection);
-
-            DataTable dt_PrpDT = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            DBDataSource dbDs_PrpDT = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            System.Collections.Generic.List<string> PrpDTDbFieldCollection = new System.Collections.Generic.List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt_PrpDT, dbDs_PrpDT, PrpDTDbFieldCollection);
-
-            (tmpRtgUdo as API.Core.UIUDOBean).LoadFromForm(tmpForm, true);
-
             try
             {
+                tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Documents.Routing) as IRouting;
+
+                // NEW COPY DataTable TO DBDataSource
+                DataTable dt_OprDT = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                DBDataSource dbDs_OprDT = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                System.Collections.Generic.List<string> OprDTDbFieldCollection = new System.Collections.Generic.List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt_OprDT, dbDs_OprDT, OprDTDbFieldCollection);
+
+                DataTable dt_RscDT = tmpForm.DataSources.DataTables.Item("OprRscDT");
+                DBDataSource dbDs_RscDT = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                System.Collections.Generic.List<string> RscDTDbFieldCollection = new System.Collections.Generic.List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt_RscDT, dbDs_RscDT, RscDTDbFieldCollection);
+
+                DataTable dt_PrpDT = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                DBDataSource dbDs_PrpDT = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                System.Collections.Generic.List<string> PrpDTDbFieldCollection = new System.Collections.Generic.List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt_PrpDT, dbDs_PrpDT, PrpDTDbFieldCollection);
+
+                (tmpRtgUdo as API.Core.UIUDOBean).LoadFromForm(tmpForm, true);
                 if (!(tmpRtgUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tmpForm))
                 {
                     SetBubbleEvent(false, tmpRtgUdo.ErrorDescription);

@@ -124,30 +124,29 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // LoadToForm.
             tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-
-            tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
-            // The three detail grids are copied from their DataTables into the bound DB data
-            // sources before validation so the saved record contains the edited operation,
-            // resource and property rows; the bind fields are the key columns used to match rows.
-            DataTable dt = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            DBDataSource dbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            List<string> bindFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbDataSource, bindFields);
-
-            dt = tmpForm.DataSources.DataTables.Item("OprRscDT");
-            dbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            bindFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbDataSource, bindFields);
-
-            dt = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            dbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            bindFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbDataSource, bindFields);
-
-
-            (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
             try
             {
+                tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
+                // The three detail grids are copied from their DataTables into the bound DB data
+                // sources before validation so the saved record contains the edited operation,
+                // resource and property rows; the bind fields are the key columns used to match rows.
+                DataTable dt = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                DBDataSource dbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                List<string> bindFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbDataSource, bindFields);
+
+                dt = tmpForm.DataSources.DataTables.Item("OprRscDT");
+                dbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                bindFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbDataSource, bindFields);
+
+                dt = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                dbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                bindFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dt, dbDataSource, bindFields);
+
+
+                (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
                 if (!(tmpRtgUdo as UIUDOBean).LoadToFormBeforeUpdate(tmpForm))
                     SetBubbleEvent(false, tmpRtgUdo.ErrorDescription);
             }

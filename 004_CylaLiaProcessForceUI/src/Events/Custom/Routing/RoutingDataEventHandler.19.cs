@@ -113,27 +113,26 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             this.tmpForm = businessObjectInfo.CurrentForm;
 
             this.tmpForm.Freeze(true);
-            this.tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
-
-            DataTable oprRPrDataTable = this.tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            DBDataSource routingOperationResourcePreparation = this.tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            List<string> columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRPrDataTable, routingOperationResourcePreparation, columns);
-
-            DataTable oprRsrdataTable = this.tmpForm.DataSources.DataTables.Item("OprRscDT");
-            DBDataSource routingOperationResource = this.tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            List<string> columns1 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRsrdataTable, routingOperationResource, columns1);
-
-            DataTable oprPrpdataTable = this.tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            DBDataSource routingOperationPreperation = this.tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            List<string> columns2 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpdataTable, routingOperationPreperation, columns2);
-
-            (this.tmpRtgUdo as API.Core.UIUDOBean).LoadFromForm(this.tmpForm);
-
             try
             {
+                this.tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as IRouting;
+
+                DataTable oprRPrDataTable = this.tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                DBDataSource routingOperationResourcePreparation = this.tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                List<string> columns = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRPrDataTable, routingOperationResourcePreparation, columns);
+
+                DataTable oprRsrdataTable = this.tmpForm.DataSources.DataTables.Item("OprRscDT");
+                DBDataSource routingOperationResource = this.tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                List<string> columns1 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRsrdataTable, routingOperationResource, columns1);
+
+                DataTable oprPrpdataTable = this.tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                DBDataSource routingOperationPreperation = this.tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                List<string> columns2 = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpdataTable, routingOperationPreperation, columns2);
+
+                (this.tmpRtgUdo as API.Core.UIUDOBean).LoadFromForm(this.tmpForm);
                 // On failure, the update is cancelled with the document's error text. An
                 // unexpected exception also cancels it, with a translated prefix in the status
                 // bar.

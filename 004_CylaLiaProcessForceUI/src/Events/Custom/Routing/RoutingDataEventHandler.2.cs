@@ -119,26 +119,26 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
         {
             tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-            tmpRtgUdo = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting);
-
-            var dtProcess = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            var dbProcess = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            List<string> strListProcess = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dtProcess, dbProcess, strListProcess);
-
-            var dtResource = tmpForm.DataSources.DataTables.Item("OprRscDT");
-            var dbResource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            List<string> strListResource = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dtResource, dbResource, strListResource);
-
-            var dtProperty = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            var dbProperty = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            List<string> strListProperty = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dtProperty, dbProperty, strListProperty);
-
-            (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
             try
             {
+                tmpRtgUdo = (UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting);
+
+                var dtProcess = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                var dbProcess = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                List<string> strListProcess = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dtProcess, dbProcess, strListProcess);
+
+                var dtResource = tmpForm.DataSources.DataTables.Item("OprRscDT");
+                var dbResource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                List<string> strListResource = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dtResource, dbResource, strListResource);
+
+                var dtProperty = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                var dbProperty = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                List<string> strListProperty = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dtProperty, dbProperty, strListProperty);
+
+                (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
                 if (!(tmpRtgUdo as UIUDOBean).LoadToFormBeforeUpdate(tmpForm))
                 {
                     SetBubbleEvent(false, tmpRtgUdo.ErrorDescription);

@@ -127,35 +127,35 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
       // on this same document instance instead of building a new one.
       tmpForm = businessObjectInfo.CurrentForm;
       tmpForm.Freeze(true);
-      tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BomDoc) as IRouting;
-      DataTable operationsDataTable = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-      var oprPrpdbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-      List<string> oprPrpColumns=new List<string>(){"U_RtgCode",
-        "U_RtgOprCode",
-        "U_RtgOprRscCode",
-        "U_PrpCode"
-      };
-      
-      DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationsDataTable, oprPrpdbDataSource, oprPrpColumns);
-      
-      DataTable resDataTable = tmpForm.DataSources.DataTables.Item("OprRscDT");
-      var resDBds = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-      List<string> resDtColumns=new List<string>(){"U_RtgCode",
-        "U_RtgOprCode",
-        "U_RtgOprRscCode",
-        "U_RscCode"};
-      DataTableDbDataSourceTools.CopyDataTableToDBDataSource(resDataTable, resDBds, resDtColumns);
-      
-      var prpDataTable = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-      var oprPrpDbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-      List<string> prpColumns=new List<string>(){"U_RtgCode",
-        "U_RtgOprCode",
-        "U_PrpCode"
-      };
-      DataTableDbDataSourceTools.CopyDataTableToDBDataSource(prpDataTable, oprPrpDbDataSource, prpColumns);
-      (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm);
       try
       {
+        tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.BomDoc) as IRouting;
+        DataTable operationsDataTable = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+        var oprPrpdbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+        List<string> oprPrpColumns=new List<string>(){"U_RtgCode",
+          "U_RtgOprCode",
+          "U_RtgOprRscCode",
+          "U_PrpCode"
+        };
+
+        DataTableDbDataSourceTools.CopyDataTableToDBDataSource(operationsDataTable, oprPrpdbDataSource, oprPrpColumns);
+
+        DataTable resDataTable = tmpForm.DataSources.DataTables.Item("OprRscDT");
+        var resDBds = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+        List<string> resDtColumns=new List<string>(){"U_RtgCode",
+          "U_RtgOprCode",
+          "U_RtgOprRscCode",
+          "U_RscCode"};
+        DataTableDbDataSourceTools.CopyDataTableToDBDataSource(resDataTable, resDBds, resDtColumns);
+
+        var prpDataTable = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+        var oprPrpDbDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+        List<string> prpColumns=new List<string>(){"U_RtgCode",
+          "U_RtgOprCode",
+          "U_PrpCode"
+        };
+        DataTableDbDataSourceTools.CopyDataTableToDBDataSource(prpDataTable, oprPrpDbDataSource, prpColumns);
+        (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm);
         if (!(tmpRtgUdo as UIUDOBean).LoadToFormBeforeUpdate(tmpForm))
         {
           SetBubbleEvent(false, tmpRtgUdo.ErrorDescription);

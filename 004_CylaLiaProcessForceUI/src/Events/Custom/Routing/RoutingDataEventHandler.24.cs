@@ -133,37 +133,37 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // it.
             tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-            tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
-
-            // table 4
-            SAPbouiCOM.DataTable oprRPrdt = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-
-            SAPbouiCOM.DBDataSource rtgPropertyDatasource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-
-            // table 3
-            SAPbouiCOM.DataTable oprRscdt = tmpForm.DataSources.DataTables.Item("OprRscDT");
-
-            SAPbouiCOM.DBDataSource rtgResourceDataDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-
-            // table 2
-            SAPbouiCOM.DataTable oprPrpdt = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-
-            SAPbouiCOM.DBDataSource rtgOprDatasource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-
-
-            List<string> OPRRPRFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            List<string> OprRscFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            List<string> OprPrpFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-
-            // As in the add handler, the grid rows are copied into the DB data sources before the
-            // update is checked.
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRPrdt, rtgPropertyDatasource, OPRRPRFields);
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscdt, rtgResourceDataDataSource, OprRscFields);
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpdt, rtgOprDatasource, OprPrpFields);
-
-            (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm);
             try
             {
+                tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.Routing) as IRouting;
+
+                // table 4
+                SAPbouiCOM.DataTable oprRPrdt = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+
+                SAPbouiCOM.DBDataSource rtgPropertyDatasource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+
+                // table 3
+                SAPbouiCOM.DataTable oprRscdt = tmpForm.DataSources.DataTables.Item("OprRscDT");
+
+                SAPbouiCOM.DBDataSource rtgResourceDataDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+
+                // table 2
+                SAPbouiCOM.DataTable oprPrpdt = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+
+                SAPbouiCOM.DBDataSource rtgOprDatasource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+
+
+                List<string> OPRRPRFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                List<string> OprRscFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                List<string> OprPrpFields = new List<string>() { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+
+                // As in the add handler, the grid rows are copied into the DB data sources before the
+                // update is checked.
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRPrdt, rtgPropertyDatasource, OPRRPRFields);
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscdt, rtgResourceDataDataSource, OprRscFields);
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpdt, rtgOprDatasource, OprPrpFields);
+
+                (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm);
                 if (!(tmpRtgUdo as UIUDOBean).LoadToFormBeforeUpdate(tmpForm))
                     SetBubbleEvent(false, tmpRtgUdo.ErrorDescription);
             }

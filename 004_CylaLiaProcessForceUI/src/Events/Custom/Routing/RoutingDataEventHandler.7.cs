@@ -109,24 +109,24 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // the routing object built here, and it must run after this method.
             tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-            tmpRtgUdo = Factory.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as API.Documents.Routing.IRouting;
-            DBDataSource tmpDBDataSource;
-            List<string> columnList;
-            var dataTable = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            tmpDBDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            columnList = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable, tmpDBDataSource, columnList);
-            var oprRscDataTable = tmpForm.DataSources.DataTables.Item("OprRscDT");
-            tmpDBDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            columnList = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDataTable, tmpDBDataSource, columnList);
-            var oprPrpDataTable = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            tmpDBDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            columnList = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDataTable, tmpDBDataSource, columnList);
-            (tmpRtgUdo as API.Core.UIUDOBean).LoadFromForm(tmpForm, true);
             try
             {
+                tmpRtgUdo = Factory.CreateDocument(string.Empty, API.Core.ObjectTypes.Routing) as API.Documents.Routing.IRouting;
+                DBDataSource tmpDBDataSource;
+                List<string> columnList;
+                var dataTable = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                tmpDBDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                columnList = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(dataTable, tmpDBDataSource, columnList);
+                var oprRscDataTable = tmpForm.DataSources.DataTables.Item("OprRscDT");
+                tmpDBDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                columnList = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDataTable, tmpDBDataSource, columnList);
+                var oprPrpDataTable = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                tmpDBDataSource = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                columnList = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDataTable, tmpDBDataSource, columnList);
+                (tmpRtgUdo as API.Core.UIUDOBean).LoadFromForm(tmpForm, true);
                 if (!(tmpRtgUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tmpForm))
                 {
                     this.SetBubbleEvent(false, ((API.Core.IUDOBean)tmpRtgUdo).ErrorDescription);

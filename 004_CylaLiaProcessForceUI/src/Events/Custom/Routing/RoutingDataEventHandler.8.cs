@@ -106,27 +106,27 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // same routing object for AfterUpdate and LoadToForm.
             tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-            tmpRtgUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.RTG) as IRouting;
-            // The three grids live in DataTables, so their rows are copied into the matching child
-            // DBDataSources before the record is read from the form; without this, grid edits
-            // would not reach the stored record.
-            SAPbouiCOM.DataTable oprRPrDt = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            SAPbouiCOM.DBDataSource oprRPrDs = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            List<string> oprRPrColumns = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRPrDt, oprRPrDs, oprRPrColumns);
-
-            SAPbouiCOM.DataTable oprRscDt = tmpForm.DataSources.DataTables.Item("OprRscDT");
-            SAPbouiCOM.DBDataSource oprRscDs = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            List<string> oprRscColumns = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDt, oprRscDs, oprRscColumns);
-
-            SAPbouiCOM.DataTable oprPrpDt = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            SAPbouiCOM.DBDataSource oprPrpDs = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            List<string> oprPrpColumns = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDt, oprPrpDs, oprPrpColumns);
-            (tmpRtgUdo as API.Core.UIUDOBean).LoadFromForm(tmpForm, true);
             try
             {
+                tmpRtgUdo = API.Core.Factory.UdoFactoryClass.CreateDocument(string.Empty, API.Core.ObjectTypes.RTG) as IRouting;
+                // The three grids live in DataTables, so their rows are copied into the matching child
+                // DBDataSources before the record is read from the form; without this, grid edits
+                // would not reach the stored record.
+                SAPbouiCOM.DataTable oprRPrDt = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                SAPbouiCOM.DBDataSource oprRPrDs = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                List<string> oprRPrColumns = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRPrDt, oprRPrDs, oprRPrColumns);
+
+                SAPbouiCOM.DataTable oprRscDt = tmpForm.DataSources.DataTables.Item("OprRscDT");
+                SAPbouiCOM.DBDataSource oprRscDs = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                List<string> oprRscColumns = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_RtgOprRscCode", "U_RscCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprRscDt, oprRscDs, oprRscColumns);
+
+                SAPbouiCOM.DataTable oprPrpDt = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                SAPbouiCOM.DBDataSource oprPrpDs = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                List<string> oprPrpColumns = new List<string> { "U_RtgCode", "U_RtgOprCode", "U_PrpCode" };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(oprPrpDt, oprPrpDs, oprPrpColumns);
+                (tmpRtgUdo as API.Core.UIUDOBean).LoadFromForm(tmpForm, true);
                 if (!(tmpRtgUdo as API.Core.UIUDOBean).LoadToFormBeforeUpdate(tmpForm))
                 {
                     SetBubbleEvent(false, tmpRtgUdo.ErrorDescription);

@@ -142,49 +142,48 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Routing
             // which reuses the same routing object instead of rebuilding it.
             tmpForm = businessObjectInfo.CurrentForm;
             tmpForm.Freeze(true);
-            tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_RTG0) as IRouting;
-
-            #region Initialize Data Sources
-            // The grids are edited through DataTables, so their rows must be copied into the DB
-            // data sources before LoadFromForm reads the form, or the stored document would miss
-            // grid edits.
-            DataTable OprDT = tmpForm.DataSources.DataTables.Item("OprRPrDT");
-            DBDataSource OprRPrDBDS = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
-            var keyList = new List<string>()
-            {
-               "U_RtgCode",
-               "U_RtgOprCode",
-               "U_RtgOprRscCode",
-               "U_PrpCode"
-            };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(OprDT, OprRPrDBDS, keyList, "");
-
-            DataTable OprRscDT = tmpForm.DataSources.DataTables.Item("OprRscDT");
-            DBDataSource OprRscDBDS = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
-            var keyList1 = new List<string>()
-            {
-                "U_RtgCode",
-                "U_RtgOprCode",
-                "U_RtgOprRscCode",
-                "U_RscCode"
-            };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(OprRscDT, OprRscDBDS, keyList1, "");
-
-            DataTable OprPrpDT = tmpForm.DataSources.DataTables.Item("OprPrpDT");
-            DBDataSource OprPrpDBDS = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
-            var keyList2 = new List<string>()
-            {
-                "U_RtgCode",
-                "U_RtgOprCode",
-                "U_PrpCode"
-            };
-            DataTableDbDataSourceTools.CopyDataTableToDBDataSource(OprPrpDT, OprPrpDBDS, keyList2, "");
-
-            #endregion
-            (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
-
             try
             {
+                tmpRtgUdo = UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.DORBEFEN_RTG0) as IRouting;
+
+                #region Initialize Data Sources
+                // The grids are edited through DataTables, so their rows must be copied into the DB
+                // data sources before LoadFromForm reads the form, or the stored document would miss
+                // grid edits.
+                DataTable OprDT = tmpForm.DataSources.DataTables.Item("OprRPrDT");
+                DBDataSource OprRPrDBDS = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG4");
+                var keyList = new List<string>()
+                {
+                   "U_RtgCode",
+                   "U_RtgOprCode",
+                   "U_RtgOprRscCode",
+                   "U_PrpCode"
+                };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(OprDT, OprRPrDBDS, keyList, "");
+
+                DataTable OprRscDT = tmpForm.DataSources.DataTables.Item("OprRscDT");
+                DBDataSource OprRscDBDS = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG3");
+                var keyList1 = new List<string>()
+                {
+                    "U_RtgCode",
+                    "U_RtgOprCode",
+                    "U_RtgOprRscCode",
+                    "U_RscCode"
+                };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(OprRscDT, OprRscDBDS, keyList1, "");
+
+                DataTable OprPrpDT = tmpForm.DataSources.DataTables.Item("OprPrpDT");
+                DBDataSource OprPrpDBDS = tmpForm.DataSources.DBDataSources.Item("@DORBEFEN_RTG2");
+                var keyList2 = new List<string>()
+                {
+                    "U_RtgCode",
+                    "U_RtgOprCode",
+                    "U_PrpCode"
+                };
+                DataTableDbDataSourceTools.CopyDataTableToDBDataSource(OprPrpDT, OprPrpDBDS, keyList2, "");
+
+                #endregion
+                (tmpRtgUdo as UIUDOBean).LoadFromForm(tmpForm, true);
                 // Validation failure cancels the update; known validation errors show their own
                 // message, others get a translated prefix on the status bar.
                 if (!(tmpRtgUdo as UIUDOBean).LoadToFormBeforeUpdate(tmpForm))
