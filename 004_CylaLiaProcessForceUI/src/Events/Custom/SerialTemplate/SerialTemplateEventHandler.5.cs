@@ -179,10 +179,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
             try
             {
                 SwitchPanel(ref itemEvent);
-                // Item "1" is the add/update button; when the form is left in add mode after it is
-                // pressed, the same defaults are written back to the data source for the next new
+                // Item "1" is the add/update button; when an add succeeds and the form is left in
+                // add mode, the same defaults are written back to the data source for the next new
                 // template.
-                if (itemEvent.ItemUID == "1" && itemEvent.CurrentForm.Mode == BoFormMode.fm_ADD_MODE)
+                if (itemEvent.ItemUID == "1" && itemEvent.ActionSuccess && itemEvent.CurrentForm.Mode == BoFormMode.fm_ADD_MODE)
                 {
                     DBDataSource dbDataSource = itemEvent.CurrentForm.DataSources.DBDataSources.Item("@DORBEFEN_OSTM");
                     dbDataSource.SetValue("U_DistDtFr", 0, "yyyy-MM-dd");

@@ -141,7 +141,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
         public override void OnItemPressedAfter(string FormUID, ref PItemEvent itemEvent)
         {
             SwitchPanel(ref itemEvent);
-            if (itemEvent.ItemUID == "1" && itemEvent.CurrentForm.Mode == BoFormMode.fm_ADD_MODE)
+            if (itemEvent.ItemUID == "1" && itemEvent.ActionSuccess && itemEvent.CurrentForm.Mode == BoFormMode.fm_ADD_MODE)
             {
                 var dbds = itemEvent.CurrentForm.DataSources.DBDataSources.Item("@DORBEFEN_OSTM");
                 dbds.SetValue("U_DistDtFr", 0, "yyyy-MM-dd");

@@ -228,10 +228,10 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.SerialTemplate
             try
             {
                 SwitchPanel(ref itemEvent);
-                // Item "1" is the form's main button. After it is pressed in add mode, the date
+                // Item "1" is the form's main button. After a successful add in add mode, the date
                 // formats and counters are put back to their defaults, so a new template does not
                 // inherit values shown in another mode.
-                if (itemEvent.ItemUID == "1" && itemEvent.CurrentForm.Mode == BoFormMode.fm_ADD_MODE) //add mode -set default values before saving - it will fail if there's values from other mode
+                if (itemEvent.ItemUID == "1" && itemEvent.ActionSuccess && itemEvent.CurrentForm.Mode == BoFormMode.fm_ADD_MODE) //add mode -set default values before saving - it will fail if there's values from other mode
                 {
                     var oForm = itemEvent.CurrentForm;
                     var ds = oForm.DataSources.DBDataSources.Item("@DORBEFEN_OSTM");
