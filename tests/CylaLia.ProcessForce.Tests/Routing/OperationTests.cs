@@ -65,6 +65,34 @@ namespace CylaLia.ProcessForce.Tests.Routing
         }
 
         [Fact]
+        public void AWordPickedGoesToThePropertyOfTheResourceChosen()
+        {
+            Company company = FreshDatabase.Make("sbo_test_routing_oprrscword", "Operations", "ResourcesProperty", "Wordbook");
+            ClientUser.Rows(company, OperationWithTwoResources + @";
+                INSERT INTO ""@DORBEFEN_OPR3"" (""Code"", ""LineId"", ""U_OprRscCode"", ""U_PrpCode"", ""U_LineNum"") VALUES ('1', 1, 1, 'RP1', 1), ('1', 2, 2, 'RP1', 1);
+                INSERT INTO ""@DORBEFEN_OPRR"" (""Code"", ""Name"", ""U_RscPrpCode"") VALUES ('1', '1', 'RP1');
+                INSERT INTO ""@DORBEFEN_PRR1"" (""Code"", ""LineId"", ""U_WordCode"") VALUES ('1', 1, 'RED');
+                INSERT INTO ""@DORBEFEN_OWRD"" (""Code"", ""Name"", ""U_WordCode"") VALUES ('10', '10', 'RED')");
+            var user = new ClientUser();
+            string form = user.Open("DORBEFEN_14");
+            var screen = user.Application.Forms.Item(form);
+            try
+            {
+                Find(user, form);
+                user.Do("set", form, "resCbx", "2");
+                user.Do("choose", form, "respeopGrd", "U_WordCode", "0", "10");
+                user.Do("press", form, "1");
+
+                Assert.Equal("1  | 2 RED", ClientUser.Rows(company, @"SELECT ""U_OprRscCode"", ""U_WordCode"" FROM ""@DORBEFEN_OPR3"" WHERE ""U_PrpCode"" = 'RP1' ORDER BY ""U_OprRscCode"""));
+            }
+            finally
+            {
+                screen.Close();
+                company.Disconnect();
+            }
+        }
+
+        [Fact]
         public void AnIssueTypeNotInItsListIsRefused()
         {
             Company company = FreshDatabase.Make("sbo_test_routing_oprrscissue", "Operations");

@@ -835,11 +835,12 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                             string valueName = cflres.GetValue("U_WordName", 0).ToString();
                             var dt3 = frm.DataSources.DataTables.Item("PerRes");
                             // The grid row is mapped to its data table row, then matched to its
-                            // object line through U_LineNum, because grid and object order can
-                            // differ. The name goes only into the grid, as a display value.
+                            // object line through U_OprRscCode and U_LineNum, because grid and object
+                            // order can differ. The name goes only into the grid, as a display value.
                             int dtRow = (frm.Items.Item("respeopGrd").Specific as Grid).GetDataTableRowIndex(cfl.Row);
                             int lineNumForInsert = dt3.GetValue("U_LineNum", dtRow);
-                            var prop = obj.OperationResourceProperties.FirstOrDefault(p => p.U_LineNum == lineNumForInsert);
+                            int oprRscCode = dt3.GetValue("U_OprRscCode", dtRow);
+                            var prop = obj.OperationResourceProperties.FirstOrDefault(p => p.U_OprRscCode == oprRscCode && p.U_LineNum == lineNumForInsert);
                             if (prop != null)
                             {
                                 prop.U_WordCode = value;

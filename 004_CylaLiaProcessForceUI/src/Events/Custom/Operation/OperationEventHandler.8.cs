@@ -83,13 +83,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.Operation
                                     string wordCode = selObj.GetValue(UDOFields.DORBEFEN_CONFIGURATION_PARAMETER.U_WordCode, 0).ToString();
                                     string wordName = selObj.GetValue(UDOFields.DORBEFEN_CONFIGURATION_PARAMETER.U_WordName, 0).ToString();
                                     var respeop1 = this.frm.DataSources.DataTables.Item("PerRes");
-                                    // The grid row is mapped to its U_LineNum, so the matching
-                                    // resource property is found by line number rather than by row
-                                    // position.
+                                    // The grid row is mapped to its U_OprRscCode and U_LineNum, so the
+                                    // matching resource property is found by resource and line number
+                                    // rather than by row position.
                                     int lineNumForInsert = respeop1.GetValue("U_LineNum", choseFromListEvent.Row);
-                                    // If no resource property has this line number, only the grid
-                                    // cells are updated and the document is left unchanged.
-                                    var or = operation.OperationResourceProperties.FirstOrDefault(p => p.U_LineNum == lineNumForInsert);
+                                    int oprRscCode = respeop1.GetValue("U_OprRscCode", choseFromListEvent.Row);
+                                    // If no resource property has this resource and line number, only
+                                    // the grid cells are updated and the document is left unchanged.
+                                    var or = operation.OperationResourceProperties.FirstOrDefault(p => p.U_OprRscCode == oprRscCode && p.U_LineNum == lineNumForInsert);
                                     if (or != null)
                                         or.U_WordCode = wordCode;
                                     respeop1.SetValue("U_WordCode", choseFromListEvent.Row, wordCode);
