@@ -181,7 +181,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     var dataTable = frm.DataSources.DataTables.Item("Reasons");
                     string reasonType = dataTable.GetValue("U_ReasonType", row).Trim();
                     string reasonCode = dataTable.GetValue("U_ReasonCode", row).Trim();
-                    FormOpener.OpenMasterDataForm(reasonType == "SC" ? "DORBEFEN_SCReason":"DORBEFEN_RWReason", reasonCode, reasonType == "SC" ? API.Core.ObjectTypes.SetupReason : API.Core.ObjectTypes.RunReason, false);
+                    FormOpener.OpenMasterDataForm(reasonType == "SC" ? "DORBEFEN_SCReason":"DORBEFEN_RWReason", reasonCode, reasonType == "SC" ? API.Core.ObjectTypes.ScrapReason : API.Core.ObjectTypes.ReworkReason, false);
                     SetBubbleEvent(false);
                 }
             }
@@ -195,7 +195,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
         }
         /// <summary>
         /// Points the reason code column at the lookup list that matches the row's type before the
-        /// list opens. This way one column can offer either setup or downtime codes.
+        /// list opens. This way one column can offer either scrap or rework codes.
         /// </summary>
         public override void OnChooseFromListBefore(string FormUID, ref PItemEvent itemEvent)
         {
@@ -209,14 +209,14 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     var row = rMatrix.GetDataTableRowIndex(itemEvent.Row);
                     var dataTable = frm.DataSources.DataTables.Item("Reasons");
                     string reasonType = dataTable.GetValue("U_ReasonType", row).Trim();
-                    // A row with no type yet is treated as a setup row. The type is also written
+                    // A row with no type yet is treated as a scrap row. The type is also written
                     // back to the row, so the code picked next stays consistent with it.
                     if (String.IsNullOrEmpty(reasonType))
                     {
                         dataTable.SetValue("U_ReasonType", row,"SC");
                         reasonType = "SC";
                     }
-                    // Any type other than "SC" uses the downtime list.
+                    // Any type other than "SC" uses the rework list (DTReasonCode).
                     if (reasonType == "SC")
                     { 
                         (column as EditTextColumn).ChooseFromListUID = "SCReasonCode";

@@ -98,7 +98,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                 string code = dt.GetValue("U_ReasonCode", rowIndex).Trim();
                 // Any type other than "SC" opens the rework reason form, matching the list choice
                 // made before the pick.
-                FormOpener.OpenMasterDataForm(type == "SC" ? "DORBEFEN_SCReason" : "DORBEFEN_RWReason", code, type == "SC" ? CylaLia.ProcessForce.API.Core.ObjectTypes.StandardCost : CylaLia.ProcessForce.API.Core.ObjectTypes.ActualCost);
+                FormOpener.OpenMasterDataForm(type == "SC" ? "DORBEFEN_SCReason" : "DORBEFEN_RWReason", code, type == "SC" ? CylaLia.ProcessForce.API.Core.ObjectTypes.ScrapReason : CylaLia.ProcessForce.API.Core.ObjectTypes.ReworkReason);
                 // Stops the default link handling so only the reason master data form opens.
                 SetBubbleEvent(false);
             }
@@ -119,8 +119,8 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordings
                     dt.SetValue("U_ReasonType", rowIndex, "SC");
                     type = "SC";
                 }
-                // Only "SC" picks the standard cost list; any other non-empty type falls through
-                // to the downtime list.
+                // Only "SC" picks the scrap list; any other non-empty type falls through
+                // to the rework list (DTReasonCode).
                 if (type == "SC") {
                     (grid as EditTextColumn).ChooseFromListUID = "SCReasonCode";
                 }

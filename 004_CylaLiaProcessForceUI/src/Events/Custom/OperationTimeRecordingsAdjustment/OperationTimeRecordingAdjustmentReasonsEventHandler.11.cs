@@ -145,11 +145,11 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                     string reasonType = reasonsDataTable.GetValue("U_ReasonType", row).Trim();
                     string reasonCode = (reasonsDataTable.GetValue("U_ReasonCode", row)).Trim();
 
-                    // Any reason type other than "SC" opens the downtime reason master, so an
-                    // empty or unknown type falls through to downtime here, unlike the
+                    // Any reason type other than "SC" opens the rework reason master, so an
+                    // empty or unknown type falls through to rework here, unlike the
                     // choose-from-list path, which defaults it to scrap.
                     FormOpener.OpenMasterDataForm(reasonType == "SC" ? "DORBEFEN_SCReason" : "DORBEFEN_RWReason",
-                    reasonCode, reasonType == "SC" ? ObjectTypes.ScrapReason : ObjectTypes.DowntimeReason);
+                    reasonCode, reasonType == "SC" ? ObjectTypes.ScrapReason : ObjectTypes.ReworkReason);
                     // Cancelling the bubble keeps the grid's default link behaviour from opening a
                     // second form.
                     SetBubbleEvent(false);

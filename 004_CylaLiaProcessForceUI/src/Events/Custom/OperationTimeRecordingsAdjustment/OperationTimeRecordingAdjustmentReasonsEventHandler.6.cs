@@ -92,9 +92,9 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
                 var tbl = frm.DataSources.DataTables.Item("Reasons");
                 var typ = tbl.GetValue("U_ReasonType", row).ToString().Trim();
                 var idt = tbl.GetValue("U_ReasonCode", row).ToString().Trim();
-                // Reason type "SC" opens the setup-category master data; any other value,
-                // including empty, opens the downtime-reason form with the same code.
-                FormOpener.OpenMasterDataForm(typ == "SC" ? "DORBEFEN_SCReason" : "DORBEFEN_RWReason", idt, typ == "SC" ? ObjectTypes.SetupCategory : ObjectTypes.DowntimeReason, false);
+                // Reason type "SC" opens the scrap reason master data; any other value,
+                // including empty, opens the rework reason form with the same code.
+                FormOpener.OpenMasterDataForm(typ == "SC" ? "DORBEFEN_SCReason" : "DORBEFEN_RWReason", idt, typ == "SC" ? ObjectTypes.ScrapReason : ObjectTypes.ReworkReason, false);
                 // Stops the default link action, which would not choose between the two reason
                 // forms.
                 SetBubbleEvent(false);
@@ -113,15 +113,15 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.OperationTimeRecordingsAdjustmen
 
                 if (string.IsNullOrEmpty(typ))
                 {
-                    // An empty reason type is treated as setup ("SC") and written back to the row,
+                    // An empty reason type is treated as scrap ("SC") and written back to the row,
                     // so the chosen code and the stored type stay consistent when the user picks a
                     // code before a type.
                     tbl.SetValue("U_ReasonType", row, "SC");
                     typ = "SC";
                 }
 
-                // The shared code column switches its choose-from-list per row, so setup and
-                // downtime codes come from different lists depending on the row's reason type.
+                // The shared code column switches its choose-from-list per row, so scrap and
+                // rework codes come from different lists depending on the row's reason type.
                 if (typ == "SC")
                 {
 
