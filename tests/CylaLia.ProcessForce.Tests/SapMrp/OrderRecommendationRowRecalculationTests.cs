@@ -27,7 +27,7 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
             "<Application><forms><action type=\"add\">" +
             "<form uid=\"ORD1\" FormType=\"DORBEFEN_OrdRec\" title=\"Order Recommendation\">" +
             "<datasources><DataTables><DataTable Uid=\"OrdRecDT\"><Columns>" +
-            "<Column Uid=\"5\" Type=\"7\"/><Column Uid=\"18\" Type=\"5\"/><Column Uid=\"BaseUomQty\" Type=\"7\"/>" +
+            "<Column Uid=\"5\" Type=\"7\"/><Column Uid=\"3\" Type=\"4\"/><Column Uid=\"18\" Type=\"5\"/><Column Uid=\"BaseUomQty\" Type=\"7\"/>" +
             "<Column Uid=\"UnitPrice\" Type=\"1\" MaxLength=\"50\"/><Column Uid=\"10000023\" Type=\"8\"/><Column Uid=\"CurCode\" Type=\"1\" MaxLength=\"3\"/>" +
             "<Column Uid=\"10000025\" Type=\"12\"/><Column Uid=\"AftDisCur\" Type=\"1\" MaxLength=\"50\"/><Column Uid=\"16\" Type=\"1\" MaxLength=\"50\"/>" +
             "</Columns></DataTable></DataTables></datasources>" +
@@ -124,6 +124,43 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
 
             Assert.Equal(5.0, (double)data.GetValue("5", 0));
             Assert.Equal("200.00 USD", data.GetValue("16", 0));
+            form.Close();
+        }
+
+        [Fact]
+        public void ANewQuantityOnAForeignCurrencyRowGivesTheTotalInLocalCurrency()
+        {
+            using (var db = new NpgsqlConnection(Connection))
+            {
+                db.Open();
+                using (var rate = new NpgsqlCommand("CREATE TABLE IF NOT EXISTS \"@DORBEFEN_CONFIG\" (\"U_UseSapDtrmndPrice\" char(1)); "
+                    + "INSERT INTO \"ORTT\" VALUES ('2024-03-01', 'EUR', 1.1) ON CONFLICT DO NOTHING", db))
+                    rate.ExecuteNonQuery();
+            }
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            string xml = GridXml.Replace("uid=\"ORD1\"", "uid=\"ORD2\"");
+            application.LoadBatchActions(ref xml);
+            Gui.Form form = application.Forms.Item("ORD2");
+            Gui.DataTable data = form.DataSources.DataTables.Item("OrdRecDT");
+            data.Rows.Add(1);
+            data.SetValue("5", 0, 5.0);
+            data.SetValue("3", 0, new DateTime(2024, 3, 1));
+            data.SetValue("UnitPrice", 0, "50 EUR");
+            data.SetValue("10000025", 0, 20.0);
+            ((Gui.Matrix)form.Items.Item("3").Specific).LoadFromDataSourceEx();
+
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands")
+                .GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "cell", new List<string> { "ORD2", "3", "5", "1", "10" } });
+
+            Assert.Equal("440.00 USD", data.GetValue("16", 0));
             form.Close();
         }
     }

@@ -166,6 +166,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                             itemEvent.Row - 1, convertPriceCurrency.CurrencyCode);
                         double quantity = dataTable2.GetValue("5", itemEvent.Row - 1);
                         double discount = dataTable2.GetValue("10000025", itemEvent.Row - 1);
+                        DateTime orderRecDate = dataTable2.GetValue("3", itemEvent.Row - 1);
                         // Discount is a percentage, e.g. price 50 with discount 20 gives 50 - 50 *
                         // 0.2 = 40.
                         var afterDiscount = convertPriceCurrency.Price - convertPriceCurrency.Price * (discount / 100);
@@ -173,10 +174,19 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                         convertAfterDiscountPriceCurrency.Convert(false);
                         dataTable2.SetValue("AftDisCur",
                             itemEvent.Row - 1, convertAfterDiscountPriceCurrency.ConvertedValue);
-                        // The total stays in the row's own currency here, with no rate applied.
-                        // E.g. quantity 3, price 50 and discount 20 give 150 - 30 = 120.
-                        var summary = quantity * convertPriceCurrency.Price - quantity * convertPriceCurrency.Price * (discount / 100);
-                        var convertSumPriceCurrency = new PriceCurrencyConverter("", $"{summary} {convertPriceCurrency.CurrencyCode}");
+                        // A foreign-currency total is stated in local currency at the rate for the
+                        // recommendation date, e.g. ratio 1.1, quantity 3, price 50 and discount 20
+                        // give 1.1 * (150 - 30) = 132.
+                        var currencyDoFrom = convertPriceCurrency.CurrencyCode;
+                        double ratio = 1.0;
+                        if(convertPriceCurrency.CurrencyCode != OrderRecommendationDataTransferer.LocalCurrency)
+                        {
+                            currencyDoFrom = OrderRecommendationDataTransferer.LocalCurrency;
+                            ratio = OrderRecommendationDataTransferer.GetCurrencyRatio(convertPriceCurrency.CurrencyCode,
+                                orderRecDate);
+                        }
+                        var summary = ratio * (quantity * convertPriceCurrency.Price - quantity * convertPriceCurrency.Price * (discount / 100));
+                        var convertSumPriceCurrency = new PriceCurrencyConverter("", $"{summary} {currencyDoFrom}");
                         convertSumPriceCurrency.Convert(false);
                         dataTable2.SetValue("16",
                             itemEvent.Row - 1, convertSumPriceCurrency.ConvertedValue);

@@ -185,10 +185,20 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.MRP.OrderRecommendation
                             var afterDis = new PriceCurrencyConverter("", $"{newaftdis} {priceCurrency.CurrencyCode}");
                             afterDis.Convert(false);
                             dataTable.SetValue("AftDisCur", itemEvent.Row - 1, afterDis.ConvertedValue);
-                            // Line total in the row's price currency: quantity 10, price 50 and
-                            // discount 20 give 500 - 100 = 400. No currency rate is applied here.
-                            var afterDisVal = (((isp * priceCurrency.Price) - ((isp * priceCurrency.Price) * (disp / 100))));
-                            var lineCost = new PriceCurrencyConverter("", $"{afterDisVal} {priceCurrency.CurrencyCode}");
+                            DateTime pricingDate = dataTable.GetValue("3", itemEvent.Row - 1);
+                            var currency = priceCurrency.CurrencyCode;
+                            var currencyrate = 1.0;
+                            // As in the other paths, a price in foreign currency gives a line total
+                            // in local currency at the rate for the row's pricing date.
+                            if (priceCurrency.CurrencyCode != OrderRecommendationDataTransferer.LocalCurrency)
+                            {
+                                currency = OrderRecommendationDataTransferer.LocalCurrency;
+                                currencyrate = OrderRecommendationDataTransferer.GetCurrencyRatio(priceCurrency.CurrencyCode, pricingDate);
+                            }
+                            // Line total: quantity 10, price 50, discount 20 and rate 4.2 give
+                            // 4.2 * (500 - 100) = 1680.
+                            var afterDisVal = (currencyrate * ((isp * priceCurrency.Price) - ((isp * priceCurrency.Price) * (disp / 100))));
+                            var lineCost = new PriceCurrencyConverter("", $"{afterDisVal} {currency}");
                             lineCost.Convert(false);
                             dataTable.SetValue("16", itemEvent.Row - 1, lineCost.ConvertedValue);
                             double conversionRate = dataTable.GetValue("18", itemEvent.Row - 1);
