@@ -259,5 +259,45 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                 .Select(l => $"{l.U_OprCode} {l.U_Ratio.ToString(System.Globalization.CultureInfo.InvariantCulture)} {l.U_Quantity.ToString(System.Globalization.CultureInfo.InvariantCulture)}").ToArray());
             form.Close();
         }
+
+        [Fact]
+        public void AChangedQuantityOnTheComponentOperationsDialogPutsItInUpdateMode()
+        {
+            FreshDatabase.Make("sbo_test_mo_opbind", "Configuration");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            // Flour (10 in all) bound wholly to OP10, shown on the component's operations dialog.
+            var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
+            var io = order.RoutingOperationInputOutput;
+            io.U_RtgCode = "R1";
+            io.U_OprCode = "OP10";
+            io.U_RtgOprCode = 1;
+            io.U_IOOprCode = 1;
+            io.U_ItemCode = "MOB-A";
+            io.U_Direction = ItemDirection.Input;
+            io.U_ItemType = ManufacturingComponentType.Item;
+            io.U_BaseLine = 1;
+            io.U_Ratio = 1;
+            io.U_Quantity = 10;
+            Gui.Form dialog = FormDispatcher.Dispatch("DORBEFEN_MOOBREP").LoadForm();
+            dialog.DataSources.UserDataSources.Item("MOorBOM").Value = "MO";
+            Assert.True(CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind.ManufacturingOrderOperationBindAllOperationForComponentForm.FillTheForm(dialog, order, order.RoutingOperationInputOutput.ToList(), 10));
+            FormDataHolder.SetResource(dialog.UniqueID, "MO", order);
+            // The typed quantity does not change the mode by itself: the handler decides.
+            ((Gui.Grid)dialog.Items.Item("OprGrid").Specific).Columns.Item("Quantity").AffectsFormMode = false;
+
+            var run = typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+            run.Invoke(null, new object[] { application, "cell", new System.Collections.Generic.List<string> { dialog.UniqueID, "OprGrid", "Quantity", "0", "6" } });
+
+            Assert.Equal(Gui.BoFormMode.fm_UPDATE_MODE, dialog.Mode);
+            Assert.Equal("6 0.6", $"{order.RoutingOperationInputOutput.U_Quantity.ToString(System.Globalization.CultureInfo.InvariantCulture)} {order.RoutingOperationInputOutput.U_Ratio.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
+            dialog.Close();
+        }
     }
 }

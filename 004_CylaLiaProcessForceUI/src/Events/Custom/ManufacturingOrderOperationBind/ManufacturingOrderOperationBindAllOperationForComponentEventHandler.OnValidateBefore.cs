@@ -81,7 +81,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.ManufacturingOrderOperationBind
                             // stored line, so re-entering the same number does not mark the form
                             // as changed.
                             if (Form.Mode != BoFormMode.fm_UPDATE_MODE &&
-                                ((itemEvent.ColUID == "Quantity" && line.U_Quantity != newValue || (itemEvent.ColUID == "Ratio" && line.U_Ratio != newValue))))
+                                ((itemEvent.ColUID == "Quantity" && (decimal)line.U_Quantity != newValue || (itemEvent.ColUID == "Ratio" && (decimal)line.U_Ratio != newValue))))
                             {
                                 Form.Mode = BoFormMode.fm_UPDATE_MODE;
                             }
