@@ -299,5 +299,36 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             Assert.Equal("6 0.6", $"{order.RoutingOperationInputOutput.U_Quantity.ToString(System.Globalization.CultureInfo.InvariantCulture)} {order.RoutingOperationInputOutput.U_Ratio.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
             dialog.Close();
         }
+
+        [Fact]
+        public void AnEmptyInputRowBeforeTheComponentsLeavesItsOperationOnTheDialogsFirstRow()
+        {
+            FreshDatabase.Make("sbo_test_mo_opbind", "Configuration");
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            ConnectionHolder.Application = api.GetApplication();
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+
+            // The order's first input/output row left empty, the flour bound to OP10 on the second.
+            var order = (IManufacturingOrder)UdoFactoryClass.CreateDocument(string.Empty, ObjectTypes.ManufacturingOrder);
+            order.RoutingOperationInputOutput.Add();
+            order.RoutingOperationInputOutput.Add();
+            var io = order.RoutingOperationInputOutput;
+            io.U_RtgCode = "R1";
+            io.U_OprCode = "OP10";
+            io.U_RtgOprCode = 1;
+            io.U_IOOprCode = 1;
+            io.U_ItemCode = "MOB-A";
+            io.U_Quantity = 10;
+            Gui.Form dialog = FormDispatcher.Dispatch("DORBEFEN_MOOBREP").LoadForm();
+
+            Assert.True(CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind.ManufacturingOrderOperationBindAllOperationForComponentForm.FillTheForm(dialog, order, order.RoutingOperationInputOutput.ToList(), 10));
+            Gui.DataTable split = dialog.DataSources.DataTables.Item("Data");
+            Assert.Equal(1, split.Rows.Count);
+            Assert.Equal("OP10", split.GetValue("OprCode", 0));
+            dialog.Close();
+        }
     }
 }

@@ -106,8 +106,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind
                             dt.SetValue("Sequence", rowIndex, operations.U_OprSequence);
                             dt.SetValue("OprLine", rowIndex, operations.U_LineNum);
                         }
+                        rowIndex++;
                     }
-                    rowIndex++;
                 }
             }
             catch (Exception exception)
@@ -174,8 +174,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind
                             dt.SetValue("Sequence", rowIndex, operations.U_OprSequence);
                             dt.SetValue("OprLine", rowIndex, operations.U_LineNum);
                         }
+                        rowIndex++;
                     }
-                    rowIndex++;
                 }
             }
             catch (Exception exception)

@@ -123,8 +123,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind
                             LinesBind.SetValue("Sequence", currentLine, operation.U_OprSequence);
                             LinesBind.SetValue("OprLine", currentLine, operation.U_LineNum);
                         }
+                        currentLine++;
                     }
-                    currentLine++;
                 }
 
                 // Counts routing codes over every matched row, filled or not. Quantity and ratio
@@ -213,8 +213,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind
                             LinesBind.SetValue("Sequence", currentLine, operation.U_OprSequence);
                             LinesBind.SetValue("OprLine", currentLine, operation.U_LineNum);
                         }
+                        currentLine++;
                     }
-                    currentLine++;
                 }
 
                 // Quantity and ratio can be edited and totalled only when every matched row
@@ -300,8 +300,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind
                             dt.SetValue("Sequence", rowIndex, operations.U_OprSequence);
                             dt.SetValue("OprLine", rowIndex, operations.U_LineNum);
                         }
+                        rowIndex++;
                     }
-                    rowIndex++;
                 }
             }
             catch (Exception exception)
@@ -368,8 +368,8 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ManufacturingOrderOperationBind
                             dt.SetValue("Sequence", rowIndex, operations.U_OprSequence);
                             dt.SetValue("OprLine", rowIndex, operations.U_LineNum);
                         }
+                        rowIndex++;
                     }
-                    rowIndex++;
                 }
             }
             catch (Exception exception)
