@@ -51,7 +51,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
         {
             try
             {
-                // Only the production order column of the results grid is redirected; other
+                // Only the pick order column of the results grid is redirected; other
                 // columns keep the default link behaviour.
                 if (itemEvent.ItemUID == "results" && itemEvent.ColUID == "PODocNum")
                 {
@@ -66,7 +66,7 @@ namespace CylaLia.ProcessForce.UI.Events.Custom.PickOrderSelector.Batches
                     // The data table is a COM object, so it is released explicitly once its cell
                     // value has been read rather than waiting for finalization.
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(dataTable);
-                    FormOpener.OpenDocumentForm("DORBEFEN_24", id, ObjectTypes.ProductionOrder);
+                    FormOpener.OpenDocumentForm("DORBEFEN_24", id, ObjectTypes.PickOrder);
                     // Cancelling the bubble stops the grid's default link action from running
                     // after the document form has been opened here.
                     SetBubbleEvent(false);
