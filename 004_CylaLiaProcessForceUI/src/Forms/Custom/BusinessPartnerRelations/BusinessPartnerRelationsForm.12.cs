@@ -60,7 +60,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BusinessPartnerRelations
             {
                 // The UID joins the form type, optional grid and row with '|' so one entry can
                 // exist per form, grid and row; a null row leaves the last segment empty.
-                menuItem.AddNewMenu($"DORBEFEN_BusinessPartnerRel|{formTypeEx}|{row}", "DORBEFEN_BusinessPartnerRelations", ContextMenuManagerCreation.MenuType.SubMenu);
+                menuItem.AddNewMenu($"DORBEFEN_BusinessPartnerRel|{formTypeEx}|{row}", "DORBEFEN_BusinessPartnerRelations", ContextMenuManagerCreation.MenuType.String);
             }
             catch (System.Exception error)
             {

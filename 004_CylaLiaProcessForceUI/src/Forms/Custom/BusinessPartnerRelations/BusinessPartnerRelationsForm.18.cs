@@ -79,7 +79,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BusinessPartnerRelations
       {
         // Menu UID is "DORBEFEN_BusinessPartnerRel|<formTypeEx>|<row>"; a null row gives an empty
         // last segment, e.g. "DORBEFEN_BusinessPartnerRel|FT|M1|".
-        menuItem.AddNewMenu(string.Format("{0}|{1}|{2}", "DORBEFEN_BusinessPartnerRel", formTypeEx, row), "DORBEFEN_BusinessPartnerRelations", ContextMenuManagerCreation.MenuType.PopUpMenu);
+        menuItem.AddNewMenu(string.Format("{0}|{1}|{2}", "DORBEFEN_BusinessPartnerRel", formTypeEx, row), "DORBEFEN_BusinessPartnerRelations", ContextMenuManagerCreation.MenuType.String);
       }
       catch (Exception e)
       {

@@ -73,7 +73,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BusinessPartnerRelations
             {
                 // The key must match the one DisposeContextMenu builds, and GetRowNumberMenuEvent
                 // reads the row back from its last part. A null row gives an empty last part.
-                menuItem.AddNewMenu($"DORBEFEN_BusinessPartnerRel|{formTypeEx}|{row}", "DORBEFEN_BusinessPartnerRelations", ContextMenuManagerCreation.MenuType.Popup);
+                menuItem.AddNewMenu($"DORBEFEN_BusinessPartnerRel|{formTypeEx}|{row}", "DORBEFEN_BusinessPartnerRelations", ContextMenuManagerCreation.MenuType.String);
             }
             catch (Exception exc)
             {

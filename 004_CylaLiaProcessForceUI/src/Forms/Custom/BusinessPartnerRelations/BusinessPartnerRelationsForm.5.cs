@@ -64,7 +64,7 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.BusinessPartnerRelations
             {
                 // A null row leaves the UID ending in "|", which GetRowNumberMenuEvent later reads
                 // back as row 0.
-                menuItem.AddNewMenu($"DORBEFEN_BusinessPartnerRel|{formTypeEx}|{row}", "DORBEFEN_BusinessPartnerRelations", ContextMenuManagerCreation.MenuType.NewSub);
+                menuItem.AddNewMenu($"DORBEFEN_BusinessPartnerRel|{formTypeEx}|{row}", "DORBEFEN_BusinessPartnerRelations", ContextMenuManagerCreation.MenuType.String);
             }
             catch (Exception ex)
             {
