@@ -85,9 +85,14 @@ namespace CylaLia.ProcessForce.UI.Forms.Custom.ContinuousPeriodsChart
                     }
                 }
 
+                // With no periods at all the chart stays empty and the labels are left as they are.
+                if (periods.Count == 0)
+                {
+                    return;
+                }
                 StaticText startLbl = form.Items.Item("startLbl").Specific as StaticText;
                 // The labels use the first and last periods in sorted order, including periods
-                // skipped above; with no periods at all this indexing throws.
+                // skipped above.
                 startLbl.Caption = periods[0].StartDate.ToString();
                 StaticText endLbl = form.Items.Item("endLbl").Specific as StaticText;
                 endLbl.Caption = periods[periods.Count - 1].EndDate.ToString();
