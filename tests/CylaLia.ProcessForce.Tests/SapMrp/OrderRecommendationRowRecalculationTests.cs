@@ -141,7 +141,11 @@ namespace CylaLia.ProcessForce.Tests.SapMrp
             api.Connect("0");
             Gui.Application application = api.GetApplication();
             ConnectionHolder.Application = application;
-            Assembly.Load("CylaLia.ProcessForce.UI");
+            // The rate lookup keeps its bridge object across calls: one left by an earlier test's
+            // company, now disconnected, is dropped so the lookup runs on this test's company.
+            Assembly.Load("CylaLia.ProcessForce.UI")
+                .GetType("CylaLia.ProcessForce.Tools.DataTransferers.OrderRecommendationDataTransferer")
+                .GetField("SapBridge", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             EventRegisterHelper.Register();
             ItemEventRegister.RegisterAllEvents();
 
