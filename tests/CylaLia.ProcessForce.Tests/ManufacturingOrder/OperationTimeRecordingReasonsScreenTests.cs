@@ -1,11 +1,15 @@
 // The time recording reasons screen (form type DORBEFEN_ReasTimeRec, its form XML): opened for a line of
 // an operation time recording, it shows the line's resource and the line's reasons with their names,
-// offers an empty row to add one more, and is editable only while the recording is being added.
+// offers an empty row to add one more, and is editable only while the recording is being added. A row that is
+// no scrap (SC) row picks its code from the rework reasons.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using CylaLia.Core.Connection;
+using CylaLia.Core.UI.Events;
+using static CylaLia.Core.UI.UIInitializator;
 using CylaLia.ProcessForce.API.Core;
 using CylaLia.ProcessForce.API.Core.Factory;
 using CylaLia.ProcessForce.API.Documents.OperationTimeRecording;
@@ -70,6 +74,41 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
                         table.GetValue("ReasonName", i), Convert.ToDouble(table.GetValue("U_Qty", i))))
                     .ToArray());
             Assert.Equal(Gui.BoFormMode.fm_OK_MODE, reasons.Mode);
+        }
+
+        [Fact]
+        public void ARowThatIsNoScrapRowTakesItsCodeFromTheReworkReasons()
+        {
+            FreshDatabase.Make(Database + "_rw", "OperationTimeRecordings", "Rework.ScrapReason", "Rework.ReworkReason");
+            using (var db = new NpgsqlConnection("Host=127.0.0.1;Username=postgres;Database=" + Database + "_rw"))
+            {
+                db.Open();
+                using (var fill = new NpgsqlCommand(@"INSERT INTO ""@DORBEFEN_ORWRS"" (""Code"", ""Name"") VALUES ('REDO', 'Weld again')", db))
+                    fill.ExecuteNonQuery();
+            }
+            var api = new Gui.SboGuiApi();
+            api.Connect("0");
+            Gui.Application application = api.GetApplication();
+            ConnectionHolder.Application = application;
+            Assembly.Load("CylaLia.ProcessForce.UI");
+            EventRegisterHelper.Register();
+            ItemEventRegister.RegisterAllEvents();
+            string uid = "RW" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string xml = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UI/Forms/Custom/OperationTimeRecordings/DORBEFEN_OperationTimeRecordingReasonsForm.xml"))
+                .Replace("FormType=\"DORBEFEN_ReasTimeRec\" uid=\"\"", "FormType=\"DORBEFEN_ReasTimeRec\" uid=\"" + uid + "\"");
+            application.LoadBatchActions(ref xml);
+            Gui.Form reasons = application.Forms.Item(uid);
+            Gui.DataTable table = reasons.DataSources.DataTables.Item("Reasons");
+            table.Rows.Add();
+            table.SetValue("U_ReasonType", 0, "RW");
+            var grid = (Gui.Grid)reasons.Items.Item("EmplTmeRec").Specific;
+            // the list the code column was last pointed at, a scrap row's
+            ((Gui.EditTextColumn)grid.Columns.Item("U_ReasonCode")).ChooseFromListUID = "SCReasonCode";
+
+            typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { application, "choose", new List<string> { reasons.UniqueID, "EmplTmeRec", "U_ReasonCode", "0", "REDO" } });
+
+            Assert.Equal("REDO|Weld again", table.GetValue("U_ReasonCode", 0) + "|" + table.GetValue("ReasonName", 0));
         }
     }
 }
