@@ -102,7 +102,7 @@ namespace CylaLia.ProcessForce.Tests.ManufacturingOrder
             table.Rows.Add();
             table.SetValue("U_ReasonType", 0, "RW");
             var grid = (Gui.Grid)reasons.Items.Item("EmplTmeRec").Specific;
-            // the list the code column was last pointed at, a scrap row's
+            // the code column has no list of its own until the handler sets one: it starts on the scrap rows' list
             ((Gui.EditTextColumn)grid.Columns.Item("U_ReasonCode")).ChooseFromListUID = "SCReasonCode";
 
             typeof(Gui.Application).Assembly.GetType("SAPbouiCOM.Commands").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic)
